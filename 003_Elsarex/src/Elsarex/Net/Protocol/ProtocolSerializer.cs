@@ -1,0 +1,555 @@
+namespace Elsarex.Net.Protocol {
+  using System;
+  using ProtoBuf;
+  
+  
+  /// <summary>
+  ///Protocol serializer.
+  ///</summary>
+  public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel {
+    
+    private static void Write(global::Elsarex.Net.Protocol.PlayerData objectType, ProtoBuf.ProtoWriter writer) {
+      // Only the exact PlayerData type is accepted. A subclass would have its own fields silently
+      // dropped, so it is rejected with an exception instead.
+      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.PlayerData)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.PlayerData), objectType.GetType());
+      int num = objectType.grade;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      // Int32 values go out as plain varints, not zigzag. For example, 300 takes two bytes, but
+      // any negative value such as -1 takes ten.
+      ProtoBuf.ProtoWriter.WriteInt32(num, writer);
+      int num2 = objectType.rank;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num2, writer);
+      int num3 = objectType.honor;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num3, writer);
+      int num4 = objectType.softMoney;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num4, writer);
+      int num5 = objectType.hardMoney;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num5, writer);
+      int num6 = objectType.lifes;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num6, writer);
+      global::System.Int64 num7 = objectType.lifesTimer;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.Varint, writer);
+      // Timer values are 64-bit varints, so large tick or millisecond counts cost up to ten bytes.
+      // Negative values always cost the full ten.
+      ProtoBuf.ProtoWriter.WriteInt64(num7, writer);
+      global::System.String str = objectType.name;
+      // A null name omits field 8 entirely. On reading, the name then keeps whatever the
+      // constructor gave it.
+      if (str != null) {
+        ProtoBuf.ProtoWriter.WriteFieldHeader(8, ProtoBuf.WireType.String, writer);
+        ProtoBuf.ProtoWriter.WriteString(str, writer);
+      }
+      global::System.Int64 num8 = objectType.winstrickTimer;
+      // Field numbers are the wire contract. Renumbering any field breaks messages exchanged with
+      // peers still using the old numbers.
+      ProtoBuf.ProtoWriter.WriteFieldHeader(9, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt64(num8, writer);
+      int num9 = objectType.winstrickLen;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(10, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num9, writer);
+      int num10 = objectType.winCount;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(11, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num10, writer);
+      int num11 = objectType.pvpCount;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(12, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num11, writer);
+      int num12 = objectType.maxWinStreak;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(13, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num12, writer);
+      // Unknown fields that were captured while reading are written back here, after the known
+      // fields. A message from a newer peer therefore keeps fields this model does not define when
+      // it is re-sent.
+      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+    }
+    
+    /// <summary>
+    /// Fields may arrive in any order and may repeat. ReadFieldHeader returns 0 at the end of the
+    /// enclosing message, which ends the loop.
+    /// </summary>
+    private static global::Elsarex.Net.Protocol.Init Read(global::Elsarex.Net.Protocol.Init instance, ProtoBuf.ProtoReader reader) {
+      int field;
+      while ((field = reader.ReadFieldHeader()) > 0)
+        switch (field) {
+          case 1:
+            // The instance is created lazily, on the first field seen. It is registered with the
+            // reader before its contents are read, so reference tracking can resolve it.
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            instance.pvp = reader.ReadBoolean();
+            continue;
+          case 2:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> configs = instance.configs;
+            if (configs == null) configs = new global::System.Collections.Generic.List<ZippedString>();
+            int num = reader.FieldNumber;
+            // A repeated field arrives as consecutive entries that share one field number.
+            // TryReadFieldHeader consumes the next header only if it has that same number.
+            // Otherwise it leaves the header for the outer switch.
+            do {
+              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> list = configs;
+              // StartSubItem bounds the reader to this entry's length prefix. EndSubItem then
+              // checks that the nested read stopped exactly at that boundary.
+              ProtoBuf.SubItemToken subItemToken = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.ZippedString item = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(subItemToken, reader);
+              list.Add(item);
+            } while (reader.TryReadFieldHeader(num));
+            continue;
+          case 3:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> instances = instance.instances;
+            if (instances == null) instances = new global::System.Collections.Generic.List<ZippedString>();
+            int num2 = reader.FieldNumber;
+            do {
+              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> list2 = instances;
+              ProtoBuf.SubItemToken subItemToken2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.ZippedString item2 = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(subItemToken2, reader);
+              list2.Add(item2);
+            } while (reader.TryReadFieldHeader(num2));
+            continue;
+          case 4:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> area = instance.area;
+            if (area == null) area = new global::System.Collections.Generic.List<ZippedString>();
+            int num3 = reader.FieldNumber;
+            do {
+              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> list3 = area;
+              ProtoBuf.SubItemToken subItemToken3 = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.ZippedString item3 = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(subItemToken3, reader);
+              list3.Add(item3);
+            } while (reader.TryReadFieldHeader(num3));
+            continue;
+          case 5:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> languages = instance.languages;
+            if (languages == null) languages = new global::System.Collections.Generic.List<ZippedString>();
+            int num4 = reader.FieldNumber;
+            do {
+              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> list4 = languages;
+              ProtoBuf.SubItemToken subItemToken4 = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.ZippedString item4 = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(subItemToken4, reader);
+              list4.Add(item4);
+            } while (reader.TryReadFieldHeader(num4));
+            continue;
+          case 6:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> localizations = instance.localizations;
+            if (localizations == null) localizations = new global::System.Collections.Generic.List<ZippedString>();
+            int num5 = reader.FieldNumber;
+            do {
+              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> list5 = localizations;
+              ProtoBuf.SubItemToken subItemToken5 = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.ZippedString item5 = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(subItemToken5, reader);
+              list5.Add(item5);
+            } while (reader.TryReadFieldHeader(num5));
+            continue;
+          // Fields with unknown numbers are kept as extension data rather than discarded, so they
+          // survive a later Write.
+          default:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            reader.AppendExtensionData(instance);
+            continue;
+        }
+      // An empty message, with no fields at all, still yields a new Init, so the caller never
+      // receives null.
+      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      return instance;
+    }
+    
+    private static void Write(global::Elsarex.Net.Protocol.Init objectType, ProtoBuf.ProtoWriter writer) {
+      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.Init)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Init), objectType.GetType());
+      bool flag = objectType.pvp;
+      // The pvp flag is always written, including when false. A reader therefore always sees field
+      // 1 from this writer.
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteBoolean(flag, writer);
+      // A null list writes nothing. An empty list also writes nothing, so the two cannot be told
+      // apart on the wire.
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> configs = objectType.configs;
+      if (configs != null) {
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator;
+        using (enumerator = configs.GetEnumerator()) {
+          while (enumerator.MoveNext()) {
+            global::Elsarex.Net.Protocol.ZippedString item = enumerator.Current;
+            // Each element is a length-delimited entry under field 2. Order on the wire follows
+            // list order, and the reader appends entries in that order.
+            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, writer);
+            // StartSubItem reserves room for the length prefix. EndSubItem fills it in once the
+            // element's size is known, so the pair must always match.
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+            Write(item, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token, writer);
+          }
+        }
+      }
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> instances = objectType.instances;
+      if (instances != null) {
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator2;
+        using (enumerator2 = instances.GetEnumerator()) {
+          while (enumerator2.MoveNext()) {
+            global::Elsarex.Net.Protocol.ZippedString item2 = enumerator2.Current;
+            ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, writer);
+            ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoWriter.StartSubItem(item2, writer);
+            Write(item2, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token2, writer);
+          }
+        }
+      }
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> area = objectType.area;
+      if (area != null) {
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator3;
+        using (enumerator3 = area.GetEnumerator()) {
+          while (enumerator3.MoveNext()) {
+            global::Elsarex.Net.Protocol.ZippedString item3 = enumerator3.Current;
+            ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.String, writer);
+            ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoWriter.StartSubItem(item3, writer);
+            Write(item3, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token3, writer);
+          }
+        }
+      }
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> languages = objectType.languages;
+      if (languages != null) {
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator4;
+        using (enumerator4 = languages.GetEnumerator()) {
+          while (enumerator4.MoveNext()) {
+            global::Elsarex.Net.Protocol.ZippedString item4 = enumerator4.Current;
+            ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.String, writer);
+            ProtoBuf.SubItemToken token4 = ProtoBuf.ProtoWriter.StartSubItem(item4, writer);
+            Write(item4, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token4, writer);
+          }
+        }
+      }
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> localizations = objectType.localizations;
+      if (localizations != null) {
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator5;
+        using (enumerator5 = localizations.GetEnumerator()) {
+          while (enumerator5.MoveNext()) {
+            global::Elsarex.Net.Protocol.ZippedString item5 = enumerator5.Current;
+            ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.String, writer);
+            ProtoBuf.SubItemToken token5 = ProtoBuf.ProtoWriter.StartSubItem(item5, writer);
+            Write(item5, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token5, writer);
+          }
+        }
+      }
+      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+    }
+    
+    /// <summary>
+    /// Directions are mapped explicitly to wire values 1 to 4, independent of the C# enum's
+    /// underlying numbers. Reordering the enum therefore does not change the protocol.
+    /// </summary>
+    private static void Write(global::Elsarex.Net.Protocol.MoveDirection enumValue, ProtoBuf.ProtoWriter writer) {
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.Up) {
+        ProtoBuf.ProtoWriter.WriteInt32(1, writer);
+      }
+      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.Right) {
+        ProtoBuf.ProtoWriter.WriteInt32(2, writer);
+      }
+      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.Down) {
+        ProtoBuf.ProtoWriter.WriteInt32(3, writer);
+      }
+      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.Left) {
+        ProtoBuf.ProtoWriter.WriteInt32(4, writer);
+      }
+      else ProtoBuf.ProtoWriter.ThrowEnumException(writer, enumValue);
+    }
+    
+    private static global::Elsarex.Net.Protocol.MoveDirection Read(global::Elsarex.Net.Protocol.MoveDirection instance, ProtoBuf.ProtoReader reader) {
+      global::Elsarex.Net.Protocol.MoveDirection result = default(global::Elsarex.Net.Protocol.MoveDirection);
+      // The read side mirrors the write table. Wire value 0, and anything outside 1 to 4, raises
+      // an enum exception instead of producing a default direction.
+      int num = reader.ReadInt32();
+      if (num == 1) {
+        result = global::Elsarex.Net.Protocol.MoveDirection.Up;
+      }
+      else if (num == 2) {
+        result = global::Elsarex.Net.Protocol.MoveDirection.Right;
+      }
+      else if (num == 3) {
+        result = global::Elsarex.Net.Protocol.MoveDirection.Down;
+      }
+      else if (num == 4) {
+        result = global::Elsarex.Net.Protocol.MoveDirection.Left;
+      }
+      else reader.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.MoveDirection), num);
+      return result;
+    }
+    
+    private static void Write(global::Elsarex.Net.Protocol.Inventory objectType, ProtoBuf.ProtoWriter writer) {
+      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.Inventory)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Inventory), objectType.GetType());
+      int num = objectType.capacity;
+      // Capacity is always written, even when it is zero.
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num, writer);
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot> slots = objectType.slots;
+      if (slots != null) {
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot>.Enumerator enumerator;
+        using (enumerator = slots.GetEnumerator()) {
+          while (enumerator.MoveNext()) {
+            global::Elsarex.Net.Protocol.Slot item = enumerator.Current;
+            // Each slot becomes its own length-delimited field 2 entry. Its contents are
+            // serialized by the Slot writer.
+            ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, writer);
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+            Write(item, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token, writer);
+          }
+        }
+      }
+      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+    }
+    
+    private static global::Elsarex.Net.Protocol.Inventory Read(global::Elsarex.Net.Protocol.Inventory instance, ProtoBuf.ProtoReader reader) {
+      int field;
+      while ((field = reader.ReadFieldHeader()) > 0)
+        switch (field) {
+          case 1:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            // If capacity appears more than once in a message, the last value read wins.
+            instance.capacity = reader.ReadInt32();
+            continue;
+          case 2:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot> slots = instance.slots;
+            if (slots == null) slots = new global::System.Collections.Generic.List<Slot>();
+            int num = reader.FieldNumber;
+            do {
+              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot> list = slots;
+              ProtoBuf.SubItemToken subItemToken = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.Slot item = Read((global::Elsarex.Net.Protocol.Slot)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(subItemToken, reader);
+              list.Add(item);
+            } while (reader.TryReadFieldHeader(num));
+            continue;
+          default:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            reader.AppendExtensionData(instance);
+            continue;
+        }
+      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      return instance;
+    }
+    
+    private static void Write(global::Elsarex.Net.Protocol.Item objectType, ProtoBuf.ProtoWriter writer) {
+      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.Item)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Item), objectType.GetType());
+      int num = objectType.prototypeId;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num, writer);
+      global::System.Int64 num2 = objectType.itemId;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, writer);
+      // The item id is a 64-bit varint. Prototype id and item id are both written unconditionally.
+      ProtoBuf.ProtoWriter.WriteInt64(num2, writer);
+      // Optional fields are written only when their Specified flag is set. This lets an explicit 0
+      // be told apart from an absent value, since 0 is sent when the flag is true.
+      if (objectType.owningHeroIdSpecified) {
+        int num3 = objectType.owningHeroId;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Varint, writer);
+        ProtoBuf.ProtoWriter.WriteInt32(num3, writer);
+      }
+      // itemValue follows the same rule: a false flag omits field 4 whatever itemValue holds.
+      if (objectType.itemValueSpecified) {
+        int num4 = objectType.itemValue;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Varint, writer);
+        ProtoBuf.ProtoWriter.WriteInt32(num4, writer);
+      }
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument> args = objectType.args;
+      if (args != null) {
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument>.Enumerator enumerator;
+        using (enumerator = args.GetEnumerator()) {
+          while (enumerator.MoveNext()) {
+            global::Elsarex.Net.Protocol.ItemFormulaArgument item = enumerator.Current;
+            // Formula arguments are written in list order as field 5 entries.
+            ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.String, writer);
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+            Write(item, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token, writer);
+          }
+        }
+      }
+      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+    }
+    
+    private static global::Elsarex.Net.Protocol.Item Read(global::Elsarex.Net.Protocol.Item instance, ProtoBuf.ProtoReader reader) {
+      int field;
+      while ((field = reader.ReadFieldHeader()) > 0)
+        switch (field) {
+          case 1:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            instance.prototypeId = reader.ReadInt32();
+            continue;
+          case 2:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            instance.itemId = reader.ReadInt64();
+            continue;
+          case 3:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            // The Specified flag is set whenever the field is present. A received 0 therefore
+            // still counts as specified and is echoed back by Write.
+            instance.owningHeroId = reader.ReadInt32();
+            instance.owningHeroIdSpecified = true;
+            continue;
+          case 4:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            instance.itemValue = reader.ReadInt32();
+            // Setting the flag here keeps the presence of field 4 through a read followed by a
+            // write.
+            instance.itemValueSpecified = true;
+            continue;
+          case 5:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument> args = instance.args;
+            if (args == null) args = new global::System.Collections.Generic.List<ItemFormulaArgument>();
+            int num = reader.FieldNumber;
+            do {
+              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument> list = args;
+              ProtoBuf.SubItemToken subItemToken = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.ItemFormulaArgument item = Read((global::Elsarex.Net.Protocol.ItemFormulaArgument)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(subItemToken, reader);
+              list.Add(item);
+            } while (reader.TryReadFieldHeader(num));
+            continue;
+          default:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            reader.AppendExtensionData(instance);
+            continue;
+        }
+      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      return instance;
+    }
+    
+    private static void Write(global::Elsarex.Net.Protocol.ItemFormulaArgument objectType, ProtoBuf.ProtoWriter writer) {
+      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.ItemFormulaArgument)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.ItemFormulaArgument), objectType.GetType());
+      global::System.String str = objectType.key;
+      if (str != null) {
+        // A null key omits field 1. argumentValue is always sent.
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, writer);
+        ProtoBuf.ProtoWriter.WriteString(str, writer);
+      }
+      int num = objectType.argumentValue;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num, writer);
+      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+    }
+    
+    private static global::Elsarex.Net.Protocol.ItemFormulaArgument Read(global::Elsarex.Net.Protocol.ItemFormulaArgument instance, ProtoBuf.ProtoReader reader) {
+      int field;
+      while ((field = reader.ReadFieldHeader()) > 0)
+        switch (field) {
+          case 1:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            global::Elsarex.Net.Protocol.ItemFormulaArgument argument = instance;
+            global::System.String str = reader.ReadString();
+            // A null from ReadString leaves the existing key in place instead of clearing it.
+            if (str != null) argument.key = str;
+            continue;
+          case 2:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            instance.argumentValue = reader.ReadInt32();
+            continue;
+          default:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            reader.AppendExtensionData(instance);
+            continue;
+        }
+      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      return instance;
+    }
+    
+    private static void Write(global::Elsarex.Net.Protocol.LocaleInfo objectType, ProtoBuf.ProtoWriter writer) {
+      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.LocaleInfo)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.LocaleInfo), objectType.GetType());
+      // Language is written only when it is both flagged as specified and non-null. A specified
+      // but null language is therefore sent as absent.
+      if (objectType.languageSpecified) {
+        global::System.String str = objectType.language;
+        if (str != null) {
+          ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, writer);
+          ProtoBuf.ProtoWriter.WriteString(str, writer);
+        }
+      }
+      // Time zone is sent only when flagged as specified, so a zone offset of 0 can still be
+      // distinguished from "not given".
+      if (objectType.timeZoneSpecified) {
+        int num = objectType.timeZone;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, writer);
+        ProtoBuf.ProtoWriter.WriteInt32(num, writer);
+      }
+      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+    }
+    
+    private static global::Elsarex.Net.Protocol.LocaleInfo Read(global::Elsarex.Net.Protocol.LocaleInfo instance, ProtoBuf.ProtoReader reader) {
+      int field;
+      while ((field = reader.ReadFieldHeader()) > 0)
+        switch (field) {
+          case 1:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            global::Elsarex.Net.Protocol.LocaleInfo localeInfo = instance;
+            global::System.String str = reader.ReadString();
+            // A null string keeps the previous language value. The Specified flag is still raised,
+            // because the field was present on the wire.
+            if (str != null) localeInfo.language = str;
+            instance.languageSpecified = true;
+            continue;
+          case 2:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            instance.timeZone = reader.ReadInt32();
+            // The time zone is a plain Int32 varint, so negative offsets take ten bytes on the
+            // wire.
+            instance.timeZoneSpecified = true;
+            continue;
+          default:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            reader.AppendExtensionData(instance);
+            continue;
+        }
+      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      return instance;
+    }
+    
+    private static void Write(global::Elsarex.Net.Protocol.Modifier objectType, ProtoBuf.ProtoWriter writer) {
+      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.Modifier)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Modifier), objectType.GetType());
+      // Both counts are always written, zeros included. With no Specified flags, absence and 0 are
+      // the same after a read.
+      int num = objectType.positive;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num, writer);
+      int num2 = objectType.negative;
+      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(num2, writer);
+      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+    }
+    
+    private static global::Elsarex.Net.Protocol.Modifier Read(global::Elsarex.Net.Protocol.Modifier instance, ProtoBuf.ProtoReader reader) {
+      int field;
+      while ((field = reader.ReadFieldHeader()) > 0)
+        switch (field) {
+          case 1:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            // If the same field repeats, the later value overwrites the earlier one.
+            instance.positive = reader.ReadInt32();
+            continue;
+          case 2:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            instance.negative = reader.ReadInt32();
+            continue;
+          default:
+            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            reader.AppendExtensionData(instance);
+            continue;
+        }
+      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      return instance;
+    }
+  }
+}

@@ -1,0 +1,512 @@
+/*
+ * Encodes and decodes each message type as a series of protocol-buffer fields, with a matched pair
+ * of static Write and Read overloads per type. Write emits a key for each field and then its
+ * value, recursing into the nested-message overloads between StartSubItem and EndSubItem. Any
+ * fields retained from an earlier read are appended at the end. Read loops over field headers
+ * until the reader reports no more. It creates the target object lazily on the first field, or at
+ * the end, so an empty payload still yields a non-null object. Unknown field numbers are kept as
+ * extension data so they survive a later re-write.
+ */
+using System;
+using System.Collections.Generic;
+using ProtoBuf;
+using ProtoBuf.Meta;
+
+public sealed partial class ProtocolSerializer : TypeModel {
+    /// <summary>
+    /// Field 1 is written only when the token is non-null, so a null token produces no bytes at
+    /// all. Its key byte is (1 &lt;&lt; 3) | 2 = 10, the length-delimited wire type.
+    /// </summary>
+    private static void Write(Elsarex.Net.Protocol.SSelectProfile instance, ProtoBuf.ProtoWriter dest) {
+        // Only the exact type is accepted; a derived instance is rejected before anything is
+        // written, because this method knows only the base type's fields.
+        if (instance.GetType() != typeof(Elsarex.Net.Protocol.SSelectProfile)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.SSelectProfile), instance.GetType());
+        string tmpVal;
+        tmpVal = instance.userAccessToken;
+        if (tmpVal is null) { } else {
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
+        ProtoBuf.ProtoWriter.WriteString(tmpVal, dest);
+    }
+        // appId is gated twice: appIdSpecified must be true and the value must be non-null.
+        // Otherwise field 2 is omitted and Read leaves both appId and its flag untouched.
+        if (instance.appIdSpecified) { tmpVal = instance.appId;
+        if (tmpVal is null) { } else {
+        ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
+        ProtoBuf.ProtoWriter.WriteString(tmpVal, dest);
+    } }
+        Elsarex.Net.Protocol.AccountChoice tmpVal2;
+        tmpVal2 = instance.choice;
+        // The enum is a value type, so field 3 is always written, even at its default value. The
+        // key byte is (3 << 3) | 0 = 24, and the enum's integer follows as a varint.
+        ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, dest);
+        switch (tmpVal2) {
+            case Elsarex.Net.Protocol.AccountChoice.FACEBOOK:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.AccountChoice.FACEBOOK, dest);
+                break;
+            case Elsarex.Net.Protocol.AccountChoice.GOOGLE:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.AccountChoice.GOOGLE, dest);
+                break;
+            // Any value outside the two named members throws after the field key has already gone
+            // to dest. The output is then left partial, and the caller must discard it.
+            default:
+                ProtoBuf.ProtoWriter.ThrowEnumException(dest, tmpVal2);
+                break;
+        } ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
+    }
+    /// <summary>
+    /// When instance is non-null, the decoded fields are merged into it: fields present on the wire
+    /// overwrite the matching members, and absent fields keep their prior values.
+    /// </summary>
+    private static Elsarex.Net.Protocol.SSelectProfile Read(Elsarex.Net.Protocol.SSelectProfile instance, ProtoBuf.ProtoReader source) {
+        // Declared outside the loop, so a repeated field 3 reuses it. Only a recognised value
+        // reaches the assignment, because an unknown one throws first.
+        Elsarex.Net.Protocol.AccountChoice tmpValDefault = default;
+        int num;
+        // ReadFieldHeader returns 0 at the end of the message or sub-item, which ends the loop.
+        // Each case continues straight to the next header.
+        while ((num = source.ReadFieldHeader()) > 0) {
+            switch (num) {
+            case 1:
+                { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSelectProfile(), source);
+                Elsarex.Net.Protocol.SSelectProfile tmpIns = instance;
+                string tmpVal2;
+                tmpVal2 = source.ReadString();
+                // A null from the reader leaves any existing token in place instead of clearing
+                // it.
+                if (tmpVal2 is not null) tmpIns.userAccessToken = tmpVal2;
+                else { } 
+                continue; }
+            case 2:
+                { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSelectProfile(), source);
+                Elsarex.Net.Protocol.SSelectProfile tmpIns = instance;
+                string tmpVal2;
+                tmpVal2 = source.ReadString();
+                if (tmpVal2 is not null) tmpIns.appId = tmpVal2;
+                else { }
+                // The flag is raised whenever field 2 appears on the wire, so a message that
+                // carried appId will carry it again when written back.
+                instance.appIdSpecified = true; 
+                continue; }
+            case 3:
+                { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSelectProfile(), source);
+                Elsarex.Net.Protocol.SSelectProfile tmpIns = instance;
+                // The raw integer is checked against the named members. The enum value 24 from the
+                // Write example decodes back only if it equals one of them.
+                int enumVal = source.ReadInt32();
+                switch (enumVal) {
+                    case (int) Elsarex.Net.Protocol.AccountChoice.FACEBOOK:
+                        tmpValDefault = Elsarex.Net.Protocol.AccountChoice.FACEBOOK;
+                        break;
+                    case (int) Elsarex.Net.Protocol.AccountChoice.GOOGLE:
+                        tmpValDefault = Elsarex.Net.Protocol.AccountChoice.GOOGLE;
+                        break;
+                    default:
+                        source.ThrowEnumException(typeof(Elsarex.Net.Protocol.AccountChoice), enumVal);
+                        break;
+                }
+                // With several field-3 entries on the wire, the last valid one wins.
+                tmpIns.choice = tmpValDefault; 
+                continue; }
+            }
+            // Reached only for field numbers with no case above. The object is created first so
+            // the unknown field has somewhere to be stored.
+            if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSelectProfile(), source);
+            source.AppendExtensionData(instance);
+        }
+        // Guarantees a non-null result even for an empty payload, where the loop body never runs.
+        if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSelectProfile(), source);
+        return instance;
+    }
+    /// <summary>
+    /// itemId is a value type and is always written as field 1 with a varint key of 8. Zero is
+    /// written as well.
+    /// </summary>
+    private static void Write(Elsarex.Net.Protocol.SSellItem instance, ProtoBuf.ProtoWriter dest) {
+        if (instance.GetType() != typeof(Elsarex.Net.Protocol.SSellItem)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.SSellItem), instance.GetType());
+        long tmpVal;
+        tmpVal = instance.itemId;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
+        ProtoBuf.ProtoWriter.WriteInt64(tmpVal, dest);
+        Elsarex.Net.Protocol.PlayerInfo tmpVal2; tmpVal2 = instance.playerInfo;
+        if (tmpVal2 is null) { } else {
+        ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
+        // StartSubItem and EndSubItem bracket the nested PlayerInfo so its length prefix can be
+        // emitted. The returned token must be passed to the matching EndSubItem.
+        var tokenVal = ProtoBuf.ProtoWriter.StartSubItem(tmpVal2, dest);
+        Write(tmpVal2, dest);
+        ProtoBuf.ProtoWriter.EndSubItem(tokenVal, dest);
+    }
+        ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
+    }
+    /// <summary>
+    /// Field 2 is read as a length-bounded sub-message. The existing playerInfo, possibly null, is
+    /// handed to the nested Read so that repeated occurrences merge into one object.
+    /// </summary>
+    private static Elsarex.Net.Protocol.SSellItem Read(Elsarex.Net.Protocol.SSellItem instance, ProtoBuf.ProtoReader source) {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0) {
+            switch (num) {
+                case 1:
+                    if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSellItem(), source);
+                    instance.itemId = source.ReadInt64(); continue;
+                case 2:
+                    { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSellItem(), source);
+                    Elsarex.Net.Protocol.SSellItem tmpIns = instance;
+                    var tmpValue2 = instance.playerInfo;
+                    var tmpToken2 = ProtoBuf.ProtoReader.StartSubItem(source);
+                    var tmp2 = Read(tmpValue2, source);
+                    // EndSubItem must follow the nested Read so that the reader resumes at the
+                    // byte after the sub-message's length.
+                    ProtoBuf.ProtoReader.EndSubItem(tmpToken2, source);
+                    // Only a non-null result replaces playerInfo. The nested Read shown here
+                    // always returns an object, so in practice the member is assigned.
+                    if (tmp2 is not null) tmpIns.playerInfo = tmp2;
+                    else { } 
+                    continue; }
+            }
+            if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSellItem(), source);
+            source.AppendExtensionData(instance);
+        }
+        if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSellItem(), source);
+        return instance;
+    }
+    /// <summary>
+    /// Only info is encoded, as field 1 with key byte 10. A null info gives a message consisting
+    /// solely of any retained extension data.
+    /// </summary>
+    private static void Write(Elsarex.Net.Protocol.SStartPvP instance, ProtoBuf.ProtoWriter dest) {
+        if (instance.GetType() != typeof(Elsarex.Net.Protocol.SStartPvP)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.SStartPvP), instance.GetType());
+        Elsarex.Net.Protocol.PlayerInfo tmpVal; tmpVal = instance.info;
+        if (tmpVal is null) { } else {
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
+        var tokenVal = ProtoBuf.ProtoWriter.StartSubItem(tmpVal, dest);
+        Write(tmpVal, dest);
+        ProtoBuf.ProtoWriter.EndSubItem(tokenVal, dest);
+    }
+        ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
+    }
+    /// <summary>
+    /// Same merging pattern as SSellItem's field 2: the existing info is passed down, and the
+    /// nested Read fills or creates it.
+    /// </summary>
+    private static Elsarex.Net.Protocol.SStartPvP Read(Elsarex.Net.Protocol.SStartPvP instance, ProtoBuf.ProtoReader source) {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0) {
+            switch (num) {
+                case 1:
+                    { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SStartPvP(), source);
+                    Elsarex.Net.Protocol.SStartPvP tmpIns = instance;
+                    var tmpValue2 = instance.info;
+                    var tmpToken2 = ProtoBuf.ProtoReader.StartSubItem(source);
+                    var tmp2 = Read(tmpValue2, source);
+                    ProtoBuf.ProtoReader.EndSubItem(tmpToken2, source);
+                    if (tmp2 is not null) tmpIns.info = tmp2;
+                    else { } 
+                    continue; }
+            }
+            if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SStartPvP(), source);
+            source.AppendExtensionData(instance);
+        }
+        if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SStartPvP(), source);
+        return instance;
+    }
+    /// <summary>
+    /// Each list element is written as its own field-1 entry with key 10, so a list of three
+    /// sessions produces three keys with three length prefixes. A null or empty list writes no
+    /// field 1 at all.
+    /// </summary>
+    private static void Write(Elsarex.Net.Protocol.SStatisticsSession instance, ProtoBuf.ProtoWriter dest) {
+        if (instance.GetType() != typeof(Elsarex.Net.Protocol.SStatisticsSession)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.SStatisticsSession), instance.GetType());
+        System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo> tmpVal; tmpVal = instance.sessions;
+        if (tmpVal is null) { } else {
+        // The list's struct enumerator is used directly. Changing the list while writing would
+        // make MoveNext throw.
+        System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo>.Enumerator en2 = tmpVal.GetEnumerator();
+        while (en2.MoveNext()) {
+            Elsarex.Net.Protocol.StatisticsSessionInfo item;
+            item = en2.Current;
+            ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
+            var tokenVal = ProtoBuf.ProtoWriter.StartSubItem(item, dest);
+            Write(item, dest);
+            ProtoBuf.ProtoWriter.EndSubItem(tokenVal, dest);
+        }
+    }
+        ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
+    }
+    /// <summary>
+    /// A run of field-1 entries is read as the list's elements in wire order, each element decoded
+    /// by the StatisticsSessionInfo overload.
+    /// </summary>
+    private static Elsarex.Net.Protocol.SStatisticsSession Read(Elsarex.Net.Protocol.SStatisticsSession instance, ProtoBuf.ProtoReader source) {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0) {
+            switch (num) {
+                case 1: {
+                    if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SStatisticsSession(), source);
+                    System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo> tmpVal2;
+                    tmpVal2 = instance.sessions;
+                    // A fresh list stands in when sessions is null, so the loop below always has a
+                    // target to add to.
+                    if (tmpVal2 is null) tmpVal2 = new System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo>();
+                    int subNum;
+                    // The current field number is remembered so the do/while can consume
+                    // back-to-back entries with that same number without returning to the outer
+                    // switch.
+                    subNum = source.FieldNumber;
+                    do {
+                        var tmpIns = tmpVal2;
+                        var tmpToken = ProtoBuf.ProtoReader.StartSubItem(source);
+                        // Each element starts from default (null), so every wire entry becomes a
+                        // new object and is never merged into an existing element.
+                        var tmp = Read(default(Elsarex.Net.Protocol.StatisticsSessionInfo), source);
+                        ProtoBuf.ProtoReader.EndSubItem(tmpToken, source);
+                        // TryReadFieldHeader advances only when the next key carries subNum. Any
+                        // other key is left for the outer loop to handle.
+                        tmpIns.Add(tmp); } while (source.TryReadFieldHeader(subNum));
+                    continue; }
+            }
+            if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SStatisticsSession(), source);
+            source.AppendExtensionData(instance);
+        }
+        if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SStatisticsSession(), source);
+        return instance;
+    }
+    /// <summary>
+    /// Both times are always written as varints with keys 8 and 16, even when zero. The nested
+    /// clientInfo is written as field 3 with key 26 only when it is non-null.
+    /// </summary>
+    private static void Write(Elsarex.Net.Protocol.StatisticsSessionInfo instance, ProtoBuf.ProtoWriter dest) {
+        if (instance.GetType() != typeof(Elsarex.Net.Protocol.StatisticsSessionInfo)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.StatisticsSessionInfo), instance.GetType());
+        long tmpVal;
+        tmpVal = instance.sessionStartTime;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
+        ProtoBuf.ProtoWriter.WriteInt64(tmpVal, dest);
+        long tmpVal2;
+        tmpVal2 = instance.sessionEndTime;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
+        ProtoBuf.ProtoWriter.WriteInt64(tmpVal2, dest);
+        Elsarex.Net.Protocol.ClientPlatformInfo tmpVal3; tmpVal3 = instance.clientInfo;
+        if (tmpVal3 is null) { } else {
+        ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, dest);
+        var tokenVal = ProtoBuf.ProtoWriter.StartSubItem(tmpVal3, dest);
+        Write(tmpVal3, dest);
+        ProtoBuf.ProtoWriter.EndSubItem(tokenVal, dest);
+    }
+        ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
+    }
+    /// <summary>
+    /// The two time fields are plain overwrites. Field 3 merges into any existing clientInfo
+    /// through its own Read overload.
+    /// </summary>
+    private static Elsarex.Net.Protocol.StatisticsSessionInfo Read(Elsarex.Net.Protocol.StatisticsSessionInfo instance, ProtoBuf.ProtoReader source) {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0) {
+            switch (num) {
+                case 1:
+                    if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.StatisticsSessionInfo(), source);
+                    instance.sessionStartTime = source.ReadInt64(); continue;
+                case 2:
+                    if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.StatisticsSessionInfo(), source);
+                    instance.sessionEndTime = source.ReadInt64(); continue;
+                case 3:
+                    { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.StatisticsSessionInfo(), source);
+                    Elsarex.Net.Protocol.StatisticsSessionInfo tmpIns = instance;
+                    // Passing the current clientInfo lets a repeated field 3 add to the same
+                    // object instead of replacing it.
+                    var tmpValue2 = instance.clientInfo;
+                    var tmpToken2 = ProtoBuf.ProtoReader.StartSubItem(source);
+                    var tmp2 = Read(tmpValue2, source);
+                    ProtoBuf.ProtoReader.EndSubItem(tmpToken2, source);
+                    if (tmp2 is not null) tmpIns.clientInfo = tmp2;
+                    else { } 
+                    continue; }
+            }
+            if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.StatisticsSessionInfo(), source);
+            source.AppendExtensionData(instance);
+        }
+        if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.StatisticsSessionInfo(), source);
+        return instance;
+    }
+    /// <summary>
+    /// The boolean is always written as field 1 with key 8, its value encoded as varint 0 or 1, so
+    /// false is still present on the wire.
+    /// </summary>
+    private static void Write(Elsarex.Net.Protocol.SUpdate instance, ProtoBuf.ProtoWriter dest) {
+        if (instance.GetType() != typeof(Elsarex.Net.Protocol.SUpdate)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.SUpdate), instance.GetType());
+        bool tmpVal;
+        tmpVal = instance.upd;
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
+        ProtoBuf.ProtoWriter.WriteBoolean(tmpVal, dest);
+        ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
+    }
+    /// <summary>
+    /// A missing field 1 leaves upd at its prior value, or at false for a newly created object.
+    /// </summary>
+    private static Elsarex.Net.Protocol.SUpdate Read(Elsarex.Net.Protocol.SUpdate instance, ProtoBuf.ProtoReader source) {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0) {
+            switch (num) {
+                case 1:
+                    if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SUpdate(), source);
+                    instance.upd = source.ReadBoolean(); continue;
+            }
+            if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SUpdate(), source);
+            source.AppendExtensionData(instance);
+        }
+        if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SUpdate(), source);
+        return instance;
+    }
+    /// <summary>
+    /// No subtype check and no extension data apply here, because the enum value itself is the
+    /// payload. Field header 1 with key 8 is written, followed by the enum's integer.
+    /// </summary>
+    private static void Write(Elsarex.Net.Protocol.WrongPacket instance, ProtoBuf.ProtoWriter dest) {
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
+        switch (instance) {
+            case Elsarex.Net.Protocol.WrongPacket.WrongRequest:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.WrongRequest, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.KickTimerExpired:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.KickTimerExpired, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.KickMessageFromServer:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.KickMessageFromServer, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.NoLocationMessageFromServer:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NoLocationMessageFromServer, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.WrongExperienceRequest:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.WrongExperienceRequest, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.WrongRequestGameName:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.WrongRequestGameName, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.NoAccessToMapMessageFromServer:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NoAccessToMapMessageFromServer, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.IncompatibleMessageFromServer:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.IncompatibleMessageFromServer, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.ServerFullMessageFromServer:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.ServerFullMessageFromServer, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.ErrorSettings:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.ErrorSettings, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.MaxAccountsOnDeviceFromServer:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.MaxAccountsOnDeviceFromServer, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.NicknameIsNotDuplicated:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NicknameIsNotDuplicated, dest);
+                break;
+            case Elsarex.Net.Protocol.WrongPacket.NoAccessToPvPMode:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NoAccessToPvPMode, dest);
+                break;
+            // Values outside the thirteen named members throw after the field key has been
+            // written.
+            default:
+                ProtoBuf.ProtoWriter.ThrowEnumException(dest, instance);
+                break;
+        }
+    }
+    /// <summary>
+    /// Reads a single integer with no field-header loop and ignores the incoming instance entirely.
+    /// Any integer outside the named members throws rather than mapping to a default.
+    /// </summary>
+    private static Elsarex.Net.Protocol.WrongPacket Read(Elsarex.Net.Protocol.WrongPacket instance, ProtoBuf.ProtoReader source) {
+        // Starts at the enum's default, but every path that returns has assigned a named member,
+        // because the default case throws.
+        Elsarex.Net.Protocol.WrongPacket result = default;
+        int value = source.ReadInt32();
+        switch (value) {
+            case (int) Elsarex.Net.Protocol.WrongPacket.WrongRequest:
+                result = Elsarex.Net.Protocol.WrongPacket.WrongRequest;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.KickTimerExpired:
+                result = Elsarex.Net.Protocol.WrongPacket.KickTimerExpired;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.KickMessageFromServer:
+                result = Elsarex.Net.Protocol.WrongPacket.KickMessageFromServer;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.NoLocationMessageFromServer:
+                result = Elsarex.Net.Protocol.WrongPacket.NoLocationMessageFromServer;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.WrongExperienceRequest:
+                result = Elsarex.Net.Protocol.WrongPacket.WrongExperienceRequest;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.WrongRequestGameName:
+                result = Elsarex.Net.Protocol.WrongPacket.WrongRequestGameName;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.NoAccessToMapMessageFromServer:
+                result = Elsarex.Net.Protocol.WrongPacket.NoAccessToMapMessageFromServer;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.IncompatibleMessageFromServer:
+                result = Elsarex.Net.Protocol.WrongPacket.IncompatibleMessageFromServer;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.ServerFullMessageFromServer:
+                result = Elsarex.Net.Protocol.WrongPacket.ServerFullMessageFromServer;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.ErrorSettings:
+                result = Elsarex.Net.Protocol.WrongPacket.ErrorSettings;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.MaxAccountsOnDeviceFromServer:
+                result = Elsarex.Net.Protocol.WrongPacket.MaxAccountsOnDeviceFromServer;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.NicknameIsNotDuplicated:
+                result = Elsarex.Net.Protocol.WrongPacket.NicknameIsNotDuplicated;
+                break;
+            case (int) Elsarex.Net.Protocol.WrongPacket.NoAccessToPvPMode:
+                result = Elsarex.Net.Protocol.WrongPacket.NoAccessToPvPMode;
+                break;
+            default:
+                source.ThrowEnumException(typeof(Elsarex.Net.Protocol.WrongPacket), value);
+                break;
+        }
+        return result;
+    }
+    /// <summary>
+    /// A null data array omits field 1. A non-null but empty array still writes key 10 followed by
+    /// a zero length.
+    /// </summary>
+    private static void Write(Elsarex.Net.Protocol.ZippedString instance, ProtoBuf.ProtoWriter dest) {
+        if (instance.GetType() != typeof(Elsarex.Net.Protocol.ZippedString)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.ZippedString), instance.GetType());
+        byte[] tmpVal;
+        tmpVal = instance.data;
+        if (tmpVal is null) { } else {
+        ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
+        ProtoBuf.ProtoWriter.WriteBytes(tmpVal, dest);
+    }
+        ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
+    }
+    /// <summary>
+    /// The decoded bytes are kept exactly as received; no decompression happens here.
+    /// </summary>
+    private static Elsarex.Net.Protocol.ZippedString Read(Elsarex.Net.Protocol.ZippedString instance, ProtoBuf.ProtoReader source) {
+        int num;
+        while ((num = source.ReadFieldHeader()) > 0) {
+            switch (num) {
+                case 1:
+                    { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.ZippedString(), source);
+                    Elsarex.Net.Protocol.ZippedString tmpIns = instance;
+                    byte[] tmpVal2;
+                    // AppendBytes joins the new bytes onto any existing data array. Two field-1
+                    // entries of 3 and 4 bytes therefore leave a 7-byte array.
+                    tmpVal2 = ProtoBuf.ProtoReader.AppendBytes(instance.data, source);
+                    if (tmpVal2 is not null) tmpIns.data = tmpVal2;
+                    else { } 
+                    continue; }
+            }
+            if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.ZippedString(), source);
+            source.AppendExtensionData(instance);
+        }
+        if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.ZippedString(), source);
+        return instance;
+    }
+    /// <summary>
+    /// Returns the type's position in knownTypes, or -1 when the type is not in that list, per
+    /// IList.IndexOf.
+    /// </summary>
+    protected override int GetKeyImpl(System.Type type) {
+        return ((System.Collections.IList)knownTypes).IndexOf(type);
+    }
+}

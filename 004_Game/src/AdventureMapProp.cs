@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AdventureMapProp : MonoBehaviour
+{
+    public bool IsUsed { get; private set; }
+
+    public void MarkAsUsed()
+    {
+        IsUsed = true;
+    }
+}

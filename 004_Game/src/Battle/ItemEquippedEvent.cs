@@ -1,0 +1,35 @@
+using Local;
+
+namespace Battle
+{
+    /// <summary>
+    /// Raised as ITEM_EQUIPPED; listeners match on player, hero and the item's base item.
+    /// </summary>
+    public class ItemEquippedEvent : Event
+    {
+        private Player player;
+        private Hero hero;
+        private ItemProgress item;
+        public Player Player
+        {
+            get { return player; }
+        }
+
+        public Hero Hero
+        {
+            get { return hero; }
+        }
+
+        public ItemProgress Item
+        {
+            get { return item; }
+        }
+
+        public ItemEquippedEvent(Player player, Hero hero, ItemProgress item) : base(Base.AbilityMechanics.EventType.ITEM_EQUIPPED)
+        {
+            this.player = player;
+            this.hero = hero;
+            this.item = item;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Battle.Visual
+{
+    /// <summary>
+    /// Uses the axe effect unchanged.
+    /// </summary>
+    public class AbilityActiveDivaAxeEffectVisual : AbilityActiveAxeEffectVisual
+    {
+    }
+}

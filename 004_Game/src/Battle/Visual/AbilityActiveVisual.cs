@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Battle.Visual
+{
+    /// <summary>
+    /// Common base type for active ability visuals.
+    /// </summary>
+    public class AbilityActiveVisual : AbilityVisual
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Battle.Visual
+{
+    /// <summary>
+    /// An empty asset type with no members.
+    /// </summary>
+    public class AbilityVisualsManager : ScriptableObject
+    {
+    }
+}

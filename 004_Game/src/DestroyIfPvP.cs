@@ -1,0 +1,13 @@
+using UnityEngine;
+using Elsarex.Framework;
+
+public sealed class DestroyIfPvP : MonoBehaviour
+{
+	void Start()
+	{
+        if (Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance is Game.Battle.GameOnline)
+        {
+            GameObject.Destroy(gameObject);
+        }
+    }
+}

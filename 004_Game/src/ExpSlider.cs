@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+
+public class ExpSlider : SoulsSlider {
+
+	public override void ChangeSlider(int count){}
+}

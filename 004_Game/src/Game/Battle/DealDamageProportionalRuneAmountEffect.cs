@@ -1,0 +1,94 @@
+using UnityEngine;
+using Match3.Runes;
+using Match3.Field;
+using System.Collections.Generic;
+using Game.Utils;
+using Game.Screens;
+using Match3.Common;
+
+namespace Game.Battle
+{
+	[Settings.ClassByType("DEAL_DAMAGE_PROPORTIONAL_TO_RUNE_AMOUNT")]
+	public class DealDamageProportionalRuneAmountEffect : Effect
+	{
+		protected List<Rune> runesForFakeDestroy;
+
+		public DealDamageProportionalRuneAmountEffect()
+		{
+
+		}
+
+		public override EffectType GetEffectType()
+		{
+			return EffectType.Other;
+		}
+
+		public override BotAdvLogic.HeroAbility BotHelperAbilityType { get { return BotAdvLogic.HeroAbility.Damage; } }
+
+		public override bool IsDamageEffect { get { return true; } }
+
+		public List<Rune> RunesForFakeDestroy { get { return runesForFakeDestroy; } }
+
+		protected override bool OnApply(AbilityMechanicsArgs args)
+		{
+			var deaRunesl = (Settings.DealDamageProportionalRuneAmountEffect)this.effect;
+
+			bool destroyRunes = deaRunesl.DestroyRunes && !(heroOwner.Info.CurrentLevel > deaRunesl.MaxHeroLevelForRuneDestruction);
+
+			var cells = destroyRunes ? 
+				new List<Cell>(Common.SingletonBehaviour<Session>.Instance.Field.Width * Common.SingletonBehaviour<Session>.Instance.Field.Height) :
+				null;
+			runesForFakeDestroy = destroyRunes ? null : 
+				new List<Rune>(Common.SingletonBehaviour<Session>.Instance.Field.Width * Common.SingletonBehaviour<Session>.Instance.Field.Height);
+			int count = 0;
+
+            foreach (var cell in Common.SingletonBehaviour<Session>.Instance.Field.Cells)
+			{
+				if (cell.IsSimple)
+				{
+					if (cell.Class == HeroClass.Ranger)
+					{
+						count++;
+					    if (destroyRunes)
+					    {
+					        cells.Add(cell);
+					    }
+					    else
+					    {
+                            runesForFakeDestroy.Add(cell.Rune);
+					    }
+					}
+				}
+			}
+
+			if (count > 0)
+			{
+				int dmg = Mathf.RoundToInt(GetFormula(deaRunesl.DamagePerRune).Value * count);
+
+				if (destroyRunes)
+				{
+					Player player = Common.SingletonBehaviour<Session>.Instance.GetEnemyOf(playerOwner);
+					player.GodMode = true;
+
+					heroOwner.CanGetMana = false;
+					Common.SingletonBehaviour<Session>.Instance.Field.Destroy(cells[Match3.Random.Range(0, count)], true, HeroClass.Ranger);
+					heroOwner.CanGetMana = true;
+
+					player.GodMode = false;
+					Common.SingletonBehaviour<Session>.Instance.Avalanche();
+				}
+
+				if (dmg > 0)
+				{
+					DamageEnemy(dmg, HealthManager.DamageType.AbilityDamage, EffectDamage.Ability);
+				}
+
+				return true;
+			}
+			else
+			{
+				return false;
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using Game.General.Extensions;
+using UnityEngine;
+
+namespace Game.Battle.Visual
+{
+	public class AbilityActiveDeathDischargeVisual : AbilityActiveStartFlyDamageVisual
+    {        
+    }
+}

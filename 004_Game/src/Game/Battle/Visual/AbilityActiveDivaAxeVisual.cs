@@ -1,0 +1,6 @@
+namespace Game.Battle.Visual
+{
+	public class AbilityActiveDivaAxeVisual : AbilityActiveAxeVisual
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Game.Battle.Visual
+{
+	public class AbilityActiveDwarfIronLady : AbilityActiveIceDaemon
+    {
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Game.Battle.Visual
+{
+    public class AbilityVisualsManager : ScriptableObject
+    {
+        public AbilityVisualsManager()
+        {
+        }
+    }
+}

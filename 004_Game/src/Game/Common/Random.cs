@@ -1,0 +1,62 @@
+using System;
+
+namespace Game.Common
+{
+	public static class Random
+	{
+		private static int seed;
+		private static System.Random random;
+
+		static Random()
+		{
+			seed = -1;
+			random = new System.Random(seed = (int)DateTime.Now.Ticks);
+		}
+
+		public static int Seed
+		{
+			get
+			{
+				lock (random)
+				{
+					return seed;
+				}
+			}
+			set
+			{
+				lock (random)
+				{
+					random = new System.Random(seed = value);
+				}
+			}
+		}
+
+		public static float value
+		{
+			get
+			{
+				lock (random)
+				{
+					return (float)random.NextDouble();
+				}
+			}
+		}
+
+		public static int Range(int min, int max)
+		{
+			lock (random)
+			{
+				return random.Next(min, max);
+			}
+		}
+	}
+
+	public static class RandomInfo
+	{
+		public static int Seed
+		{
+			get { return Random.Seed; }
+			set { Random.Seed = value; }
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Game.Settings
+{
+	[ClassByType("BATTLE_CRY")]
+	public class BattleCryMechanics : ActiveContinuousMechanics
+	{
+	}
+}

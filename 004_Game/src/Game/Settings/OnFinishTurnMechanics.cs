@@ -1,0 +1,7 @@
+namespace Game.Settings
+{
+	[ClassByType("ON_FINISH_TURN")]
+	public class OnFinishTurnMechanics : AbilityMechanics
+	{
+	}
+}

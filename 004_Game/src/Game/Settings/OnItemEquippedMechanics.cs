@@ -1,0 +1,10 @@
+namespace Game.Settings
+{
+	[ClassByType("ON_ITEM_EQUIPPED")]
+	public class OnItemEquippedMechanics : AbilityMechanics
+	{
+		public ItemSettings Item => item;
+
+		private ItemSettings item;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Game.Settings
+{
+	[ClassByType("STUN")]
+	public class StunMechanics : ActiveContinuousMechanics
+	{
+	}
+}

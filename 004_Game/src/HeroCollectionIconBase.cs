@@ -1,0 +1,217 @@
+using System.Linq;
+using Game.Settings;
+using Match3.Common;
+using UI.Bank;
+using UI.DialogWindows;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
+{
+	private const string TRIGGER_LOCKED = "lock";
+
+	private const string TRIGGER_UNLOCKED = "unlock";
+
+	[SerializeField]
+	protected Image avatarImage;
+
+	[SerializeField]
+	private ClassGameObject[] backgroundsPrefabs;
+
+	[SerializeField]
+	protected Image[] rareFrames;
+
+	[SerializeField]
+	protected Text levelText;
+
+	[SerializeField]
+	protected GameObject uniqueHeroFrame;
+
+	[SerializeField]
+	protected GameObject evolutionPossibleIndicator;
+
+	private string defaultHeroLevel = string.Empty;
+
+	private static Shader inactiveShader = null;
+
+	public HeroClass BuildedForHeroClass => (!(SelfHero == null)) ? ((HeroClass)SelfHero.Class) : HeroClass.Fighter;
+
+	public HeroSettings SelfHero
+	{
+		get;
+		protected set;
+	}
+
+	public Local.HeroProgress SelfHeroLocal
+	{
+		get;
+		protected set;
+	}
+
+	private static Shader InactiveShader => inactiveShader ?? (inactiveShader = Shader.Find("Custom/greyScaleHero"));
+
+	public virtual bool CanDrag()
+	{
+		return SelfHeroLocal != null && (HeroCollectionScreen.TapOnHeroEnabled || SelfHeroLocal.Settings.Id == 507 || TutorialHeroes.IsShowed(TutorialHeroes.TutorialType.SecondHero));
+	}
+
+	public override void CopyValuesFromOriginal(ScrollRectSnapExtendedClonableObject original)
+	{
+		HeroCollectionIconBase component = original.GetComponent<HeroCollectionIconBase>();
+		if (component != null)
+		{
+			SelfHero = component.SelfHero;
+			SelfHeroLocal = component.SelfHeroLocal;
+		}
+	}
+
+	public bool IsLocked
+	{
+		get;
+		private set;
+	}
+
+	protected string DefaultHeroLevel
+	{
+		get
+		{
+			return defaultHeroLevel;
+		}
+		set
+		{
+			defaultHeroLevel = value;
+		}
+	}
+
+	public virtual void BuildForHero(Local.HeroProgress hero, HeroSettings baseHero)
+	{
+		IsLocked = false;
+		if (hero == null && baseHero == null)
+		{
+			BuildEmpty();
+			return;
+		}
+		if (baseHero == null)
+		{
+			baseHero = hero.Settings;
+		}
+		SelfHero = ((hero != null) ? hero.Settings : baseHero);
+		SelfHeroLocal = hero;
+		Sprite sprite = GameObjectsImagesUtils.LoadHeroImageByTypeAndLevel(baseHero, hero, GameObjectsImagesUtils.HeroImageType.Icon, false);
+		avatarImage.sprite = sprite;
+		SetLevelText(hero);
+		Image[] array = rareFrames;
+		foreach (Image image in array)
+		{
+			((Component)image).gameObject.SetActive(false);
+		}
+		UpdateUniqueState();
+		BankItem.UniqueSkuUpdated -= UpdateUniqueHeroIcon;
+		BankItem.UniqueSkuUpdated += UpdateUniqueHeroIcon;
+		Colorize((hero == null) ? 1f : 0f);
+		Animator component = ((Component)this).GetComponent<Animator>();
+		if (component != null)
+		{
+			component.ResetTrigger("lock");
+			component.ResetTrigger("unlock");
+			component.SetTrigger((hero == null) ? "lock" : "unlock");
+		}
+		if (hero != null && evolutionPossibleIndicator != null)
+		{
+			int upgradeTarget = Local.HeroProgress.GetUpgradeTarget(hero.Settings);
+			bool active = hero.CurrentSoulCount >= upgradeTarget;
+			evolutionPossibleIndicator.SetActive(active);
+		}
+	}
+
+	public void SetLevelText(Local.HeroProgress hero)
+	{
+		levelText.text = ((hero != null) ? ((hero.CurrentLevel + 1).ToString()) : DefaultHeroLevel);
+	}
+
+	protected bool UpdateUniqueState()
+	{
+		bool isUnique = SelfHeroLocal == null && !SelfHero.IsBuyable && uniqueHeroFrame != null && BankItem.IsThereLotForUniqueHero(SelfHero.Id) && Local.PlayerProgress.Instance.HeroesInSquadAndCollection.All((Local.HeroProgress her) => her.Settings.Id != SelfHero.Id);
+		((Component)levelText).gameObject.SetActive(!isUnique);
+		if (uniqueHeroFrame != null)
+		{
+			uniqueHeroFrame.SetActive(isUnique);
+		}
+		if (isUnique)
+		{
+			return true;
+		}
+		int num = SelfHero.Rarity switch
+		{
+			Rarity.Common => 0, 
+			Rarity.Rare => 1, 
+			Rarity.Epic => 2, 
+			Rarity.Legendary => 3, 
+			_ => 0, 
+		};
+		if (rareFrames.Length > num)
+		{
+			((Component)rareFrames[num]).gameObject.SetActive(true);
+		}
+		return false;
+	}
+
+	private void UpdateUniqueHeroIcon()
+	{
+		UpdateUniqueState();
+	}
+
+	public virtual void BuildEmpty()
+	{
+		IsLocked = false;
+		SelfHero = null;
+		SelfHeroLocal = null;
+	}
+
+	public virtual void BuildLocked()
+	{
+		IsLocked = true;
+		SelfHero = null;
+		SelfHeroLocal = null;
+	}
+
+	public void Colorize(float grayScale)
+	{
+		Image[] componentsInChildren = ((Component)this).gameObject.GetComponentsInChildren<Image>(true);
+		foreach (Image image in componentsInChildren)
+		{
+			if (((Graphic)image).material.shader == InactiveShader)
+			{
+				Color color = ((Graphic)image).color;
+				color.a = grayScale;
+				((Graphic)image).color = color;
+			}
+		}
+	}
+
+	public virtual void Clicked()
+	{
+		if (SelfHero != null)
+		{
+			SoundClick.Play();
+		}
+	}
+
+	private void OnDestroy()
+	{
+		BankItem.UniqueSkuUpdated -= UpdateUniqueHeroIcon;
+	}
+
+	protected GameObject GetBackgroundGameObject(HeroClass heroClass)
+	{
+		ClassGameObject[] array = backgroundsPrefabs;
+		foreach (ClassGameObject classGameObject in array)
+		{
+			if (classGameObject.Class == heroClass)
+			{
+				return Object.Instantiate(((Component)classGameObject).gameObject);
+			}
+		}
+		return null;
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Contract with a single parameterless Initialize method that returns nothing.
+/// </summary>
+public interface IInitializaion
+{
+
+    void Initialize();
+
+}

@@ -1,0 +1,18 @@
+namespace Local
+{
+    public class FormulaDefense : Formula
+    {
+        public FormulaDefense(Base.FormulaSettings baseFormula, HeroProgress hero, Battle.Hero battleHero, Battle.Player battlePlayer, PlayerProgress localPlayer = null, ItemProgress localItem = null) :
+            base(baseFormula, hero, battleHero, battlePlayer, localPlayer, localItem)
+        {
+        }
+
+        /// <summary>
+        /// Defence is the base value only; level has no effect.
+        /// </summary>
+        protected override float Calc()
+        {
+            return hero.BaseHero.BaseDefense;
+        }
+    }
+}

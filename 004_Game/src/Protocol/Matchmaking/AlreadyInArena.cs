@@ -1,0 +1,20 @@
+using Newtonsoft.Json;
+using Protocol.Game;
+
+namespace Protocol.Matchmaking
+{
+    public sealed class AlreadyInArena : Message
+    {
+        [JsonConstructor]
+        public AlreadyInArena(ArenaType arena) 
+        {
+            Arena = arena;
+        }
+
+        #region Json-properties
+
+        [JsonProperty] public ArenaType Arena { get; private set; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// This is a debug state with the same button behaviour as StateHubTest.
+/// </summary>
+public class StateGameTest : StateHubTest {}
