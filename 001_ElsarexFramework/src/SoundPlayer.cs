@@ -758,7 +758,7 @@ namespace Elsarex.Framework
             }
 
 
-            public Sequence( AudioClip[] audioClipArray, TimeScaleControlType timeScaleType )
+            public Sequence( AudioClip[] audioClipArray, TimeScaleControlType timeScaleType = TimeScaleControlType.WithoutZeroScale )
                 : base( null, timeScaleType )
             {
                 AudioClipArray = audioClipArray;

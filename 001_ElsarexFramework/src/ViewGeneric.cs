@@ -1,5 +1,4 @@
 using UnityEngine;
-using Elsarex.Framework.CSharp;
 using Elsarex.Framework.Input;
 
 namespace Elsarex.Framework

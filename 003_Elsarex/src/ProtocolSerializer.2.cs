@@ -736,11 +736,11 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
             // written. A new member needs its own case here before it can be sent.
             switch (val)
             {
-                case Elsarex.Net.Protocol.ClientPlatformType.Unity123: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-                case Elsarex.Net.Protocol.ClientPlatformType.Unity360: ProtoBuf.ProtoWriter.WriteInt32(1, writer); break;
-                case Elsarex.Net.Protocol.ClientPlatformType.UnityWindows: ProtoBuf.ProtoWriter.WriteInt32(2, writer); break;
-                case Elsarex.Net.Protocol.ClientPlatformType.UnityIos: ProtoBuf.ProtoWriter.WriteInt32(3, writer); break;
-                case Elsarex.Net.Protocol.ClientPlatformType.UnityAndroid: ProtoBuf.ProtoWriter.WriteInt32(4, writer); break;
+                case Elsarex.Net.Protocol.ClientPlatformType.UNKNOWN: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
+                case Elsarex.Net.Protocol.ClientPlatformType.IOS: ProtoBuf.ProtoWriter.WriteInt32(1, writer); break;
+                case Elsarex.Net.Protocol.ClientPlatformType.ANDROID: ProtoBuf.ProtoWriter.WriteInt32(2, writer); break;
+                case Elsarex.Net.Protocol.ClientPlatformType.STANDALONE: ProtoBuf.ProtoWriter.WriteInt32(3, writer); break;
+                case Elsarex.Net.Protocol.ClientPlatformType.WEB: ProtoBuf.ProtoWriter.WriteInt32(4, writer); break;
                 default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, val); break;
             }
         }

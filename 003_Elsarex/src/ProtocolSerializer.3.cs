@@ -49,19 +49,19 @@ private static global::Elsarex.Net.Protocol.ClientPlatformInfo Read(global::Elsa
 			switch (platformValue)
 			{
 			case 0:
-				val = global::Elsarex.Net.Protocol.ClientPlatformType.Unknown;
+				val = global::Elsarex.Net.Protocol.ClientPlatformType.UNKNOWN;
 				break;
 			case 1:
-				val = global::Elsarex.Net.Protocol.ClientPlatformType.OSX;
+				val = global::Elsarex.Net.Protocol.ClientPlatformType.IOS;
 				break;
 			case 2:
-				val = global::Elsarex.Net.Protocol.ClientPlatformType.OSXPlayer;
+				val = global::Elsarex.Net.Protocol.ClientPlatformType.ANDROID;
 				break;
 			case 3:
-				val = global::Elsarex.Net.Protocol.ClientPlatformType.Windows;
+				val = global::Elsarex.Net.Protocol.ClientPlatformType.STANDALONE;
 				break;
 			case 4:
-				val = global::Elsarex.Net.Protocol.ClientPlatformType.WindowsPlayer;
+				val = global::Elsarex.Net.Protocol.ClientPlatformType.WEB;
 				break;
 			default:
 				source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.ClientPlatformType), platformValue);
@@ -133,19 +133,19 @@ private static void Write(global::Elsarex.Net.Protocol.ClientPlatformType value,
 	// would reject.
 	switch (value)
 	{
-	case global::Elsarex.Net.Protocol.ClientPlatformType.Unknown:
+	case global::Elsarex.Net.Protocol.ClientPlatformType.UNKNOWN:
 		global::ProtoBuf.ProtoWriter.WriteInt32(0, dest);
 		break;
-	case global::Elsarex.Net.Protocol.ClientPlatformType.OSX:
+	case global::Elsarex.Net.Protocol.ClientPlatformType.IOS:
 		global::ProtoBuf.ProtoWriter.WriteInt32(1, dest);
 		break;
-	case global::Elsarex.Net.Protocol.ClientPlatformType.OSXPlayer:
+	case global::Elsarex.Net.Protocol.ClientPlatformType.ANDROID:
 		global::ProtoBuf.ProtoWriter.WriteInt32(2, dest);
 		break;
-	case global::Elsarex.Net.Protocol.ClientPlatformType.Windows:
+	case global::Elsarex.Net.Protocol.ClientPlatformType.STANDALONE:
 		global::ProtoBuf.ProtoWriter.WriteInt32(3, dest);
 		break;
-	case global::Elsarex.Net.Protocol.ClientPlatformType.WindowsPlayer:
+	case global::Elsarex.Net.Protocol.ClientPlatformType.WEB:
 		global::ProtoBuf.ProtoWriter.WriteInt32(4, dest);
 		break;
 	default:
@@ -166,19 +166,19 @@ private static global::Elsarex.Net.Protocol.ClientPlatformType Read(global::Elsa
 	switch (platformValue)
 	{
 	case 0:
-		result = global::Elsarex.Net.Protocol.ClientPlatformType.Unknown;
+		result = global::Elsarex.Net.Protocol.ClientPlatformType.UNKNOWN;
 		break;
 	case 1:
-		result = global::Elsarex.Net.Protocol.ClientPlatformType.OSX;
+		result = global::Elsarex.Net.Protocol.ClientPlatformType.IOS;
 		break;
 	case 2:
-		result = global::Elsarex.Net.Protocol.ClientPlatformType.OSXPlayer;
+		result = global::Elsarex.Net.Protocol.ClientPlatformType.ANDROID;
 		break;
 	case 3:
-		result = global::Elsarex.Net.Protocol.ClientPlatformType.Windows;
+		result = global::Elsarex.Net.Protocol.ClientPlatformType.STANDALONE;
 		break;
 	case 4:
-		result = global::Elsarex.Net.Protocol.ClientPlatformType.WindowsPlayer;
+		result = global::Elsarex.Net.Protocol.ClientPlatformType.WEB;
 		break;
 	default:
 		source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.ClientPlatformType), platformValue);

@@ -229,22 +229,22 @@ public sealed partial class ProtocolSerializer : TypeModel
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
         switch (status)
         {
-            case global::Elsarex.Net.Protocol.PurchaseStatus.Success:
+            case global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_OK:
                 global::ProtoBuf.ProtoWriter.WriteInt32(1, dest);
                 break;
-            case global::Elsarex.Net.Protocol.PurchaseStatus.InsufficentBalance:
+            case global::Elsarex.Net.Protocol.PurchaseStatus.MALFORMED_RECEIPT:
                 global::ProtoBuf.ProtoWriter.WriteInt32(2, dest);
                 break;
-            case global::Elsarex.Net.Protocol.PurchaseStatus.InvalidItemOrProfile:
+            case global::Elsarex.Net.Protocol.PurchaseStatus.AUTH_ERROR:
                 global::ProtoBuf.ProtoWriter.WriteInt32(3, dest);
                 break;
-            case global::Elsarex.Net.Protocol.PurchaseStatus.NoTransactionInitialized:
+            case global::Elsarex.Net.Protocol.PurchaseStatus.ALREADY_BOUGHT:
                 global::ProtoBuf.ProtoWriter.WriteInt32(4, dest);
                 break;
-            case global::Elsarex.Net.Protocol.PurchaseStatus.Cancel:
+            case global::Elsarex.Net.Protocol.PurchaseStatus.NOT_ENOUGH_MONEY_FOR_PURCHACE:
                 global::ProtoBuf.ProtoWriter.WriteInt32(5, dest);
                 break;
-            case global::Elsarex.Net.Protocol.PurchaseStatus.ItemTemporarilyUnavailable:
+            case global::Elsarex.Net.Protocol.PurchaseStatus.ITEM_NOT_FOUND:
                 global::ProtoBuf.ProtoWriter.WriteInt32(6, dest);
                 break;
             default:
@@ -294,22 +294,22 @@ public sealed partial class ProtocolSerializer : TypeModel
                     switch (num2)
                     {
                         case 1:
-                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.Success;
+                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_OK;
                             break;
                         case 2:
-                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.InsufficentBalance;
+                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.MALFORMED_RECEIPT;
                             break;
                         case 3:
-                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.InvalidItemOrProfile;
+                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.AUTH_ERROR;
                             break;
                         case 4:
-                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.NoTransactionInitialized;
+                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.ALREADY_BOUGHT;
                             break;
                         case 5:
-                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.Cancel;
+                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.NOT_ENOUGH_MONEY_FOR_PURCHACE;
                             break;
                         case 6:
-                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.ItemTemporarilyUnavailable;
+                            purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.ITEM_NOT_FOUND;
                             break;
                         default:
                             // A wire number outside 1 to 6, such as 7, goes to ThrowEnumException
@@ -663,13 +663,13 @@ public sealed partial class ProtocolSerializer : TypeModel
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
         switch (instance)
         {
-            case global::Elsarex.Net.Protocol.CurrencyTag.Gold:
+            case global::Elsarex.Net.Protocol.CurrencyTag.SALE:
                 global::ProtoBuf.ProtoWriter.WriteInt32(1, dest);
                 break;
-            case global::Elsarex.Net.Protocol.CurrencyTag.Crystal:
+            case global::Elsarex.Net.Protocol.CurrencyTag.BEST_DEAL:
                 global::ProtoBuf.ProtoWriter.WriteInt32(2, dest);
                 break;
-            case global::Elsarex.Net.Protocol.CurrencyTag.Coins:
+            case global::Elsarex.Net.Protocol.CurrencyTag.DEFAULT:
                 global::ProtoBuf.ProtoWriter.WriteInt32(3, dest);
                 break;
             default:
@@ -690,11 +690,11 @@ public sealed partial class ProtocolSerializer : TypeModel
         switch (num)
         {
             case 1:
-                return global::Elsarex.Net.Protocol.CurrencyTag.Gold;
+                return global::Elsarex.Net.Protocol.CurrencyTag.SALE;
             case 2:
-                return global::Elsarex.Net.Protocol.CurrencyTag.Crystal;
+                return global::Elsarex.Net.Protocol.CurrencyTag.BEST_DEAL;
             case 3:
-                return global::Elsarex.Net.Protocol.CurrencyTag.Coins;
+                return global::Elsarex.Net.Protocol.CurrencyTag.DEFAULT;
             default:
                 // Wire values other than 1 to 3, for example 4, go to ThrowEnumException; the
                 // default return after it only satisfies the compiler.

@@ -8,6 +8,7 @@
  * appends again. Enum fields pass through explicit switch tables, so their wire numbers do not
  * depend on the order of the enum members.
  */
+using ProtoBuf.Meta;
 using Elsarex.Net.Protocol;
 
 public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel {
@@ -23,21 +24,21 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
         // number follows it.
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
         switch(value.description) {
-            case WrongPacket.WRONG_EXCEPL: global::ProtoBuf.ProtoWriter.WriteInt32(1, dest); break;
-            case WrongPacket.WRONG_CREATEANSWERSTATEGY: global::ProtoBuf.ProtoWriter.WriteInt32(2, dest); break;
-            case WrongPacket.WRONG_GAMECOMMAND: global::ProtoBuf.ProtoWriter.WriteInt32(3, dest); break;
-            case WrongPacket.WRONG_PACKETFROMSERVER: global::ProtoBuf.ProtoWriter.WriteInt32(4, dest); break;
-            case WrongPacket.WRONG_GENERATE_NEW_SEED: global::ProtoBuf.ProtoWriter.WriteInt32(5, dest); break;
-            case WrongPacket.WRONG_SAVE_GAME_FIELD: global::ProtoBuf.ProtoWriter.WriteInt32(6, dest); break;
-            case WrongPacket.WRONG_CREATE_NEW_ANSWER: global::ProtoBuf.ProtoWriter.WriteInt32(7, dest); break;
+            case WrongPacket.ALREADY_AUTHORIZED: global::ProtoBuf.ProtoWriter.WriteInt32(1, dest); break;
+            case WrongPacket.NOT_IMPLEMENTED: global::ProtoBuf.ProtoWriter.WriteInt32(2, dest); break;
+            case WrongPacket.NOT_ENOUGH_MONEY: global::ProtoBuf.ProtoWriter.WriteInt32(3, dest); break;
+            case WrongPacket.ONLY_POST_ALLOWED: global::ProtoBuf.ProtoWriter.WriteInt32(4, dest); break;
+            case WrongPacket.NO_SUCH_SERVER: global::ProtoBuf.ProtoWriter.WriteInt32(5, dest); break;
+            case WrongPacket.PLAYER_NOT_FOUND: global::ProtoBuf.ProtoWriter.WriteInt32(6, dest); break;
+            case WrongPacket.WRONG_MOVE: global::ProtoBuf.ProtoWriter.WriteInt32(7, dest); break;
             // The wire numbers skip 8, so WRONG_CANT_MOVE_RUNE goes out as 9. The Read table maps
             // 9 back to it, so both tables must change together.
-            case WrongPacket.WRONG_CANT_MOVE_RUNE: global::ProtoBuf.ProtoWriter.WriteInt32(9, dest); break;
-            case WrongPacket.GAME_FIELD_CORRUPTED: global::ProtoBuf.ProtoWriter.WriteInt32(10, dest); break;
-            case WrongPacket.PLAYER_GAME_FIELD_CORRUPTED: global::ProtoBuf.ProtoWriter.WriteInt32(11, dest); break;
-            case WrongPacket.CREATE_GAME_FIELD_ERROR: global::ProtoBuf.ProtoWriter.WriteInt32(12, dest); break;
-            case WrongPacket.UNKNOWN_REASON: global::ProtoBuf.ProtoWriter.WriteInt32(13, dest); break;
-            case WrongPacket.WRONG_USER_BETWEEN_QUEUE_STAGES: global::ProtoBuf.ProtoWriter.WriteInt32(14, dest); break;
+            case WrongPacket.CHEATS_NOT_ALLOWED: global::ProtoBuf.ProtoWriter.WriteInt32(9, dest); break;
+            case WrongPacket.WRONG_TOCKEN: global::ProtoBuf.ProtoWriter.WriteInt32(10, dest); break;
+            case WrongPacket.WRONG_BET: global::ProtoBuf.ProtoWriter.WriteInt32(11, dest); break;
+            case WrongPacket.NOT_AUTHORIZED: global::ProtoBuf.ProtoWriter.WriteInt32(12, dest); break;
+            case WrongPacket.NOT_YOUR_TURN: global::ProtoBuf.ProtoWriter.WriteInt32(13, dest); break;
+            case WrongPacket.NOT_IN_GAME: global::ProtoBuf.ProtoWriter.WriteInt32(14, dest); break;
             // A description outside the thirteen listed cases, such as a value cast from an int,
             // ends the write through ThrowEnumException instead of sending an unknown number.
             default: global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, value.description); break;
@@ -60,19 +61,19 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
             // For example, wire 9 becomes WRONG_CANT_MOVE_RUNE, while 8, 0 or 15 fall to the
             // default case.
             switch(enumValue) {
-                case 1: value.description = WrongPacket.WRONG_EXCEPL; break;
-                case 2: value.description = WrongPacket.WRONG_CREATEANSWERSTATEGY; break;
-                case 3: value.description = WrongPacket.WRONG_GAMECOMMAND; break;
-                case 4: value.description = WrongPacket.WRONG_PACKETFROMSERVER; break;
-                case 5: value.description = WrongPacket.WRONG_GENERATE_NEW_SEED; break;
-                case 6: value.description = WrongPacket.WRONG_SAVE_GAME_FIELD; break;
-                case 7: value.description = WrongPacket.WRONG_CREATE_NEW_ANSWER; break;
-                case 9: value.description = WrongPacket.WRONG_CANT_MOVE_RUNE; break;
-                case 10: value.description = WrongPacket.GAME_FIELD_CORRUPTED; break;
-                case 11: value.description = WrongPacket.PLAYER_GAME_FIELD_CORRUPTED; break;
-                case 12: value.description = WrongPacket.CREATE_GAME_FIELD_ERROR; break;
-                case 13: value.description = WrongPacket.UNKNOWN_REASON; break;
-                case 14: value.description = WrongPacket.WRONG_USER_BETWEEN_QUEUE_STAGES; break;
+                case 1: value.description = WrongPacket.ALREADY_AUTHORIZED; break;
+                case 2: value.description = WrongPacket.NOT_IMPLEMENTED; break;
+                case 3: value.description = WrongPacket.NOT_ENOUGH_MONEY; break;
+                case 4: value.description = WrongPacket.ONLY_POST_ALLOWED; break;
+                case 5: value.description = WrongPacket.NO_SUCH_SERVER; break;
+                case 6: value.description = WrongPacket.PLAYER_NOT_FOUND; break;
+                case 7: value.description = WrongPacket.WRONG_MOVE; break;
+                case 9: value.description = WrongPacket.CHEATS_NOT_ALLOWED; break;
+                case 10: value.description = WrongPacket.WRONG_TOCKEN; break;
+                case 11: value.description = WrongPacket.WRONG_BET; break;
+                case 12: value.description = WrongPacket.NOT_AUTHORIZED; break;
+                case 13: value.description = WrongPacket.NOT_YOUR_TURN; break;
+                case 14: value.description = WrongPacket.NOT_IN_GAME; break;
                 // Numbers missing from the table are rejected through ThrowEnumException rather
                 // than stored as a description.
                 default: source.ThrowEnumException(typeof(WrongPacket), enumValue); value.description = default(WrongPacket); break;
@@ -173,11 +174,11 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     private static void Write(ExitPvPReason value, global::ProtoBuf.ProtoWriter dest) {
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
         switch(value) {
-            case ExitPvPReason.TIME_OUT: global::ProtoBuf.ProtoWriter.WriteInt32(1, dest); break;
-            case ExitPvPReason.TIME_OUT_OPPONENT_IN_QUEUE: global::ProtoBuf.ProtoWriter.WriteInt32(2, dest); break;
-            case ExitPvPReason.TIME_OUT_OPPONENT: global::ProtoBuf.ProtoWriter.WriteInt32(3, dest); break;
-            case ExitPvPReason.NO_MATCH_OPPOMENT: global::ProtoBuf.ProtoWriter.WriteInt32(4, dest); break;
-            case ExitPvPReason.EXIT_APP: global::ProtoBuf.ProtoWriter.WriteInt32(5, dest); break;
+            case ExitPvPReason.OPPONENT_NOT_FOUND: global::ProtoBuf.ProtoWriter.WriteInt32(1, dest); break;
+            case ExitPvPReason.INVALID_PROFILE: global::ProtoBuf.ProtoWriter.WriteInt32(2, dest); break;
+            case ExitPvPReason.CLIENT_EXIT_REQUEST: global::ProtoBuf.ProtoWriter.WriteInt32(3, dest); break;
+            case ExitPvPReason.OPPONENT_REFUSED: global::ProtoBuf.ProtoWriter.WriteInt32(4, dest); break;
+            case ExitPvPReason.CLIENT_REFUSE_REQUEST: global::ProtoBuf.ProtoWriter.WriteInt32(5, dest); break;
             default: global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, value); break;
         }
     }
@@ -188,11 +189,11 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     private static ExitPvPReason Read(ExitPvPReason value, global::ProtoBuf.ProtoReader source) {
         int num = source.ReadInt32();
         switch (num) {
-            case 1: return ExitPvPReason.TIME_OUT;
-            case 2: return ExitPvPReason.TIME_OUT_OPPONENT_IN_QUEUE;
-            case 3: return ExitPvPReason.TIME_OUT_OPPONENT;
-            case 4: return ExitPvPReason.NO_MATCH_OPPOMENT;
-            case 5: return ExitPvPReason.EXIT_APP;
+            case 1: return ExitPvPReason.OPPONENT_NOT_FOUND;
+            case 2: return ExitPvPReason.INVALID_PROFILE;
+            case 3: return ExitPvPReason.CLIENT_EXIT_REQUEST;
+            case 4: return ExitPvPReason.OPPONENT_REFUSED;
+            case 5: return ExitPvPReason.CLIENT_REFUSE_REQUEST;
             // Any number outside 1 to 5, including 0, goes to ThrowEnumException.
             default: source.ThrowEnumException(typeof(ExitPvPReason), num); return default(ExitPvPReason);
         }

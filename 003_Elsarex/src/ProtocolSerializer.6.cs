@@ -238,13 +238,13 @@ public sealed partial class ProtocolSerializer : TypeModel {
 		ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
 		switch (value) {
 			// For example, a WARLOCK value emits tag byte 8 ((1<<3)|0) and then the varint 1.
-			case global::Elsarex.Net.Protocol.HeroClass.PALADIN: ProtoBuf.ProtoWriter.WriteInt32((int)0, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.WARLOCK: ProtoBuf.ProtoWriter.WriteInt32((int)1, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.DRUID: ProtoBuf.ProtoWriter.WriteInt32((int)2, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.MAGE: ProtoBuf.ProtoWriter.WriteInt32((int)3, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.SHAMAN: ProtoBuf.ProtoWriter.WriteInt32((int)4, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.ROGUE: ProtoBuf.ProtoWriter.WriteInt32((int)5, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.PRIEST: ProtoBuf.ProtoWriter.WriteInt32((int)6, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.None: ProtoBuf.ProtoWriter.WriteInt32((int)0, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.Warrior: ProtoBuf.ProtoWriter.WriteInt32((int)1, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.Berserk: ProtoBuf.ProtoWriter.WriteInt32((int)2, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.Ranger: ProtoBuf.ProtoWriter.WriteInt32((int)3, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.Thief: ProtoBuf.ProtoWriter.WriteInt32((int)4, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.Wizard: ProtoBuf.ProtoWriter.WriteInt32((int)5, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.All: ProtoBuf.ProtoWriter.WriteInt32((int)6, dest);break;
 			// A value outside the seven listed members is reported through ThrowEnumException, so
 			// undefined casts of the enum are never written.
 			default: ProtoBuf.ProtoWriter.ThrowEnumException(dest, value); break;
@@ -256,13 +256,13 @@ public sealed partial class ProtocolSerializer : TypeModel {
 	/// parameter is not used.
 	/// </summary>
 	private static global::Elsarex.Net.Protocol.HeroClass Read(global::Elsarex.Net.Protocol.HeroClass value, global::ProtoBuf.ProtoReader source) { int raw = source.ReadInt32(); switch (raw) {
-				case (int)global::Elsarex.Net.Protocol.HeroClass.PALADIN: return global::Elsarex.Net.Protocol.HeroClass.PALADIN;
-				case (int)global::Elsarex.Net.Protocol.HeroClass.WARLOCK: return global::Elsarex.Net.Protocol.HeroClass.WARLOCK;
-				case (int)global::Elsarex.Net.Protocol.HeroClass.DRUID: return global::Elsarex.Net.Protocol.HeroClass.DRUID;
-				case (int)global::Elsarex.Net.Protocol.HeroClass.MAGE: return global::Elsarex.Net.Protocol.HeroClass.MAGE;
-				case (int)global::Elsarex.Net.Protocol.HeroClass.SHAMAN: return global::Elsarex.Net.Protocol.HeroClass.SHAMAN;
-				case (int)global::Elsarex.Net.Protocol.HeroClass.ROGUE: return global::Elsarex.Net.Protocol.HeroClass.ROGUE;
-				case (int)global::Elsarex.Net.Protocol.HeroClass.PRIEST: return global::Elsarex.Net.Protocol.HeroClass.PRIEST;
+				case (int)global::Elsarex.Net.Protocol.HeroClass.None: return global::Elsarex.Net.Protocol.HeroClass.None;
+				case (int)global::Elsarex.Net.Protocol.HeroClass.Warrior: return global::Elsarex.Net.Protocol.HeroClass.Warrior;
+				case (int)global::Elsarex.Net.Protocol.HeroClass.Berserk: return global::Elsarex.Net.Protocol.HeroClass.Berserk;
+				case (int)global::Elsarex.Net.Protocol.HeroClass.Ranger: return global::Elsarex.Net.Protocol.HeroClass.Ranger;
+				case (int)global::Elsarex.Net.Protocol.HeroClass.Thief: return global::Elsarex.Net.Protocol.HeroClass.Thief;
+				case (int)global::Elsarex.Net.Protocol.HeroClass.Wizard: return global::Elsarex.Net.Protocol.HeroClass.Wizard;
+				case (int)global::Elsarex.Net.Protocol.HeroClass.All: return global::Elsarex.Net.Protocol.HeroClass.All;
 				// Any raw number that matches no member, negative values included, is passed to
 				// ThrowEnumException together with the enum type.
 				default: source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.HeroClass), raw); return default(global::Elsarex.Net.Protocol.HeroClass);

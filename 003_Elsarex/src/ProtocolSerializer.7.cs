@@ -19,7 +19,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 		// anything is written.
 		if((object)(obj.GetType()) != (object)(typeof(global::Elsarex.Net.Protocol.Rune))) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Rune), obj.GetType());
 		{
-			// color is written unconditionally, even when it equals HeroClass._, so a reader
+			// color is written unconditionally, even when it equals HeroClass.None, so a reader
 			// always finds field 1 on the wire.
 			global::Elsarex.Net.Protocol.HeroClass val = obj.color;
 			// Field 1 with varint wire type gives the tag byte (1 << 3) | 0 = 0x08, and the enum's
@@ -27,26 +27,26 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
 			switch(val)
 			{
-				case global::Elsarex.Net.Protocol.HeroClass._:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass._, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.None:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.None, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Helen:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Helen, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Warrior:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Warrior, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Faith:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Faith, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Berserk:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Berserk, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Leo:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Leo, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Ranger:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Ranger, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Jelly:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Jelly, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Thief:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Thief, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Fable:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Fable, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Wizard:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Wizard, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Hero:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Hero, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.All:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.All, dest);
 					break;
 				default:
 					// The header for field 1 is already in dest when an unlisted value reaches
@@ -61,23 +61,23 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
 			switch(val)
 			{
-				case global::Elsarex.Net.Protocol.RuneType.RuneAttack:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneAttack, dest);
+				case global::Elsarex.Net.Protocol.RuneType.SIMPLE_RUNE:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.SIMPLE_RUNE, dest);
 					break;
-				case global::Elsarex.Net.Protocol.RuneType.RuneDefense:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneDefense, dest);
+				case global::Elsarex.Net.Protocol.RuneType.VERTICAL:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.VERTICAL, dest);
 					break;
-				case global::Elsarex.Net.Protocol.RuneType.RuneLife:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneLife, dest);
+				case global::Elsarex.Net.Protocol.RuneType.HORIZONTAL:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.HORIZONTAL, dest);
 					break;
-				case global::Elsarex.Net.Protocol.RuneType.RuneDoubleDrop:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneDoubleDrop, dest);
+				case global::Elsarex.Net.Protocol.RuneType.EXPLOSIVE:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.EXPLOSIVE, dest);
 					break;
-				case global::Elsarex.Net.Protocol.RuneType.RuneWarp:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneWarp, dest);
+				case global::Elsarex.Net.Protocol.RuneType.WILD:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.WILD, dest);
 					break;
-				case global::Elsarex.Net.Protocol.RuneType.RuneBoom:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneBoom, dest);
+				case global::Elsarex.Net.Protocol.RuneType.CLEANUP:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.CLEANUP, dest);
 					break;
 				default:
 					global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, val);
@@ -114,26 +114,26 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 					int enumValue = source.ReadInt32();
 					switch(enumValue)
 					{
-						case (int)global::Elsarex.Net.Protocol.HeroClass._:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass._;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.None:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.None;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Helen:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Helen;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Warrior:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Warrior;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Faith:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Faith;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Berserk:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Berserk;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Leo:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Leo;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Ranger:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Ranger;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Jelly:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Jelly;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Thief:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Thief;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Fable:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Fable;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Wizard:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Wizard;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Hero:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Hero;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.All:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.All;
 							break;
 						default:
 							// An unlisted number throws with the enum type and the raw value;
@@ -153,23 +153,23 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 					int enumValue = source.ReadInt32();
 					switch(enumValue)
 					{
-						case (int)global::Elsarex.Net.Protocol.RuneType.RuneAttack:
-							obj.type = global::Elsarex.Net.Protocol.RuneType.RuneAttack;
+						case (int)global::Elsarex.Net.Protocol.RuneType.SIMPLE_RUNE:
+							obj.type = global::Elsarex.Net.Protocol.RuneType.SIMPLE_RUNE;
 							break;
-						case (int)global::Elsarex.Net.Protocol.RuneType.RuneDefense:
-							obj.type = global::Elsarex.Net.Protocol.RuneType.RuneDefense;
+						case (int)global::Elsarex.Net.Protocol.RuneType.VERTICAL:
+							obj.type = global::Elsarex.Net.Protocol.RuneType.VERTICAL;
 							break;
-						case (int)global::Elsarex.Net.Protocol.RuneType.RuneLife:
-							obj.type = global::Elsarex.Net.Protocol.RuneType.RuneLife;
+						case (int)global::Elsarex.Net.Protocol.RuneType.HORIZONTAL:
+							obj.type = global::Elsarex.Net.Protocol.RuneType.HORIZONTAL;
 							break;
-						case (int)global::Elsarex.Net.Protocol.RuneType.RuneDoubleDrop:
-							obj.type = global::Elsarex.Net.Protocol.RuneType.RuneDoubleDrop;
+						case (int)global::Elsarex.Net.Protocol.RuneType.EXPLOSIVE:
+							obj.type = global::Elsarex.Net.Protocol.RuneType.EXPLOSIVE;
 							break;
-						case (int)global::Elsarex.Net.Protocol.RuneType.RuneWarp:
-							obj.type = global::Elsarex.Net.Protocol.RuneType.RuneWarp;
+						case (int)global::Elsarex.Net.Protocol.RuneType.WILD:
+							obj.type = global::Elsarex.Net.Protocol.RuneType.WILD;
 							break;
-						case (int)global::Elsarex.Net.Protocol.RuneType.RuneBoom:
-							obj.type = global::Elsarex.Net.Protocol.RuneType.RuneBoom;
+						case (int)global::Elsarex.Net.Protocol.RuneType.CLEANUP:
+							obj.type = global::Elsarex.Net.Protocol.RuneType.CLEANUP;
 							break;
 						default:
 							source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.RuneType), enumValue);
@@ -213,26 +213,26 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
 			switch(val)
 			{
-				case global::Elsarex.Net.Protocol.HeroClass._:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass._, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.None:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.None, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Helen:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Helen, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Warrior:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Warrior, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Faith:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Faith, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Berserk:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Berserk, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Leo:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Leo, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Ranger:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Ranger, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Jelly:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Jelly, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Thief:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Thief, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Fable:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Fable, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Wizard:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Wizard, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Hero:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Hero, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.All:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.All, dest);
 					break;
 				default:
 					global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, val);
@@ -269,26 +269,26 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 					int enumValue = source.ReadInt32();
 					switch(enumValue)
 					{
-						case (int)global::Elsarex.Net.Protocol.HeroClass._:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass._;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.None:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.None;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Helen:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Helen;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Warrior:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Warrior;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Faith:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Faith;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Berserk:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Berserk;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Leo:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Leo;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Ranger:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Ranger;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Jelly:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Jelly;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Thief:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Thief;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Fable:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Fable;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Wizard:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Wizard;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Hero:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Hero;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.All:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.All;
 							break;
 						default:
 							source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.HeroClass), enumValue);
@@ -356,17 +356,17 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
 			switch(val)
 			{
-				case global::Elsarex.Net.Protocol.MoveDirection.Uop:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.MoveDirection.Uop, dest);
+				case global::Elsarex.Net.Protocol.MoveDirection.TOP:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.MoveDirection.TOP, dest);
 					break;
-				case global::Elsarex.Net.Protocol.MoveDirection.Down:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.MoveDirection.Down, dest);
+				case global::Elsarex.Net.Protocol.MoveDirection.BOTTOM:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.MoveDirection.BOTTOM, dest);
 					break;
-				case global::Elsarex.Net.Protocol.MoveDirection.Left:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.MoveDirection.Left, dest);
+				case global::Elsarex.Net.Protocol.MoveDirection.LEFT:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.MoveDirection.LEFT, dest);
 					break;
-				case global::Elsarex.Net.Protocol.MoveDirection.Righ:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.MoveDirection.Righ, dest);
+				case global::Elsarex.Net.Protocol.MoveDirection.RIGHT:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.MoveDirection.RIGHT, dest);
 					break;
 				default:
 					global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, val);
@@ -416,17 +416,17 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 					int enumValue = source.ReadInt32();
 					switch(enumValue)
 					{
-						case (int)global::Elsarex.Net.Protocol.MoveDirection.Uop:
-							obj.direction = global::Elsarex.Net.Protocol.MoveDirection.Uop;
+						case (int)global::Elsarex.Net.Protocol.MoveDirection.TOP:
+							obj.direction = global::Elsarex.Net.Protocol.MoveDirection.TOP;
 							break;
-						case (int)global::Elsarex.Net.Protocol.MoveDirection.Down:
-							obj.direction = global::Elsarex.Net.Protocol.MoveDirection.Down;
+						case (int)global::Elsarex.Net.Protocol.MoveDirection.BOTTOM:
+							obj.direction = global::Elsarex.Net.Protocol.MoveDirection.BOTTOM;
 							break;
-						case (int)global::Elsarex.Net.Protocol.MoveDirection.Left:
-							obj.direction = global::Elsarex.Net.Protocol.MoveDirection.Left;
+						case (int)global::Elsarex.Net.Protocol.MoveDirection.LEFT:
+							obj.direction = global::Elsarex.Net.Protocol.MoveDirection.LEFT;
 							break;
-						case (int)global::Elsarex.Net.Protocol.MoveDirection.Righ:
-							obj.direction = global::Elsarex.Net.Protocol.MoveDirection.Righ;
+						case (int)global::Elsarex.Net.Protocol.MoveDirection.RIGHT:
+							obj.direction = global::Elsarex.Net.Protocol.MoveDirection.RIGHT;
 							break;
 						default:
 							source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.MoveDirection), enumValue);
@@ -463,23 +463,23 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 		global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
 		switch(obj)
 		{
-			case global::Elsarex.Net.Protocol.RuneType.RuneAttack:
-				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneAttack, dest);
+			case global::Elsarex.Net.Protocol.RuneType.SIMPLE_RUNE:
+				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.SIMPLE_RUNE, dest);
 				break;
-			case global::Elsarex.Net.Protocol.RuneType.RuneDefense:
-				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneDefense, dest);
+			case global::Elsarex.Net.Protocol.RuneType.VERTICAL:
+				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.VERTICAL, dest);
 				break;
-			case global::Elsarex.Net.Protocol.RuneType.RuneLife:
-				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneLife, dest);
+			case global::Elsarex.Net.Protocol.RuneType.HORIZONTAL:
+				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.HORIZONTAL, dest);
 				break;
-			case global::Elsarex.Net.Protocol.RuneType.RuneDoubleDrop:
-				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneDoubleDrop, dest);
+			case global::Elsarex.Net.Protocol.RuneType.EXPLOSIVE:
+				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.EXPLOSIVE, dest);
 				break;
-			case global::Elsarex.Net.Protocol.RuneType.RuneWarp:
-				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneWarp, dest);
+			case global::Elsarex.Net.Protocol.RuneType.WILD:
+				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.WILD, dest);
 				break;
-			case global::Elsarex.Net.Protocol.RuneType.RuneBoom:
-				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.RuneBoom, dest);
+			case global::Elsarex.Net.Protocol.RuneType.CLEANUP:
+				global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.RuneType.CLEANUP, dest);
 				break;
 			default:
 				global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, obj);
@@ -495,23 +495,23 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 		int enumValue = source.ReadInt32();
 		switch(enumValue)
 		{
-			case (int)global::Elsarex.Net.Protocol.RuneType.RuneAttack:
-				obj = global::Elsarex.Net.Protocol.RuneType.RuneAttack;
+			case (int)global::Elsarex.Net.Protocol.RuneType.SIMPLE_RUNE:
+				obj = global::Elsarex.Net.Protocol.RuneType.SIMPLE_RUNE;
 				break;
-			case (int)global::Elsarex.Net.Protocol.RuneType.RuneDefense:
-				obj = global::Elsarex.Net.Protocol.RuneType.RuneDefense;
+			case (int)global::Elsarex.Net.Protocol.RuneType.VERTICAL:
+				obj = global::Elsarex.Net.Protocol.RuneType.VERTICAL;
 				break;
-			case (int)global::Elsarex.Net.Protocol.RuneType.RuneLife:
-				obj = global::Elsarex.Net.Protocol.RuneType.RuneLife;
+			case (int)global::Elsarex.Net.Protocol.RuneType.HORIZONTAL:
+				obj = global::Elsarex.Net.Protocol.RuneType.HORIZONTAL;
 				break;
-			case (int)global::Elsarex.Net.Protocol.RuneType.RuneDoubleDrop:
-				obj = global::Elsarex.Net.Protocol.RuneType.RuneDoubleDrop;
+			case (int)global::Elsarex.Net.Protocol.RuneType.EXPLOSIVE:
+				obj = global::Elsarex.Net.Protocol.RuneType.EXPLOSIVE;
 				break;
-			case (int)global::Elsarex.Net.Protocol.RuneType.RuneWarp:
-				obj = global::Elsarex.Net.Protocol.RuneType.RuneWarp;
+			case (int)global::Elsarex.Net.Protocol.RuneType.WILD:
+				obj = global::Elsarex.Net.Protocol.RuneType.WILD;
 				break;
-			case (int)global::Elsarex.Net.Protocol.RuneType.RuneBoom:
-				obj = global::Elsarex.Net.Protocol.RuneType.RuneBoom;
+			case (int)global::Elsarex.Net.Protocol.RuneType.CLEANUP:
+				obj = global::Elsarex.Net.Protocol.RuneType.CLEANUP;
 				break;
 			default:
 				source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.RuneType), enumValue);
@@ -531,26 +531,26 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
 			switch(val)
 			{
-				case global::Elsarex.Net.Protocol.HeroClass._:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass._, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.None:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.None, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Helen:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Helen, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Warrior:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Warrior, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Faith:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Faith, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Berserk:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Berserk, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Leo:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Leo, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Ranger:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Ranger, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Jelly:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Jelly, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Thief:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Thief, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Fable:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Fable, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.Wizard:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Wizard, dest);
 					break;
-				case global::Elsarex.Net.Protocol.HeroClass.Hero:
-					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.Hero, dest);
+				case global::Elsarex.Net.Protocol.HeroClass.All:
+					global::ProtoBuf.ProtoWriter.WriteInt32((int)global::Elsarex.Net.Protocol.HeroClass.All, dest);
 					break;
 				default:
 					global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, val);
@@ -583,26 +583,26 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 					int enumValue = source.ReadInt32();
 					switch(enumValue)
 					{
-						case (int)global::Elsarex.Net.Protocol.HeroClass._:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass._;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.None:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.None;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Helen:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Helen;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Warrior:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Warrior;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Faith:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Faith;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Berserk:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Berserk;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Leo:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Leo;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Ranger:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Ranger;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Jelly:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Jelly;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Thief:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Thief;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Fable:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Fable;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.Wizard:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.Wizard;
 							break;
-						case (int)global::Elsarex.Net.Protocol.HeroClass.Hero:
-							obj.color = global::Elsarex.Net.Protocol.HeroClass.Hero;
+						case (int)global::Elsarex.Net.Protocol.HeroClass.All:
+							obj.color = global::Elsarex.Net.Protocol.HeroClass.All;
 							break;
 						default:
 							source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.HeroClass), enumValue);

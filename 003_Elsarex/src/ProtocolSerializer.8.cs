@@ -40,11 +40,11 @@ public sealed partial class ProtocolSerializer : TypeModel {
         // key byte is (3 << 3) | 0 = 24, and the enum's integer follows as a varint.
         ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, dest);
         switch (tmpVal2) {
-            case Elsarex.Net.Protocol.AccountChoice.FACEBOOK:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.AccountChoice.FACEBOOK, dest);
+            case Elsarex.Net.Protocol.AccountChoice.USE_CURRENT_ACCOUNT:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.AccountChoice.USE_CURRENT_ACCOUNT, dest);
                 break;
-            case Elsarex.Net.Protocol.AccountChoice.GOOGLE:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.AccountChoice.GOOGLE, dest);
+            case Elsarex.Net.Protocol.AccountChoice.USE_OLD_ACCOUNT:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.AccountChoice.USE_OLD_ACCOUNT, dest);
                 break;
             // Any value outside the two named members throws after the field key has already gone
             // to dest. The output is then left partial, and the caller must discard it.
@@ -94,11 +94,11 @@ public sealed partial class ProtocolSerializer : TypeModel {
                 // Write example decodes back only if it equals one of them.
                 int enumVal = source.ReadInt32();
                 switch (enumVal) {
-                    case (int) Elsarex.Net.Protocol.AccountChoice.FACEBOOK:
-                        tmpValDefault = Elsarex.Net.Protocol.AccountChoice.FACEBOOK;
+                    case (int) Elsarex.Net.Protocol.AccountChoice.USE_CURRENT_ACCOUNT:
+                        tmpValDefault = Elsarex.Net.Protocol.AccountChoice.USE_CURRENT_ACCOUNT;
                         break;
-                    case (int) Elsarex.Net.Protocol.AccountChoice.GOOGLE:
-                        tmpValDefault = Elsarex.Net.Protocol.AccountChoice.GOOGLE;
+                    case (int) Elsarex.Net.Protocol.AccountChoice.USE_OLD_ACCOUNT:
+                        tmpValDefault = Elsarex.Net.Protocol.AccountChoice.USE_OLD_ACCOUNT;
                         break;
                     default:
                         source.ThrowEnumException(typeof(Elsarex.Net.Protocol.AccountChoice), enumVal);
@@ -363,44 +363,44 @@ public sealed partial class ProtocolSerializer : TypeModel {
     private static void Write(Elsarex.Net.Protocol.WrongPacket instance, ProtoBuf.ProtoWriter dest) {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
         switch (instance) {
-            case Elsarex.Net.Protocol.WrongPacket.WrongRequest:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.WrongRequest, dest);
+            case Elsarex.Net.Protocol.WrongPacket.ALREADY_AUTHORIZED:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.ALREADY_AUTHORIZED, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.KickTimerExpired:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.KickTimerExpired, dest);
+            case Elsarex.Net.Protocol.WrongPacket.NOT_IMPLEMENTED:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NOT_IMPLEMENTED, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.KickMessageFromServer:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.KickMessageFromServer, dest);
+            case Elsarex.Net.Protocol.WrongPacket.NOT_ENOUGH_MONEY:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NOT_ENOUGH_MONEY, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.NoLocationMessageFromServer:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NoLocationMessageFromServer, dest);
+            case Elsarex.Net.Protocol.WrongPacket.ONLY_POST_ALLOWED:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.ONLY_POST_ALLOWED, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.WrongExperienceRequest:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.WrongExperienceRequest, dest);
+            case Elsarex.Net.Protocol.WrongPacket.NO_SUCH_SERVER:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NO_SUCH_SERVER, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.WrongRequestGameName:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.WrongRequestGameName, dest);
+            case Elsarex.Net.Protocol.WrongPacket.PLAYER_NOT_FOUND:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.PLAYER_NOT_FOUND, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.NoAccessToMapMessageFromServer:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NoAccessToMapMessageFromServer, dest);
+            case Elsarex.Net.Protocol.WrongPacket.WRONG_MOVE:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.WRONG_MOVE, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.IncompatibleMessageFromServer:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.IncompatibleMessageFromServer, dest);
+            case Elsarex.Net.Protocol.WrongPacket.CHEATS_NOT_ALLOWED:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.CHEATS_NOT_ALLOWED, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.ServerFullMessageFromServer:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.ServerFullMessageFromServer, dest);
+            case Elsarex.Net.Protocol.WrongPacket.WRONG_TOCKEN:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.WRONG_TOCKEN, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.ErrorSettings:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.ErrorSettings, dest);
+            case Elsarex.Net.Protocol.WrongPacket.WRONG_BET:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.WRONG_BET, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.MaxAccountsOnDeviceFromServer:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.MaxAccountsOnDeviceFromServer, dest);
+            case Elsarex.Net.Protocol.WrongPacket.NOT_AUTHORIZED:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NOT_AUTHORIZED, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.NicknameIsNotDuplicated:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NicknameIsNotDuplicated, dest);
+            case Elsarex.Net.Protocol.WrongPacket.NOT_YOUR_TURN:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NOT_YOUR_TURN, dest);
                 break;
-            case Elsarex.Net.Protocol.WrongPacket.NoAccessToPvPMode:
-                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NoAccessToPvPMode, dest);
+            case Elsarex.Net.Protocol.WrongPacket.NOT_IN_GAME:
+                ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.NOT_IN_GAME, dest);
                 break;
             // Values outside the thirteen named members throw after the field key has been
             // written.
@@ -419,44 +419,44 @@ public sealed partial class ProtocolSerializer : TypeModel {
         Elsarex.Net.Protocol.WrongPacket result = default;
         int value = source.ReadInt32();
         switch (value) {
-            case (int) Elsarex.Net.Protocol.WrongPacket.WrongRequest:
-                result = Elsarex.Net.Protocol.WrongPacket.WrongRequest;
+            case (int) Elsarex.Net.Protocol.WrongPacket.ALREADY_AUTHORIZED:
+                result = Elsarex.Net.Protocol.WrongPacket.ALREADY_AUTHORIZED;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.KickTimerExpired:
-                result = Elsarex.Net.Protocol.WrongPacket.KickTimerExpired;
+            case (int) Elsarex.Net.Protocol.WrongPacket.NOT_IMPLEMENTED:
+                result = Elsarex.Net.Protocol.WrongPacket.NOT_IMPLEMENTED;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.KickMessageFromServer:
-                result = Elsarex.Net.Protocol.WrongPacket.KickMessageFromServer;
+            case (int) Elsarex.Net.Protocol.WrongPacket.NOT_ENOUGH_MONEY:
+                result = Elsarex.Net.Protocol.WrongPacket.NOT_ENOUGH_MONEY;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.NoLocationMessageFromServer:
-                result = Elsarex.Net.Protocol.WrongPacket.NoLocationMessageFromServer;
+            case (int) Elsarex.Net.Protocol.WrongPacket.ONLY_POST_ALLOWED:
+                result = Elsarex.Net.Protocol.WrongPacket.ONLY_POST_ALLOWED;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.WrongExperienceRequest:
-                result = Elsarex.Net.Protocol.WrongPacket.WrongExperienceRequest;
+            case (int) Elsarex.Net.Protocol.WrongPacket.NO_SUCH_SERVER:
+                result = Elsarex.Net.Protocol.WrongPacket.NO_SUCH_SERVER;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.WrongRequestGameName:
-                result = Elsarex.Net.Protocol.WrongPacket.WrongRequestGameName;
+            case (int) Elsarex.Net.Protocol.WrongPacket.PLAYER_NOT_FOUND:
+                result = Elsarex.Net.Protocol.WrongPacket.PLAYER_NOT_FOUND;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.NoAccessToMapMessageFromServer:
-                result = Elsarex.Net.Protocol.WrongPacket.NoAccessToMapMessageFromServer;
+            case (int) Elsarex.Net.Protocol.WrongPacket.WRONG_MOVE:
+                result = Elsarex.Net.Protocol.WrongPacket.WRONG_MOVE;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.IncompatibleMessageFromServer:
-                result = Elsarex.Net.Protocol.WrongPacket.IncompatibleMessageFromServer;
+            case (int) Elsarex.Net.Protocol.WrongPacket.CHEATS_NOT_ALLOWED:
+                result = Elsarex.Net.Protocol.WrongPacket.CHEATS_NOT_ALLOWED;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.ServerFullMessageFromServer:
-                result = Elsarex.Net.Protocol.WrongPacket.ServerFullMessageFromServer;
+            case (int) Elsarex.Net.Protocol.WrongPacket.WRONG_TOCKEN:
+                result = Elsarex.Net.Protocol.WrongPacket.WRONG_TOCKEN;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.ErrorSettings:
-                result = Elsarex.Net.Protocol.WrongPacket.ErrorSettings;
+            case (int) Elsarex.Net.Protocol.WrongPacket.WRONG_BET:
+                result = Elsarex.Net.Protocol.WrongPacket.WRONG_BET;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.MaxAccountsOnDeviceFromServer:
-                result = Elsarex.Net.Protocol.WrongPacket.MaxAccountsOnDeviceFromServer;
+            case (int) Elsarex.Net.Protocol.WrongPacket.NOT_AUTHORIZED:
+                result = Elsarex.Net.Protocol.WrongPacket.NOT_AUTHORIZED;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.NicknameIsNotDuplicated:
-                result = Elsarex.Net.Protocol.WrongPacket.NicknameIsNotDuplicated;
+            case (int) Elsarex.Net.Protocol.WrongPacket.NOT_YOUR_TURN:
+                result = Elsarex.Net.Protocol.WrongPacket.NOT_YOUR_TURN;
                 break;
-            case (int) Elsarex.Net.Protocol.WrongPacket.NoAccessToPvPMode:
-                result = Elsarex.Net.Protocol.WrongPacket.NoAccessToPvPMode;
+            case (int) Elsarex.Net.Protocol.WrongPacket.NOT_IN_GAME:
+                result = Elsarex.Net.Protocol.WrongPacket.NOT_IN_GAME;
                 break;
             default:
                 source.ThrowEnumException(typeof(Elsarex.Net.Protocol.WrongPacket), value);

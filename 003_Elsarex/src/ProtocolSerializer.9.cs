@@ -128,7 +128,7 @@ public sealed partial class ProtocolSerializer : TypeModel
 	/// type chooses the Write overload at compile time. A key outside 0 to 92 matches no case, so
 	/// the method returns without writing anything and without raising an error.
 	/// </summary>
-	protected internal override void Serialize(int key, object value, ProtoWriter writer)
+	protected override void Serialize(int key, object value, ProtoWriter writer)
 	{
 		// Each case must cast to the same type as knownTypes[key]. If value is of another type,
 		// the cast throws InvalidCastException before any bytes reach the writer.
@@ -430,7 +430,7 @@ public sealed partial class ProtocolSerializer : TypeModel
 	/// value may be null or an existing instance. It is handed unchanged to the Read overload or
 	/// helper for knownTypes[key], and whatever that returns becomes the result, boxed to object.
 	/// </summary>
-	protected internal override object Deserialize(int key, object value, ProtoReader reader)
+	protected override object Deserialize(int key, object value, ProtoReader reader)
 	{
 		// Eighty-four keys cast value directly and call Read. The other nine (0, 16, 30, 34, 41,
 		// 50, 55, 59 and 91) route through the ReadXxx helpers below, and any renumbering has to

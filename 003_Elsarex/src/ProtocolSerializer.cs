@@ -16,15 +16,15 @@ public sealed partial class ProtocolSerializer : TypeModel
 	/// </summary>
 	private static void Write(AccountChoice value, ProtoWriter writer)
 	{
-		ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+		ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 		switch (value)
 		{
-		case AccountChoice.AccountLinkAsPrimary:
+		case AccountChoice.USE_CURRENT_ACCOUNT:
 		{
 			ProtoWriter.WriteInt32(1, writer);
 			break;
 		}
-		case AccountChoice.AccountLinkAsSecondary:
+		case AccountChoice.USE_OLD_ACCOUNT:
 		{
 			ProtoWriter.WriteInt32(2, writer);
 			break;
@@ -47,12 +47,12 @@ public sealed partial class ProtocolSerializer : TypeModel
 		{
 		case 1:
 		{
-			accountChoice = AccountChoice.AccountLinkAsPrimary;
+			accountChoice = AccountChoice.USE_CURRENT_ACCOUNT;
 			break;
 		}
 		case 2:
 		{
-			accountChoice = AccountChoice.AccountLinkAsSecondary;
+			accountChoice = AccountChoice.USE_OLD_ACCOUNT;
 			break;
 		}
 		default:
@@ -73,7 +73,7 @@ public sealed partial class ProtocolSerializer : TypeModel
 			TypeModel.ThrowUnexpectedSubtype(typeof(CBindFacebook), value.GetType());
 		}
 		bool ok = value.ok;
-		ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+		ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 		ProtoWriter.WriteBoolean(ok, writer);
 		PlayerData existingPlayerData = value.existingPlayerData;
 		if (existingPlayerData != null)
@@ -185,7 +185,7 @@ public sealed partial class ProtocolSerializer : TypeModel
 			TypeModel.ThrowUnexpectedSubtype(typeof(CBuyChest), value.GetType());
 		}
 		PurchaseStatus status = value.status;
-		ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+		ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 		// Status is always written, even at its default value, because the enum maps to codes 1 to
 		// 6 and has no zero code; an unmapped value throws.
 		WritePurchaseStatus(status, writer);
@@ -282,7 +282,7 @@ public sealed partial class ProtocolSerializer : TypeModel
 			TypeModel.ThrowUnexpectedSubtype(typeof(CBuyInventory), value.GetType());
 		}
 		PurchaseStatus status = value.status;
-		ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+		ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 		WritePurchaseStatus(status, writer);
 		ProtoWriter.AppendExtensionData(value, writer);
 	}
@@ -329,7 +329,7 @@ public sealed partial class ProtocolSerializer : TypeModel
 			TypeModel.ThrowUnexpectedSubtype(typeof(CBuySku), value.GetType());
 		}
 		PurchaseStatus status = value.status;
-		ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+		ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 		WritePurchaseStatus(status, writer);
 		string productId = value.productId;
 		// Null strings are left off the wire, so after a round trip a null and an absent field
@@ -418,7 +418,7 @@ public sealed partial class ProtocolSerializer : TypeModel
 			TypeModel.ThrowUnexpectedSubtype(typeof(CCheatReceiveItem), value.GetType());
 		}
 		bool ok = value.ok;
-		ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+		ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 		ProtoWriter.WriteBoolean(ok, writer);
 		Item item = value.item;
 		if (item != null)
@@ -490,32 +490,32 @@ public sealed partial class ProtocolSerializer : TypeModel
 			TypeModel.ThrowUnexpectedSubtype(typeof(CExitPvP), value.GetType());
 		}
 		ExitPvPReason reason = value.reason;
-		ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+		ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 		// Reasons map to wire codes 1 to 5, in a fixed order; renumbering a case breaks
 		// compatibility with the other side, and an unlisted value throws.
 		switch (reason)
 		{
-		case ExitPvPReason.EXIT_MOVED_TO_BACKGROUND:
+		case ExitPvPReason.OPPONENT_NOT_FOUND:
 		{
 			ProtoWriter.WriteInt32(1, writer);
 			break;
 		}
-		case ExitPvPReason.EXIT_LEVEL_UP:
+		case ExitPvPReason.INVALID_PROFILE:
 		{
 			ProtoWriter.WriteInt32(2, writer);
 			break;
 		}
-		case ExitPvPReason.EXIT_TIMEOUT:
+		case ExitPvPReason.CLIENT_EXIT_REQUEST:
 		{
 			ProtoWriter.WriteInt32(3, writer);
 			break;
 		}
-		case ExitPvPReason.EXIT_PVE_GOT_ENTER:
+		case ExitPvPReason.OPPONENT_REFUSED:
 		{
 			ProtoWriter.WriteInt32(4, writer);
 			break;
 		}
-		case ExitPvPReason.EXIT_LEAVE_BUTTON_PRESSED:
+		case ExitPvPReason.CLIENT_REFUSE_REQUEST:
 		{
 			ProtoWriter.WriteInt32(5, writer);
 			break;
@@ -550,27 +550,27 @@ public sealed partial class ProtocolSerializer : TypeModel
 				{
 				case 1:
 				{
-					exitPvPReason = ExitPvPReason.EXIT_MOVED_TO_BACKGROUND;
+					exitPvPReason = ExitPvPReason.OPPONENT_NOT_FOUND;
 					break;
 				}
 				case 2:
 				{
-					exitPvPReason = ExitPvPReason.EXIT_LEVEL_UP;
+					exitPvPReason = ExitPvPReason.INVALID_PROFILE;
 					break;
 				}
 				case 3:
 				{
-					exitPvPReason = ExitPvPReason.EXIT_TIMEOUT;
+					exitPvPReason = ExitPvPReason.CLIENT_EXIT_REQUEST;
 					break;
 				}
 				case 4:
 				{
-					exitPvPReason = ExitPvPReason.EXIT_PVE_GOT_ENTER;
+					exitPvPReason = ExitPvPReason.OPPONENT_REFUSED;
 					break;
 				}
 				case 5:
 				{
-					exitPvPReason = ExitPvPReason.EXIT_LEAVE_BUTTON_PRESSED;
+					exitPvPReason = ExitPvPReason.CLIENT_REFUSE_REQUEST;
 					break;
 				}
 				default:
@@ -697,32 +697,32 @@ public sealed partial class ProtocolSerializer : TypeModel
 	{
 		switch (status)
 		{
-		case PurchaseStatus.BUY_CHEST_OK:
+		case PurchaseStatus.PURCHASE_OK:
 		{
 			ProtoWriter.WriteInt32(1, writer);
 			break;
 		}
-		case PurchaseStatus.BUY_NOT_ENOUGH_RESOURCE:
+		case PurchaseStatus.MALFORMED_RECEIPT:
 		{
 			ProtoWriter.WriteInt32(2, writer);
 			break;
 		}
-		case PurchaseStatus.BUY_INPROGRESS_WARNING:
+		case PurchaseStatus.AUTH_ERROR:
 		{
 			ProtoWriter.WriteInt32(3, writer);
 			break;
 		}
-		case PurchaseStatus.BUY_INTERNAL_ERROR:
+		case PurchaseStatus.ALREADY_BOUGHT:
 		{
 			ProtoWriter.WriteInt32(4, writer);
 			break;
 		}
-		case PurchaseStatus.BUY_MAX_BUYCOUNT_REACHED:
+		case PurchaseStatus.NOT_ENOUGH_MONEY_FOR_PURCHACE:
 		{
 			ProtoWriter.WriteInt32(5, writer);
 			break;
 		}
-		case PurchaseStatus.ALREADY_HAVE_NON_CONSUMABLE:
+		case PurchaseStatus.ITEM_NOT_FOUND:
 		{
 			ProtoWriter.WriteInt32(6, writer);
 			break;
@@ -747,32 +747,32 @@ public sealed partial class ProtocolSerializer : TypeModel
 		{
 		case 1:
 		{
-			purchaseStatus = PurchaseStatus.BUY_CHEST_OK;
+			purchaseStatus = PurchaseStatus.PURCHASE_OK;
 			break;
 		}
 		case 2:
 		{
-			purchaseStatus = PurchaseStatus.BUY_NOT_ENOUGH_RESOURCE;
+			purchaseStatus = PurchaseStatus.MALFORMED_RECEIPT;
 			break;
 		}
 		case 3:
 		{
-			purchaseStatus = PurchaseStatus.BUY_INPROGRESS_WARNING;
+			purchaseStatus = PurchaseStatus.AUTH_ERROR;
 			break;
 		}
 		case 4:
 		{
-			purchaseStatus = PurchaseStatus.BUY_INTERNAL_ERROR;
+			purchaseStatus = PurchaseStatus.ALREADY_BOUGHT;
 			break;
 		}
 		case 5:
 		{
-			purchaseStatus = PurchaseStatus.BUY_MAX_BUYCOUNT_REACHED;
+			purchaseStatus = PurchaseStatus.NOT_ENOUGH_MONEY_FOR_PURCHACE;
 			break;
 		}
 		case 6:
 		{
-			purchaseStatus = PurchaseStatus.ALREADY_HAVE_NON_CONSUMABLE;
+			purchaseStatus = PurchaseStatus.ITEM_NOT_FOUND;
 			break;
 		}
 		default:

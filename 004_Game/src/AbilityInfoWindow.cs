@@ -45,14 +45,14 @@ public class AbilityInfoWindow : UI.SimpleWindow
     {
         while (hero.Settings.Rarity != Rarity.Rare)
         {
-            var nextHeroSettings = Game.Common.MultitonBehaviour<object, HeroSettings>.AllInstances.FirstOrDefault(h => h.Id == hero.Settings.UpgradeTo);
+            var nextHeroSettings = MultitonBehaviour<object, HeroSettings>.AllInstances.FirstOrDefault(h => h.Id == hero.Settings.UpgradeTo);
             if (nextHeroSettings == null)
                 throw new ArgumentException("Wrong hero");
             hero = new HeroProgress(nextHeroSettings, hero.Expirience, hero.CurrentLevel, hero.Items, hero.CurrentSoulCount, PlayerProgress.Instance);
         }
         currentHeroIcon.BuildForHero(hero);
 
-        var nextHeroSettings3 = Game.Common.MultitonBehaviour<object, HeroSettings>.AllInstances.FirstOrDefault(h => h.Id == hero.Settings.UpgradeTo);
+        var nextHeroSettings3 = MultitonBehaviour<object, HeroSettings>.AllInstances.FirstOrDefault(h => h.Id == hero.Settings.UpgradeTo);
         if (nextHeroSettings3 == null)
             throw new ArgumentException("Wrong hero");
         var upgradedHero = new HeroProgress(nextHeroSettings3, hero.Expirience, hero.CurrentLevel, hero.Items, hero.CurrentSoulCount, PlayerProgress.Instance);

@@ -6,7 +6,6 @@
 using System.Collections.Generic;
 using Game.Common;
 using Game.Settings;
-using Elsarex.Configs.LocalConfig;
 
 public sealed class AreaLoader : SingletonMonoBehaviour<AreaLoader>
 {

@@ -5,16 +5,9 @@ using Game.Settings;
 using Game.Common;
 using System;
 using UnityEngine.EventSystems;
-using I2.Loc;
-using Game.Core;
-using DG.Tweening;
-using UI.Tooltips;
-using UI.BattleMenuDialogs.LanguageSelectDialog;
-using UI.WorldMap;
 using UnityEngine.UI;
 using UI;
 using UI.HeroInfo;
-using UI.HubScreenScripts;
 
 public class BankSlotShower : MonoBehaviour, IPointerClickHandler
 {

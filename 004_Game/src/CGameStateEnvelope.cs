@@ -1,4 +1,3 @@
-using ProtocolSerializer;
 
 /// <summary>
 /// Handles a game-state snapshot from the server, but only while the current game is an online PvP

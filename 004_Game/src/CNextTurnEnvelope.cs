@@ -1,4 +1,3 @@
-using ProtocolSerializer;
 
 public class CNextTurnEnvelope : ClientEnvelope {
   public CNextTurnEnvelope() {

@@ -1,4 +1,3 @@
-using ProtocolSerializer;
 
 public class CNoUpdateEnvelope : ClientEnvelope {
 

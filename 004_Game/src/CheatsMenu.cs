@@ -273,44 +273,44 @@ public class CheatsMenu : IDebugConsole
 
 	private void WinCurrentBattle(int rewardIndex)
 	{
-		if(!(Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance is Game.Battle.GameOffline) || Game.Battle.Session.Instance.Enemy == null)
+		if(!(SingletonBehaviour<Game.Battle.Session>.Instance is Game.Battle.GameOffline) || Game.Battle.Session.Instance.Enemy == null)
 		{
 			return;
 		}
 		
-		Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance.Enemy.ModifierDefence.Reset();
-		Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance.Enemy.ModifierDefencePersent.Reset();
+		SingletonBehaviour<Game.Battle.Session>.Instance.Enemy.ModifierDefence.Reset();
+		SingletonBehaviour<Game.Battle.Session>.Instance.Enemy.ModifierDefencePersent.Reset();
 
 		if (StateAdventure.LastBattleInfo != null)
 		{
-			Reward reward = Game.Common.SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo.GetRewardInfoByIndex(rewardIndex);
+			Reward reward = SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo.GetRewardInfoByIndex(rewardIndex);
 			if (reward != null)
 			{
-				Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance.PlayerTurnsCount = reward.MaxTurns - 1;
+				SingletonBehaviour<Game.Battle.Session>.Instance.PlayerTurnsCount = reward.MaxTurns - 1;
 			}
 		}
-		if (Game.Common.SingletonBehaviour<Game.Battle.HealthManager>.Instance != null)
+		if (SingletonBehaviour<Game.Battle.HealthManager>.Instance != null)
 		{
-			Game.Common.SingletonBehaviour<Game.Battle.HealthManager>.Instance.Add(
+			SingletonBehaviour<Game.Battle.HealthManager>.Instance.Add(
 				new Game.Battle.HealthManager.DamageInfo(Game.Battle.HealthManager.DamageType.AbilityDamage,
-					Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance.Enemy.Health,
+					SingletonBehaviour<Game.Battle.Session>.Instance.Enemy.Health,
 					Game.Battle.Session.PlayerType.Local, Game.Battle.Session.PlayerType.Enemy, false, null));
 		}
 	}
 
 	private void LoseCurrentBattle()
 	{
-		if(!(Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance is Game.Battle.GameOffline) || Game.Battle.Session.Instance.Enemy == null)
+		if(!(SingletonBehaviour<Game.Battle.Session>.Instance is Game.Battle.GameOffline) || Game.Battle.Session.Instance.Enemy == null)
 		{
 			return;
 		}
-		Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance.Player.ModifierDefence.Reset();
-		Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance.Player.ModifierDefencePersent.Reset();
-		if (Game.Common.SingletonBehaviour<Game.Battle.HealthManager>.Instance != null)
+		SingletonBehaviour<Game.Battle.Session>.Instance.Player.ModifierDefence.Reset();
+		SingletonBehaviour<Game.Battle.Session>.Instance.Player.ModifierDefencePersent.Reset();
+		if (SingletonBehaviour<Game.Battle.HealthManager>.Instance != null)
 		{
-			Game.Common.SingletonBehaviour<Game.Battle.HealthManager>.Instance.Add(
+			SingletonBehaviour<Game.Battle.HealthManager>.Instance.Add(
 				new Game.Battle.HealthManager.DamageInfo(Game.Battle.HealthManager.DamageType.AbilityDamage,
-					Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance.Player.Health,
+					SingletonBehaviour<Game.Battle.Session>.Instance.Player.Health,
 					Game.Battle.Session.PlayerType.Enemy, Game.Battle.Session.PlayerType.Local, false, null));
 		}
 	}
@@ -418,7 +418,7 @@ public class CheatsMenu : IDebugConsole
 				ScheduleNotification();
 			}
 		}
-		else if (Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance is Game.Battle.GameOffline)
+		else if (SingletonBehaviour<Game.Battle.Session>.Instance is Game.Battle.GameOffline)
 		{
 			if (GUILayout.Button("Win current battle 3 star", GUILayout.ExpandHeight(true), GUILayout.ExpandWidth(true)))
 			{

@@ -45,7 +45,7 @@ public sealed class ChestSlotReward : MonoBehaviour
 		
 		HideFrames ();
 
-		var treasureChest = Game.Common.MultitonBehaviour<object, Game.Settings.TreasureChestSettings>.GetInstance(chestId);
+		var treasureChest = MultitonBehaviour<object, Game.Settings.TreasureChestSettings>.GetInstance(chestId);
 		switch(treasureChest.Rarity)
 		{
 		case Game.Settings.Rarity.Common : frames [0].gameObject.SetActive (true); frameAngles[0].gameObject.SetActive(true); break;

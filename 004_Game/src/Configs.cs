@@ -4,13 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using ElsaRexFramework;
-using Loader;
 using Protocol.Common;
-using Protocol.Enums;
 using UnityEngine;
 
-using Debug = Match3.Common.Debug;
 using Local;
 using Object = UnityEngine.Object;
 using Game.Settings;

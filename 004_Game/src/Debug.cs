@@ -15,35 +15,44 @@ public static class Debug
 
 	public static void Log ( string message )
 	{
+		UnityEngine.Debug.Log(Timestamp + message);
 	}
     public static void LogF(string format, params object[] args)
     {
+		Log(string.Format(format, args));
     }
 
 	public static void LogError ( string message )
 	{
+		UnityEngine.Debug.LogError(Timestamp + message);
 	}
 	public static void LogErrorF (string format, params object[] args)
 	{
+		LogError(string.Format(format, args));
 	}
 	
 	public static void LogWarning ( string message )
 	{
+		UnityEngine.Debug.LogWarning(Timestamp + message);
 	}
 	public static void LogWarningF (string format, params object[] args)
 	{
+		LogWarning(string.Format(format, args));
 	}
 
 
 
 	public static void Log ( string message , UnityEngine.Object context )
 	{
+		Log(message);
 	}
 	public static void LogError ( string message, UnityEngine.Object context )
 	{
+		LogError(message);
 	}	
 	public static void LogWarning ( string message, UnityEngine.Object context )
 	{
+		LogWarning(message);
 	}
 
 
@@ -74,6 +83,8 @@ public static class Debug
 
         public static void Add(string move)
         {
+            if (!string.IsNullOrEmpty(move))
+                log.AppendLine(move);
         }
 
         public static string Get()
@@ -83,6 +94,7 @@ public static class Debug
 
         public static void Clear()
         {
+            log.Length = 0;
         }
     }
 }

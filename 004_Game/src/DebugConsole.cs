@@ -59,6 +59,18 @@ public class DebugConsole : MonoCached {
     private List<LogInfo> logs = new List<LogInfo>();
 
     /// <summary>
+    /// Creates the console and the cheats menu, only in a build with the developer menu.
+    /// </summary>
+    static DebugConsole() {
+        if (!Constants.BUILD_CONFIG.UseDeveloperMenu) {
+            return;
+        }
+        cachedIsEnabled = PlayerPrefs.GetInt("dgbMenuEnbld", 1) == 1;
+        new GameObject("DebugConsole").AddComponent<DebugConsole>();
+        new CheatsMenu();
+    }
+
+    /// <summary>
     /// Method to set at initial bootstrapping stage
     /// </summary>
     public static void Initialize() {

@@ -5,7 +5,7 @@ public sealed class DestroyIfPvP : MonoBehaviour
 {
 	void Start()
 	{
-        if (Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance is Game.Battle.GameOnline)
+        if (SingletonBehaviour<Game.Battle.Session>.Instance is Game.Battle.GameOnline)
         {
             GameObject.Destroy(gameObject);
         }

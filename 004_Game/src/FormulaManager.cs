@@ -8,7 +8,7 @@ public static class FormulaManager
 {
 	private static Dictionary<string, System.Type> typeCache = ClassByTypeAttribute.GetEffectInherits (typeof(Formula));
 
-	public static Local.Formula GetFormula(FormulaSettings baseFormula, HeroProgress hero, Hero battleHero, Player battlePlayer, PlayerProgress localPlayer = null, ItemProgress  localItem   = null)
+	public static Local.Formula GetFormula(FormulaSettings baseFormula, HeroProgress hero = null, Hero battleHero = null, Player battlePlayer = null, PlayerProgress localPlayer = null, ItemProgress  localItem   = null)
 	{
 		System.Type formulaClass;
 

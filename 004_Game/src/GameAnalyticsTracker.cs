@@ -670,7 +670,7 @@ using UnityEngine;
             .Track();
     }
 
-    public static void ObtainGameRewardFromPlace(Reward reward, GameAnalyticsTracker.ObtainPlace place, int eventId = 0)
+    public static void ObtainGameRewardFromPlace(Local.Reward reward, GameAnalyticsTracker.ObtainPlace place, int eventId = 0)
     {
         if(reward != null)
         {

@@ -112,7 +112,7 @@ public class GameCore : MonoBehaviour
                 Area area = AreaSystem.Instance.GetByIndex(i);
                 if (area.IsValid && !area.IsTutorial && area.IsCompletedArea)
                 {
-                    Reward reward = area.GetTotalReward();
+                    Local.Reward reward = area.GetTotalReward(true);
                     if (reward.HeroesConverted.Length > 0 || reward.Items.Length > 0 || reward.Gold > 0 || reward.Glory > 0)
                     {
                         PlayerProgress.Instance.TakeReward(reward);
@@ -133,12 +133,12 @@ public class GameCore : MonoBehaviour
             LocalNotificationsController.Instance.OnSheduleNotifications += () =>
             {
                 var userNotifications = new LinkedList<LocalNotifications.NotificationInfo>();
-                if (StatePortal.GetDelayForUserNotificationInSeconds > 0)
+                if (PortalScreen.GetDelayForUserNotificationInSeconds > 0)
                 {
                     string title = Localizer.Instance.Localize("portal_ads_push_title");
                     string message = Localizer.Instance.Localize("portal_ads_push_msg");
-                    userNotifications.AddLast(new LocalNotifications.NotificationInfo(title, message, StatePortal.GetDelayForUserNotificationInSeconds));
-                    Debug.Log("Added push notification #" + (userNotifications.Count - 1) + ": " + title + "/" + message + "/" + StatePortal.GetDelayForUserNotificationInSeconds);
+                    userNotifications.AddLast(new LocalNotifications.NotificationInfo(title, message, PortalScreen.GetDelayForUserNotificationInSeconds));
+                    Debug.Log("Added push notification #" + (userNotifications.Count - 1) + ": " + title + "/" + message + "/" + PortalScreen.GetDelayForUserNotificationInSeconds);
                 }
                 return userNotifications;
             };

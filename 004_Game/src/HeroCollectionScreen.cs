@@ -549,7 +549,7 @@ public class HeroCollectionScreen : MonoBehaviour
 
     private void UpdateSetsOfHeroesMap()
     {
-        foreach (var settings in Game.Common.MultitonBehaviour<object, Game.Settings.HeroSettings>.AllInstances) {
+        foreach (var settings in MultitonBehaviour<object, Game.Settings.HeroSettings>.AllInstances) {
 
             var settingsFound = false;
             foreach (var set in Local.PlayerProgress.Instance.SetsOfHeroes) {
@@ -590,7 +590,7 @@ public class HeroCollectionScreen : MonoBehaviour
             slotPrice = defaultValue2;
         }
         slotWindow.Confirm += () => {
-            string slotSku = Game.Common.SingletonBehaviour<Game.Settings.SquadSettings>.Instance.GetSlotSku(slotIndex);
+            string slotSku = SingletonBehaviour<Game.Settings.SquadSettings>.Instance.GetSlotSku(slotIndex);
             if (!string.IsNullOrEmpty(slotSku)) {
                 if (Local.PlayerProgress.Instance.Diamond < slotPrice) {
                     UI.DialogWindows.BuyDiamondPackDialog.ShowForExpansiveAction(slotPrice, isOk => {
@@ -611,11 +611,11 @@ public class HeroCollectionScreen : MonoBehaviour
     private void OnSlotUnlockedSuccess(int slotPrice, string slotSku1)
     {
         Local.PlayerProgress.Instance.Diamond -= slotPrice;
-        var baseSquadSize = Game.Common.SingletonBehaviour<Game.Settings.SquadSettings>.Instance.BaseSquadSize;
-        var maxSquadSize = Game.Common.SingletonBehaviour<Game.Settings.SquadSettings>.Instance.MaxSquadSize;
+        var baseSquadSize = SingletonBehaviour<Game.Settings.SquadSettings>.Instance.BaseSquadSize;
+        var maxSquadSize = SingletonBehaviour<Game.Settings.SquadSettings>.Instance.MaxSquadSize;
         for (int i = baseSquadSize; i < maxSquadSize; i++)
         {
-            string slotSku = Game.Common.SingletonBehaviour<Game.Settings.SquadSettings>.Instance.GetSlotSku(i);
+            string slotSku = SingletonBehaviour<Game.Settings.SquadSettings>.Instance.GetSlotSku(i);
             if (slotSku == slotSku1)
             {
                 int currectSlotAmount = Local.PlayerProgress.Instance.Squad.Heroes.Length;
@@ -755,7 +755,7 @@ public class HeroCollectionScreen : MonoBehaviour
                 squadSlotsFlags[i].SetHeroClass(heroClass);
         }
 
-        var healthAddEffect = Game.Common.MultitonBehaviour<object, Game.Settings.Effect>.AllInstances
+        var healthAddEffect = MultitonBehaviour<object, Game.Settings.Effect>.AllInstances
             .FirstOrDefault(e => e.ImageFileName.ToLower().Equals("healthadd"));
         var effectSum = GetEffectSum(healthAddEffect);
         totalSum += effectSum;
@@ -798,7 +798,7 @@ public class HeroCollectionScreen : MonoBehaviour
             var text = multiplier.GetComponentInChildren<Text>();
             if (text == null) { continue; }
 
-            var multiplierEffect = Game.Common.MultitonBehaviour<object, Game.Settings.Effect>.AllInstances
+            var multiplierEffect = MultitonBehaviour<object, Game.Settings.Effect>.AllInstances
                 .FirstOrDefault(e => e.ImageFileName.ToLower().Equals(icon.sprite.name.ToLower()));
 
             var sum = GetEffectSum(multiplierEffect);
@@ -807,7 +807,7 @@ public class HeroCollectionScreen : MonoBehaviour
             if (sum > 0)
             {
                 DisableUI.SetEnabled(icon.gameObject);
-                var panelFormat = Game.Common.MultitonBehaviour<object, Game.Settings.PanelEffectsFormatSettings>.AllInstances
+                var panelFormat = MultitonBehaviour<object, Game.Settings.PanelEffectsFormatSettings>.AllInstances
                     .FirstOrDefault(e => e.ImageFileName.ToLower().Equals(icon.sprite.name.ToLower()));
 
                 var formatting = panelFormat != null ? panelFormat.Formatting : multiplierEffect.Formatting;

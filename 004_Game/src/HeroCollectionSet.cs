@@ -1,8 +1,6 @@
 using Game;
 using Game.Settings;
-using Game.Settings.Parser;
 using Local;
-using LocalNotificationMessageList;
 using Localization;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +8,6 @@ using System.Linq;
 using UI;
 using UI.HeroInfo;
 using UI.Inventory;
-using UI.ObservableDataInfo;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,9 +1,7 @@
 using Local;
 using UI.HeroInfo;
-using UI.ObservableDataInfo;
 using UnityEngine;
 using UnityEngine.UI;
-using Game.Settings.Parser;
 using Game;
 using Game.Settings;
 

@@ -78,7 +78,7 @@ public class HubInstanceButton : MonoBehaviour, IPointerClickHandler, IPointerDo
 
 		if (instance != null && label != null)
 		{
-			label.LocalizeAndShow(instance.Title);
+			Localizer.LocalizeAndShow(label, instance.Title);
 		}
 
 		Refresh();

@@ -10,7 +10,7 @@ public class HubLifesAnim : HubLifes {
         if (!BattleRewardScreen.IsLastBattleWin) {
             
             lifes[0].text = PlayerProgress.Instance.Lifes.ToString();
-            lifes[1].text = Mathf.Clamp(PlayerProgress.Instance.Lifes + 1, 0, Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.MaxLifes).ToString();
+            lifes[1].text = Mathf.Clamp(PlayerProgress.Instance.Lifes + 1, 0, SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.MaxLifes).ToString();
 
             lastLifes = 5;
             

@@ -52,7 +52,7 @@ public class HubRank : MonoBehaviour {
         var tempPlayer = new PlayerProgress(0, 0, 0, 0, 0, 0,
             "Bot", new SquadProgress(new HeroProgress[0]), new InventoryProgress(new InventorySlot[0]),
             new HashSet<HeroProgress>(), new HashSet<int>(),
-            Game.Common.SingletonBehaviour<PlayerSettings>.Instance.MaxLifes,
+            SingletonBehaviour<PlayerSettings>.Instance.MaxLifes,
             DateTime.UtcNow, DateTime.UtcNow);
         
         for (var i = 0; i < gradesCollected; i++)

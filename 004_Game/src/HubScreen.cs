@@ -76,7 +76,7 @@ public class HubScreen : MonoBehaviour, StateManager.ISubscriber, ISubscriber
 			btn.SetUpForPseudoEvent(pseudoEvent);
 		}
 
-		Local.PlayerProgress.Instance.LifesTimerLimit = Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.MaxLifes;
+		Local.PlayerProgress.Instance.LifesTimerLimit = SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.MaxLifes;
     }
 
     void OnEnable()

@@ -8,7 +8,7 @@ public class InfoInstancesCount : MonoBehaviour
 
     private void Awake()
     {
-        var areas = Game.Common.SingletonBehaviour<Local.AreaSystem>.Instance;
+        var areas = SingletonBehaviour<Local.AreaSystem>.Instance;
         int passedCount = 0;
         int totalCount = 0;
         for (int areaIndex = 0, areaCount = areas.Count; areaIndex < areaCount; ++areaIndex)

@@ -29,7 +29,7 @@ public sealed class InfoSetMultipliers : MonoBehaviour
                 continue;
             }
 
-            Game.Settings.Effect effect = Game.Common.MultitonBehaviour<object, Game.Settings.Effect>.AllInstances.FirstOrDefault(e => e.ImageFileName.ToLower().Equals(imageIcon.sprite.name.ToLower()));
+            Game.Settings.Effect effect = MultitonBehaviour<object, Game.Settings.Effect>.AllInstances.FirstOrDefault(e => e.ImageFileName.ToLower().Equals(imageIcon.sprite.name.ToLower()));
 
             // считает какое максимальное кол-во параметров от можно набрать от полных наборов
             int multiplierTotalValue = Local.PlayerProgress.Instance.SetsOfHeroes
@@ -40,7 +40,7 @@ public sealed class InfoSetMultipliers : MonoBehaviour
                 .Sum();
 
             // отформатировать параметры по формату UI или дефолтному сеттингу
-            Game.Settings.PanelEffectsFormatSettings previewFormat = Game.Common.MultitonBehaviour<object, Game.Settings.PanelEffectsFormatSettings>.AllInstances.FirstOrDefault(e => e.ImageFileName.ToLower().Equals(imageIcon.sprite.name.ToLower()));
+            Game.Settings.PanelEffectsFormatSettings previewFormat = MultitonBehaviour<object, Game.Settings.PanelEffectsFormatSettings>.AllInstances.FirstOrDefault(e => e.ImageFileName.ToLower().Equals(imageIcon.sprite.name.ToLower()));
             string format = previewFormat != null ? previewFormat.Formatting : effect.Formatting;
             multiplierText.text = string.Format(format, multiplierTotalValue);
         }

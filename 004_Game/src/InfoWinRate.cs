@@ -5,10 +5,6 @@ using Game.Settings;
 using UI.HeroInfo;
 using UI;
 using UnityEngine.UI;
-using ModalWindows;
-using Elsarex.Analytics.Common;
-using Elsarex.Analytics;
-using Elsarex.Analytics.Parameters;
 using Elsarex.Framework;
 
 [RequireComponent(typeof(Text))]

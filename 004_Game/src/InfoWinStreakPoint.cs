@@ -51,7 +51,7 @@ public sealed class InfoWinStreakPoint : MonoBehaviour
 			SetState((State)Mathf.Clamp(Winstreak.CompareTo(num), -1, 1));
 		}
 		
-		bonusText.text = string.Format("{0}%", Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.WinstrickDamage.Multiplier.Coefs[num]);
+		bonusText.text = string.Format("{0}%", SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.WinstrickDamage.Multiplier.Coefs[num]);
 	}
 
 	private void Update()

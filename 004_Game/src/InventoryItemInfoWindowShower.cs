@@ -2,10 +2,8 @@
  * Opens an inventory item info window when this object is clicked. It uses the base and local item
  * data stored earlier by SetItem.
  */
-using UI.WindowsUI;
 using Localization;
 using System;
-using UI.Equip;
 using UI.Inventory;
 using UI;
 using Local;

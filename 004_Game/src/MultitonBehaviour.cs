@@ -6,15 +6,15 @@ using UnityEngine;
 
 /// <summary>
 /// Keyed registry. Each closed generic type has its own static dictionary, and registration runs
-/// through IInitializaion.Initialize.
+/// through IInitialization.Initialize.
 /// </summary>
-public abstract class MultitonBehaviour<Key, Type> : IInitializaion, IMultitonBehaviour where Type : MultitonBehaviour<Key, Type>
+public abstract class MultitonBehaviour<Key, Type> : IInitialization, IMultitonBehaviour where Type : MultitonBehaviour<Key, Type>
 {
     protected MultitonBehaviour() { }
 
     private static readonly Dictionary<Key, Type> instances = new Dictionary<Key, Type>();
 
-    void IInitializaion.Initialize()
+    void IInitialization.Initialize()
     {
         AddSelf();
     }
@@ -164,10 +164,10 @@ public class MultitonBehaviourUtils
 
     public static void RegieterMulitone(System.Object multiton)
     {
-        // The object must implement IInitializaion, otherwise the cast gives null and the call
+        // The object must implement IInitialization, otherwise the cast gives null and the call
         // throws.
         if (multiton != null)
-            (multiton as IInitializaion).Initialize();
+            (multiton as IInitialization).Initialize();
     }
 
     public static System.Object GetMultitonById(System.Object id, System.Type inheritType)

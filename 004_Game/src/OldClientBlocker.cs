@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public sealed class OldClientBlocker : MonoBehaviour, BaseWindow.IWindowsStateListener
 {
     private const string PREFS_SERVER_VER = "SERVER_VERSION";
-    private const StateManager.State ALLOWED_STATES = StateManager.State.Splash | StateManager.State.Hub | StateManager.State.Checkpoint | StateManager.State.Results;
+    private const StateManager.State ALLOWED_STATES = StateManager.State.Loading | StateManager.State.Hub | StateManager.State.Map | StateManager.State.BattleReward | StateManager.State.BattleRewardPvP | StateManager.State.BattleRewardEventPvP;
 
     private static OldClientBlocker instance;
     private static string cachedServerVersion = null;
@@ -49,7 +49,7 @@ public sealed class OldClientBlocker : MonoBehaviour, BaseWindow.IWindowsStateLi
             if (string.IsNullOrEmpty(serverVersion))
                 return true;
 
-            string clientVersion = CONFIG.Constants.BUILD_CONFIG.ClientVersionFull;
+            string clientVersion = Constants.BUILD_CONFIG.ClientVersionFull;
             if (string.IsNullOrEmpty(clientVersion))
             {
                 Debug.LogError("client version is null or empty");

@@ -15,9 +15,9 @@ public sealed class PlayerName : MonoBehaviour
     {
         if (player != Session.PlayerType.Local)
         {
-            if (Game.Common.SingletonBehaviour<Session>.Instance != null)
+            if (SingletonBehaviour<Session>.Instance != null)
             {
-                Player p = Game.Common.SingletonBehaviour<Session>.Instance.GetPlayer(player);
+                Player p = SingletonBehaviour<Session>.Instance.GetPlayer(player);
                 if (p != null)
                 {
                     SetName(p.Info.Name);
@@ -32,11 +32,11 @@ public sealed class PlayerName : MonoBehaviour
 
     private IEnumerator WaitForPlayerExist()
     {
-        while (Game.Common.SingletonBehaviour<Session>.Instance == null)
+        while (SingletonBehaviour<Session>.Instance == null)
             yield return null;
 
         Player p = null;
-        while ((p = Game.Common.SingletonBehaviour<Session>.Instance.GetPlayer(player)) == null)
+        while ((p = SingletonBehaviour<Session>.Instance.GetPlayer(player)) == null)
             yield return null;
 
         SetName(p.Info.Name);
@@ -44,7 +44,7 @@ public sealed class PlayerName : MonoBehaviour
 
     private void SetName(string name)
     {
-        if (Game.Common.SingletonBehaviour<Session>.Instance is GameOffline && player == Session.PlayerType.Enemy)
+        if (SingletonBehaviour<Session>.Instance is GameOffline && player == Session.PlayerType.Enemy)
         {
             Localizer.LocalizeAndShow(GetComponent<Text>(), name);
         }

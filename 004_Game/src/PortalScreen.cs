@@ -19,6 +19,19 @@ public class PortalScreen : StateAbstract
     private const string ACTIVATE_LOC_KEY = "activate";
     private const string CONTINUE_LOC_KEY = "continue";
 
+    /// <summary>
+    /// Seconds until the free portal (ServerTimers "portal", as HubButton reads it) is ready; 0 when
+    /// it is ready or its time is unknown.
+    /// </summary>
+    public static int GetDelayForUserNotificationInSeconds
+    {
+        get
+        {
+            var portalTimer = ServerTimers.Get("portal");
+            return portalTimer != null && portalTimer.Left > 0 ? (int)(portalTimer.Left / 1000) : 0;
+        }
+    }
+
     #region Serialized fields
 
     [Header("Locker doors")]

@@ -15,7 +15,7 @@ public class RewardTreasuryChest : MonoBehaviour
 		Localization.Localizer.LocalizeAndShow(this.messageText, messageLocKey, new object[0]);
 		Localization.Localizer.LocalizeAndShow(this.buttonText, buttonLocKey, new object[0]);
 		this.HideFrames();
-		Game.Settings.TreasureChestSettings instance = Game.Common.MultitonBehaviour<object, Game.Settings.TreasureChestSettings>.GetInstance(chestId);
+		Game.Settings.TreasureChestSettings instance = MultitonBehaviour<object, Game.Settings.TreasureChestSettings>.GetInstance(chestId);
 		switch (instance.Rarity)
 		{
 		case Game.Settings.Rarity.Common:

@@ -1,5 +1,4 @@
 using Elsarex.Net.Protocol;
-using ProtocolSerializer;
 
 public class SBuyChestEnvelope : ServerEnvelope {
   /// <summary>

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UI.DialogWindows;
 using Localization;
-using Game.States;
 
 /// <summary>
 /// Button script for opening the support page in the system's language.

@@ -3,7 +3,6 @@
  * store's restore event. The handler marks the restore as done, closes any open waiting window,
  * and shows a text dialog with a localized title and body chosen by the result.
  */
-using Game.Helpers;
 using InApps;
 using Localization;
 using System.Collections;

@@ -39,13 +39,13 @@ public class StarsBar : MonoBehaviour
         {
             return;
         }
-        if (Game.Common.SingletonBehaviour<Local.InstancesSystem>.Instance == null)
+        if (SingletonBehaviour<Local.InstancesSystem>.Instance == null)
         {
             Destroy(gameObject);
             return;
         }
 
-        battleInfo = Game.Common.SingletonBehaviour<Local.InstancesSystem>.Instance.CurrentBattleInfo;
+        battleInfo = SingletonBehaviour<Local.InstancesSystem>.Instance.CurrentBattleInfo;
         if (battleInfo == null)
         {
             Destroy(gameObject);

@@ -2,11 +2,9 @@ using Game;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Common;
 using Game.Battle;
 using Game.Battle.Visual;
 using Game.Settings;
-using Game.Settings.Heroes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

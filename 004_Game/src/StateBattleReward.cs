@@ -1,7 +1,6 @@
 using Game.Battle;
 using HAPClient;
 using Local;
-using SceneLoading;
 using UI.BattleReward;
 using UnityEngine;
 

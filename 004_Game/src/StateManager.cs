@@ -39,6 +39,10 @@ public sealed class StateManager : Elsarex.Framework.MonoCached, Match3.Game.Int
         Treasury = 1 << 22,
         All = ~0,
     }
+    public interface ISubscriber : Elsarex.Framework.ISubscriber<StateChangeData, State>
+    {
+    }
+
     public enum StateEvent
     {
         Start = 1 << 0,
@@ -114,7 +118,7 @@ public sealed class StateManager : Elsarex.Framework.MonoCached, Match3.Game.Int
         publisher.RemoveGroup(states, subscriber);
     }
 
-    public static void SetState(State state, bool force = false)
+    public static void SetState(State state, bool force = false, float delay = 0f)
     {
         if (switching)
             return;
@@ -149,11 +153,14 @@ public sealed class StateManager : Elsarex.Framework.MonoCached, Match3.Game.Int
         switching = true;
         IsSwitching = true;
 
-        Coroutiner.StartCoroutine(ChangeStatesCoroutine(state));
+        Coroutiner.StartCoroutine(ChangeStatesCoroutine(state, delay));
     }
 
-    private static IEnumerator ChangeStatesCoroutine(State state)
+    private static IEnumerator ChangeStatesCoroutine(State state, float delay)
     {
+        if (delay > 0f)
+            yield return new WaitForSeconds(delay);
+
         bool someWindowsClosed = false;
         Stack<BaseWindow> activeWindows = new Stack<BaseWindow>(BaseWindow.AllWindows);
         foreach (var window in activeWindows)

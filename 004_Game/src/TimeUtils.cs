@@ -1,5 +1,4 @@
 using System;
-using Battle;
 
 public class TimeUtils
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game.COMBAT;
 using Game.Settings;
-using Game.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -585,7 +585,7 @@ public class TreasuryController : ControllerSingletonAbstract<TreasuryController
                                 string notificationHeader = Localization.Localizer.Instance.Localize("chest_msg_push_title");
                                 string notificationDescription = Localization.Localizer.Instance.Localize(chestSettings.NotificationMessage);
                                 notifications.AddLast(new NotificationInfo(notificationHeader, notificationDescription, openingSeconds));
-                                Debug.Log("Added treasury push notification #" + (notifications.Count - 1) + ": " + notificationHeader + "/" + notificationDescription + "/" + StatePortal.GetDelayForUserNotificationInSeconds);
+                                Debug.Log("Added treasury push notification #" + (notifications.Count - 1) + ": " + notificationHeader + "/" + notificationDescription + "/" + PortalScreen.GetDelayForUserNotificationInSeconds);
                             }
                         }
                     }

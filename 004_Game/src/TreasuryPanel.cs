@@ -54,7 +54,7 @@ public class TreasuryPanel : MonoBehaviour
   public static void BuyLockedSlot(Action onSuccess = null, Action onFailed = null)
   {
     var slotPrice = 200;
-    var slotProductId = Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.TreasurySlotProductId;
+    var slotProductId = SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.TreasurySlotProductId;
 
     if (string.IsNullOrEmpty(slotProductId))
     {

@@ -1,9 +1,6 @@
 using System;
 using Match3;
-using Match3.Battle;
-using Match3.Battle.Infrastructure;
 using Match3.Common;
-using Match3.State;
 using Game.Common;
 
 public class Tutorial
@@ -37,7 +34,7 @@ public class Tutorial
                         break;
                     }
                 }
-                PlayerPrefs.DeleteKeyPostoponed(PREFS_KEY);
+                Match3.PlayerPrefs.DeleteKeyPostoponed(PREFS_KEY);
             }
             return state;
         }

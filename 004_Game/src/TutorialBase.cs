@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UntyEngine.Utils.Extension;
 
 public abstract class TutorialBase : MonoBehaviour
 {
@@ -9,9 +8,9 @@ public abstract class TutorialBase : MonoBehaviour
     Local.PlayerProgress.Instance.Tutorial.CurrentState = Tutorial.State.Completed;
     Local.PlayerProgress.Instance.Info.OpenAll();
 
-    for (int i = 0, count = Game.Common.SingletonBehaviour<Local.AreaSystem>.Instance.Count; i < count; i++)
+    for (int i = 0, count = SingletonBehaviour<Local.AreaSystem>.Instance.Count; i < count; i++)
     {
-      var area = Game.Common.SingletonBehaviour<Local.AreaSystem>.Instance.GetByIndex(i);
+      var area = SingletonBehaviour<Local.AreaSystem>.Instance.GetByIndex(i);
       if (area.IsTutorial)
         area.Complete(1);
     }

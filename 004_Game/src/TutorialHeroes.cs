@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Core;
 using UI;
 using UI.HeroInfo;
 using UnityEngine;
@@ -215,12 +214,12 @@ public sealed class TutorialHeroes : TutorialBase
 
     private void BlockGUI(bool enable)
     {
-        UI.DisableUI.SetEnabled(ui.BackButton.gameObject, !enable, false, false, false, true);
+        DisableUI.SetEnabled(ui.BackButton.gameObject, !enable, false, false, false, true);
 
         GameObject[] objArray = GameObject.FindGameObjectsWithTag("ObjectToLock");
         for (int i = 0; i < objArray.Length; i++)
         {
-            UI.DisableUI.SetEnabled(objArray[i].gameObject, !enable, false, false, false, true);
+            DisableUI.SetEnabled(objArray[i].gameObject, !enable, false, false, false, true);
         }
     }
 
@@ -323,7 +322,7 @@ public sealed class TutorialHeroes : TutorialBase
         TutorialHighlight.Instance.Highlight(icon.gameObject, UIHelper.FindRootCanvas(icon.gameObject), () =>
         {
             TutorialPanel.Hide();
-            Core.Coroutiner.InvokeAfterDelay(0.65f, () =>
+            Coroutiner.InvokeAfterDelay(0.65f, () =>
             {
                 canShowNext = true;
                 HeroCollectionScreen.TapOnHeroEnabled = true;
@@ -356,7 +355,7 @@ public sealed class TutorialHeroes : TutorialBase
         TutorialHighlight.Instance.Highlight(itemSlot.gameObject, UIHelper.FindRootCanvas(itemSlot.gameObject), () =>
         {
             TutorialPanel.Hide();
-            Core.Coroutiner.InvokeAfterDelay(0.65f, () =>
+            Coroutiner.InvokeAfterDelay(0.65f, () =>
             {
                 itemSlot.OnPointerClick();
                 equipWindowEnd = true;

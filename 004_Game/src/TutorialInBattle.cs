@@ -14,7 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Game.Battle;
-using Game.Battle.BotLogic;
+using static Game.Battle.BotLogic;
 using Game.Battle.Visual;
 using Game.Common;
 using Game.Settings;

@@ -6,7 +6,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DialogSystem;
 
 public sealed class TutorialPortal : TutorialBase
 {

@@ -12,7 +12,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Game.Common;
 using Game.Settings;
-using Game.Shop;
 using UI;
 using UI.DialogWindows;
 using UnityEngine;

@@ -7,7 +7,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UI;
-using DialogSystem;
 using Game.Common;
 using UnityEngine.UI;
 

@@ -36,7 +36,7 @@ public class UpdateNextRank : MonoBehaviour
 
         if (frameWithFullRank != null && frameWithNotFullRank != null)
         {
-            bool isMax = origin.Grade >= Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.Rank.Length - 1;
+            bool isMax = origin.Grade >= SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.Rank.Length - 1;
             frameWithFullRank.SetActive(isMax);
             frameWithNotFullRank.SetActive(!isMax);
         }

@@ -6,7 +6,6 @@ using Local;
 using Elsarex.Framework;
 using HAPClient;
 using HAPClient.Progress;
-using TDHUD;
 
 public class WinstrickController : MonoBehaviour, IPointerClickHandler
 {

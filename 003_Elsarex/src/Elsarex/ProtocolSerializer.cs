@@ -14,8 +14,6 @@ using ProtoBuf;
 using ProtoBuf.Meta;
 using Elsarex.Net.Protocol;
 
-namespace Elsarex
-{
     public sealed partial class ProtocolSerializer : TypeModel
     {
         /// <summary>
@@ -526,4 +524,3 @@ namespace Elsarex
         }
 
     }
-}

@@ -23,16 +23,16 @@ namespace Ads {
         {
             get
             {
-                if (Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance != null) {
+                if (SingletonBehaviour<Game.Settings.PlayerSettings>.Instance != null) {
                     if (!isContraintsLoaded)
                         LoadConstrains();
 
                     if (adsAvailableWatchCount <= 0 &&
                         (SystemUptime.UptimeMilliseconds - adsWatchCountRestoreTimer) >
-                        Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.AdsWatchCountResetTime) {
+                        SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.AdsWatchCountResetTime) {
                         adsAvailableWatchCount = UnityEngine.Random.Range(
-                            Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.AdsWatchCountMin,
-                            Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.AdsWatchCountMax);
+                            SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.AdsWatchCountMin,
+                            SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.AdsWatchCountMax);
                         adsWatchCountRestoreTimer = long.MinValue;
                         SaveContrains();
                     }
@@ -141,12 +141,12 @@ namespace Ads {
         }
 
         public void LoadConstrains() {
-            if (Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance != null) {
+            if (SingletonBehaviour<Game.Settings.PlayerSettings>.Instance != null) {
                 adsWatchCountRestoreTimer = PlayerPrefs.GetLong("adsCnstrntTm", long.MinValue);
                 adsAvailableWatchCount =
                     PlayerPrefs.GetInt("adsCnstrntCnt", UnityEngine.Random.Range(
-                        Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.AdsWatchCountMin,
-                        Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.AdsWatchCountMax));
+                        SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.AdsWatchCountMin,
+                        SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.AdsWatchCountMax));
 
                 Debug.Log("Ads constrains loaded: " + adsAvailableWatchCount);
                 isContraintsLoaded = true;

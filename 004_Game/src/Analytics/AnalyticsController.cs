@@ -31,7 +31,7 @@ namespace Analytics
 			if (IsInitialized)
 				return;
 
-			ElsarexCustomAnalytics analyticsSettings = Game.Common.SingletonBehaviour<ElsarexCustomAnalytics>.Instance;
+			ElsarexCustomAnalytics analyticsSettings = SingletonBehaviour<ElsarexCustomAnalytics>.Instance;
 			if (analyticsSettings != null && analyticsSettings.Tracking != ElsarexCustomAnalytics.sendingSettings.NoTracking)
 			{
 			}

@@ -5,7 +5,7 @@ using System.Reflection;
 using Base;
 using Local;
 using Match3;
-using Match3.MiniJSON;
+using MiniJSON;
 
 namespace Base
 {

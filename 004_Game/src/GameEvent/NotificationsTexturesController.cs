@@ -242,7 +242,7 @@ namespace GameEvent
 				}
             }
 
-            var storage = Local.Manager.Deserialze(fileContent, typeof(ImagesStorage), null) as ImagesStorage;
+            var storage = Local.Manager.Deserialize(fileContent, typeof(ImagesStorage), null) as ImagesStorage;
             if (storage != null && storage.ImagesToStore != null)
             {
                 this.manifest = storage.ImagesToStore.ToList();

@@ -38,7 +38,7 @@ namespace HAPClient
             form.Add("Version", HAPConfig.ClientVersion);
 			if (Socials.SocialController.Instance.Authenticated)
 			{
-				UnityEngine.Debug.LogF("Auth on server with PlatformPlayerId = {0}", Socials.SocialController.Instance.SocialUserId);
+				Debug.LogF("Auth on server with PlatformPlayerId = {0}", Socials.SocialController.Instance.SocialUserId);
 				form.Add("PlatformPlayerId", Socials.SocialController.Instance.SocialUserId);
 
                 HAPClient.Progress.GPGCloudProgress.Instance.CheckForOlderGameStateInCloud();
@@ -49,13 +49,13 @@ namespace HAPClient
 			}
             var conversionUTM = System.Uri.EscapeUriString(UnityEngine.PlayerPrefs.GetString(Analytics.AnalyticsController.PREFS_APPSFLYER_CONVERSION, string.Empty));
 
-            var request = new AsyncHttpRequest($"http://auth.game.example/auth.php{conversionUTM}", form);
+            var request = new AsyncHttpRequest(HAPConfig.AUTH_ADDRESS + conversionUTM, form);
             while (!request.IsDone)
 				yield return null;
 			
             if (!string.IsNullOrEmpty(request.Error))
             {
-                UnityEngine.Debug.LogErrorF("Can't auth on server: {0}", request.Error);
+                Debug.LogErrorF("Can't auth on server: {0}", request.Error);
                 onAuth();
                 yield break;
             }
@@ -75,9 +75,9 @@ namespace HAPClient
                 if (response != null)
                 {
                     ClientAuth.AuthData = response;
-                    if (response.errno != AuthResponse.Error.NONE)
+                    if (response.errno != AuthResponse.Error.Success)
                     {
-                        UnityEngine.Debug.LogErrorF("Can't auth on server - error code = {0}", response.errno);
+                        Debug.LogErrorF("Can't auth on server - error code = {0}", response.errno);
                         ClientAuth.AuthData = null;
                     }
                     else
@@ -96,7 +96,7 @@ namespace HAPClient
                 }
 
                 if (message is InternalError)
-                    UnityEngine.Debug.LogErrorF("Can't auth on server: InternalError: \"{0}\"", (message as InternalError).Error);
+                    Debug.LogErrorF("Can't auth on server: InternalError: \"{0}\"", (message as InternalError).Error);
             }
             onAuth.Invoke();
         }

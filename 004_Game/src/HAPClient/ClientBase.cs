@@ -768,6 +768,11 @@ namespace HAPClient
             try
             {
                 var bytes = state.socket.Receive(state.buffer, 0, BUFFER_SIZE, 0, out socketError);
+                if(bytes == 0 && socketError == SocketError.Success) // the server closed the link; Connected stays true
+                {
+                    Disconnect(false, false);
+                    return;
+                }
                 uint j = 0;
 
                 var receivedGoodbye = false;
@@ -775,8 +780,11 @@ namespace HAPClient
                 while(j < bytes)
                 {
                     if(state.packetHeaderPosition == 0)
+                    {
                         if((state.packetHeader[state.packetHeaderPosition++] = state.buffer[j++]) != 2)
                             throw new NotSupportedException(string.Format("Unsupported packet version = {0}", state.packetHeader[0]));
+                        continue;
+                    }
 
                     if(state.packetHeaderPosition > 0 && state.packetHeaderPosition < state.packetHeader.Length)
                     {

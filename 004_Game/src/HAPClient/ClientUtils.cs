@@ -21,7 +21,7 @@ namespace HAPClient
             {
                 for (int i = 0; i < reward.Heroes.Length; i++)
                 {
-                    Game.Settings.HeroSettings heroSettings = Game.Common.MultitonBehaviour<object, Game.Settings.HeroSettings>.GetInstance(reward.Heroes[i]);
+                    Game.Settings.HeroSettings heroSettings = MultitonBehaviour<object, Game.Settings.HeroSettings>.GetInstance(reward.Heroes[i]);
                     if (heroSettings != null)
                         heroes.Add(heroSettings);
                     else Logger.Warning($"Bad HeroSettings id: {reward.Heroes[i]}");
@@ -33,7 +33,7 @@ namespace HAPClient
             {
                 for (int i = 0; i < reward.Items.Length; i++)
                 {
-                    Game.Settings.ItemSettings itemSettings = Game.Common.MultitonBehaviour<object, Game.Settings.ItemSettings>.GetInstance(reward.Items[i]);
+                    Game.Settings.ItemSettings itemSettings = MultitonBehaviour<object, Game.Settings.ItemSettings>.GetInstance(reward.Items[i]);
                     if (itemSettings != null)
                         items.Add(itemSettings);
                     else Logger.Warning($"Bad ItemSettings id: {reward.Items[i]}");

@@ -24,10 +24,10 @@ namespace HAPClient
                 switch (message.PurchaseMethod)
                 {
                     case EventAttemptsBought.PurchaseMethodType.Ads:
-                        attemptsBought = Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.EventAttemptsByAds;
+                        attemptsBought = SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.EventAttemptsByAds;
                         break;
                     case EventAttemptsBought.PurchaseMethodType.InAppPurchase:
-                        attemptsBought = Game.Common.SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.EventAttemptsByInApp;
+                        attemptsBought = SingletonBehaviour<Game.Settings.PlayerSettings>.Instance.EventAttemptsByInApp;
                         break;
                 }
 

@@ -1,15 +1,9 @@
-using Protocol = HAPClient.Protocol;
 using HAPClient.PvP;
-using HAPClient.Game.Match3;
 
-using RewardType = HAPClient.Data.Local.Reward.RewardType;
 
-using Match3 = HAPClient.Game.Match3;
 
 using UI;
 
-using Local = HAPClient.Data.Local;
-using Zlib;
 
 namespace HAPClient
 {

@@ -3,7 +3,6 @@
  * whether the store step and the server check have finished and succeeded. If a step fails, the
  * failure code and text are kept here.
  */
-using Base;
 using UI.CurrencyStore;
 
 namespace InApps

@@ -6,10 +6,11 @@ using Game.Settings;
 using Match3;
 using Match3.Game.Utils;
 using UnityEngine;
-using PlayerPrefs = Match3.PlayerPrefs;
 
 namespace Local
 {
+	using PlayerPrefs = Match3.PlayerPrefs;
+
 	public sealed class Area : IInitialization
 	{
 		public sealed class InstancePoint : IInitialization

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using InApps = Game.InApps;
 
 using Game;
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Linq;
 using Game.Common;
 using Game.Settings;
-using Random = Game.Common.Random;
+using Random = Match3.Random;
 
 namespace Local
 {
@@ -68,7 +68,7 @@ namespace Local
 			state.StartCoroutine(DailyBonusCoroutine(onReceiveSucceeded, onReceiveFailed));
     }
 
-		public void ApproveDailyBonusUsage(ResultType status, Reward reward)
+		public void ApproveDailyBonusUsage(ResultType status, Game.Settings.Reward reward)
 		{
 			isDailyChestOpened     = true;
 			dailyBonusUsageStatus  = status;
@@ -105,7 +105,7 @@ namespace Local
 			Debug.Log("Portal coroutine over");
 		}
 
-    private static Reward Activate()
+    private static Game.Settings.Reward Activate()
     {
       DailyBonusPoolSettings[] settingsBase = MultitonBehaviour<object, DailyBonusPoolSettings>.AllInstances.ToArray();
     
@@ -116,7 +116,7 @@ namespace Local
     }
 
     private PlayerProgress player = null;
-		private Reward reward = null;
+		private Game.Settings.Reward reward = null;
 
 		private ResultType dailyBonusUsageStatus = ResultType.InternalError;
     private bool isDailyChestOpened = false;

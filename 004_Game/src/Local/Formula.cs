@@ -482,7 +482,7 @@ namespace Local
 
 		protected override float Calc()
 		{
-			return (Game.Common.SingletonBehaviour<Game.Battle.Session>.Instance.GetPlayerType(FormulaApi.LastPlayerTimeOver) == Game.Battle.Session.PlayerType.Local ?
+			return (SingletonBehaviour<Game.Battle.Session>.Instance.GetPlayerType(FormulaApi.LastPlayerTimeOver) == Game.Battle.Session.PlayerType.Local ?
 							FormulaApi.LastLocalTimeOverDamage : FormulaApi.LastEnemyTimeOverDamage) * GetFloatCoef(0);
 		}
 	}

@@ -38,7 +38,7 @@ namespace Local
 			{
 				int count = 0;
 
-				foreach (Match3.Field.Cell cell in Game.Common.SingletonBehaviour<Session>.Instance.Field.Cells)
+				foreach (Match3.Field.Cell cell in SingletonBehaviour<Session>.Instance.Field.Cells)
 					if (!cell.IsEmpty && cell.IsBonus)
 						count++;
 									
@@ -52,7 +52,7 @@ namespace Local
 			{
 				int count = 0;
 
-				foreach (Match3.Field.Cell cell in Game.Common.SingletonBehaviour<Session>.Instance.Field.Cells)
+				foreach (Match3.Field.Cell cell in SingletonBehaviour<Session>.Instance.Field.Cells)
 					if (!cell.IsEmpty && cell.IsSuper)
 						count++;
 									
@@ -91,12 +91,12 @@ namespace Local
 
 		public static int GetRunesCount (HeroClass runeClass)
 		{
-			return Game.Common.SingletonBehaviour<Session>.Instance.Field.RunesCount(runeClass, true); 
+			return SingletonBehaviour<Session>.Instance.Field.RunesCount(runeClass, true); 
 		}
 
 		public static int GetBonusCount (HeroClass runeClass)
 		{
-			return Game.Common.SingletonBehaviour<Session>.Instance.Field.RunesCount<RuneBonus>(runeClass, true); 
+			return SingletonBehaviour<Session>.Instance.Field.RunesCount<RuneBonus>(runeClass, true); 
 		}
 
 		public static bool GetHandmadeCombo (HeroClass @class)

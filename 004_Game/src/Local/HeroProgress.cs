@@ -4,7 +4,6 @@ using System.Linq;
 using Game.Common;
 using System.Collections;
 using Game.Settings;
-using Game.Common.Serialization;
 
 
 namespace Local

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using Game.Common;
 using Game.Settings;
-using Game.Common.Serialization;
 
 
 namespace Local

@@ -6,20 +6,20 @@ using Game.Common;
 using Match3.Common;
 using Match3.Field;
 using System.Linq;
-using Match3.Game.Common;
 using Match3.Game.Utils;
 using Protocol.Progress;
-using PlayerPrefs = Match3.PlayerPrefs;
 
 namespace Local
 {
+    using PlayerPrefs = Match3.PlayerPrefs;
+
     /// <summary>
     /// Represent description of battle
     /// </summary>
     public sealed class BattleInfo : IInitialization
     {
-		[Ignore] private static Common.HeroClass[] mustHaveRunesClasses = new Common.HeroClass[] { Common.HeroClass.Berserk, Common.HeroClass.Ranger, Common.HeroClass.Thief, Common.HeroClass.Warrior, Common.HeroClass.Wizard};
-		[Ignore] private static Common.HeroClass mustHaveRunesClassesMerged = Match3.Common.HeroClass.None;
+		[Ignore] private static HeroClass[] mustHaveRunesClasses = new HeroClass[] { HeroClass.Berserk, HeroClass.Ranger, HeroClass.Thief, HeroClass.Warrior, HeroClass.Wizard};
+		[Ignore] private static HeroClass mustHaveRunesClassesMerged = Match3.Common.HeroClass.None;
 
 		public const string PREFS_OPENED = "opened";
 		public const string PREFS_COMPLETED = "completed";
@@ -56,7 +56,7 @@ namespace Local
 		{
 			if(mustHaveRunesClassesMerged == Match3.Common.HeroClass.None)
 			{
-				foreach(Common.HeroClass hClass in mustHaveRunesClasses)
+				foreach(HeroClass hClass in mustHaveRunesClasses)
 				{
 					mustHaveRunesClassesMerged |= hClass;
 				}
@@ -567,6 +567,12 @@ namespace Local
         public int BigGemsLimit { get { return bigGemsLimit; } }
         public Area Area { get { return area; } }
         public int Count { get { return battles != null ? battles.Length : 0; } }
+        public bool IsOpened { get { return Count > 0 && battles[0].IsOpened; } }
+        public bool IsCompleted { get { return Count > 0 && AreAllBattlesCompleted(); } }
+        /// <summary>
+        /// The squad of the instance's last battle.
+        /// </summary>
+        public HeroProgress[] Bosses { get { return Count > 0 ? battles[Count - 1].Player.Heroes : new HeroProgress[0]; } }
 
         public BattleInfo GetBattleInfo(int index)
         {
@@ -727,10 +733,10 @@ namespace Local
     {
         public const int DEFAULT_CHANCE = 1;
 
-        private Common.HeroClass @class;
+        private HeroClass @class;
         private int chance = DEFAULT_CHANCE;
 
-        public Common.HeroClass Class { get { return @class; } }
+        public HeroClass Class { get { return @class; } }
         public int Chance { get { return chance; } }
     }
 

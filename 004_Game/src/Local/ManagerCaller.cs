@@ -3,7 +3,6 @@
  * falls back to the bundled empty profile, and turns the stored millisecond count into
  * TotalPlayingTime. GetPlayerProgress copies the time back the other way.
  */
-using Match3.Game.Player;
 using UnityEngine;
 
 namespace Local
@@ -36,6 +35,11 @@ namespace Local
 			string json = PlayerPrefs.GetString(PLAYER_KEY, null);
 			if (string.IsNullOrEmpty(json))
 			{
+				// Without the prefab that wires emptyProfile, the same text is read from Resources.
+				if (emptyProfile == null)
+				{
+					emptyProfile = Resources.Load<TextAsset>("emptyProfile");
+				}
 				json = emptyProfile.text;
 			}
 

@@ -11,7 +11,7 @@ using InApps;
 namespace Local
 {
 
-    public sealed class PlayerProgress : Game.Common.SingletonBehaviour<PlayerProgress>,
+    public sealed class PlayerProgress : SingletonBehaviour<PlayerProgress>,
         IBaseOwner, IInitialization, InApps.IStoreBuyableActivity
     {
         // ================
@@ -582,7 +582,7 @@ namespace Local
         public HeroSettings GetHeroSettings(int id)
         {
             HeroSettings[] heroesWithSameId = MultitonBehaviour<object, HeroSettings>.AllInstances.Where(
-                hero => hero.EarnType != HeroEarnType.Unknown && hero.Id == id
+                hero => hero.EarnType != EarnType.None && hero.Id == id
             ).ToArray();
 
             return heroesWithSameId.First();
@@ -1091,7 +1091,8 @@ namespace Local
                             0,
                             diamond,
                             gradeReward.Items,
-                            gradeReward.Heroes
+                            gradeReward.Heroes,
+                            gradeReward.TreasureChests
                         );
                         TakeReward(reward);
                     }
@@ -1872,7 +1873,7 @@ namespace Local
             }
             catch (Exception ex)
             {
-                Game.Common.Debug.LogWarning("Error while reforge item: " + item.Id + " error: " + ex.Message);
+                Debug.LogWarning("Error while reforge item: " + item.Id + " error: " + ex.Message);
                 onReforgeFailed(false);
             }
         }
@@ -1946,7 +1947,7 @@ namespace Local
         public void TryUsingPortal(Action<int[], int[]> onReceiveSucceeded, Action<Portal.ResultType> onReceiveFailed,
                                    bool isFreeActivation, BankCurrencyType currency)
         {
-            PortalType portalType = currency == BankCurrencyType.Diamond ? PortalType.Diamond : PortalType.Gold;
+            PortalType portalType = currency == BankCurrencyType.Diamond ? PortalType.Gem : PortalType.Gold;
 
             openedPortal = new Portal(this, portalType);
             openedPortal.TryUsingPortal(onReceiveSucceeded, onReceiveFailed, isFreeActivation, currency);

@@ -9,8 +9,7 @@ using Object = UnityEngine.Object;
 
 namespace Local
 {
-	using Debug = Game.Common.Debug;
-	using Random = Game.Common.Random;
+	using Random = Match3.Random;
 
 	public sealed class Portal
 	{
@@ -32,7 +31,7 @@ namespace Local
 		public void TryUsingPortal(Action<int[], int[]> onReceiveSucceeded, Action<ResultType> onReceiveFailed,
 			bool isFreeActivation, BankCurrencyType currency)
 		{
-			var state = StateManager.Current as StatePortal;
+			var state = StateManager.Current as PortalScreen;
 			if (state != null)
 				state.StartCoroutine(
 					PortalCoroutine(onReceiveSucceeded, onReceiveFailed, isFreeActivation, currency));

@@ -2,11 +2,10 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using Debug = Game.Common.Debug;
 
 namespace Local
 {
-    public abstract class SystemPvE<System, Type> : Game.Common.SingletonBehaviour<System>
+    public abstract class SystemPvE<System, Type> : SingletonBehaviour<System>
         where System : SystemPvE<System, Type>
         where Type : class
     {

@@ -8,6 +8,8 @@ namespace Protocol
 		// Token: 0x04003AED RID: 15085
 		BigBoss,
 		// Token: 0x04003AEE RID: 15086
-		Invasion
+		Invasion,
+		// Read by GameEvent.EventInfo.OnKickedFromArena, which leaves the event screen open for it.
+		ModeControlled
 	}
 }

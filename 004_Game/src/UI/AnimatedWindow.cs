@@ -80,13 +80,12 @@ namespace UI
         }
 
         /// <summary>
-        /// Returning true reports the click as handled after the window has begun to close.
+        /// The back key closes the window once: base.Clicked already calls Close, and a second
+        /// Close would pop another window off the stack.
         /// </summary>
-        public override bool Clicked()
+        public override void Clicked()
         {
             base.Clicked();
-            Close();
-            return true;
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using Local;
 using UnityEngine;
 using UnityEngine.Events;
@@ -17,6 +17,12 @@ namespace UI
         private static HashSet<IWindowsStateListener> windowsStatesListeners = new HashSet<IWindowsStateListener>();
 
         public static bool WindowToClose = false;
+
+        /// <summary>
+        /// The window shown in front: taken by the first AnimatedWindow or Dialog that opens while
+        /// it is empty, cleared when that window closes.
+        /// </summary>
+        public static BaseWindow Current { get; set; }
 
         public interface IWindowsStateListener
         {
@@ -53,6 +59,11 @@ namespace UI
             IsClosing = true;
             Closing();
             PopWindow();
+        }
+
+        protected virtual IEnumerator CloseRoutine()
+        {
+            yield break;
         }
 
         protected virtual void PushWindow(BaseWindow window)

@@ -1,13 +1,11 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using AnalyticsUtils;
 using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
-using StateMachine;
 using Local;
 using UI.HeroInfo;
 using UI.Inventory;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Game;
 using Game.Common;
-using Game.View;
 using Game.Settings;
 using HAPClient;
 

@@ -7,7 +7,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UI.DialogWindows;
 using Localization;
-using Game.States;
 using InApps;
 
 namespace UI

@@ -5,7 +5,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Localization;
-using Game.UI.Tutorials;
 
 namespace UI
 {

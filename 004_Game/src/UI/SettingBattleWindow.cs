@@ -3,8 +3,6 @@
  * and closes itself once the battle session reports that it is over.
  */
 using Game.Common;
-using Game.Data;
-using Game.Helpers;
 using UnityEngine;
 
 namespace UI

@@ -3,10 +3,6 @@
  * the build number. Depending on the player's Portal flag, it either locks the progress button or
  * hides the tutorial hint.
  */
-using Game.Data;
-using Game.Helpers;
-using Game.Meta;
-using Game.UI.Tutorials;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@
  */
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Game.States;
 
 namespace UI
 {

@@ -1,13 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Prg.Ingame.Animations;
 using UI.DialogWindows;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Game.Common;
-using Game.Templates;
 
 namespace UI
 {
@@ -128,7 +126,7 @@ namespace UI
             Coroutiner.StartCoroutine(CloseRoutine());
         }
 
-        protected virtual IEnumerator CloseRoutine()
+        protected override IEnumerator CloseRoutine()
         {
             yield return new WaitForSeconds(CloseDelay);
             

@@ -140,7 +140,7 @@ namespace Analytics.ElsarexCustomAnalytics
 
 			string serverName = "http://1px.pixel.example";
 
-			if (Game.Common.SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
+			if (SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
 			{
 				Log("Push message to server");
 				// The error callback buffers the message only when ClientProgress reports no
@@ -157,7 +157,7 @@ namespace Analytics.ElsarexCustomAnalytics
 					}
 				));
 			}
-			else if (Game.Common.SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackOffline)
+			else if (SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackOffline)
 			{
 				Log("Push message only to local buffer");
 				// In TrackOffline mode nothing is sent: messages accumulate and are saved on each
@@ -171,7 +171,7 @@ namespace Analytics.ElsarexCustomAnalytics
 		{
 			// Uses the same condition as InitializeInternal, so this unsubscribe pairs with the
 			// subscription made there.
-			if(Game.Common.SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
+			if(SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
 				ClientProgress.Instance.Unsubscribe(OnConnectionChanged);
 		}
 		/// <summary>
@@ -191,7 +191,7 @@ namespace Analytics.ElsarexCustomAnalytics
 			this.LoadBuffer();
 			ProcessBuffer();
 
-			if (Game.Common.SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
+			if (SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
 				ClientProgress.Instance.Subscribe(OnConnectionChanged);
 
 		}
@@ -256,7 +256,7 @@ namespace Analytics.ElsarexCustomAnalytics
 		/// </summary>
 		private void ProcessBuffer()
 		{
-			if (offlineBuffer.Count>0 && Game.Common.SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
+			if (offlineBuffer.Count>0 && SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
 			{
 				while(this.offlineBuffer.Count > 0)
 				{

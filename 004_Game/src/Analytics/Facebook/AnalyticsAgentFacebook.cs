@@ -97,7 +97,7 @@ namespace Analytics.Facebook
 		protected override void TrackPaymentInternal(AnalyticsController.PaymentData paymentData)
 		{
 			// Purchases that are not Valid are dropped here, neither logged nor queued.
-			if (paymentData.ValidationStatus == UnityEngine.Purchasing.ValidationStatus.Valid)
+			if (paymentData.ValidationStatus == (int)GameAnalyticsTracker.InAppStatus.ValidPurchase)
 			{
 				if (global::Facebook.Unity.FB.IsInitialized)
 				{

@@ -92,7 +92,7 @@ namespace Game.Battle
             Session.Instance.AbilityEvents.OnActiveAbility(hero, IsActiveAbility, target);
         }
 
-        void AbilityEvents.ISubscriber.OnEvent(AbilityEvents.Event @event)
+        void AbilityEvents.ISubscriber.OnEvent(Event @event)
         {
             if (@event.EventType == Game.Settings.AbilityMechanics.EventType.BATTLE_START)
             {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Game.Common;
-using Game.Local.Callbacks;
 using Game.Settings;
 using Local;
 using Match3.Common;

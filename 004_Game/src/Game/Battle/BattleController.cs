@@ -5,7 +5,6 @@ using Match3.Common;
 using Match3.Field;
 
 namespace Game.Battle {
-    using Match3.Game.GamePlay;
     using Match3.Game.Interfaces;
     using Settings;
     using UnityEngine;
@@ -56,7 +55,7 @@ namespace Game.Battle {
 
         public void BattleEnd() {
             if (game == null) {
-                if (Game.Common.SingletonBehaviour<Session>.Instance != null)
+                if (SingletonBehaviour<Session>.Instance != null)
                 {
                     Debug.LogWarningFormat("BattleController::BattleEnd: game is NULL, but Game.Instance not NULL");
                 }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Server.Battle;
+using System.Collections;
 using UnityEngine;
 using Random = Match3.Random;
 using System.Linq;
@@ -755,7 +755,7 @@ namespace Game.Battle
 				{
 					var	runes = new List<Rune>();
 					var	radius = cell.Rune is Match3.Runes.RuneBonusBomb ? (cell.Rune as Match3.Runes.RuneBonusBomb).Radius : Game.Settings.RuneBonusBomb.Instance.Radius;
-					field.ForEachRune(cell, Axis.All, radius, (rune) =>
+					field.ForEachRune(cell, Axis.None, radius, (rune) =>
 					{
 						if (!destroyed.Contains(rune.Cell))
 						{

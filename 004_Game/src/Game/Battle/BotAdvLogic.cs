@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Game.Battle;
 using System.Collections.Generic;
-using Server.Battle;
 using UnityEngine;
 using UnityEngine.UI;
 using ComboType = Match3.Mechanics.CombinationType;
@@ -16,7 +15,6 @@ using Match3.Field;
 using Match3.Mechanics;
 using Match3.Runes;
 using Game.Settings;
-using Game.Common.UI;
 using Game.Common;
 
 namespace Game.Battle
@@ -74,7 +72,7 @@ namespace Game.Battle
 			if (!pass)
 			{
 				var	surrender = false;
-				if (info.surrendTurn >= info.turn && selectedMove.Type[0] <= ComboType.Line5 && Random.value < info.surrender)
+				if (info.surrendTurn >= info.turn && selectedMove.Type[0] <= ComboType.Line3 && Random.value < info.surrender)
 					if (info.player.player.NormalizedHealth + 0.3f < info.enemy.player.NormalizedHealth || info.player.player.Health < info.enemy.player.Health * 0.4f)
 						surrender = true;
 

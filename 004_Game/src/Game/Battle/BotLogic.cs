@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Game.Common;
-using Game.PvP;
 using Game.Settings;
 using Match3;
 using Match3.Common;

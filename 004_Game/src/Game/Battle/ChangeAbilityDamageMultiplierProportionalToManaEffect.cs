@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.Utils;
 using Game.Common;
 
 namespace Game.Battle
@@ -18,7 +17,7 @@ namespace Game.Battle
 
 		public override EffectType GetEffectType()
 		{
-			return additionalDamagePercents > 0 ? EffectType.BuffAbility : EffectType.DebuffAbility;
+			return additionalDamagePercents > 0 ? EffectType.AttackPositive : EffectType.AttackNegative;
 		}
 
 		public override BotAdvLogic.HeroAbility BotHelperAbilityType { get { return BotAdvLogic.HeroAbility.DamageBuff; } }

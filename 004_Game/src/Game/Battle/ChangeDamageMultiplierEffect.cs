@@ -1,7 +1,5 @@
 using System;
-using Match3.Effects;
 using Game.Settings;
-using Game.Utils;
 using Match3.Runes;
 using Game.Common;
 
@@ -15,7 +13,7 @@ namespace Game.Battle
 
 		public override EffectType GetEffectType()
 		{
-			return additionalDamagePercents > 0 ? EffectType.BuffAbility : additionalDamagePercents < 0 ? EffectType.DebuffAbility : EffectType.Other;
+			return additionalDamagePercents > 0 ? EffectType.AttackPositive : additionalDamagePercents < 0 ? EffectType.AttackNegative : EffectType.Other;
 		}
 
 		public override BotAdvLogic.HeroAbility BotHelperAbilityType
@@ -36,7 +34,7 @@ namespace Game.Battle
 					return BotAdvLogic.HeroAbility.Unknown;
 				}
 
-				return value < 0 ? BotAdvLogic.HeroAbility.BluntShield : BotAdvLogic.HeroAbility.SharpShield;
+				return value < 0 ? BotAdvLogic.HeroAbility.DamageDebuff : BotAdvLogic.HeroAbility.DamageBuff;
 			}
 		}
 
@@ -79,9 +77,9 @@ namespace Game.Battle
 			switch (((Settings.ChangeDamageMultiplierEffect)effect).Target)
 			{
 			case EffectTarget.Owner: Apply(value, heroOwner, inverse); break;
-			case EffectTarget.Enemy_Squad: Apply(value, Common.SingletonBehaviour<Session>.Instance.GetEnemyOf(playerOwner).Squad, inverse); break;
+			case EffectTarget.Enemy_Squad: Apply(value, SingletonBehaviour<Session>.Instance.GetEnemyOf(playerOwner).Squad, inverse); break;
 			case EffectTarget.Any_Squad: 
-				Apply(value, Common.SingletonBehaviour<Session>.Instance.GetEnemyOf(playerOwner).Squad, inverse); 
+				Apply(value, SingletonBehaviour<Session>.Instance.GetEnemyOf(playerOwner).Squad, inverse); 
 				Apply(value, playerOwner.Squad, inverse); 
 				break;
 			default: Apply(value, playerOwner.Squad, inverse); break;

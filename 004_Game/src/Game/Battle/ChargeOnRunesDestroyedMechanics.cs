@@ -2,7 +2,6 @@ using Match3.Runes;
 using Match3.Common;
 
 using Game.Settings;
-using Game.Settings.Ability;
 
 namespace Game.Battle
 {

@@ -82,7 +82,7 @@ namespace Game.Battle
 					else return runeType == Game.Settings.AbilityMechanics.RuneType.VERTICAL;
 				}
 
-				if (rune is RuneBonusBomb) return runeType == Game.Settings.AbilityMechanics.RuneType.EXPLOSION;
+				if (rune is Match3.Runes.RuneBonusBomb) return runeType == Game.Settings.AbilityMechanics.RuneType.EXPLOSION;
 				else return false;
 			}
 

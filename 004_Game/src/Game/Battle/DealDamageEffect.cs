@@ -1,4 +1,3 @@
-using Match3.Utils;
 using UnityEngine;
 using Match3.Field;
 using Match3.Common;

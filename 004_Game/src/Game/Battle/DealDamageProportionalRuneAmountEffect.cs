@@ -2,8 +2,6 @@ using UnityEngine;
 using Match3.Runes;
 using Match3.Field;
 using System.Collections.Generic;
-using Game.Utils;
-using Game.Screens;
 using Match3.Common;
 
 namespace Game.Battle
@@ -36,13 +34,13 @@ namespace Game.Battle
 			bool destroyRunes = deaRunesl.DestroyRunes && !(heroOwner.Info.CurrentLevel > deaRunesl.MaxHeroLevelForRuneDestruction);
 
 			var cells = destroyRunes ? 
-				new List<Cell>(Common.SingletonBehaviour<Session>.Instance.Field.Width * Common.SingletonBehaviour<Session>.Instance.Field.Height) :
+				new List<Cell>(SingletonBehaviour<Session>.Instance.Field.Width * SingletonBehaviour<Session>.Instance.Field.Height) :
 				null;
 			runesForFakeDestroy = destroyRunes ? null : 
-				new List<Rune>(Common.SingletonBehaviour<Session>.Instance.Field.Width * Common.SingletonBehaviour<Session>.Instance.Field.Height);
+				new List<Rune>(SingletonBehaviour<Session>.Instance.Field.Width * SingletonBehaviour<Session>.Instance.Field.Height);
 			int count = 0;
 
-            foreach (var cell in Common.SingletonBehaviour<Session>.Instance.Field.Cells)
+            foreach (var cell in SingletonBehaviour<Session>.Instance.Field.Cells)
 			{
 				if (cell.IsSimple)
 				{
@@ -67,15 +65,15 @@ namespace Game.Battle
 
 				if (destroyRunes)
 				{
-					Player player = Common.SingletonBehaviour<Session>.Instance.GetEnemyOf(playerOwner);
+					Player player = SingletonBehaviour<Session>.Instance.GetEnemyOf(playerOwner);
 					player.GodMode = true;
 
 					heroOwner.CanGetMana = false;
-					Common.SingletonBehaviour<Session>.Instance.Field.Destroy(cells[Match3.Random.Range(0, count)], true, HeroClass.Ranger);
+					SingletonBehaviour<Session>.Instance.Field.Destroy(cells[Match3.Random.Range(0, count)], true, HeroClass.Ranger);
 					heroOwner.CanGetMana = true;
 
 					player.GodMode = false;
-					Common.SingletonBehaviour<Session>.Instance.Avalanche();
+					SingletonBehaviour<Session>.Instance.Avalanche();
 				}
 
 				if (dmg > 0)

@@ -7,6 +7,7 @@ namespace Game.Battle
   using Settings;
   using System.Collections.Generic;
   using Local;
+  using Debug = global::Debug;
 
   public abstract class Effect : ICancellable
   {
@@ -427,7 +428,7 @@ namespace Game.Battle
 
     public override EffectType GetEffectType()
     {
-      return (effect as Settings.ShieldEffect).IsNegative? EffectType.DecreaseTeamDefense : EffectType.IncreaseTeamDefense;
+      return (effect as Settings.ShieldEffect).IsNegative? EffectType.DefenceNegative : EffectType.DefencePositive;
     }
 
     public override BotAdvLogic.HeroAbility BotHelperAbilityType
@@ -546,7 +547,7 @@ namespace Game.Battle
 
     public override BotAdvLogic.HeroAbility BotHelperAbilityType
     {
-      get { return (effect as Settings.AddConstManaEffect).Target == EffectTarget.My_Squad ? BotAdvLogic.HeroAbility.AddSquadMana : BotAdvLogic.HeroAbility.Unknown; }
+      get { return (effect as Settings.AddConstManaEffect).Target == EffectTarget.My_Squad ? BotAdvLogic.HeroAbility.AddMana : BotAdvLogic.HeroAbility.Unknown; }
     }
 
     protected override bool OnApply(AbilityMechanicsArgs args)
@@ -648,12 +649,12 @@ namespace Game.Battle
 
     public override EffectType GetEffectType()
     {
-      return baseEffect.IsNegative ? EffectType.DecreaseTeamMana : EffectType.IncreaseTeamMana;
+      return baseEffect.IsNegative ? EffectType.ManaNegative : EffectType.ManaPositive;
     }
 
     public override BotAdvLogic.HeroAbility BotHelperAbilityType
     {
-      get { return baseEffect.IsNegative ? BotAdvLogic.HeroAbility.ManaDrain : BotAdvLogic.HeroAbility.ManaRegen; }
+      get { return baseEffect.IsNegative ? BotAdvLogic.HeroAbility.ManaDebuff : BotAdvLogic.HeroAbility.ManaBuff; }
     }
 
     public override void Cancel()

@@ -7,7 +7,6 @@ namespace Game.Battle
 	using System.Text;
 
     using Game.Common;
-	using Game.Locale;
 
 	using HAPClient.PvP;
 
@@ -19,6 +18,8 @@ namespace Game.Battle
 	using Match3.Runes;
     using Protocol.PvP;
 	using UnityEngine;
+	using Debug = Match3.Debug;
+	using Rune = Match3.Runes.Rune;
 
     public class GameOnlinePvP : GameOnline
     {
@@ -58,7 +59,7 @@ namespace Game.Battle
         private bool isGameEndDone = false;
         private bool lastReceivedTurnIsMine = false;
 
-        public GameOnlinePvP(bool useBot) : base(useBot)
+        public GameOnlinePvP(bool useBot = false) : base(useBot)
         {
 	        Player.Info.SetEmptyLevelUpInfo();
 	        Player.Info.SetEmptyHeroesExperienceStats();

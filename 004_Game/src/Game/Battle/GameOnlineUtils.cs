@@ -3,7 +3,6 @@ namespace Game.Battle
     using Protocol.PvP;
     using System;
 
-    using Game.Locale;
 
     using Local;
 

@@ -3,13 +3,11 @@ using UnityEngine;
 using Game.Common;
 using Game.Settings;
 using Mechanics = Game.Settings.AbilityMechanics;
-using engine.helpers;
 
 using Match3.Mechanics;
 using Local;
 using System.Text;
 using Match3.Common;
-using Event = engine.events.Event;
 
 namespace Game.Battle
 {
@@ -765,7 +763,7 @@ namespace Game.Battle
 
         #region Доступ и общение для способности
         protected bool IsUpdatedWhenMultiple = true;
-        protected override void OnEvent(engine.events.Event @event)
+        protected override void OnEvent(Event @event)
         {
             if (@event.EventType == info.Event && turns > 0)
             {
@@ -815,7 +813,7 @@ namespace Game.Battle
             }
         }
 
-        protected abstract void ReactOnEvent(engine.events.Event @event);
+        protected abstract void ReactOnEvent(Event @event);
 
         protected virtual void DeactivateMechanics()
         {
@@ -844,7 +842,7 @@ namespace Game.Battle
 
         #region Доступ и общение для способности
 
-        protected override void ReactOnEvent(engine.events.Event @event) { }
+        protected override void ReactOnEvent(Event @event) { }
 
         protected override void ActivateMechanics()
         {
@@ -867,7 +865,7 @@ namespace Game.Battle
             this.info = info;
         }
 
-        protected override void ReactOnEvent(engine.events.Event @event)
+        protected override void ReactOnEvent(Event @event)
         {
             CombinationCollectedEvent combo = (CombinationCollectedEvent)@event;
             if (info.OnlyOwnerCombo && combo.Player != Owner.Owner)
@@ -898,10 +896,10 @@ namespace Game.Battle
             this.info = info;
         }
 
-        protected override void ReactOnEvent(engine.events.Event @event)
+        protected override void ReactOnEvent(Event @event)
         {
             var attack = (DamageDealtEvent)@event;
-            if(attack.Cause != HealthManager.DamageType.BaseDamage)
+            if(attack.Cause != Settings.OnDamageMechanics.DamageCause.COMBINATION)
             {
                 return;
             }
@@ -930,7 +928,7 @@ namespace Game.Battle
             }
         }
 
-        protected override void ReactOnEvent(engine.events.Event @event)
+        protected override void ReactOnEvent(Event @event)
         {
             var startTurn = (StartTurnEvent)@event;
             if ((startTurn.ActivePlayer == Owner.Owner) == info.OnMyTurn)
@@ -951,7 +949,7 @@ namespace Game.Battle
             this.IsUpdatedWhenMultiple = false;
         }
 
-        protected override void ReactOnEvent(engine.events.Event @event)
+        protected override void ReactOnEvent(Event @event)
         {
             var e = (StartTurnEvent)@event;
             if (info.OnMyTurn == (e.ActivePlayer == Owner.Owner))
@@ -1018,7 +1016,7 @@ namespace Game.Battle
             ApplyForEachEffect(new BattleCryArgs());
         }
 
-        protected override void ReactOnEvent(engine.events.Event @event)
+        protected override void ReactOnEvent(Event @event)
         {
         }
     }

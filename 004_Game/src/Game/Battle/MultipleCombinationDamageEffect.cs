@@ -16,7 +16,7 @@ namespace Game.Battle
 
 		public override EffectType GetEffectType()
 		{
-			return lastValue > 0 ? EffectType.BuffAbility : lastValue < 0 ? EffectType.DebuffAbility : EffectType.Other;
+			return lastValue > 0 ? EffectType.AttackPositive : lastValue < 0 ? EffectType.AttackNegative : EffectType.Other;
 		}
 
 		public override BotAdvLogic.HeroAbility BotHelperAbilityType { get { return BotAdvLogic.HeroAbility.DamageBuff; } }

@@ -37,7 +37,7 @@ namespace Game.Battle
 					if ( ((RuneBonusLine)rune).Axis == Axis.Horizontal) runeType = Game.Settings.AbilityMechanics.RuneType.HORIZONTAL;
 					else runeType = Game.Settings.AbilityMechanics.RuneType.VERTICAL;
 				}
-				else if (rune is RuneBonusBomb) runeType = Game.Settings.AbilityMechanics.RuneType.EXPLOSION;
+				else if (rune is Match3.Runes.RuneBonusBomb) runeType = Game.Settings.AbilityMechanics.RuneType.EXPLOSION;
 				else return false;
 			}
 			else if (rune is RuneWild) runeType = Game.Settings.AbilityMechanics.RuneType.WILD;

@@ -1,5 +1,5 @@
 using Game.Settings;
-using Game.Local;
+using Local;
 using Game.Common;
 
 namespace Game.Battle

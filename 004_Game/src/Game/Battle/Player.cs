@@ -371,7 +371,7 @@ namespace Game.Battle
                 selectedHero = null;
             }
 
-            if(Session.Instance.WhoseTurn != Session.Team.Player && OnTurnEnd != null)
+            if(Session.Instance.WhoseTurn != Session.PlayerType.Local && OnTurnEnd != null)
                 OnTurnEnd();
         }
 

@@ -7,6 +7,8 @@ using Interface = Match3.Game.Interface;
 
 namespace Game.Battle
 {
+  using Coroutiner = Match3.Game.Utils.Coroutiner;
+
   public class PlayerControls : Player
   {
     private BotLogic.BotInfo botInfo = null;

@@ -4,7 +4,6 @@ namespace Game.Battle
 {
     using Game.Common;
 
-    using ElsaRexFramework;
 
     using Match3.Field;
 

@@ -2,22 +2,21 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Collections;
-using Match3.Events.Field;
 using Game.Common;
-using Game.Audio;
 using UnityEngine;
 using HAPClient.Progress;
 using Local;
 using Game.Settings;
+using Match3.Common;
 using Match3.Field;
-using Debug = Match3.Game.Utils.Debug;
-using Game.StateTransmitter.Enemy;
 using Match3.Mechanics;
-using Coroutiner = Match3.Game.Utils.Coroutiner;
 using Time = Match3.Time;
 
 namespace Game.Battle
 {
+    using Debug = Match3.Debug;
+    using Coroutiner = Match3.Game.Utils.Coroutiner;
+
     public abstract class Session : SingletonBehaviour<Session>
     {
         protected const float CONTINUOUS_ABILITIES_PAUSE_BEFORE_TURN = 1.25f;
@@ -568,7 +567,7 @@ namespace Game.Battle
                     isAnimationQueueIsDone = global::Match3.Game.Interface.Get<Match3.Game.Interfaces.IAnimationsQueue>() == null || global::Match3.Game.Interface.Get<Match3.Game.Interfaces.IAnimationsQueue>().AnimationsDone;
                     if (!isAnimationQueueIsDone && !this.isWaitForAbilities && RefreshBattleEndTimeLimit(battleEndTimeLimit, out battleEndTimeLimit))
                     {
-                        Game.Common.Debug.LogWarningF("WaitForBattleEnd to long. Break waiting loop 1. isWaitForAbilities = {0}, !AnimationsQueue.Done = {1}, GameTimer.Paused = {2}", isWaitForAbilities, !isAnimationQueueIsDone, GameTimer != null && GameTimer.Paused);
+                        Debug.LogWarningF("WaitForBattleEnd to long. Break waiting loop 1. isWaitForAbilities = {0}, !AnimationsQueue.Done = {1}, GameTimer.Paused = {2}", isWaitForAbilities, !isAnimationQueueIsDone, GameTimer != null && GameTimer.Paused);
                         doStop = true;
                         break;
                     }
@@ -594,7 +593,7 @@ namespace Game.Battle
 
                     if (RefreshBattleEndTimeLimit(battleEndTimeLimit, out battleEndTimeLimit))
                     {
-                        Game.Common.Debug.LogWarningF("WaitForBattleEnd to long. Break waiting loop 2. isWaitForAbilities = {0}, delay = {1}", isWaitForAbilities, delay);
+                        Debug.LogWarningF("WaitForBattleEnd to long. Break waiting loop 2. isWaitForAbilities = {0}, delay = {1}", isWaitForAbilities, delay);
                         doStop = true;
                         break;
                     }
@@ -603,13 +602,13 @@ namespace Game.Battle
 
             if (doStop)
             {
-                Game.Common.Debug.LogWarningF("Force stop battle end: " + (Visual.AnimationsQueue.Instance != null ? Visual.AnimationsQueue.Instance.AnimationsDoneStatusDebug : string.Empty));
+                Debug.LogWarningF("Force stop battle end: " + (Visual.AnimationsQueue.Instance != null ? Visual.AnimationsQueue.Instance.AnimationsDoneStatusDebug : string.Empty));
             }
 
             Status = newStatus;
             player.ApplyExperience(ExperienceMultiplier);
 
-            if (Instance == null) Game.Common.Debug.LogWarningF("WaitForBattleEnd: Game.Instance is NULL");
+            if (Instance == null) Debug.LogWarningF("WaitForBattleEnd: Game.Instance is NULL");
 
             OnGameEnd();
 
@@ -645,11 +644,11 @@ namespace Game.Battle
                 availableHeroes.Add(heroSettings);
             }
 
-            int heroesCount = Game.Common.Mathf.Min(4, availableHeroes.Count);
+            int heroesCount = Mathf.Min(4, availableHeroes.Count);
             var heroes = new Local.HeroProgress[heroesCount];
             for (int i = 0; i < heroesCount; i++)
             {
-                int heroIndex = Game.Common.Random.Range(0, availableHeroes.Count);
+                int heroIndex = global::Match3.Random.Range(0, availableHeroes.Count);
                 heroes[i] = new Local.HeroProgress(availableHeroes[heroIndex], 0, 1, new ItemProgress[0]);
                 availableHeroes.RemoveAt(heroIndex);
             }
@@ -666,7 +665,7 @@ namespace Game.Battle
 
             switch (move.Type)
             {
-                case Mechanics.MoveType.None: return false;
+                case Mechanics.MoveType.Invalid: return false;
             }
 
             return true;
@@ -787,7 +786,7 @@ namespace Game.Battle
                 }
                 this.moveLog = String.Format("{0} сдвинул ячейку {1} в ячейку {2}", playerStr, this.SelectedCell, secondCell);
                 Mechanics.MoveInfo move = field.Mechanics.Move(SelectedCell, secondCell);
-                if (move != null && move.Type != Mechanics.MoveType.None)
+                if (move != null && move.Type != Mechanics.MoveType.Invalid)
                 {
                     ComputeMove(move);
                 }

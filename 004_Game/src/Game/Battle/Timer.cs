@@ -8,6 +8,8 @@ using Match3.Game.Utils;
 
 namespace Game.Battle
 {
+  using Coroutiner = Match3.Game.Utils.Coroutiner;
+
   public sealed class Timer
   {
     public event Action<float, float> Tick = delegate { };

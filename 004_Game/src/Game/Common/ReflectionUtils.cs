@@ -5,7 +5,7 @@ namespace Game.Common
 {
 	public static class ReflectionUtils
 	{
-		public static object GetFieldValue(object obj, string field)
+		public static object GetFieldValue(this object obj, string field)
 		{
 			if(obj == null)
 			{
@@ -21,7 +21,7 @@ namespace Game.Common
 			return fieldInfo.GetValue(obj);
 		}
 
-		public static void SetFieldValue(object obj, string field, object value)
+		public static void SetFieldValue(this object obj, string field, object value)
 		{
 			if(obj == null)
 			{
@@ -35,7 +35,7 @@ namespace Game.Common
 			}
 		}
 
-		public static object ExecuteMethod(object obj, string method, params object[] args)
+		public static object ExecuteMethod(this object obj, string method, params object[] args)
 		{
 			if(obj == null)
 			{

@@ -81,7 +81,7 @@ namespace Game.Settings
 
         public override int ModifyValue(int value)
         {
-            return this.IsNegative ? -Common.Mathf.Abs(value) : Common.Mathf.Abs(value);
+            return this.IsNegative ? -Mathf.Abs(value) : Mathf.Abs(value);
         }
     }
 

@@ -1,12 +1,9 @@
 using UnityEngine;
 using Match3.Runes;
-using Match3.Effects;
-using Game.Screens;
-using Game.Utils;
 
 namespace Game.Settings
 {
-	public sealed class BattleCoeffs : Common.SingletonBehaviour<BattleCoeffs>
+	public sealed class BattleCoeffs : SingletonBehaviour<BattleCoeffs>
 	{
 		private readonly float[] bleedingEffectCoeffs;
 		private readonly float commonEffectCoeff;

@@ -18,7 +18,7 @@ namespace Game.Settings
 					return null;
 				}
 
-				int lot = Random.Range(0, totalChance);
+				int lot = Match3.Random.Range(0, totalChance);
 				for (int i = 1, count = chancedItems.Length; i < count; i++)
 				{
 					if (chancedItems[i].Chance > lot)

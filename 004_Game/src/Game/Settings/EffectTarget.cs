@@ -7,6 +7,7 @@ namespace Game.Settings {
         My_Squad = 1,
         Enemy_Squad = 2,
         Affected_Hero = 3,
-        Any_Squad = 4
+        Any_Squad = 4,
+        Target = 5
     }
 }

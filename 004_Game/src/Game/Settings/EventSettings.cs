@@ -1,7 +1,6 @@
 using System;
 using Game.Common;
 using Match3.Common;
-using UnityEngine.Assertions;
 
 namespace Game.Settings
 {

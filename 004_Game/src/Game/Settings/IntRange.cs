@@ -20,7 +20,7 @@ namespace Game.Settings
 
         public int Random
         {
-            get { return (max > min) ? Common.Random.Range(this.min, (this.max + 1)) : this.min; }
+            get { return (max > min) ? Match3.Random.Range(this.min, (this.max + 1)) : this.min; }
         }
 
         public int Clamp(int value)

@@ -17,7 +17,7 @@ namespace Game.Settings
         private int[] pageCost = new[] { 15, 25, 35, 50 };
         public int GetPageCost(int index)
         {
-            return this.pageCost[Common.Mathf.Clamp(index - this.BasePagesCount, 0, this.pageCost.Length - 1)];
+            return this.pageCost[Mathf.Clamp(index - this.BasePagesCount, 0, this.pageCost.Length - 1)];
         }
 
         private int pagesOnScreen = 4;

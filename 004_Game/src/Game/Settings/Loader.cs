@@ -1,5 +1,5 @@
 using Game.Common;
-using Game.Common.MiniJSON;
+using MiniJSON;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -246,7 +246,8 @@ namespace Game.Settings
 				{
 					foreach (var type in assembly.GetTypes())
 					{
-						if (type.Namespace == nameSpace && type.IsClass)
+						// Compiler-made closure classes (<>c) share names across classes; they are no settings.
+						if (type.Namespace == nameSpace && type.IsClass && !type.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false))
 						{
 							result.Add(type.Name, type);
 						}

@@ -4,12 +4,12 @@ using Game.Common;
 
 namespace Game.Settings
 {
-	[AttributeUsage(AttributeTargets.Property)]
+	[AttributeUsage(AttributeTargets.Field)]
 	public class IgnoreAttribute : Attribute
 	{
 	}
 
-	[AttributeUsage(AttributeTargets.Property)]
+	[AttributeUsage(AttributeTargets.Field)]
 	public class GenericCollectionAttribute : Attribute
 	{
 		public GenericCollectionAttribute(Type elementType)
@@ -20,7 +20,7 @@ namespace Game.Settings
 		public Type ElementType { get; private set; }
 	}
 
-	[AttributeUsage(AttributeTargets.Property)]
+	[AttributeUsage(AttributeTargets.Field)]
 	public class FieldNameAttribute : Attribute
 	{
 		public FieldNameAttribute(string fieldName)

@@ -1,6 +1,5 @@
 using Match3.Common;
 using Game.Common;
-using Game.Mechanics;
 
 namespace Game.Settings
 {

@@ -1,7 +1,6 @@
 using Match3.Common;
 using System;
 using Game.Common;
-using Game.Mechanics;
 
 namespace Game.Settings
 {
@@ -59,7 +58,7 @@ namespace Game.Settings
                     return -1;
                 }
 
-                int val = Common.Random.Range(0, totalChance);
+                int val = Match3.Random.Range(0, totalChance);
 
                 for (int i = 1, count = chancedItems.Length; i < count; i++)
                 {

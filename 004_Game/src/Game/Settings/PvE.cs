@@ -1,5 +1,4 @@
 using Game.Common;
-using Game.Mechanics;
 
 namespace Game.Settings
 {

@@ -195,7 +195,7 @@ namespace HAPClient.Progress
 
         public void RequestProgressOfAllUniqueSku()
         {
-            foreach (BankItemSettings setting in Game.Common.MultitonBehaviour<object, BankItemSettings>.AllInstances)
+            foreach (BankItemSettings setting in MultitonBehaviour<object, BankItemSettings>.AllInstances)
             {
                 if (setting == null || !setting.IsUniqueHeroItem)
                 {
@@ -224,7 +224,7 @@ namespace HAPClient.Progress
 
         public void RequestProgressOfUniqueSku(int sku)
         {
-            foreach (BankItemSettings setting in Game.Common.MultitonBehaviour<object, BankItemSettings>.AllInstances)
+            foreach (BankItemSettings setting in MultitonBehaviour<object, BankItemSettings>.AllInstances)
             {
                 if (setting == null || !setting.IsUniqueHeroItem || setting.Id != sku)
                 {
@@ -355,7 +355,7 @@ namespace HAPClient.Progress
 
         public void SkipCurrentEnemy(bool isRequestExitFromArena)
         {
-            Send(new ReadyToFight(isRequestExitFromArena ? DuelReadyStatus.Skipped : DuelReadyStatus.Surrender));
+            Send(new ReadyToFight(isRequestExitFromArena ? DuelReadyStatus.ExitFromArena : DuelReadyStatus.SkipEnemy));
         }
 
         public void StartFight()
@@ -417,7 +417,7 @@ namespace HAPClient.Progress
                     isWinstreakCacheValid = true;
                 }
             }
-            else if (current == StateType.NotConnected)
+            else if (current == StateType.Notconnected)
             {
                 // Prepare to reconnect
 
@@ -429,7 +429,7 @@ namespace HAPClient.Progress
                 Coroutiner.InvokeAfterDelay(authDelay = (authDelay < 1.0f) ? 1.0f : authDelay, () =>
                 {
                     // Ignore outdated callbacks
-                    if (State != StateType.NotConnected)
+                    if (State != StateType.Notconnected)
                         return;
 
                     // Reset auth data

@@ -2,7 +2,6 @@ namespace HAPClient.Progress
 {
     using Match3.Game;
     using Protocol;
-    using GameController;
 
     [Handle(typeof(Protocol.Matchmaking.EnemyNotFound))]
     internal class HandleEnemyNotFound

@@ -2,7 +2,6 @@ using Match3.Game;
 
 using Protocol;
 
-using UI.Controls;
 
 namespace HAPClient.Progress
 {

@@ -4,7 +4,6 @@ using Match3.Game;
 
 using Protocol;
 
-using UI.Controls;
 
 namespace HAPClient.Progress
 {

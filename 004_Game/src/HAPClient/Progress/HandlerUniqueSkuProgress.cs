@@ -2,7 +2,6 @@
  * Handles the stock message for a limited-stock offer: it refreshes the event and stores the stock
  * count in BankItem under the event id.
  */
-using Logger = Protocol.Logger;
 using Protocol.Common;
 using UI.Bank;
 

@@ -4,35 +4,22 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using Debug = Zlib.Debug;
 
 using Random = UnityEngine.Random;
 
 using HAPClient.PvP;
 
-using Protocol = HAPClient.Protocol;
 
-using Local = HAPClient.Data.Local;
-using Match3 = HAPClient.Game.Match3;
-using HAPClient.Game.Match3;
-using Zlib;
 using System.Net.Sockets;
-using HAPClient.Protocol.PvP;
-using HAPClient.UI.DialogWindows;
+using UI.DialogWindows;
 using HAPClient.Progress;
 
 
 using Object = UnityEngine.Object;
-using Data.Local;
 
 using Match3.Field;
-using UI.Respect;
 using Game.Battle;
-using Data.Local.Common.Types;
-using GameSessionS;
-using HAPClient.Data.Local.Common.Groups;
 using GameEvent;
-using HAPClient.UI.Respect;
 
 
 namespace HAPClient.PvP
@@ -76,7 +63,7 @@ namespace HAPClient.PvP
                 state != StateManager.State.LoadingEventPVP &&
                 state != StateManager.State.LoadingPvP)
             {
-                Disconnect(isClientDisconnects: false, isCloseConnectionForced: false);
+                Disconnect(warning: true, sayGoodbye: true);
             }
         }
         /// <summary>
@@ -87,7 +74,7 @@ namespace HAPClient.PvP
             //Если подключен - отключаемся от предыдущей сессии
             if (IsConnected)
             {
-                Disconnect(isClientDisconnects: true, isCloseConnectionForced: false);
+                Disconnect(warning: false, sayGoodbye: true);
             }
             if (string.IsNullOrEmpty(host) || port < 0 || port > 65535 || string.IsNullOrEmpty(sessionId))
             {
@@ -278,7 +265,7 @@ namespace HAPClient.PvP
                     || (previous == StateType.Connected)
                     || (previous == StateType.Connecting))
                 {
-                    if (current == StateType.Disconnected)
+                    if (current == StateType.Notconnected)
                     {
                         isConnectedToSession = false;
                         isLastSessionDisconnectExists = true;

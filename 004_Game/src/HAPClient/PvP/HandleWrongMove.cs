@@ -1,5 +1,3 @@
-using Protocol = HAPClient.Protocol;
-using Zlib;
 
 namespace HAPClient.PvP
 {

@@ -1,21 +1,11 @@
-using HAPClient.Game.Match3;
-using HAPClient.UI;
-
-using Zlib;
-
-using RewardType = HAPClient.Data.Local.Reward.RewardType;
-
-using Match3 = HAPClient.Game.Match3;
 
 
-using Local = HAPClient.Data.Local;
-using HAPClient.Protocol.Loading;
-using HAPClient.Game.Batt;
+
+
+
 using Game.Common;
 using Game.Battle;
-using GameSessionS;
 using GameEvent;
-using Game.Tutorial;
 
 namespace HAPClient.PvP
 {

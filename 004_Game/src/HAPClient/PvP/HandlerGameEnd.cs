@@ -1,18 +1,9 @@
-using Protocol = HAPClient.Protocol;
 
-using Match3 = HAPClient.Game.Match3;
 
-using Local = HAPClient.Data.Local;
-using UI.Respect;
-using UI.Dungeons;
 using UI.DialogWindows;
 using Game.Battle;
 using Match3.Game.Interfaces;
-using Core.Battle.Offline;
-using StarterInfo = Game.Battle.GameOnlinePvP.StarterInfo;
-using HAPClient.Game.Battle.ViewController;
 using HAPClient.Progress;
-using GameSessionS;
 using System;
 using Match3.Field;
 

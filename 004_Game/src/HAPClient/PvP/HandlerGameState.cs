@@ -1,8 +1,5 @@
-using HAPClient.Game.Batt;
 
-using Protocol = HAPClient.Protocol;
 
-using Local = HAPClient.Data.Local;
 using Game.Battle;
 
 namespace HAPClient.PvP

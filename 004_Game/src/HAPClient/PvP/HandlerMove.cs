@@ -1,12 +1,7 @@
-using HAPClient.Game.Batt;
 
-using Match3 = HAPClient.Game.Match3;
 
-using Protocol = HAPClient.Protocol;
 
-using UI.Map.Controllers;
 
-using Local = HAPClient.Data.Local;
 using Game.Battle;
 
 namespace HAPClient.PvP

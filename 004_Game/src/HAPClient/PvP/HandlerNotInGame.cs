@@ -1,7 +1,4 @@
 using Game.Battle;
-using Protocol = HAPClient.Protocol;
-using HAPClient.Game.Batt;
-using Zlib;
 using System.Collections.Generic;
 
 namespace HAPClient.PvP
@@ -17,7 +14,7 @@ namespace HAPClient.PvP
             {
                 if (!ClientPvP.Instance.TryToReconnectToLastSession())
                 {
-                    session.GameEnd(!GameOnlinePvP.IsStartTresholdTimePassed, false, new List<Data.Local.Reward>(), false);
+                    session.GameEnd(!GameOnlinePvP.IsStartTresholdTimePassed, false, new List<Local.Reward>(), false);
                 }
             }
             else

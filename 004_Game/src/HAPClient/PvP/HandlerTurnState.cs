@@ -1,14 +1,7 @@
-using HAPClient.Protocol;
-using Protocol = HAPClient.Protocol;
-using Debug = Zlib.Debug;
 
-using OpenMessage = HAPClient.Protocol.PvP.OpenMessage;
-using Game.Batt;
 using Match3.Game;
 
-using Match3 = HAPClient.Game.Match3;
 
-using Local = HAPClient.Data.Local;
 using Game.Battle;
 
 namespace HAPClient.PvP

@@ -6,21 +6,21 @@ namespace Match3.Events
 {
     public sealed class Conversion
     {
-        internal Conversion(Cell center, bool destroyAfterConvertion, List<Rune> runes)
+        internal Conversion(Cell center, bool destroyAfterConvertion, List<Runes.Rune> runes)
             : this(center, destroyAfterConvertion, runes != null ? runes.ToArray() : null)
         {
         }
 
-        internal Conversion(Cell center, bool destroyAfterConvertion, params Rune[] runes)
+        internal Conversion(Cell center, bool destroyAfterConvertion, params Runes.Rune[] runes)
         {
             Center = center;
             DestroyAfterConvertion = destroyAfterConvertion;
-            Runes = runes ?? new Rune[0];
+            Runes = runes ?? new Runes.Rune[0];
         }
 
         public Cell Center { get; private set; }
 
-        public Rune[] Runes { get; private set; }
+        public Runes.Rune[] Runes { get; private set; }
 
         public bool DestroyAfterConvertion { get; private set; }
     }

@@ -6,19 +6,19 @@ namespace Match3.Events
 {
     public sealed class Destroy
     {
-        internal Destroy(Cell center, List<Rune> runes)
+        internal Destroy(Cell center, List<Runes.Rune> runes)
             : this(center, runes != null ? runes.ToArray() : null)
         {
         }
 
-        internal Destroy(Cell center, params Rune[] runes)
+        internal Destroy(Cell center, params Runes.Rune[] runes)
         {
             Center = center;
-            Runes = runes ?? new Rune[0];
+            Runes = runes ?? new Runes.Rune[0];
         }
         
         public Cell Center { get; private set; }
 
-        public Rune[] Runes { get; private set; }
+        public Runes.Rune[] Runes { get; private set; }
     }
 }

@@ -8,9 +8,9 @@ namespace Protocol.Common
     public sealed class NewPlayerId : Message
     {
         [JsonConstructor]
-        public NewPlayerId(string id)
+        public NewPlayerId(string playerId)
         {
-            PlayerId = id;
+            PlayerId = playerId;
             NeedResponse = true;
         }
 

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Protocol.Game;
 
 namespace Protocol.Matchmaking
 {

@@ -16,7 +16,7 @@ namespace UI.BattleLoading
         [SerializeField]
         private Image image = null;
 
-        private Base.HeroSettings hero;
+        private Game.Settings.HeroSettings hero;
 
         private readonly Color32 whiteColor = new Color32(255, 255, 255, 255);
         private readonly Color32 beatenColor = new Color32(240, 214, 214, 255);
@@ -29,7 +29,7 @@ namespace UI.BattleLoading
         }
 
         #region Properties
-        public Base.HeroSettings Hero     { get { return hero;            } }
+        public Game.Settings.HeroSettings Hero     { get { return hero;            } }
         #endregion Properties
 
 
@@ -49,7 +49,7 @@ namespace UI.BattleLoading
         /// <summary>
         /// The hero is stored before the null check, so Hero returns null after a failed build.
         /// </summary>
-        public void Build(Base.HeroSettings hero, HeroState state, Local.HeroProgress localHero)
+        public void Build(Game.Settings.HeroSettings hero, HeroState state, Local.HeroProgress localHero)
         {
             if ((this.hero = hero) == null)
             {

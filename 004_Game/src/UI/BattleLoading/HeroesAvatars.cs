@@ -128,7 +128,7 @@ namespace UI.BattleLoading
                 }
 
                 avatar.transform.SetParent(transform, false);
-                avatar.Build(squad[i].BaseHero, state, squad[i]);
+                avatar.Build(squad[i].Settings, state, squad[i]);
 
                 // Add to all
                 avatars.Add(avatar);

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Background;
-using Game.Analytics;
 using Game.Settings;
 using GameEvent;
 using Local;
@@ -11,8 +9,6 @@ using UI.BattleReward.LevelUp;
 using UI.DialogWindows;
 using UI.HeroInfo;
 using UI.Inventory;
-using UI.InventoryItemShower;
-using UI.StatsPanel;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -21,6 +17,9 @@ using Random = UnityEngine.Random;
 
 namespace UI.BattleReward
 {
+    // The UI.Rarity component hides the settings enum inside namespace UI.
+    using Rarity = Game.Settings.Rarity;
+    using BattleInfo = Local.BattleInfo;
     public class BattleRewardScreen : TutorialBase, IPointerClickHandler
     {
         private const string TRIGGER_PLAY_PVE = "pve";
@@ -168,7 +167,7 @@ namespace UI.BattleReward
         {
             get
             {
-                return Game.Common.SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo;
+                return SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo;
             }
         }
 
@@ -1267,7 +1266,7 @@ namespace UI.BattleReward
             this.blockInfoStandard.gameObject.SetActive(true);
 
             // Проверить наличие ифнормации по бою
-            if (Game.Common.SingletonBehaviour<InstancesSystem>.Instance == null || Game.Common.SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo == null)
+            if (SingletonBehaviour<InstancesSystem>.Instance == null || SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo == null)
             {
                 if (PlayerProgress.Instance.LastReward.Count < 1)
                 {
@@ -1288,14 +1287,14 @@ namespace UI.BattleReward
                 return;
             }
 
-            var battleInfo = Game.Common.SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo;
+            var battleInfo = SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo;
             var battleStars = battleInfo.Stars - 1;
             var battlePreviousStars = battleInfo.PreviousStars - 1;
 
             // Отобразить сетки с сундуками.
-            for (int i = 0, count = Game.Common.SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo.GetRewardInfosCount(); i < count; ++i)
+            for (int i = 0, count = SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo.GetRewardInfosCount(); i < count; ++i)
             {
-                Local.Reward reward = Game.Common.SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo.GetRewardInfoByIndex(i);
+                Local.Reward reward = SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo.GetRewardInfoByIndex(i);
 
                 bool isChest = reward.TreasureChests != null && reward.TreasureChests.Length > 0;
 
@@ -1474,7 +1473,7 @@ namespace UI.BattleReward
                 EnableButtons(true, backButton, goToBattleButton);
                 int ratableStars = (StateManager.CurrentState == StateManager.State.BattleReward) ? LastPvEBattleInfo.LastAttemptStars : 0;
                 int maximumStars = starSlots.Length;
-                bool canReplay = (Game.Common.SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo != null &&
+                bool canReplay = (SingletonBehaviour<InstancesSystem>.Instance.CurrentBattleInfo != null &&
                     StateManager.CurrentState != StateManager.State.BattleRewardEventPvP && ratableStars < maximumStars);
                 EnableButtons(canReplay, replayButton1);
             }

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BitStrap;
-using Common;
 using Game;
-using Game.Advertisements;
 using Game.Settings;
-using Game.Utils;
 using Elsarex.Framework;
 using Local;
 using UI.Bank;

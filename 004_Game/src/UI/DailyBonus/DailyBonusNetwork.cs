@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Game.Common;
-using Game.WindowsUtils;
 using Localization;
 using Local;
 using UI;
@@ -74,7 +73,7 @@ namespace UI.DailyBonus
             List<DailyBonusObjectInfo> rewards = new List<DailyBonusObjectInfo>();
             IEnumerable<Game.Settings.HeroSettings> heroSettingsToAdd = reward.Heroes.
                 Select(i => PlayerProgress.Instance.GetCurrentRarityHeroId(i.Id)).
-                Select(i => Game.Common.MultitonBehaviour<object, Game.Settings.HeroSettings>.GetInstance(i));
+                Select(i => MultitonBehaviour<object, Game.Settings.HeroSettings>.GetInstance(i));
             
             foreach (var rewardheroBaseInfo in heroSettingsToAdd)
             {

@@ -1,5 +1,4 @@
 using Game.Common;
-using Game.WindowsUtils;
 using Elsarex.Framework;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -3,6 +3,8 @@ using UnityEngine;
 
 namespace UI.DialogWindows
 {
+    // The UI.Rarity component hides the settings enum inside namespace UI.
+    using Rarity = Game.Settings.Rarity;
     public class BuyChestDialog : ConfirmDialog
     {
         [SerializeField]
@@ -51,7 +53,7 @@ namespace UI.DialogWindows
             HideFrames();
             
             Game.Settings.TreasureChestSettings treasureChestSettings =
-                Game.Common.MultitonBehaviour<object, Game.Settings.TreasureChestSettings>.GetInstance(chestId);
+                MultitonBehaviour<object, Game.Settings.TreasureChestSettings>.GetInstance(chestId);
             switch (treasureChestSettings.Rarity)
             {
                 case Game.Settings.Rarity.Common:

@@ -1,10 +1,8 @@
 using System;
 using Game;
 using Game.Common;
-using Game.WindowsUtils;
 using Game.Settings;
 using UnityEngine;
-using Core.AssetLoaders;
 using Localization;
 using UI;
 
@@ -46,7 +44,7 @@ namespace UI.DialogWindows
             buyableProductId = FindBestPackage(actionPrice);
             buyableAction = action;
 
-            foreach (BankItemSettings item in Game.Common.MultitonBehaviour<object, BankItemSettings>.AllInstances)
+            foreach (BankItemSettings item in MultitonBehaviour<object, BankItemSettings>.AllInstances)
             {
                 if (item.ProductId == buyableProductId)
                 {
@@ -135,7 +133,7 @@ namespace UI.DialogWindows
             int sellectedOverAmount = -1;
 
             int goldAmount = Local.PlayerProgress.Instance.Gold;
-            foreach (BankItemSettings bankItem in Game.Common.MultitonBehaviour<object, BankItemSettings>.AllInstances)
+            foreach (BankItemSettings bankItem in MultitonBehaviour<object, BankItemSettings>.AllInstances)
             {
                 if (bankItem.CoinPacks != null && bankItem.CoinPacks.Count > 0 && bankItem.IsActual)
                 {

@@ -4,6 +4,8 @@ using UnityEngine.UI;
 
 namespace UI.DialogWindows
 {
+  // The UI.Rarity component hides the settings enum inside namespace UI.
+  using Rarity = Game.Settings.Rarity;
   public class ChestOpenConfirmation : MonoBehaviour
   {
     [SerializeField]

@@ -119,12 +119,12 @@ namespace UI.DialogWindows
 			}
 		}
 
-		public override bool Clicked()
+		public override void Clicked()
 		{
 		    // Unity's overloaded equality makes this true once the object has been destroyed.
 		    if (this == null)
 			{
-                return false;
+                return;
 			}
             // Tapping does not dismiss the dialog while the hub tutorial naming step is active or
             // the inventory tutorial has not been shown.
@@ -133,12 +133,11 @@ namespace UI.DialogWindows
                    || StateManager.CurrentState == StateManager.State.Inventory
                    && !TutorialTriggers.IsShowed(TutorialTriggers.TutorialType.Inventory, null)) 
 			{
-				return false;
+				return;
 			}
 
+			// base.Clicked closes the dialog; a second Close would pop another window.
 			base.Clicked();
-			Close();
-			return true;
 
 		}
 	}

@@ -1,4 +1,3 @@
-using Battle;
 using Localization;
 using System.Collections;
 using UnityEngine;
@@ -56,9 +55,9 @@ namespace UI.DialogWindows
 				if (value == false) return;
 				// When there is no running Game the dialog closes at once instead of waiting for a
 				// battle result. Setting true again while already subscribed also closes it.
-				if (Game.Instance != null && this.isAutoCloseSubscribed == false)
+				if (Game.Battle.Session.Instance != null && this.isAutoCloseSubscribed == false)
 				{
-					Game.Instance.OnStatusChange += this.AutoClose;
+					Game.Battle.Session.Instance.OnStatusChange += this.AutoClose;
 					this.isAutoCloseSubscribed = true;
 				}
 				else Close ();
@@ -69,18 +68,18 @@ namespace UI.DialogWindows
 			}
 		}
 
-		private void AutoClose(Game.GameStatus status)
+		private void AutoClose(Game.Battle.Session.GameStatus status)
 		{
 			// The subscription stays in place when auto close is switched off; this check makes
 			// the handler do nothing.
 			if (this.IsAutoCloseEnabled == false) return;
-			if(Game.Instance != null)
+			if(Game.Battle.Session.Instance != null)
 			{
 				// Only a final result closes the dialog; any other status keeps it open and
 				// subscribed.
-				if(status == Game.GameStatus.PlayerWin || status == Game.GameStatus.EnemyWin || status == Game.GameStatus.Draw)
+				if(status == Game.Battle.Session.GameStatus.PlayerWin || status == Game.Battle.Session.GameStatus.EnemyWin || status == Game.Battle.Session.GameStatus.Draw)
 				{
-					Game.Instance.OnStatusChange -= this.AutoClose;
+					Game.Battle.Session.Instance.OnStatusChange -= this.AutoClose;
 					Close();
 				}
 			}

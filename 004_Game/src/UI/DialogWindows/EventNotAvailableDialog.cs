@@ -1,7 +1,5 @@
 using UnityEngine;
 using HAPClient;
-using HAPClient.Matchmaking;
-using UI.Inventory.DescriptionBlocks;
 using Game.Common;
 using Game.Settings;
 using Local;

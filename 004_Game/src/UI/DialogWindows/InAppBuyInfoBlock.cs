@@ -1,5 +1,4 @@
 using System.Collections;
-using UI.Inventory.DescriptionBlocks;
 
 namespace UI.DialogWindows
 {

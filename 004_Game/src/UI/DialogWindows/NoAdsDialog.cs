@@ -1,6 +1,5 @@
 using System;
 using Ads;
-using Ads.Implemented;
 using JetBrains.Annotations;
 using Localization;
 using UI.DialogWindows;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Ads;
-using Ads.Implemented;
 using Game.Common;
 using Game.Settings;
 using InApps;

@@ -1,4 +1,3 @@
-using Ads.Implemented;
 using UI.DialogWindows;
 using UnityEngine;
 using UnityEngine.UI;

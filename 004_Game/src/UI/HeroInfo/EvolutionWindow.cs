@@ -118,7 +118,7 @@ namespace UI.HeroInfo
             ButtonsToBlock.Add(buyButton.gameObject);
             bool p_enabled = TutorialHeroes.IsShowed(TutorialHeroes.TutorialType.SecondHero);
             DisableUI.SetEnabled(buyButton.gameObject, p_enabled);
-            HeroSettings heroSettings = Game.Common.MultitonBehaviour<object, HeroSettings>.AllInstances.FirstOrDefault((HeroSettings h) => h.Id == hero.Settings.UpgradeTo);
+            HeroSettings heroSettings = MultitonBehaviour<object, HeroSettings>.AllInstances.FirstOrDefault((HeroSettings h) => h.Id == hero.Settings.UpgradeTo);
             HeroProgress hero2 = (heroSettings != null) ? new HeroProgress(heroSettings, hero.Expirience, hero.CurrentLevel, hero.Items, hero.CurrentSoulCount, PlayerProgress.Instance) : hero;
             upgradedHeroIcon.BuildForHero(hero2, hero2.Settings);
             healths[0].text = hero.Defense.ToString();
@@ -218,7 +218,7 @@ namespace UI.HeroInfo
             }
             int bossEventId = EventsController.Instance.GetActualBossEvent().TargetEventId;
             List<Local.Reward> list = new List<Local.Reward>();
-            EventSettings eventSettings = Game.Common.MultitonBehaviour<object, EventSettings>.AllInstances.FirstOrDefault((EventSettings item) => item.EventId == bossEventId);
+            EventSettings eventSettings = MultitonBehaviour<object, EventSettings>.AllInstances.FirstOrDefault((EventSettings item) => item.EventId == bossEventId);
             int eventGroup = EventInfo.GetEventGroup(bossEventId);
             bool flag = false;
             BossPoint.SetActive(false);
@@ -249,7 +249,7 @@ namespace UI.HeroInfo
                     }
                 }
             }
-            PortalPoolSettings[] array = (from o in Game.Common.MultitonBehaviour<object, PortalPoolSettings>.AllInstances
+            PortalPoolSettings[] array = (from o in MultitonBehaviour<object, PortalPoolSettings>.AllInstances
                                           where o.TypePortal == PortalType.Hero
                                           where o.Chance > 0
                                           select o).ToArray<PortalPoolSettings>();
@@ -265,7 +265,7 @@ namespace UI.HeroInfo
                     }
                 }
             }
-            PortalPoolSettings[] array2 = (from o in Game.Common.MultitonBehaviour<object, PortalPoolSettings>.AllInstances
+            PortalPoolSettings[] array2 = (from o in MultitonBehaviour<object, PortalPoolSettings>.AllInstances
                                            where o.TypePortal == PortalType.Gem
                                            where o.Chance > 0
                                            select o).ToArray<PortalPoolSettings>();
@@ -281,7 +281,7 @@ namespace UI.HeroInfo
                     }
                 }
             }
-            pvpPool[] array3 = Game.Common.MultitonBehaviour<object, pvpPool>.AllInstances.ToArray<pvpPool>();
+            pvpPool[] array3 = MultitonBehaviour<object, pvpPool>.AllInstances.ToArray<pvpPool>();
             foreach (pvpPool pvpPool in array3)
             {
                 foreach (int num in pvpPool.Heroes)
@@ -303,7 +303,7 @@ namespace UI.HeroInfo
 
         private static int GetEnoughLevelToUpgrade(HeroProgress hero)
         {
-            return Game.Common.SingletonBehaviour<HeroUpgrade>.Instance.PlayerLevelsToUpgrade[Rarity.GetRarityIndex(hero.Settings.Rarity)];
+            return SingletonBehaviour<HeroUpgrade>.Instance.PlayerLevelsToUpgrade[Rarity.GetRarityIndex(hero.Settings.Rarity)];
         }
 
         private void PrepareSkillUpgradeVisual(HeroProgress from, HeroProgress to)
@@ -361,7 +361,7 @@ namespace UI.HeroInfo
 
         private static int GetUpgradePrice(HeroSettings hero)
         {
-            return Game.Common.SingletonBehaviour<HeroUpgrade>.Instance.GetHeroRarityUpgradeCost(hero);
+            return SingletonBehaviour<HeroUpgrade>.Instance.GetHeroRarityUpgradeCost(hero);
         }
 
         private static EvolutionWindow.UpgradeType GetUpgradeType(Game.Settings.Rarity rarity)

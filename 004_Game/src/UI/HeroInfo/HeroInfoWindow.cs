@@ -5,7 +5,6 @@ using System.Linq;
 using Game.Settings;
 using Game.Common;
 using HAPClient.Progress;
-using Local = HAPClient.Progress.Local;
 using Localization;
 using UI;
 using UI.Bank;
@@ -19,6 +18,8 @@ using Object = UnityEngine.Object;
 
 namespace UI.HeroInfo
 {
+    // The UI.Rarity component hides the settings enum inside namespace UI.
+    using Rarity = Game.Settings.Rarity;
     public class HeroInfoWindow : SimpleWindow
     {
         private const string EVOLUTION_ANIMATION_STATE = "window_info_evolution";
@@ -326,7 +327,7 @@ namespace UI.HeroInfo
             BankItem.UniqueSkuUpdated -= UpdateUniqueHeroBlock;
             BankItem.UniqueSkuUpdated += UpdateUniqueHeroBlock;
 
-            var uniqueHeroLot = Game.Common.MultitonBehaviour<object, Game.Settings.BankItemSettings>.AllInstances
+            var uniqueHeroLot = MultitonBehaviour<object, Game.Settings.BankItemSettings>.AllInstances
                .FirstOrDefault(p => p.IsUniqueHeroItem && p.HeroesConverted.Contains(baseHero.Id));
 
             HAPClient.ClientBase<ClientProgress>.Instance.RequestProgressOfUniqueSku(uniqueHeroLot.Id);
@@ -345,7 +346,7 @@ namespace UI.HeroInfo
             if (!isUniqueHeroWindow)
                 return;
 
-            var uniqueHeroLot = Game.Common.MultitonBehaviour<object, Game.Settings.BankItemSettings>.AllInstances
+            var uniqueHeroLot = MultitonBehaviour<object, Game.Settings.BankItemSettings>.AllInstances
                .FirstOrDefault(p => p.IsUniqueHeroItem && p.HeroesConverted.Contains(baseHero.Id));
 
             uniqueHeroEventLimit = BankItem.UniqueSkuInStockByIdGet(uniqueHeroLot.Id);

@@ -1,4 +1,3 @@
-using UI.Common;
 
 namespace UI.Inventory
 {

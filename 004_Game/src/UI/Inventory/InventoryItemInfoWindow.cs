@@ -5,21 +5,16 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using Elsarex.Analytics.Common;
 using Game.Settings;
 using Local;
 using Match3.Common;
 using HAPClient;
-using TDHUD;
 using Match3;
 using Localization;
 using HAPClient.Progress;
 using Game;
 using UI.HeroInfo;
-using Match3.Hero.Actions;
 using Elsarex.Framework;
-using Match3.Hero.Effects;
-using WindowsSystem;
 using UI.DialogWindows;
 
 namespace UI.Inventory

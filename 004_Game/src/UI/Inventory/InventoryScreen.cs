@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Soundmanager;
 using Game.Common;
 using Localization;
 using Match3.Common;

@@ -55,9 +55,9 @@ namespace UI.PvE_map
             var completedCount = 0;
             var battlesCount = 0;
 
-            for (int idx = 0; idx < Game.Common.SingletonBehaviour<Local.AreaSystem>.Instance.Count; idx++)
+            for (int idx = 0; idx < SingletonBehaviour<Local.AreaSystem>.Instance.Count; idx++)
             {
-                var area = Game.Common.SingletonBehaviour<Local.AreaSystem>.Instance.GetByIndex(idx);
+                var area = SingletonBehaviour<Local.AreaSystem>.Instance.GetByIndex(idx);
                 if (!area.IsTutorial && area.IsOpenedArea)
                 {
                     var instance = area.GetPointByIndex(0).Instance;

@@ -66,7 +66,7 @@ namespace UI.PvE_map
                 if (Local.PlayerProgress.Instance.Diamond >= PromotionCreateAreaPrice)
                 {
                     Local.PlayerProgress.Instance.Diamond -= PromotionCreateAreaPrice;
-                    Game.Common.SingletonBehaviour<Local.AreaSystem>.Instance.UnlockWithHC(nextAreaInfo.ProductId);
+                    SingletonBehaviour<Local.AreaSystem>.Instance.UnlockWithHC(nextAreaInfo.ProductId);
                     OnSucceeded();
                 }
                 else

@@ -9,6 +9,8 @@ using UnityEngine.UI;
 
 namespace UI.Reforge
 {
+	// The UI.Rarity component hides the settings enum inside namespace UI.
+	using Rarity = Game.Settings.Rarity;
 	public class ReforgeEquipmentWindow : UI.DialogWindows.ConfirmDialog
 	{
 		private static readonly Vector2 FRAME_SIZE = new Vector2(380, 380); // Размер слота
@@ -411,7 +413,7 @@ namespace UI.Reforge
 				reforgeDiffText.text = diff > 0 ? ("+" + diff) : diff.ToString();
                 int min = UI.Inventory.ItemUtility.GetItemEffectValue(newItem, true);
 			    int max = UI.Inventory.ItemUtility.GetItemEffectValue(newItem, false);
-			    float luckCoef = Game.Common.SingletonBehaviour<Game.Settings.ReforgeSettings>.Instance != null ? Game.Common.SingletonBehaviour<Game.Settings.ReforgeSettings>.Instance.LuckCoef : 0.1f;
+			    float luckCoef = SingletonBehaviour<Game.Settings.ReforgeSettings>.Instance != null ? SingletonBehaviour<Game.Settings.ReforgeSettings>.Instance.LuckCoef : 0.1f;
                 bool luck = ((max > min) && ((Mathf.RoundToInt((max - min) * luckCoef)) <= diff ));
                 if (diff > 0 && (luck || newItem.CurrentValue == max))
 				{

@@ -10,9 +10,8 @@
  * documentation is silenced for the whole file and restored at its end.
  */
 #pragma warning disable 1591
+using Elsarex.Net.Protocol;
 
-namespace Elsarex.Net.Protocol
-{
   public sealed partial class @ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
   {
     /// <summary>
@@ -639,11 +638,11 @@ namespace Elsarex.Net.Protocol
         // message.
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
         if (value == global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_OK) { global::ProtoBuf.ProtoWriter.WriteInt32(1, dest); }
-        else if (value == global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_ERROR_WRONG_ID) { global::ProtoBuf.ProtoWriter.WriteInt32(2, dest); }
-        else if (value == global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_ERROR_WRONG_PRICE) { global::ProtoBuf.ProtoWriter.WriteInt32(3, dest); }
-        else if (value == global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_ERROR_FAILED) { global::ProtoBuf.ProtoWriter.WriteInt32(4, dest); }
-        else if (value == global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_ERROR_BANNED) { global::ProtoBuf.ProtoWriter.WriteInt32(5, dest); }
-        else if (value == global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_ERROR_WRONG_BALANCE) { global::ProtoBuf.ProtoWriter.WriteInt32(6, dest); }
+        else if (value == global::Elsarex.Net.Protocol.PurchaseStatus.MALFORMED_RECEIPT) { global::ProtoBuf.ProtoWriter.WriteInt32(2, dest); }
+        else if (value == global::Elsarex.Net.Protocol.PurchaseStatus.AUTH_ERROR) { global::ProtoBuf.ProtoWriter.WriteInt32(3, dest); }
+        else if (value == global::Elsarex.Net.Protocol.PurchaseStatus.ALREADY_BOUGHT) { global::ProtoBuf.ProtoWriter.WriteInt32(4, dest); }
+        else if (value == global::Elsarex.Net.Protocol.PurchaseStatus.NOT_ENOUGH_MONEY_FOR_PURCHACE) { global::ProtoBuf.ProtoWriter.WriteInt32(5, dest); }
+        else if (value == global::Elsarex.Net.Protocol.PurchaseStatus.ITEM_NOT_FOUND) { global::ProtoBuf.ProtoWriter.WriteInt32(6, dest); }
         else global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, value);
     }
 
@@ -661,11 +660,11 @@ namespace Elsarex.Net.Protocol
         switch (num)
         {
             case 1: return global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_OK;
-            case 2: return global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_ERROR_WRONG_ID;
-            case 3: return global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_ERROR_WRONG_PRICE;
-            case 4: return global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_ERROR_FAILED;
-            case 5: return global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_ERROR_BANNED;
-            case 6: return global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_ERROR_WRONG_BALANCE;
+            case 2: return global::Elsarex.Net.Protocol.PurchaseStatus.MALFORMED_RECEIPT;
+            case 3: return global::Elsarex.Net.Protocol.PurchaseStatus.AUTH_ERROR;
+            case 4: return global::Elsarex.Net.Protocol.PurchaseStatus.ALREADY_BOUGHT;
+            case 5: return global::Elsarex.Net.Protocol.PurchaseStatus.NOT_ENOUGH_MONEY_FOR_PURCHACE;
+            case 6: return global::Elsarex.Net.Protocol.PurchaseStatus.ITEM_NOT_FOUND;
             // Any other number, such as 0 or 7, goes to ThrowEnumException. The trailing return of
             // the default value only satisfies C#'s rule that every path returns a value.
             default: source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.PurchaseStatus), num); return val;
@@ -674,6 +673,5 @@ namespace Elsarex.Net.Protocol
 
   }
 
-}
 
 #pragma warning restore 1591

@@ -1,6 +1,6 @@
-namespace Elsarex.Net.Protocol {
   using System;
   using ProtoBuf;
+  using Elsarex.Net.Protocol;
   
   
   /// <summary>
@@ -13,27 +13,27 @@ namespace Elsarex.Net.Protocol {
       // dropped, so it is rejected with an exception instead.
       if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.PlayerData)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.PlayerData), objectType.GetType());
       int num = objectType.grade;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
       // Int32 values go out as plain varints, not zigzag. For example, 300 takes two bytes, but
       // any negative value such as -1 takes ten.
       ProtoBuf.ProtoWriter.WriteInt32(num, writer);
       int num2 = objectType.rank;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num2, writer);
       int num3 = objectType.honor;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num3, writer);
       int num4 = objectType.softMoney;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num4, writer);
       int num5 = objectType.hardMoney;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num5, writer);
       int num6 = objectType.lifes;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num6, writer);
       global::System.Int64 num7 = objectType.lifesTimer;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.Variant, writer);
       // Timer values are 64-bit varints, so large tick or millisecond counts cost up to ten bytes.
       // Negative values always cost the full ten.
       ProtoBuf.ProtoWriter.WriteInt64(num7, writer);
@@ -47,19 +47,19 @@ namespace Elsarex.Net.Protocol {
       global::System.Int64 num8 = objectType.winstrickTimer;
       // Field numbers are the wire contract. Renumbering any field breaks messages exchanged with
       // peers still using the old numbers.
-      ProtoBuf.ProtoWriter.WriteFieldHeader(9, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(9, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt64(num8, writer);
       int num9 = objectType.winstrickLen;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(10, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(10, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num9, writer);
       int num10 = objectType.winCount;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(11, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(11, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num10, writer);
       int num11 = objectType.pvpCount;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(12, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(12, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num11, writer);
       int num12 = objectType.maxWinStreak;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(13, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(13, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num12, writer);
       // Unknown fields that were captured while reading are written back here, after the known
       // fields. A message from a newer peer therefore keeps fields this model does not define when
@@ -169,7 +169,7 @@ namespace Elsarex.Net.Protocol {
       bool flag = objectType.pvp;
       // The pvp flag is always written, including when false. A reader therefore always sees field
       // 1 from this writer.
-      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteBoolean(flag, writer);
       // A null list writes nothing. An empty list also writes nothing, so the two cannot be told
       // apart on the wire.
@@ -250,17 +250,17 @@ namespace Elsarex.Net.Protocol {
     /// underlying numbers. Reordering the enum therefore does not change the protocol.
     /// </summary>
     private static void Write(global::Elsarex.Net.Protocol.MoveDirection enumValue, ProtoBuf.ProtoWriter writer) {
-      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
-      if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.Up) {
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
+      if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.TOP) {
         ProtoBuf.ProtoWriter.WriteInt32(1, writer);
       }
-      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.Right) {
+      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.RIGHT) {
         ProtoBuf.ProtoWriter.WriteInt32(2, writer);
       }
-      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.Down) {
+      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.BOTTOM) {
         ProtoBuf.ProtoWriter.WriteInt32(3, writer);
       }
-      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.Left) {
+      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.LEFT) {
         ProtoBuf.ProtoWriter.WriteInt32(4, writer);
       }
       else ProtoBuf.ProtoWriter.ThrowEnumException(writer, enumValue);
@@ -272,16 +272,16 @@ namespace Elsarex.Net.Protocol {
       // an enum exception instead of producing a default direction.
       int num = reader.ReadInt32();
       if (num == 1) {
-        result = global::Elsarex.Net.Protocol.MoveDirection.Up;
+        result = global::Elsarex.Net.Protocol.MoveDirection.TOP;
       }
       else if (num == 2) {
-        result = global::Elsarex.Net.Protocol.MoveDirection.Right;
+        result = global::Elsarex.Net.Protocol.MoveDirection.RIGHT;
       }
       else if (num == 3) {
-        result = global::Elsarex.Net.Protocol.MoveDirection.Down;
+        result = global::Elsarex.Net.Protocol.MoveDirection.BOTTOM;
       }
       else if (num == 4) {
-        result = global::Elsarex.Net.Protocol.MoveDirection.Left;
+        result = global::Elsarex.Net.Protocol.MoveDirection.LEFT;
       }
       else reader.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.MoveDirection), num);
       return result;
@@ -291,7 +291,7 @@ namespace Elsarex.Net.Protocol {
       if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.Inventory)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Inventory), objectType.GetType());
       int num = objectType.capacity;
       // Capacity is always written, even when it is zero.
-      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num, writer);
       global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot> slots = objectType.slots;
       if (slots != null) {
@@ -345,23 +345,23 @@ namespace Elsarex.Net.Protocol {
     private static void Write(global::Elsarex.Net.Protocol.Item objectType, ProtoBuf.ProtoWriter writer) {
       if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.Item)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Item), objectType.GetType());
       int num = objectType.prototypeId;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num, writer);
       global::System.Int64 num2 = objectType.itemId;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
       // The item id is a 64-bit varint. Prototype id and item id are both written unconditionally.
       ProtoBuf.ProtoWriter.WriteInt64(num2, writer);
       // Optional fields are written only when their Specified flag is set. This lets an explicit 0
       // be told apart from an absent value, since 0 is sent when the flag is true.
       if (objectType.owningHeroIdSpecified) {
         int num3 = objectType.owningHeroId;
-        ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Varint, writer);
+        ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, writer);
         ProtoBuf.ProtoWriter.WriteInt32(num3, writer);
       }
       // itemValue follows the same rule: a false flag omits field 4 whatever itemValue holds.
       if (objectType.itemValueSpecified) {
         int num4 = objectType.itemValue;
-        ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Varint, writer);
+        ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Variant, writer);
         ProtoBuf.ProtoWriter.WriteInt32(num4, writer);
       }
       global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument> args = objectType.args;
@@ -438,7 +438,7 @@ namespace Elsarex.Net.Protocol {
         ProtoBuf.ProtoWriter.WriteString(str, writer);
       }
       int num = objectType.argumentValue;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num, writer);
       ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
     }
@@ -482,7 +482,7 @@ namespace Elsarex.Net.Protocol {
       // distinguished from "not given".
       if (objectType.timeZoneSpecified) {
         int num = objectType.timeZone;
-        ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, writer);
+        ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
         ProtoBuf.ProtoWriter.WriteInt32(num, writer);
       }
       ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
@@ -522,10 +522,10 @@ namespace Elsarex.Net.Protocol {
       // Both counts are always written, zeros included. With no Specified flags, absence and 0 are
       // the same after a read.
       int num = objectType.positive;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num, writer);
       int num2 = objectType.negative;
-      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Varint, writer);
+      ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
       ProtoBuf.ProtoWriter.WriteInt32(num2, writer);
       ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
     }
@@ -552,4 +552,3 @@ namespace Elsarex.Net.Protocol {
       return instance;
     }
   }
-}

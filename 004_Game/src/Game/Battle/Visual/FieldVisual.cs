@@ -230,8 +230,8 @@ namespace Game.Battle.Visual
 			if (startPos == Vector3.zero)
 			{
 				startPos = new Vector3(
-					-(Game.Common.SingletonBehaviour<Game.Settings.FieldSettings>.Instance.Width - 1) * 0.5f * cellSize.x,
-					-(Game.Common.SingletonBehaviour<Game.Settings.FieldSettings>.Instance.Height - 1) * 0.5f * cellSize.y,
+					-(SingletonBehaviour<Game.Settings.FieldSettings>.Instance.Width - 1) * 0.5f * cellSize.x,
+					-(SingletonBehaviour<Game.Settings.FieldSettings>.Instance.Height - 1) * 0.5f * cellSize.y,
 					0);
 			}
 

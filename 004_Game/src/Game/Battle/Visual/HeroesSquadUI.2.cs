@@ -163,7 +163,7 @@ namespace Game.Battle.Visual
 			{
 				if (state == NewState.Hide)
 				{
-					Player player = Game.Common.SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
+					Player player = SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
 					foreach (Hero item in (IEnumerable<Hero>)player.Squad)
 					{
 						foreach (KeyValuePair<Local.ItemProgress, Game.Settings.Effect[]> itemsEffect in item.ItemsEffects)
@@ -280,7 +280,7 @@ namespace Game.Battle.Visual
 
 		private void AddBuffIcons(HeroesIconsManager.IconEffectVisualType type)
 		{
-			Player player = Game.Common.SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
+			Player player = SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
 			EffectIcon effectIcon = effectsIcons[type];
 			bool flag = false;
 			foreach (ICancellable allCancelable in player.AllCancelable)
@@ -397,7 +397,7 @@ namespace Game.Battle.Visual
 
 		private int GetCount(HeroesIconsManager.IconEffectVisualType type)
 		{
-			Player player = Game.Common.SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
+			Player player = SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
 			EffectType effectType;
 			switch (type)
 			{
@@ -476,7 +476,7 @@ namespace Game.Battle.Visual
 
 		private int GetTurns(HeroesIconsManager.IconEffectVisualType type)
 		{
-			Player player = Game.Common.SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
+			Player player = SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
 			if (type == HeroesIconsManager.IconEffectVisualType.Stun)
 			{
 				Debug.LogWarningF("Stun turns = {0}", player.Squad[0].AbilityActive.Mechanics.BlockTurns);

@@ -300,7 +300,7 @@ namespace Game.Battle.Visual
                 float totalDuration = .0f;
 
             
-            	    Player player_ = IsSelfEnemy ? Game.Common.SingletonBehaviour<Session>.Instance.Player : Game.Common.SingletonBehaviour<Session>.Instance.Enemy;
+            	    Player player_ = IsSelfEnemy ? SingletonBehaviour<Session>.Instance.Player : SingletonBehaviour<Session>.Instance.Enemy;
             		Local.HeroProgress[] squadHeroesData = player_.Info.Squad.Heroes;
 
             		bool is_first = true;

@@ -726,7 +726,7 @@ namespace Game.Battle.Visual
 
         protected Hero RandomActiveHeroForSelfRuneClass()
         {
-            return ManaReceiver == null ? null : ManaReceiver[Common.Random.Range(0, ManaReceiver.Count)];
+            return ManaReceiver == null ? null : ManaReceiver[Match3.Random.Range(0, ManaReceiver.Count)];
         }
 
         public virtual void ApplyHeroClass(HeroClass heroClass)

@@ -1,7 +1,7 @@
 using Match3.Runes;
 namespace Game.Battle.Visual
 {
-    public sealed class RuneVisualMultiton : Game.Common.MultitonBehaviour<Rune, RuneVisualMultiton>
+    public sealed class RuneVisualMultiton : MultitonBehaviour<Rune, RuneVisualMultiton>
     {
         private RuneVisual rune;
         public RuneVisualMultiton(RuneVisual rune)

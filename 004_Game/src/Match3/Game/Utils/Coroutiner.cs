@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Match3.Coroutines;
 using Debug = Match3.Debug;
 
 

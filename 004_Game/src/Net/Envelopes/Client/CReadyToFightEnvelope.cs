@@ -4,7 +4,6 @@ using Local;
 using Match3.Game.Interfaces;
 using Match3.Game.Utils;
 using Net.Envelopes.Server;
-using ProtocolSerializer;
 
 namespace Net.Envelopes.Client {
 

@@ -7,6 +7,8 @@ using UnityEngine.UI;
 
 namespace UI.BattleReward.LevelUp
 {
+    // The UI.Rarity component hides the settings enum inside namespace UI.
+    using Rarity = Game.Settings.Rarity;
     public class RankUpWindow : SimpleWindow
     {
         [SerializeField] private Text titleLabel;

@@ -6,14 +6,21 @@
  */
 using System;
 using System.Text;
-using Elsarex.Net.Protocol;
+using Protocol.PvP;
 
-namespace Battle
+namespace Game.Battle
 {
 	public sealed class Modifier
 	{
 		private int positive;
 		private int negative;
+
+		public Modifier() {}
+
+		public Modifier(string name) { Name = name; }
+
+		/// <summary> Which hero's or player's modifier this is, e.g. "PlayerBot.modifierAttack". </summary>
+		public string Name { get; private set; }
 
 		private Action<Modifier> onChange;
 		public event Action<Modifier> OnChange
@@ -77,14 +84,16 @@ namespace Battle
 
 		/// <summary>
 		/// Server values win for each part that differs; a log line is appended only when both log
-		/// and logName are given, and server values are taken without the zero clamp.
+		/// and logName are given, and server values are taken without the zero clamp. Returns
+		/// whether any part differed.
 		/// </summary>
-		public void Synchronize(Elsarex.Net.Protocol.Modifier server, string logName, StringBuilder log)
+		public bool Synchronize(GameState.ModifierState server, string logName, StringBuilder log)
 		{
 			if (server == null)
-				return;
+				return false;
 
-			if (server.positive != this.positive) {
+			bool differs = server.Positive != this.positive || server.Negative != this.negative;
+			if (server.Positive != this.positive) {
 				if (log != null && !string.IsNullOrEmpty(logName)) {
 					log.Append("Modifier ");
 					log.Append(logName);
@@ -92,13 +101,13 @@ namespace Battle
 					log.Append("client = ");
 					log.Append(this.positive);
 					log.Append("; server = ");
-					log.Append(server.positive);
+					log.Append(server.Positive);
 					log.Append('\n');
 				}
-				this.positive = server.positive;
+				this.positive = server.Positive;
 			}
 			
-			if (server.negative != this.negative) {
+			if (server.Negative != this.negative) {
 				if (log != null && !string.IsNullOrEmpty(logName)) {
 					log.Append("Modifier ");
 					log.Append(logName);
@@ -106,11 +115,12 @@ namespace Battle
 					log.Append("client = ");
 					log.Append(this.negative);
 					log.Append("; server = ");
-					log.Append(server.negative);
+					log.Append(server.Negative);
 					log.Append('\n');
 				}
-				this.negative = server.negative;
+				this.negative = server.Negative;
 			}
+			return differs;
 		}
 
 		public static int Modify(int value, Modifier modifier, Modifier modifierPersent)

@@ -6,30 +6,28 @@
  * may set the Portal flag, and may advance the tutorial. Any other result force-completes the
  * battle.
  */
-using Match3.Mechanics.Common;
-using SimpleInject;
+using Match3.Common;
 using System.Linq;
-using Match3.Mechanics.Field;
 
-namespace Battle
+namespace Game.Battle
 {
-	public sealed class GameOffline : Game
+	public sealed class GameOffline : Session
 	{
 		/// <summary>
 		/// Returned as Enemy and set to null by Halt, so Enemy is null after a halt.
 		/// </summary>
 		private PlayerBot bot;
 
-		public GameOffline(bool useBot)
+		public GameOffline(bool useBot = false)
 			: base(useBot)
 		{
 			if (Field != null)
 			{
 				// The chances are set before GenerateField so that the field is generated with
 				// them.
-				if (!Tutorial.IsComplete)
+				if (!Local.PlayerProgress.Instance.Tutorial.IsComplete)
 				{ // для того, чтобы после обучения у игрока вся анимация выглядела одинаков, мы задаем одинаковый шанс
-					Field.SetChances(MultitonBehaviour<HeroClass, Base.RuneTutorialChances>.AllPairs.Select(pair => new System.Collections.Generic.KeyValuePair<HeroClass, int>(pair.Key, pair.Value.Chance)));
+					Field.SetChances(MultitonBehaviour<HeroClass, Settings.RuneTutorialChances>.AllPairs.Select(pair => new System.Collections.Generic.KeyValuePair<HeroClass, int>(pair.Key, pair.Value.Chance)));
 				}
 				GenerateField();
 			}
@@ -60,7 +58,7 @@ namespace Battle
 					// completed before this win.
 					bool newBattle = !battleInfo.IsCompleted;
 					battleInfo.Instance.Complete(battleInfo, PlayerTurnsCount);
-					Local.PlayerProgress.Instance.TakeReward(battleInfo.GetReward(true));
+					Local.PlayerProgress.Instance.TakeReward(battleInfo.GetReward());
 					Local.Manager.SaveProfile(Local.PlayerProgress.Instance);
 
 					if (newBattle && !GameActivities.Current.Portal)
@@ -81,7 +79,7 @@ namespace Battle
 						{
 							int completedLevels = 0;
 							// Only the first entry of that area is counted.
-							var localInstance = firstNotTutorialArea.GetByIndex(0).Instance;
+							var localInstance = firstNotTutorialArea.GetPointByIndex(0).Instance;
 							for (int i = 0, count = localInstance.Count; i < count; i++)
 							{
 								if (localInstance.GetBattleInfo(i).IsCompleted)
@@ -102,11 +100,11 @@ namespace Battle
 						}
 					}
 
-					switch (Tutorial.CurrentState)
+					switch (Local.PlayerProgress.Instance.Tutorial.CurrentState)
 					{
 						case Tutorial.State.FirstBattle:
 						case Tutorial.State.SecondBattle:
-							Tutorial.NextStep();
+							Local.PlayerProgress.Instance.Tutorial.NextStep();
 							break;
 					}
 				}
@@ -117,7 +115,7 @@ namespace Battle
 				if (battleInfo != null)
 				{
 					// Losses and draws force-complete the battle.
-					battleInfo.ForcedComplete(0, false, true);
+					battleInfo.CompleteWithStars(0);
 				}
 			}
 		}
@@ -138,7 +136,7 @@ namespace Battle
 				return;
 			}
 
-			if (Match3.Game.Interface.Get<Match3.Game.Interfaces.IAnimationsQueue>().AnimationsDone)
+			if (global::Match3.Game.Interface.Get<global::Match3.Game.Interfaces.IAnimationsQueue>().AnimationsDone)
 			{
 				action();
 			}
@@ -146,7 +144,7 @@ namespace Battle
 			{
 				// The timer is paused while the action is queued on OnAnimationsDone.
 				timer.Stop();
-				Match3.Game.Interface.Get<Match3.Game.Interfaces.IAnimationsQueue>().OnAnimationsDone += action;
+				global::Match3.Game.Interface.Get<global::Match3.Game.Interfaces.IAnimationsQueue>().OnAnimationsDone += action;
 			}
 		}
 
@@ -179,7 +177,7 @@ namespace Battle
 					case GameStatus.Draw:
 						// Only final results are scaled. For example, with a base of 1 and a first
 						// multiplier of 2, a first clear gives 2.
-						return base.ExperienceMultiplier * (battleInfo.IsCompleted ? Base.PvE.Instance.ExperienceRepeatMultiplier : Base.PvE.Instance.ExperienceFirstMultiplier);
+						return base.ExperienceMultiplier * (battleInfo.IsCompleted ? Settings.PvE.Instance.ExperienceRepeatMultiplier : Settings.PvE.Instance.ExperienceFirstMultiplier);
 					default:
 						return base.ExperienceMultiplier;
 				}
@@ -196,7 +194,7 @@ namespace Battle
 			}
 			else
 			{
-				Field.Generate();
+				Field.Generate(false);
 			}
 		}
 	}

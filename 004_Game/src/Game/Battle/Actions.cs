@@ -8,7 +8,7 @@
  */
 using System;
 
-namespace Battle
+namespace Game.Battle
 {
 	public static class Actions
 	{
@@ -21,41 +21,41 @@ namespace Battle
 		/// Each event keeps its handlers in a private delegate field, so only the Send overloads in
 		/// this class can invoke it.
 		/// </summary>
-		private static Action<Match3.Mechanics.Events.Rune> onActionRune;
+		private static Action<Match3.Events.Rune> onActionRune;
 
-		public static event Action<Match3.Mechanics.Events.Rune> OnActionRune
+		public static event Action<Match3.Events.Rune> OnActionRune
 		{
 			add { onActionRune += value; }
 			remove { onActionRune -= value; }
 		}
 		
-		private static Action<Match3.Mechanics.Mechanics.Combination> onCombination;
+		private static Action<Match3.Mechanics.Combination> onCombination;
 		
-		public static event Action<Match3.Mechanics.Mechanics.Combination> OnCombination
+		public static event Action<Match3.Mechanics.Combination> OnCombination
 		{
 			add { onCombination += value; }
 			remove { onCombination -= value; }
 		}
 
-		private static Action<Match3.Mechanics.Events.Conversion> onConversion;
+		private static Action<Match3.Events.Conversion> onConversion;
 
-		public static event Action<Match3.Mechanics.Events.Conversion> OnConversion
+		public static event Action<Match3.Events.Conversion> OnConversion
 		{
 			add { onConversion += value; }
 			remove { onConversion -= value; }
 		}
 
-		private static Action<Match3.Mechanics.Events.Destroy> onDestroy;
+		private static Action<Match3.Events.Destroy> onDestroy;
 
-		public static event Action<Match3.Mechanics.Events.Destroy> OnDestroy
+		public static event Action<Match3.Events.Destroy> OnDestroy
 		{
 			add { onDestroy += value; }
 			remove { onDestroy -= value; }
 		}
 
-		private static Action<Match3.Mechanics.Events.Avalanche> onEvent;
+		private static Action<Match3.Events.Avalanche> onEvent;
 
-		public static event Action<Match3.Mechanics.Events.Avalanche> OnEvent
+		public static event Action<Match3.Events.Avalanche> OnEvent
 		{
 			add { onEvent += value; }
 			remove { onEvent -= value; }
@@ -125,7 +125,7 @@ namespace Battle
 		/// Adds the Send overloads as handlers without checking for an earlier subscription, so
 		/// calling this twice for one field delivers each event twice; a null field is ignored.
 		/// </summary>
-		public static void SubscribeToCoreEvents(Match3.Mechanics.Field.Field field)
+		public static void SubscribeToCoreEvents(Match3.Field.Field field)
 		{
 			if (field == null)
 				return;
@@ -141,7 +141,7 @@ namespace Battle
 		/// Removes one copy of each handler, matching one earlier SubscribeToCoreEvents call for
 		/// the same field.
 		/// </summary>
-		public static void UnsubscribeFromCoreEvents(Match3.Mechanics.Field.Field field)
+		public static void UnsubscribeFromCoreEvents(Match3.Field.Field field)
 		{
 			if (field == null)
 				return;
@@ -153,13 +153,13 @@ namespace Battle
 			field.Events.Destroyed	-= Send;
 		}
 
-		public static void Send(Match3.Mechanics.Events.Rune action)
+		public static void Send(Match3.Events.Rune action)
 		{
 			if (action != null && onActionRune != null)
 				onActionRune(action);
 		}
 
-		public static void Send(Match3.Mechanics.Mechanics.Combination action)
+		public static void Send(Match3.Mechanics.Combination action)
 		{
 			if (action != null) {
 				// Stored before notifying, so listeners reading FormulaApi.LastCombo get this
@@ -170,13 +170,13 @@ namespace Battle
 			}
 		}
 
-		public static void Send(Match3.Mechanics.Events.Conversion action)
+		public static void Send(Match3.Events.Conversion action)
 		{
 			if (action != null && onConversion != null)
 				onConversion(action);
 		}
 
-		public static void Send(Match3.Mechanics.Events.Destroy action)
+		public static void Send(Match3.Events.Destroy action)
 		{
 			if (action != null) {
 				// Recorded before listeners run, so formula code can read this destruction's runes
@@ -187,7 +187,7 @@ namespace Battle
 			}
 		}
 
-		public static void Send(Match3.Mechanics.Events.Avalanche @event)
+		public static void Send(Match3.Events.Avalanche @event)
 		{
 			// Unlike most overloads there is no null check here, so a null avalanche reaches
 			// listeners as it is.

@@ -1,18 +1,10 @@
-using Match3;
-using Match3.Game;
-using Match3.Mechanics.Entities;
-using Match3.Mechanics.Mechanics.Mechanics;
-using UnityEngine;
 using Local;
-using Match3.Mechanics.Common;
-using Match3.Mechanics.Events.Field;
-using Match3.Mechanics.Field;
-using Match3.Mechanics.Runes;
-using Match3.Game.Interfaces;
-using Match3.Game.Utils;
+using Match3.Common;
 
-namespace Battle
+namespace Game.Battle
 {
+	using Coroutiner = Match3.Game.Utils.Coroutiner;
+
 	/// <summary> Бот из ИИ. </summary>
 	public sealed class PlayerBot : PlayerEnemy
 	{
@@ -35,7 +27,7 @@ namespace Battle
             botInfo.squadColor = HeroClass.None;
             // squadColor is the OR of every non-null hero's class, so empty slots add nothing and
             // an all-empty squad leaves HeroClass.None.
-            for(var i = 0, ic = Squad.Length; i < ic; i++)
+            for(int i = 0, ic = Squad.Length; i < ic; i++)
             {
                 var hero = Squad[i];
                 if (hero != null)

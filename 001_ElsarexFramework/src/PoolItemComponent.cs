@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Elsarex.Framework
+{
+	public abstract class PoolItemComponent : MonoCached, IPoolItem
+	{
+		public abstract void IPoolEvent(PoolEvent poolEvent);
+	}
+}

@@ -1,0 +1,6 @@
+namespace Protocol.Matchmaking
+{
+    public sealed class NotInArena : Message
+    {
+    }
+}

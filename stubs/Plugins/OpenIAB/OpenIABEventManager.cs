@@ -1,0 +1,45 @@
+// Stand-in for the OpenIAB (OnePF) plugin's OpenIABEventManager: the scene object through which the
+// native billing side reports back. Here only the OpenIAB stand-in raises its failure events.
+using System;
+using OnePF;
+using UnityEngine;
+
+public class OpenIABEventManager : MonoBehaviour
+{
+    public static event Action billingSupportedEvent;
+    public static event Action<string> billingNotSupportedEvent;
+    public static event Action<Inventory> queryInventorySucceededEvent;
+    public static event Action<string> queryInventoryFailedEvent;
+    public static event Action<Purchase> purchaseSucceededEvent;
+    public static event Action<int, string> purchaseFailedEvent;
+    public static event Action<Purchase> consumePurchaseSucceededEvent;
+    public static event Action<string> consumePurchaseFailedEvent;
+    public static event Action<string> transactionRestoredEvent;
+    public static event Action restoreSucceededEvent;
+    public static event Action<string> restoreFailedEvent;
+
+    internal static void RaiseBillingNotSupported(string error)
+    {
+        if (billingNotSupportedEvent != null) billingNotSupportedEvent(error);
+    }
+
+    internal static void RaiseQueryInventoryFailed(string error)
+    {
+        if (queryInventoryFailedEvent != null) queryInventoryFailedEvent(error);
+    }
+
+    internal static void RaisePurchaseFailed(int errorCode, string error)
+    {
+        if (purchaseFailedEvent != null) purchaseFailedEvent(errorCode, error);
+    }
+
+    internal static void RaiseConsumePurchaseFailed(string error)
+    {
+        if (consumePurchaseFailedEvent != null) consumePurchaseFailedEvent(error);
+    }
+
+    internal static void RaiseRestoreFailed(string error)
+    {
+        if (restoreFailedEvent != null) restoreFailedEvent(error);
+    }
+}

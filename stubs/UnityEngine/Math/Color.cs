@@ -1,0 +1,172 @@
+// Stand-in for Unity's Color, Color32 and ColorUtility (UnityEngine): RGBA colours with real
+// arithmetic, conversions and HTML/hex string parsing.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Color : IEquatable<Color>
+    {
+        public float r;
+        public float g;
+        public float b;
+        public float a;
+
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
+
+        public float this[int index]
+        {
+            get { switch (index) { case 0: return r; case 1: return g; case 2: return b; case 3: return a; default: throw new IndexOutOfRangeException("Invalid Color index"); } }
+            set { switch (index) { case 0: r = value; break; case 1: g = value; break; case 2: b = value; break; case 3: a = value; break; default: throw new IndexOutOfRangeException("Invalid Color index"); } }
+        }
+
+        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
+        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
+        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
+        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+        public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
+        public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
+        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
+        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
+
+        public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
+        public float maxColorComponent { get { return Math.Max(Math.Max(r, g), b); } }
+
+        public static Color Lerp(Color a, Color b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
+
+        public static Color LerpUnclamped(Color a, Color b, float t)
+        {
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+
+        // Legacy parser: "RRGGBB" or "RRGGBBAA", with or without a leading '#'.
+        public static bool TryParseHexString(string hex, out Color color)
+        {
+            color = black;
+            if (hex == null) return false;
+            string s = hex.StartsWith("#") ? hex.Substring(1) : hex;
+            if (s.Length != 6 && s.Length != 8) return false;
+            Color32 c32;
+            if (!ColorUtility.TryParseHex(s, out c32)) return false;
+            color = c32;
+            return true;
+        }
+
+        public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
+        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
+        public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
+        public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
+        public static Color operator *(float d, Color a) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
+        public static Color operator /(Color a, float d) { return new Color(a.r / d, a.g / d, a.b / d, a.a / d); }
+
+        public static bool operator ==(Color lhs, Color rhs) { return (Vector4)lhs == (Vector4)rhs; }
+        public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
+
+        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+        public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
+
+        public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
+        public override bool Equals(object other) { return other is Color && Equals((Color)other); }
+        public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
+
+        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+    }
+
+    [Serializable]
+    public struct Color32
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+        private static byte ToByte(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
+
+        public static implicit operator Color32(Color c) { return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a)); }
+        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
+
+        public static Color32 Lerp(Color32 a, Color32 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
+
+        public static Color32 LerpUnclamped(Color32 a, Color32 b, float t)
+        {
+            return new Color32(
+                (byte)(a.r + (b.r - a.r) * t),
+                (byte)(a.g + (b.g - a.g) * t),
+                (byte)(a.b + (b.b - a.b) * t),
+                (byte)(a.a + (b.a - a.a) * t));
+        }
+
+        public override string ToString() { return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
+    }
+
+    public static class ColorUtility
+    {
+        // "#RGB", "#RGBA", "#RRGGBB", "#RRGGBBAA" or one of a few colour names.
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color(1f, 1f, 1f, 1f);
+            if (string.IsNullOrEmpty(htmlString)) return false;
+            if (htmlString[0] != '#')
+            {
+                switch (htmlString.ToLowerInvariant())
+                {
+                    case "red": color = Color.red; return true;
+                    case "green": color = new Color(0f, 0.5f, 0f, 1f); return true;
+                    case "lime": color = Color.green; return true;
+                    case "blue": color = Color.blue; return true;
+                    case "white": color = Color.white; return true;
+                    case "black": color = Color.black; return true;
+                    case "yellow": color = new Color(1f, 1f, 0f, 1f); return true;
+                    case "cyan": case "aqua": color = Color.cyan; return true;
+                    case "magenta": case "fuchsia": color = Color.magenta; return true;
+                    case "grey": case "gray": color = Color.gray; return true;
+                    case "orange": color = new Color(1f, 0.64705884f, 0f, 1f); return true;
+                    default: return false;
+                }
+            }
+            string s = htmlString.Substring(1);
+            if (s.Length == 3 || s.Length == 4)
+            {
+                string wide = "";
+                foreach (char ch in s) wide += new string(ch, 2);
+                s = wide;
+            }
+            if (s.Length != 6 && s.Length != 8) return false;
+            Color32 c32;
+            if (!TryParseHex(s, out c32)) return false;
+            color = c32;
+            return true;
+        }
+
+        internal static bool TryParseHex(string s, out Color32 color)
+        {
+            color = new Color32(0, 0, 0, 255);
+            uint value;
+            if (!uint.TryParse(s, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value)) return false;
+            if (s.Length == 6)
+                color = new Color32((byte)(value >> 16), (byte)(value >> 8), (byte)value, 255);
+            else
+                color = new Color32((byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value);
+            return true;
+        }
+
+        public static string ToHtmlStringRGB(Color color)
+        {
+            Color32 c = color;
+            return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
+        }
+
+        public static string ToHtmlStringRGBA(Color color)
+        {
+            Color32 c = color;
+            return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", c.r, c.g, c.b, c.a);
+        }
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for Unity's colliders (UnityEngine): Collider, BoxCollider, Collider2D, BoxCollider2D,
+// CircleCollider2D. They hold their shape; no physics world uses them.
+using System;
+
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public Vector2 offset { get; set; }
+
+        // Box and circle colliders each make one physics shape.
+        public int shapeCount { get { return 1; } }
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+    }
+}
