@@ -11,6 +11,7 @@ using LocalNotifications;
 using HAPClient;
 using HAPClient.Progress;
 using Socials;
+using Reward = Local.Reward;
 
 public class CheatsMenu : IDebugConsole
 {

@@ -108,7 +108,7 @@ public static class DisableUI
     }
     catch (System.Exception ex)
     {
-      Debug.LogWarning(ex);
+      Debug.LogWarning(ex.ToString());
       return false;
     }
   }
@@ -141,7 +141,7 @@ public static class DisableUI
     }
     catch (System.Exception ex)
     {
-      Debug.LogWarning(ex);
+      Debug.LogWarning(ex.ToString());
       return false;
     }
   }

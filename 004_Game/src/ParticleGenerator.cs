@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Elsarex.Framework;
-using UnityEngine.Serialization;
 
 //компонент генератора партиклов
 public class ParticleGenerator : MonoCached

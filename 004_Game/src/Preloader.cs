@@ -17,6 +17,7 @@ using InApps;
 using Local;
 using Localization;
 using Random = UnityEngine.Random;
+using WaitForEndOfFrame = UnityEngine.WaitForEndOfFrame;
 using Socials;
 using HAPClient;
 using HAPClient.Progress;
@@ -104,7 +105,7 @@ public sealed class Preloader : SingletonMonoBehaviour<Preloader>
         HeroesSquadUI.CreateBuffers();
 
         RunesPool.LoadAllPrefabs();
-        if (PlayerProgress.Instance != null && PlayerProgress.Instance.Squad != null) HeroesSquadUI.CacheAbilitiesVisuals(PlayerProgress.Instance.Squad.Heroes);
+        if (PlayerProgress.Instance != null && PlayerProgress.Instance.Squad != null) HeroesSquadUI.CacheAbilitiesVisuals(PlayerProgress.Instance.Squad.Heroes, false);
 
         GameAnalyticsTracker.StartGame();
 

@@ -14,6 +14,7 @@ using UI.Inventory;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Reward = Local.Reward;
 
 public class RewardSlotShower : MonoBehaviour, IPointerClickHandler
 {

@@ -22,7 +22,7 @@ public sealed class TextButtonSkipPvP : MonoBehaviour
         var button = GetComponentInParent<Button>();
         if (this && button != null)
         {
-            DisableUI.SetEnabled(button.gameObject, false, allowEditInChild: false);
+            DisableUI.SetEnabled(button.gameObject, false);
         }
     }
 

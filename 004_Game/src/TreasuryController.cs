@@ -15,6 +15,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 using Object = System.Object;
+using Rarity = Game.Settings.Rarity;
 
 public class TreasuryController : ControllerSingletonAbstract<TreasuryController>
 {

@@ -565,7 +565,7 @@ public sealed class TutorialHeroes : TutorialBase
         }
         bool showed = false;
         StateManager.BlockSystemClick = true;
-        TutorialPanel.ShowBottom(() => { TutorialPanel.Hide(() => { showed = true; }); }, setInfoTutorial);
+        TutorialPanel.ShowBottom(() => { TutorialPanel.Hide(() => { showed = true; }); }, setInfoTutorial, null);
         while (!showed)
         {
             yield return null;

@@ -77,8 +77,8 @@ public sealed class TutorialInBattle : SingletonMonoBehaviour<TutorialInBattle> 
     protected override void Awake() {
         base.Awake();
 
-        // Any tutorial state other than None means this battle tutorial does not run.
-        if (Local.PlayerProgress.Instance.Tutorial.CurrentState != Local.PlayerProgress.TutorialState.State.None) {
+        // The tutorial teaches the first tutorial battle only; in any other state it does not run.
+        if (Local.PlayerProgress.Instance.Tutorial.CurrentState != Tutorial.State.FirstBattle) {
             Destroy(gameObject);
             return;
         }
@@ -89,7 +89,7 @@ public sealed class TutorialInBattle : SingletonMonoBehaviour<TutorialInBattle> 
         while (StateManager.IsSwitching) {
             yield return null;
         }
-        while (SingletonBehaviour<Session>.Instance == null || SingletonBehaviour<Session>.Instance.Status == LocationStatus.NOT_INITIALIZED) {
+        while (SingletonBehaviour<Session>.Instance == null || SingletonBehaviour<Session>.Instance.Status == Session.GameStatus.Loading) {
 			yield return null;
 		}
 
@@ -118,8 +118,8 @@ public sealed class TutorialInBattle : SingletonMonoBehaviour<TutorialInBattle> 
 		// overlap.
 		List<Match3.Field.Cell> highlightCells = new List<Match3.Field.Cell>();
 		for (int i = 0, j = combos.Count; i < j; ++i) {
-			List<Match3.Field.Cell> c = combos[i].Cells;
-			for (int k = 0, l = c.Count; k < l; ++k) {
+			Match3.Field.Cell[] c = combos[i].Cells;
+			for (int k = 0, l = c.Length; k < l; ++k) {
 				Match3.Field.Cell cell;
 				if (c[k].X == move.From.X && c[k].Y == move.From.Y) {
 					cell = move.To;

@@ -76,7 +76,7 @@ public sealed class TutorialInventory : TutorialBase {
             int pageIndex = 0;
             foreach (InventoryPage page in PlayerProgress.Instance.Inventory.Pages) {
                 if (page.Locked) {
-                    foreach (InventorySlot slot in page.Slots) {
+                    foreach (Local.InventorySlot slot in page.Slots) {
                         if (slot.Item != null) {
                             hasLockedItems = true;
                             break;

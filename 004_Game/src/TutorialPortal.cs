@@ -41,6 +41,6 @@ public sealed class TutorialPortal : TutorialBase
 				TutorialHub.SetShowed(Local.PlayerProgress.GameActivities.Activity.Portal);
 			});
 
-		}, tutPortalTag);
+		}, tutPortalTag, null);
 	}
 }

@@ -174,7 +174,7 @@ public sealed class TutorialPvE : TutorialBase, TutorialCharacter.ITutorialChara
 						}
 					});
 				}
-			}, angelTutorialText, step1, lookBack : false, hero: hs);
+			}, angelTutorialText, step1, hero: hs);
 			break;
 
 		case TutorialStep.StartNecromancer:
@@ -204,7 +204,7 @@ public sealed class TutorialPvE : TutorialBase, TutorialCharacter.ITutorialChara
 						});
 					});
 				}
-			}, necromancerTutorialText, step2, lookBack : true, hero: nh);
+			}, necromancerTutorialText, step2, hero: nh);
 			break;
 
 
@@ -234,7 +234,7 @@ public sealed class TutorialPvE : TutorialBase, TutorialCharacter.ITutorialChara
 						}
 					});
 				}
-			}, angelReturnText, step3, lookBack : false, hero: rh);
+			}, angelReturnText, step3, hero: rh);
 			break;
 		case TutorialStep.ReturnNecromancer1:
 			HeroSettings nh2 = Local.PlayerProgress.Instance.GetHeroSettings (505);
@@ -262,7 +262,7 @@ public sealed class TutorialPvE : TutorialBase, TutorialCharacter.ITutorialChara
 						}
 					});
 				}
-			}, necromancerReturnText1, step4, lookBack : false, hero: nh2);
+			}, necromancerReturnText1, step4, hero: nh2);
 			break;
 		case TutorialStep.ReturnNecromancer2:
 			HeroSettings nh3 = Local.PlayerProgress.Instance.GetHeroSettings (505);
@@ -286,7 +286,7 @@ public sealed class TutorialPvE : TutorialBase, TutorialCharacter.ITutorialChara
 						});
 					});
 				}
-			}, necromancerReturnText2, step5, lookBack : true, hero: nh3);
+			}, necromancerReturnText2, step5, hero: nh3);
 			break;
 
 		case TutorialStep.MapTutorial:
@@ -303,7 +303,7 @@ public sealed class TutorialPvE : TutorialBase, TutorialCharacter.ITutorialChara
 						StartCoroutine (WaitAndStart ());
 					});
 				}
-			}, angelEnd, step6, lookBack : false, hero: ah);
+			}, angelEnd, step6, hero: ah);
 			break;
 
 		}

@@ -41,7 +41,7 @@ public sealed class TutorialSetName : MonoBehaviour
 
 		TutorialPanel.ShowBottom(renameButton, ()=> {
 			inputField.ActivateInputField();
-		}, desc, tutorialSteps: step7);
+		}, desc, analyticsList: step7);
 
 
 

@@ -31,8 +31,8 @@ namespace Analytics
 			if (IsInitialized)
 				return;
 
-			ElsarexCustomAnalytics analyticsSettings = SingletonBehaviour<ElsarexCustomAnalytics>.Instance;
-			if (analyticsSettings != null && analyticsSettings.Tracking != ElsarexCustomAnalytics.sendingSettings.NoTracking)
+			Game.Settings.ElsarexCustomAnalytics analyticsSettings = SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance;
+			if (analyticsSettings != null && analyticsSettings.Tracking != Game.Settings.ElsarexCustomAnalytics.sendingSettings.NoTracking)
 			{
 			}
 

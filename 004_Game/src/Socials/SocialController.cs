@@ -174,7 +174,7 @@ namespace Socials
 
                 var status = success
                     ? GameAnalyticsTracker.SocialLoginStatus.Success
-                    : GameAnalyticsTracker.SocialLoginStatus.Failure;
+                    : GameAnalyticsTracker.SocialLoginStatus.Fail;
                 GameAnalyticsTracker.SocialLogin(status, (float)timeTaken);
             });
         }

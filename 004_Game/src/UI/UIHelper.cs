@@ -80,7 +80,7 @@ namespace UI
             return null;
         }
 
-        public static Canvas FindRootCanvas(GameObject obj)
+        public static Canvas FindRootCanvas(this GameObject obj)
         {
             if (obj == null) return null;
 

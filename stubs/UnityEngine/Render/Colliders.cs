@@ -26,6 +26,17 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
+
+        // World-space box: the offset moved through the transform, the size scaled by it (rotation ignored).
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 scale = transform.lossyScale;
+                Vector3 worldSize = new Vector3(Math.Abs(size.x * scale.x), Math.Abs(size.y * scale.y), 0f);
+                return new Bounds(transform.TransformPoint(offset), worldSize);
+            }
+        }
     }
 
     public class CircleCollider2D : Collider2D

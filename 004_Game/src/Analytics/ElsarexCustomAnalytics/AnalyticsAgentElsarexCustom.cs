@@ -15,6 +15,7 @@ using HAPClient;
 using Analytics;
 using HAPClient.Progress;
 using Game.Common;
+using Elsarex.Common;
 
 namespace Analytics.ElsarexCustomAnalytics
 {
@@ -140,7 +141,7 @@ namespace Analytics.ElsarexCustomAnalytics
 
 			string serverName = "http://1px.pixel.example";
 
-			if (SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
+			if (SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.Track)
 			{
 				Log("Push message to server");
 				// The error callback buffers the message only when ClientProgress reports no
@@ -171,7 +172,7 @@ namespace Analytics.ElsarexCustomAnalytics
 		{
 			// Uses the same condition as InitializeInternal, so this unsubscribe pairs with the
 			// subscription made there.
-			if(SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
+			if(SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.Track)
 				ClientProgress.Instance.Unsubscribe(OnConnectionChanged);
 		}
 		/// <summary>
@@ -191,7 +192,7 @@ namespace Analytics.ElsarexCustomAnalytics
 			this.LoadBuffer();
 			ProcessBuffer();
 
-			if (SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
+			if (SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.Track)
 				ClientProgress.Instance.Subscribe(OnConnectionChanged);
 
 		}
@@ -256,7 +257,7 @@ namespace Analytics.ElsarexCustomAnalytics
 		/// </summary>
 		private void ProcessBuffer()
 		{
-			if (offlineBuffer.Count>0 && SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.TrackInGame)
+			if (offlineBuffer.Count>0 && SingletonBehaviour<Game.Settings.ElsarexCustomAnalytics>.Instance.Tracking == Game.Settings.ElsarexCustomAnalytics.sendingSettings.Track)
 			{
 				while(this.offlineBuffer.Count > 0)
 				{

@@ -57,9 +57,9 @@ namespace UI.DialogWindows
         void ChangeButtonState(bool connected)
         {
             buyButton.interactable = connected;
-            DisableUI.SetEnabled(buyButton.gameObject, connected, updateRectMask: true);
+            DisableUI.SetEnabled(buyButton.gameObject, connected);
             buyIAPButton.interactable = connected;
-            DisableUI.SetEnabled(buyIAPButton.gameObject, connected, updateRectMask: true);
+            DisableUI.SetEnabled(buyIAPButton.gameObject, connected);
         }
 
         void BalancerListener(bool connected)

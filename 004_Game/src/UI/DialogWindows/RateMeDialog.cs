@@ -52,7 +52,7 @@ namespace UI.DialogWindows
 
             rateButton.onClick.AddListener(Rate);
 
-            DisableUI.SetEnabled(rateButton.gameObject, false, allowEditInChild: false);
+            DisableUI.SetEnabled(rateButton.gameObject, false);
         }
 
         protected override void OnDestroy()
@@ -73,7 +73,7 @@ namespace UI.DialogWindows
         {
             if(rateButton.interactable != stars > 0)
             {
-                DisableUI.SetEnabled(rateButton.gameObject, stars > 0, allowEditInChild: false);
+                DisableUI.SetEnabled(rateButton.gameObject, stars > 0);
             }
         }
 

@@ -1,4 +1,3 @@
-using Game.General.Extensions;
 using System;
 using UnityEngine;
 

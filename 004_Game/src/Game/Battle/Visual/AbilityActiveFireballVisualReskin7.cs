@@ -1,5 +1,4 @@
 using HAPClient;
-using HAPData;
 using Match3.Runes;
 using System.Collections;
 using UnityEngine;

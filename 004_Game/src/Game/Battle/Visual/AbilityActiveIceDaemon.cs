@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using HAPClient;
-using HAPData;
 
 namespace Game.Battle.Visual
 {

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Data;
-using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,4 @@
-using Server;
-using UniRx;
 using UnityEngine;
-using Data;
 
 namespace Game.Battle.Visual
 {

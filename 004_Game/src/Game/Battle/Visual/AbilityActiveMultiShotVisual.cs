@@ -1,7 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Server;
-using UniRx;
 
 namespace Game.Battle.Visual
 {

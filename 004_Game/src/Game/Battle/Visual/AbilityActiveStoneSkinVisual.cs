@@ -1,6 +1,4 @@
-using Game.UI;
 using System.Collections.Generic;
-using Game.Models;
 using UnityEngine;
 
 namespace Game.Battle.Visual

@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Game.Battle.Visual;
-using Game.Helpers;
-using Game.Managers;
-using Game.Models;
 using UnityEngine;
 
 namespace Game.Battle.Visual

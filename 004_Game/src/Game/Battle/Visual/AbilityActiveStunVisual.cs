@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Game.Battle.Visual;
-using Game.Helpers;
 using UnityEngine;
 
 namespace Game.Battle.Visual

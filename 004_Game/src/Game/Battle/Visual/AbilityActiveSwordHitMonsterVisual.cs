@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Game.Battle.Visual;
-using Game.Helpers;
 using UnityEngine;
 
 namespace Game.Battle.Visual

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Game.Battle.Visual;
-using Game.Helpers;
 using UnityEngine;
 
 namespace Game.Battle.Visual

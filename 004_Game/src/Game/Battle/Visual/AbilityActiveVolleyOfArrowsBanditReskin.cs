@@ -1,5 +1,4 @@
 using UnityEngine;
-using Lean.Pool;
 
 namespace Game.Battle.Visual
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Lean.Pool;
 
 namespace Game.Battle.Visual
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Core.StaticData.Lists.HeroIcons.EffectVisuals;
-using Core.StaticData.Lists.HeroIconsList;
 
 
 namespace Game.Battle.Visual

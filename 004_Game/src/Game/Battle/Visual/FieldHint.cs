@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Game.Match3;
 using Game.Battle;
 
 namespace Game.Battle.Visual

@@ -2,11 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Game.Match3;
 using System.Linq;
-using Elsarex.Framework.View.MatchThree;
-using Game.UI;
-using Game.UI.DialogWindows;
+using UI;
+using UI.DialogWindows;
 
 namespace Game.Battle.Visual
 {

@@ -1,43 +1,15 @@
 using System.Collections;
 using System.Collections.Generic;
 using Game.Common;
-using Game.Common.Modular;
-using Game.UI.Controller;
-using Elsarex.Achievement;
 using Local;
-using Local.Battle;
 using Elsarex.Framework;
-using Elsarex.UI.Loadable;
-using Elsarex.Dialogs;
-using Elsarex.Differential;
-using Elsarex.Notifications;
-using Elsarex.Inventory;
-using Elsarex.Voting;
 using UI;
-using UI.Analytics;
-using UI.Assets;
-using UI.Battle;
 
-using Screen = Game.UI.Controller.Screen;
 using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using DG.Tweening;
-using Game.Battle.Popup;
 
-using Game.Battle.Animation;
-using Game.Battle.Visual.Water;
-using Game.Battle.Visual.Ice;
-using Game.Battle.Visual.Poison;
-using Game.Battle.Visual.Fire;
-using Game.Battle.LittleInquisitor;
-using Game.Battle.PickBossGroup;
-using Game.Battle.PickDarkForestGroup;
-using Game.Battle.PickHolyOrderGroup;
-using Game.Battle.PickMagicAcademyGroup;
-using Game.Battle.PickMagicKingdomGroup;
-using Game.Battle.PickUndeadGroup;
 
 
 namespace Game.Battle.Visual

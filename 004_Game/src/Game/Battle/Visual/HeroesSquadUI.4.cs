@@ -1,17 +1,10 @@
 using Game.Common;
 using Game.Settings;
 using Elsarex.Framework;
-using Match3.Battle;
-using Match3.Battle.BattleMechanics;
-using Match3.Battle.Heroes;
 using Match3.Common;
-using Match3.Settings;
 using System.Collections;
 using System.Collections.Generic;
-using SystemEx;
 using UI;
-using UI.UIHelpers;
-using UI.UIHelpers.Avatars;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -691,14 +684,6 @@ namespace Game.Battle.Visual
 			public override string Prefab
 			{
 				get { return "AbilityEffectSpearShotReskin08Dag"; }
-			}
-		}
-
-		private partial class ShowTaskSpearShotReskin07S : ShowTaskSpearShot
-		{
-			public override string Prefab
-			{
-				get { return "AbilityEffectSpearShotReskin07S"; }
 			}
 		}
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Game.Battle.HeroesMechanics;
-using Game.Battle.Visual.WeaknessAbility;
 using Elsarex.Framework;
 using UnityEngine.UI;
 

@@ -653,11 +653,6 @@ namespace Game.Battle.Visual
 
 		private partial class ShowTaskOldGod : ShowTaskAbility
 		{
-			public virtual string Prefab
-			{
-				get { return "AbilityEffectOldGod"; }
-			}
-
 			protected override List<string> VisualPrefabsNames
 			{
 				get { return new List<string>() { Prefab }; }

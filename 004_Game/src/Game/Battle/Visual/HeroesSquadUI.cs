@@ -1,4 +1,3 @@
-using I2.Loc;
 using Elsarex.Framework;
 using Match3.Common;
 using Match3.Mechanics;

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Game.Common;
 using Game.Battle.Visual;
-using Game.Match3;
-using ElsaRexFramework;
 using Match3.Common;
 using Match3.Runes;
 using UnityEngine;

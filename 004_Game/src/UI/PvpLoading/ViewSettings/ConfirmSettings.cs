@@ -145,8 +145,8 @@ namespace UI.PvpLoading.ViewSettings
         /// <param name="enabled">Включить/выключить</param>
         public void SetButtonsEnabled(bool enabled)
         {
-            DisableUI.SetEnabled(confirmButton, enabled, allowEditInChild: false);
-            DisableUI.SetEnabled(skipButton, enabled && !(PlayerProgress.Instance.Gold < SingletonBehaviour<PlayerSettings>.Instance.PvpSkipEnemyCost), allowEditInChild: false);
+            DisableUI.SetEnabled(confirmButton, enabled);
+            DisableUI.SetEnabled(skipButton, enabled && !(PlayerProgress.Instance.Gold < SingletonBehaviour<PlayerSettings>.Instance.PvpSkipEnemyCost));
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace UI.PvpLoading.ViewSettings
         /// </summary>
         public void DisableSkipButton()
         {
-            DisableUI.SetEnabled(skipButton, false, allowEditInChild: false);
+            DisableUI.SetEnabled(skipButton, false);
         }
 
         /// <summary>

@@ -1,10 +1,10 @@
-namespace Battle.Visual
+namespace Game.Battle.Visual
 {
     using System.Collections;
     using System.Collections.Generic;
-    using Match3.Mechanics.Common;
-    using Match3.Mechanics.Field;
-    using Match3.Mechanics.Runes;
+    using Match3.Common;
+    using Match3.Field;
+    using Match3.Runes;
     using UnityEngine;
 
     /// <summary>
@@ -113,7 +113,7 @@ namespace Battle.Visual
             this.ReturnToPool();
         }
 
-        public void PlayMergeToBonus(Vector2 bonusRune, object mergeToRune, Match3.Mechanics.Mechanics.CombinationType matchType)
+        public void PlayMergeToBonus(Vector2 bonusRune, object mergeToRune, Match3.Mechanics.CombinationType matchType)
         {
             this.StartCoroutine(MergeToBonusAnimation(bonusRune, mergeToRune, matchType));
         }
@@ -122,7 +122,7 @@ namespace Battle.Visual
         /// Slides this tile onto the new bonus tile's position along the settings curve, then hides
         /// its body.
         /// </summary>
-        protected IEnumerator MergeToBonusAnimation(Vector2 bonusRune, object mergeToRune, Match3.Mechanics.Mechanics.CombinationType matchType)
+        protected IEnumerator MergeToBonusAnimation(Vector2 bonusRune, object mergeToRune, Match3.Mechanics.CombinationType matchType)
         {
             var settings = RuneAnimationSettings.GetBaseDestroySettingsByDestroyer(mergeToRune);
 
@@ -187,7 +187,7 @@ namespace Battle.Visual
             runeBody.localScale = Vector3.zero;
 
             // Only Super combinations wait the extra post-move delay before the coroutine ends.
-            if (matchType == Match3.Mechanics.Mechanics.CombinationType.Super)
+            if (matchType == Match3.Mechanics.CombinationType.Super)
             {
                 delay = settings.WaitForDestoyAfterMove;
                 while (delay > 0f)

@@ -1,13 +1,13 @@
-namespace Battle.Visual
+namespace Game.Battle.Visual
 {
     /// <summary>
-    /// Line bonus tile; durations come from LineRuneSettings.
+    /// Bomb bonus tile; durations come from BombRuneSettings and it plays its own activation sound.
     /// </summary>
-    public class RuneBonusLineVisual : RuneBonusVisual
+    public class RuneBonusBombVisual : RuneBonusVisual
     {
         public override float GetEmergenceDuration()
         {
-            var settings = SingletonMonoBehaviour<RuneAnimationSettings>.Instance.LineRuneSettings;
+            var settings = SingletonMonoBehaviour<RuneAnimationSettings>.Instance.BombRuneSettings;
             return settings.ShowDuration;
         }
 
@@ -16,12 +16,12 @@ namespace Battle.Visual
         /// </summary>
         public override float GetDestroyDuration(object destroyer, int distanceFromCenter)
         {
-            return SingletonMonoBehaviour<RuneAnimationSettings>.Instance.LineRuneSettings.ActivationDuration;
+            return SingletonMonoBehaviour<RuneAnimationSettings>.Instance.BombRuneSettings.ActivationDuration;
         }
 
         protected override string ActivationSound
         {
-            get { return "combat_activate_bonus"; }
+            get { return "combat_activate_blow"; }
         }
     }
 }

@@ -1,9 +1,9 @@
-namespace Battle.Visual
+namespace Game.Battle.Visual
 {
     using System.Collections;
     using System.Collections.Generic;
-    using Match3.Mechanics.Field;
-    using Match3.Mechanics.Runes;
+    using Match3.Field;
+    using Match3.Runes;
     using UnityEngine;
 
     /// <summary>

@@ -1,8 +1,8 @@
-namespace Battle.Visual
+namespace Game.Battle.Visual
 {
     using System.Collections;
-    using Match3.Mechanics.Common;
-    using Match3.Mechanics.Runes;
+    using Match3.Common;
+    using Match3.Runes;
 
     using UnityEngine;
 

@@ -1,13 +1,13 @@
-namespace Battle.Visual
+namespace Game.Battle.Visual
 {
     /// <summary>
-    /// Bomb bonus tile; durations come from BombRuneSettings and it plays its own activation sound.
+    /// Line bonus tile; durations come from LineRuneSettings.
     /// </summary>
-    public class RuneBonusBombVisual : RuneBonusVisual
+    public class RuneBonusLineVisual : RuneBonusVisual
     {
         public override float GetEmergenceDuration()
         {
-            var settings = SingletonMonoBehaviour<RuneAnimationSettings>.Instance.BombRuneSettings;
+            var settings = SingletonMonoBehaviour<RuneAnimationSettings>.Instance.LineRuneSettings;
             return settings.ShowDuration;
         }
 
@@ -16,12 +16,12 @@ namespace Battle.Visual
         /// </summary>
         public override float GetDestroyDuration(object destroyer, int distanceFromCenter)
         {
-            return SingletonMonoBehaviour<RuneAnimationSettings>.Instance.BombRuneSettings.ActivationDuration;
+            return SingletonMonoBehaviour<RuneAnimationSettings>.Instance.LineRuneSettings.ActivationDuration;
         }
 
         protected override string ActivationSound
         {
-            get { return "combat_activate_blow"; }
+            get { return "combat_activate_bonus"; }
         }
     }
 }

@@ -1,8 +1,8 @@
-namespace Battle.Visual
+namespace Game.Battle.Visual
 {
     using System.Collections;
-    using Match3.Mechanics.Common;
-    using Match3.Mechanics.Runes;
+    using Match3.Common;
+    using Match3.Runes;
     using UnityEngine;
 
     /// <summary>
@@ -19,7 +19,7 @@ namespace Battle.Visual
         protected Transform visual;
 
         [SerializeField]
-        protected Match3.Mechanics.Common.Axis axis = Match3.Mechanics.Common.Axis.Vertical;
+        protected Match3.Common.Axis axis = Match3.Common.Axis.Vertical;
         [SerializeField]
         protected Vector3 iconOffset = Vector3.zero;
 
@@ -72,7 +72,7 @@ namespace Battle.Visual
                     float angle = 0;
                     switch (this.axis)
                     {
-                        case Match3.Mechanics.Common.Axis.Horizontal:
+                        case Match3.Common.Axis.Horizontal:
                             // Horizontal lines rotate the icon 90 degrees; every other axis keeps
                             // 0.
                             angle = 90;
@@ -106,16 +106,16 @@ namespace Battle.Visual
                     // else 0, so particlesColorMaterials needs at least five entries.
                     switch (this.HeroClass)
                     {
-                        case Match3.Mechanics.Common.HeroClass.Ranger:
+                        case Match3.Common.HeroClass.Ranger:
                             index = 1;
                             break;
-                        case Match3.Mechanics.Common.HeroClass.Berserk:
+                        case Match3.Common.HeroClass.Berserk:
                             index = 2;
                             break;
-                        case Match3.Mechanics.Common.HeroClass.Warrior:
+                        case Match3.Common.HeroClass.Warrior:
                             index = 3;
                             break;
-                        case Match3.Mechanics.Common.HeroClass.Thief:
+                        case Match3.Common.HeroClass.Thief:
                             index = 4;
                             break;
                         default:

@@ -1,0 +1,30 @@
+// The start: Unity would load scene 0, whose objects are GameCore (which creates Preloader) and
+// LoadingScreen, and run its frame loop. This program does that part and no more, with the game's
+// own classes; what the game logs goes to the console. Argument: the number of frames (default 1800,
+// 30 s at 60 frames per second).
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        int frames = args.Length > 0 ? int.Parse(args[0]) : 1800;
+        EngineLoop.RealTime = true;
+
+        new GameObject("GameCore").AddComponent<GameCore>();
+
+        // The scene holds LoadingScreen with its slider already set, as Unity deserializes it before Awake.
+        var loadingScreen = new GameObject("LoadingScreen");
+        loadingScreen.SetActive(false);
+        typeof(LoadingScreen).GetField("slider", BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(loadingScreen.AddComponent<LoadingScreen>(), loadingScreen.AddComponent<Slider>());
+        loadingScreen.SetActive(true);
+
+        int ran = EngineLoop.Run(frames);
+        Console.WriteLine("Frames run: " + ran);
+        return 0;
+    }
+}
