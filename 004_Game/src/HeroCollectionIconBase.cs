@@ -34,7 +34,7 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 
 	private static Shader inactiveShader = null;
 
-	public HeroClass BuildedForHeroClass => (!(SelfHero == null)) ? ((HeroClass)SelfHero.Class) : HeroClass.Fighter;
+	public HeroClass BuildedForHeroClass => (!(SelfHero == null)) ? ((HeroClass)SelfHero.Class) : HeroClass.None;
 
 	public HeroSettings SelfHero
 	{

@@ -6,7 +6,6 @@ using System.Linq;
 using Match3.Common;
 using UnityEngine;
 using UnityEngine.UI;
-using Debug = UnityEngine.Debug;
 
 public class HeroCollectionScreen : MonoBehaviour
 {
@@ -235,7 +234,7 @@ public class HeroCollectionScreen : MonoBehaviour
         }
 
         // Show hero collection pages
-        collectionArea.UpdatePages(pages);
+        collectionArea.UpdatePages(pages, null);
         lastPageIndex = -1;
         StartCoroutine(UpdatePaginationText(0.25f));
 
@@ -485,7 +484,7 @@ public class HeroCollectionScreen : MonoBehaviour
                 EnableRaycasters(rayCasters, false);
                 if (icon.SelfHeroLocal != null)
                 {
-                    heroInfoWindow.Build(icon.SelfHeroLocal);
+                    heroInfoWindow.Build(icon.SelfHeroLocal, true, null, false);
                     heroInfoWindow.Closed += () => {
                         UpdateHeroesSetVisual(setsOfHeroes[icon.SelfHeroLocal.Settings]);
                         UpdateSetsOfHeroesMap();
@@ -501,7 +500,7 @@ public class HeroCollectionScreen : MonoBehaviour
                     bool interactionsBlocked = (!icon.SelfHero.IsBuyable && !UI.Bank.BankItem.IsThereLotForUniqueHero(icon.SelfHero.Id));
                     if (interactionsBlocked)
                     {
-                        heroInfoWindow.Build(icon.SelfHero, new Local.HeroProgress(icon.SelfHero, Local.PlayerProgress.Instance));
+                        heroInfoWindow.Build(icon.SelfHero, new Local.HeroProgress(icon.SelfHero, Local.PlayerProgress.Instance), false);
                         heroInfoWindow.SetUpReceivingState(Localization.Localizer.Instance.Localize("ok"));
                     }
                     else
@@ -657,7 +656,7 @@ public class HeroCollectionScreen : MonoBehaviour
         var windowAnimator = heroInfoWindow.GetComponent<Animator>();
         windowAnimator.SetTrigger(heroInfoWindowScaleOutTrigger);
         yield return new WaitForSeconds(DELAY_BEFORE_SHOW_UNLOCKED_HERO_INFO);
-        heroInfoWindow.Build(Local.PlayerProgress.Instance.GetPlayersHero(unlockedHero.Id));
+        heroInfoWindow.Build(Local.PlayerProgress.Instance.GetPlayersHero(unlockedHero.Id), true, null, false);
         Sounds.PlaySound("recieve_items_stretched", 0f, 0.35f);
         // Чтобы тригер тригернул в следующем кадре, а не в этом
         yield return new WaitForEndOfFrame();
@@ -806,7 +805,7 @@ public class HeroCollectionScreen : MonoBehaviour
 
             if (sum > 0)
             {
-                DisableUI.SetEnabled(icon.gameObject);
+                DisableUI.SetEnabled(icon.gameObject, true);
                 var panelFormat = MultitonBehaviour<object, Game.Settings.PanelEffectsFormatSettings>.AllInstances
                     .FirstOrDefault(e => e.ImageFileName.ToLower().Equals(icon.sprite.name.ToLower()));
 

@@ -73,7 +73,7 @@ public class HubArea : MonoBehaviour
 		}
 
 		//area doesn't contain PvE instances - disable it
-		if (!area.IsOpened || !GameActivities.Current.PvE)
+		if (!area.IsOpenedArea || !GameActivities.Current.PvE)
 		{
 			if (shadow != null)
 			{

@@ -147,12 +147,12 @@ public class HubButton : MonoBehaviour, IPointerClickHandler
         if(showFree && buttonType == ButtonType.Portal) {
            
             SetUpButtonApperance(false);
-            eventButtonLabel.LocalizeAndShow("hub portal");   
+            Localizer.LocalizeAndShow(eventButtonLabel, "hub portal");   
         } else {
             SetUpButtonApperance(false);           
         }
         
-        normalButtonLabel.LocalizeAndShow(selfButtonInfo.title);
+        Localizer.LocalizeAndShow(normalButtonLabel, selfButtonInfo.title);
     }
 
 
@@ -164,8 +164,8 @@ public class HubButton : MonoBehaviour, IPointerClickHandler
         var buttonSpriteName = eventInfo.EventType.ToString();
         allIcons.ToList().ForEach(icon => icon.gameObject.SetActive(icon.name == buttonSpriteName));
 
-        eventButtonLabel.LocalizeAndShow(eventButtonInfo.LocKey);
-        normalButtonLabel.LocalizeAndShow(eventButtonInfo.LocKey);
+        Localizer.LocalizeAndShow(eventButtonLabel, eventButtonInfo.LocKey);
+        Localizer.LocalizeAndShow(normalButtonLabel, eventButtonInfo.LocKey);
         SetUpButtonApperance(false);
     }
 

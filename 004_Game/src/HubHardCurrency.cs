@@ -25,7 +25,7 @@ public class HubHardCurrency : MonoBehaviour
 	{
 		if (text != null) 
 		{
-			string targetText = PlayerProgress.Instance.HardValuta.ToString();
+			string targetText = PlayerProgress.Instance.Diamond.ToString();
 			if (text.text != targetText)
 				text.text = targetText;
 				

@@ -41,7 +41,7 @@ using UnityEngine.UI;
             {
                 if (Local.PlayerProgress.Instance.LifesTimerStarted == null)
                 {
-                    timer.LocalizeAndShow("full");
+                    Localizer.LocalizeAndShow(timer, "full");
                 }
                 else
                 {

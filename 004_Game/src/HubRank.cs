@@ -53,13 +53,13 @@ public class HubRank : MonoBehaviour {
             "Bot", new SquadProgress(new HeroProgress[0]), new InventoryProgress(new InventorySlot[0]),
             new HashSet<HeroProgress>(), new HashSet<int>(),
             SingletonBehaviour<PlayerSettings>.Instance.MaxLifes,
-            DateTime.UtcNow, DateTime.UtcNow);
+            DateTime.UtcNow, DateTime.UtcNow, 0, 0);
         
         for (var i = 0; i < gradesCollected; i++)
             tempPlayer.Glory += tempPlayer.TargetGlory;
         
         if (rankText != null)
-            rankText.LocalizeAndShow("playerTitle " + tempPlayer.CurrentTitle);
+            Localizer.LocalizeAndShow(rankText, "playerTitle " + tempPlayer.CurrentTitle);
 
         if (gradeLabel != null)
         {
@@ -80,7 +80,7 @@ public class HubRank : MonoBehaviour {
     }
     
     public void SetPlayerTitle(int title) {
-        rankText.LocalizeAndShow("playerTitle " + title);
+        Localizer.LocalizeAndShow(rankText, "playerTitle " + title);
     }
 
     private PlayerProgress Player {
@@ -154,7 +154,7 @@ public class HubRank : MonoBehaviour {
                 finalGradeWasCollected = Player.Grade - Player.LastLevelUpInfo.PreviousGrade;
             
             if (rankText != null) {
-                rankText.LocalizeAndShow("playerTitle " + Player.CurrentTitle);
+                Localizer.LocalizeAndShow(rankText, "playerTitle " + Player.CurrentTitle);
             }
             
             if (gradeLabel != null)

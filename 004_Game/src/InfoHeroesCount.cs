@@ -9,7 +9,7 @@ public sealed class InfoHeroesCount : MonoBehaviour
 
     private void Awake()
     {
-        var heroes = MultitonBehaviour<object, Game.Settings.HeroSettings>.AllInstances.Where(hero => hero.EarnType != Game.Settings.HeroEarnTypes.NoneEarnType && hero.Id == Local.PlayerProgress.Instance.GetCurrentRarityHeroId(hero.Id)).ToArray();
+        var heroes = MultitonBehaviour<object, Game.Settings.HeroSettings>.AllInstances.Where(hero => hero.EarnType != Game.Settings.EarnType.None && hero.Id == Local.PlayerProgress.Instance.GetCurrentRarityHeroId(hero.Id)).ToArray();
 
 		var playerHeroes = Local.PlayerProgress.Instance.HeroesInSquadAndCollection.Select(hero => hero.Settings);
         

@@ -7,7 +7,6 @@ using System;
 using UI.Inventory;
 using UI;
 using Local;
-using Base;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -15,7 +14,7 @@ using UnityEngine.EventSystems;
 public class InventoryItemInfoWindowShower : MonoBehaviour, IPointerClickHandler
 {
 	[NonSerialized]
-	Base.ItemSettings baseItem;
+	Game.Settings.ItemSettings baseItem;
 
 	[NonSerialized]
 	Local.ItemProgress localItem;
@@ -31,7 +30,7 @@ public class InventoryItemInfoWindowShower : MonoBehaviour, IPointerClickHandler
         }
 	}
 
-	public void SetItem (Base.ItemSettings itemBase, Local.ItemProgress itemLocal) {
+	public void SetItem (Game.Settings.ItemSettings itemBase, Local.ItemProgress itemLocal) {
         baseItem = itemBase;
         localItem = itemLocal;
     }

@@ -295,7 +295,7 @@ public sealed class LoadingPvP : StateAbstract, Match3.Game.Interfaces.ILoadingP
 		if (enemySquad != null)
 		{
 			Debug.LogWarningF("[RPG-5112][LoadingPvP](ILoadingPvP.EnemyFound) - enemySquad.Build(name: \"{0}\", grade: \"{1}\")", enemy.EnemyProgress.Name, enemy.EnemyProgress.GradesCollected);
-			enemySquad.Build(enemy.EnemyProgress);
+			enemySquad.Build(enemy.EnemyProgress, false);
 		}
 		else
 		{
@@ -443,7 +443,7 @@ public sealed class LoadingPvP : StateAbstract, Match3.Game.Interfaces.ILoadingP
 
 		this.isConnectionStatusReceived = false;
 		if (HAPClient.PvP.ClientPvP.Instance.IsConnected)
-			HAPClient.PvP.ClientPvP.Instance.Disconnect(toAuthenticationPhase: false, notifyDisconnect: true);
+			HAPClient.PvP.ClientPvP.Instance.Disconnect(sayGoodbye: true);
 	}	
 	
 	public override void OnDeactivate()

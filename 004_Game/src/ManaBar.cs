@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Game.Battle;
 using Game.Battle.Visual;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 public class ManaBar : MonoBehaviour

@@ -80,10 +80,10 @@ public class MoveAnimator : StateMachineBehaviour
                 t = Mathf.Repeat(t, 1f);
                 break;
             case PlayMode.PingPong:
-                t = Mathf.PingPong(Mathf.Clamp(t, 0f, 2f), 1f);
+                t = UnityEngine.Mathf.PingPong(Mathf.Clamp(t, 0f, 2f), 1f);
                 break;
             case PlayMode.PingPongLoop:
-                t = Mathf.PingPong(t, 1f);
+                t = UnityEngine.Mathf.PingPong(t, 1f);
                 break;
             default:
                 t = Mathf.Clamp01(t);

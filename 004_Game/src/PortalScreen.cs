@@ -203,11 +203,11 @@ public class PortalScreen : StateAbstract
     /// True when the received hero gained no level: with no level-up record, only when already at
     /// max level; otherwise when the previous level is not below the current one.
     /// </summary>
-    private bool IsNeedRecvSoul(Base.HeroSettings recvHero)
+    private bool IsNeedRecvSoul(Game.Settings.HeroSettings recvHero)
     {
-        Local.HeroProgress heroProgress = Local.PlayerProgress.Instance.GetPlayersHero(recvHero);
+        Local.HeroProgress heroProgress = Local.PlayerProgress.Instance.GetPlayersHero(recvHero.Id);
         if (heroProgress.LastLevelUpInfo == null)
-            return heroProgress.CurrentLevel >= heroProgress.BaseHero.MaxLevel;
+            return heroProgress.CurrentLevel >= heroProgress.Settings.MaxLevel;
         return heroProgress.LastLevelUpInfo.PreviousLevel >= heroProgress.CurrentLevel;
     }
 
@@ -302,7 +302,7 @@ public class PortalScreen : StateAbstract
 
         heroInfoWindow = Instantiate(heroInfoPrefab);
         heroInfoWindowAnimator = heroInfoWindow.GetComponent<Animator>();
-        Local.HeroProgress hero = Local.PlayerProgress.Instance.GetPlayersHero(receivedObj.BaseHeroInfo);
+        Local.HeroProgress hero = Local.PlayerProgress.Instance.GetPlayersHero(receivedObj.BaseHeroInfo.Id);
         heroInfoWindow.BuildForPortal(receivedObj.BaseHeroInfo, hero);
 
         yield return null; //this pause is necessary to make position getting works correctly
@@ -324,12 +324,7 @@ public class PortalScreen : StateAbstract
             yield return new WaitForSeconds(DelayBeforeFirstExpAnimation);
             // Animates from the previous exp up to the previous target, so the bar fills by
             // exactly the missing amount, e.g. from 30 of 100 it fills by 70.
-            heroInfoWindow.HeroPortrait.PlayExpAnimation(hero.LastLevelUpInfo.PreviousExperience, // playing exp animation
-                hero.LastLevelUpInfo.PreviousTargetExperience - hero.LastLevelUpInfo.PreviousExperience,
-                hero.LastLevelUpInfo.PreviousTargetExperience, true,
-                hero.LastLevelUpInfo.PreviousHealth,
-                hero.Defense + hero.ArmorDefense + hero.ThingDefense,
-                    hero.LastLevelUpInfo.PreviousEffectValue, hero.AbilityFirstEffectValue, hero.BaseHero.AbilityActive.Effects.FirstOrDefault().Formatting);
+            heroInfoWindow.HeroPortrait.PlayExpAnimation(true);
             // Subscribed after PlayExpAnimation starts, so a finish raised during that call would
             // be missed.
             heroInfoWindow.HeroPortrait.AnimationFinished += OnExpAnimationFinished;
@@ -349,10 +344,10 @@ public class PortalScreen : StateAbstract
             Debug.LogWarning("OpenLevelUpWindow failed : Instantiate(levelUpWindowPrefab) returned null");
             return;
         }
-        levelUpWindow.Build(hero);
+        levelUpWindow.Build(hero, hero.LastLevelUpInfo);
         levelUpWindow.Closed += () =>
         {
-            heroInfoWindow.HeroPortrait.Build(hero, false); //set HeroPortrait to show max (new) current exp as 0
+            heroInfoWindow.HeroPortrait.BuildActualHeroProgress(hero); //set HeroPortrait to show max (new) current exp as 0
             SetActivateButtonState(CONTINUE_LOC_KEY, true);
         };
     }

@@ -236,13 +236,13 @@ public class ScrollRectSnap : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
 		if(lerpH == true)
         {
             scroll.horizontalNormalizedPosition = Mathf.Lerp(scroll.horizontalNormalizedPosition, targetH, snapSpeed * Time.deltaTime);
-			if (Mathf.Approximately (scroll.horizontalNormalizedPosition, targetH)) { lerpH = false; }
+			if (UnityEngine.Mathf.Approximately(scroll.horizontalNormalizedPosition, targetH)) { lerpH = false; }
 		}
 		
 		if(lerpV == true)
         {
             scroll.verticalNormalizedPosition = Mathf.Lerp(scroll.verticalNormalizedPosition, targetV, snapSpeed * Time.deltaTime);
-			if (Mathf.Approximately (scroll.verticalNormalizedPosition, targetV)) { lerpV = false; }
+			if (UnityEngine.Mathf.Approximately(scroll.verticalNormalizedPosition, targetV)) { lerpV = false; }
 		}
 	}
 	
@@ -280,7 +280,7 @@ public class ScrollRectSnap : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
 
     private int FindNearest (float f, float[] array)
 	{
-		float distance = Mathf.Infinity;
+		float distance = UnityEngine.Mathf.Infinity;
 		int output = 0;
 		for (int index = 0; index < array.Length; index++) {	
 			if (Mathf.Abs(array [index] - f) < distance) {								

@@ -8,6 +8,6 @@ public class SlotCostText : MonoBehaviour
     {
         // Shows the cost of the next squad slot, using how many heroes the squad has now. It is
         // read once in Awake and not refreshed.
-        GetComponent<Text>().text = Base.SquadSettings.Instance.GetSlotCost(Local.PlayerProgress.Instance.Squad.Heroes.Length).ToString();
+        GetComponent<Text>().text = Game.Settings.SquadSettings.Instance.GetSlotCost(Local.PlayerProgress.Instance.Squad.Heroes.Length).ToString();
     }
 }

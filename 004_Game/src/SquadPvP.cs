@@ -215,7 +215,7 @@ public sealed class SquadPvP : MonoBehaviour, UnityEngine.EventSystems.IPointerC
                             Debug.LogWarning("CollectionSlotButton.OnPointerClick() failed : Instantiate(heroInfoWindowPrefab) returned null");
                             return;
                         }
-                        heroInfoWindow.BuildLocked(heroIcon.SelfHeroLocal, pvpMode: true);
+                        heroInfoWindow.BuildLocked(heroIcon.SelfHeroLocal, true);
                     }
                 }
             }

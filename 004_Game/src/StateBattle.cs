@@ -6,7 +6,6 @@ using Game.Battle;
 using Game.Battle.Visual;
 using Game.Settings;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 public sealed class StateBattle : StateAbstract
 {

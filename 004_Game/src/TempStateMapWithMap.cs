@@ -26,7 +26,7 @@ public class TempStateMapWithMap : StateAbstract
             if (eventData.Event != StateManager.StateEvent.Start)
                 return;
 
-            (StateManager.Current as StateBattle).StartBattle(Battle.BattleController.Mode.PvE);
+            (StateManager.Current as StateBattle).StartBattle(Game.Battle.BattleController.Mode.PvE);
         }
         #endregion
     }

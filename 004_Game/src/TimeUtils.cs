@@ -1,6 +1,6 @@
 using System;
 
-public class TimeUtils
+public static class TimeUtils
 {
     /// <summary>
     /// Unix epoch milliseconds to a UTC DateTime.
@@ -9,5 +9,13 @@ public class TimeUtils
     {
         var time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         return time.AddMilliseconds(milliseconds);
+    }
+
+    /// <summary>
+    /// Whole seconds from the Unix epoch to the date (taken as UTC).
+    /// </summary>
+    public static long TotalSeconds(this DateTime date)
+    {
+        return (long)(date - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
     }
 }

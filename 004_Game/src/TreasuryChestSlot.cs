@@ -103,7 +103,7 @@ public class TreasuryChestSlot : MonoBehaviour {
             }
 
             if (fullAreaClicker != null && !fullAreaClicker.interactable) {
-                DisableUI.SetEnabled(gameObject, false, setButtonsEnabled: true);
+                DisableUI.SetEnabled(gameObject, false, onlyMaterial: true);
             }
         }
     }

@@ -333,7 +333,7 @@ public class TreasuryController : ControllerSingletonAbstract<TreasuryController
     /// <param name="slot"></param>
     /// <param name="fastOpening"></param>
     /// <param name="openingPriceCoins"></param>
-    public void OpenChest(int slot, bool fastOpening, int openingPriceCoins)
+    public void OpenChest(int slot, bool fastOpening, int openingPriceCoins = 0)
     {
         if (this.IsLastOperationInProgress)
         {

@@ -378,7 +378,7 @@ public class TreasuryPanel : MonoBehaviour
               var currentMessage = extraRewardWindow ? chestSettings.ExtraOpenMessage 
                 : chestSettings.DeferredExtraOpenMessage;
 
-              var currentCost = currentExtraPrice.Value;
+              var currentCost = currentExtraPrice;
               if ((long)slotVisual.timeRemain.TotalMinutes > 0)
               {
                 currentCost = (int)Math.Ceiling((currentCost * (long)slotVisual.timeRemain.TotalMinutes) / (double)chestSettings.OpeningTimeMinutes);

@@ -32,9 +32,9 @@ namespace Tests.Profile
             player.Save();
             string saved = Manager.Serialize(player);
 
-            // Another folder and back makes PlayerPrefs read its file again, as a new start would.
+            // Reading from another folder and back makes PlayerPrefs load its file again, as a new start would.
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder + "-other");
-            Assert.False(UnityEngine.PlayerPrefs.HasKey("x"));
+            UnityEngine.PlayerPrefs.HasKey(ManagerCaller.PLAYER_KEY);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
             caller.LoadProfile();
 

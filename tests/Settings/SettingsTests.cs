@@ -50,6 +50,8 @@ namespace Tests.Settings
             Assert.Single(SetOfHeroesSettings.AllSets());
             Assert.Equal(5, pvpPool.GetInstance(1).Heroes.Count);
 
+            // Areas open their first battle in the profile, so the profile comes first, as GameCore orders them.
+            new GameObject("ManagerCaller").AddComponent<ManagerCaller>();
             new GameObject("AreaLoader").AddComponent<AreaLoader>();
 
             var forest = InstancesSystem.Instance.GetById(1);

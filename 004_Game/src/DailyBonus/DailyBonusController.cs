@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Game.Common;
-using Game.WindowsUtils;
 using HAPClient.Progress;
 using Elsarex.Framework;
 using Local;
@@ -212,7 +211,7 @@ namespace DailyBonus
 
         public void ClaimDailyReward()
         {
-            ClientProgress.Instance.TreasuryDailyLoginBonus();
+            ClientProgress.Instance.TreasuryDailyLoginBonus(null);
 
             DateTime timeNow = GameCore.CurrentTimeUtc;
 

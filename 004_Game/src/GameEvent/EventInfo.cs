@@ -238,7 +238,7 @@ namespace GameEvent
             if (!isEventFinished)
             {
                 var noConnectionWindow = Instantiate(UI.WindowPrefabs.Instance.noConnectionWindowPrefab);
-                noConnectionWindow.ShowConnectionLostSorry(needReturnToHub: true);
+                noConnectionWindow.ShowConnectionLostSorry(true);
                 noConnectionWindow.Closed += () => NeedClose();
             }
             else
@@ -377,7 +377,7 @@ namespace GameEvent
                     continue;
 
                 var item = AddRewardSlotToContainer();
-                item.BuildForReward(r, isGlory: false, needShowAmount: false, needShowClockTooltip: true, needShowTreasureOpening: true);
+                item.BuildForReward(r, false, false, true, true);
 
                 if (EventInfoSettings.Groups == null || EventInfoSettings.Groups[eventGroup] == null || EventInfoSettings.Groups[eventGroup].RewardsDescrLocKey == null || EventInfoSettings.Groups[eventGroup].RewardsDescrLocKey[i] == null)
                 {
@@ -388,7 +388,7 @@ namespace GameEvent
                 var localized = Localizer.Instance.Localize(EventInfoSettings.Groups[eventGroup].RewardsDescrLocKey[i]);
 
                 var targetLabel = string.Format("{0} {1}-{2}", localized, 1, rewardTurns[i]);
-                item.ShowTarget(false, showSuffix: true, customText: targetLabel);
+                item.ShowTarget(false, true, targetLabel);
             }
         }
 

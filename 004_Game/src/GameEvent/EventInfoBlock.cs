@@ -5,17 +5,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game.Battle;
 using Game.Common;
-using Game.Popups;
 using Game.Settings;
-using GameEvent.NetAPI;
 using HAPClient.Progress;
 using HAPClient.PvP;
 using Local;
 using UI;
 using UI.BattleReward;
 using UI.DialogWindows;
-using UI.InfoMessageSystem;
-using UI.Screens;
 using Protocol.Matchmaking;
 
 namespace GameEvent

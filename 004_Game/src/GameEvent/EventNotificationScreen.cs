@@ -12,8 +12,6 @@ using Match3.Common;
 using UI;
 using UI.Bank;
 using UI.DialogWindows;
-using Shop;
-using UnityEngine.SceneManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using Reward = Local.Reward;

@@ -12,6 +12,7 @@ using UI.HeroInfo;
 using UI.Inventory;
 using UnityEngine.Events;
 using Object = UnityEngine.Object;
+using Reward = Local.Reward;
 
 namespace GameEvent
 {

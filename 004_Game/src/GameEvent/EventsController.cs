@@ -16,6 +16,8 @@ using UI.CurrencyStore;
 using UI.DialogWindows;
 using UnityEngine;
 using EventStatus = Protocol.Common.EventReward.StatusType;
+using Settings = Game.Settings;
+using Reward = Local.Reward;
 
 namespace GameEvent
 {
@@ -143,7 +145,7 @@ namespace GameEvent
 
             if (!isFinished)
             {
-                NotificationSettings notification = MultitonBehaviour<NotificationSettings>.AllInstances.FirstOrDefault(r => r.TargetEventId == eventId);
+                NotificationSettings notification = MultitonBehaviour<object, NotificationSettings>.AllInstances.FirstOrDefault(r => r.TargetEventId == eventId);
                 if (notification != null)
                 {
                     NotificationSettings bankEvent = GetFirstBankEvent();
@@ -198,17 +200,17 @@ namespace GameEvent
 
         public NotificationSettings GetFirstBankEvent()
         {
-            return MultitonBehaviour<NotificationSettings>.AllInstances.FirstOrDefault(r => r.TargetEventType == Settings.EventType.Bank && IsEventActualForPlayer(r) && IsProductAvailable(r));
+            return MultitonBehaviour<object, NotificationSettings>.AllInstances.FirstOrDefault(r => r.TargetEventType == Settings.EventType.Bank && IsEventActualForPlayer(r) && IsProductAvailable(r));
         }
 
         public NotificationSettings GetActualBossEvent()
         {
-            return MultitonBehaviour<NotificationSettings>.AllInstances.FirstOrDefault(r => r.TargetEventType == Settings.EventType.BigBoss && IsEventActualForPlayer(r, false));
+            return MultitonBehaviour<object, NotificationSettings>.AllInstances.FirstOrDefault(r => r.TargetEventType == Settings.EventType.BigBoss && IsEventActualForPlayer(r, false));
         }
 
         public NotificationSettings GetActualPvPEvent()
         {
-            return MultitonBehaviour<NotificationSettings>.AllInstances.FirstOrDefault(r => r.TargetEventType == Settings.EventType.PvP && IsEventActualForPlayer(r, false));
+            return MultitonBehaviour<object, NotificationSettings>.AllInstances.FirstOrDefault(r => r.TargetEventType == Settings.EventType.PvP && IsEventActualForPlayer(r, false));
         }
 
         private IEnumerator CheckBankNotification()
@@ -275,7 +277,7 @@ namespace GameEvent
 
         public void ForceShowBankEventsReminders()
         {
-            List<NotificationSettings> bankEvents = MultitonBehaviour<NotificationSettings>.AllInstances.Where(n => n.TargetEventType == Settings.EventType.Bank).ToList();
+            List<NotificationSettings> bankEvents = MultitonBehaviour<object, NotificationSettings>.AllInstances.Where(n => n.TargetEventType == Settings.EventType.Bank).ToList();
             foreach (NotificationSettings bankReminder in bankEvents)
             {
                 shownReminders.Remove(bankReminder.TargetEventId);
@@ -285,7 +287,7 @@ namespace GameEvent
 
         public void ShowAllActualEventsReminders()
         {
-            foreach (var reminderInfo in MultitonBehaviour<NotificationSettings>.AllInstances)
+            foreach (var reminderInfo in MultitonBehaviour<object, NotificationSettings>.AllInstances)
             {
                 TryToShowEventReminder(reminderInfo);
             }
@@ -379,7 +381,7 @@ namespace GameEvent
         {
             if (targetEventType != Settings.EventType.Bank)
             {
-                Settings.EventSettings battleEventInfo = MultitonBehaviour<Settings.EventSettings>.AllInstances.FirstOrDefault(item => item.EventId == id);
+                Settings.EventSettings battleEventInfo = MultitonBehaviour<object, Settings.EventSettings>.AllInstances.FirstOrDefault(item => item.EventId == id);
                 if (battleEventInfo != null)
                 {
                     return battleEventInfo.ExpirationDateUTC.TotalSeconds();
@@ -387,7 +389,7 @@ namespace GameEvent
             }
             else
             {
-                Settings.BankItemSettings bankDeal = MultitonBehaviour<Settings.BankItemSettings>.AllInstances.FirstOrDefault(item => item.Id == id);
+                Settings.BankItemSettings bankDeal = MultitonBehaviour<object, Settings.BankItemSettings>.AllInstances.FirstOrDefault(item => item.Id == id);
                 if (bankDeal != null)
                 {
                     return -bankDeal.DealExpirationUTCTime.TotalSeconds();
@@ -461,9 +463,9 @@ namespace GameEvent
 
             if (CanShowEventsButtonsNow)
             {
-                foreach (Settings.NotificationSettings gameEvent in MultitonBehaviour<Settings.NotificationSettings>.AllInstances)
+                foreach (Settings.NotificationSettings gameEvent in MultitonBehaviour<object, Settings.NotificationSettings>.AllInstances)
                 {
-                    var eventInfo = MultitonBehaviour<Settings.EventSettings>.AllInstances.FirstOrDefault(item => item.EventId == gameEvent.TargetEventId);
+                    var eventInfo = MultitonBehaviour<object, Settings.EventSettings>.AllInstances.FirstOrDefault(item => item.EventId == gameEvent.TargetEventId);
 
                     bool hasEventInfo = gameEvent.TargetEventType == Settings.EventType.Bank || eventInfo != null;
 
@@ -551,7 +553,7 @@ namespace GameEvent
 
         private static HeroSettings GetUniqueHeroFromEvent(int eventId)
         {
-            NotificationSettings notificationInfo = MultitonBehaviour<NotificationSettings>.AllInstances.FirstOrDefault(r =>
+            NotificationSettings notificationInfo = MultitonBehaviour<object, NotificationSettings>.AllInstances.FirstOrDefault(r =>
                 r.TargetEventId == eventId);
             foreach (var group in notificationInfo.Groups)
             {
@@ -747,7 +749,7 @@ namespace GameEvent
             if (info.TargetEventType == Settings.EventType.Bank || info.TargetEventType == Settings.EventType.UniqueSku)
             {
                 var bankItem =
-                    MultitonBehaviour<BankItemSettings>.AllInstances.FirstOrDefault(
+                    MultitonBehaviour<object, BankItemSettings>.AllInstances.FirstOrDefault(
                         item => item.Id == info.TargetEventId && !item.DealPeriodicAndTimeIsUp && item.IsActual);
 
                 if (bankItem == null)
@@ -873,7 +875,7 @@ namespace GameEvent
                     var rewards = eventInfo.Rewards;
                     bool hasRewardsToTake = eventInfo.IsRewardAchived && rewards != null;
                     NotificationSettings reminderInfo =
-                        MultitonBehaviour<NotificationSettings>.AllInstances.FirstOrDefault(
+                        MultitonBehaviour<object, NotificationSettings>.AllInstances.FirstOrDefault(
                             reminder => reminder.TargetEventId == eventId);
 
                     EventNotificationScreen reminderWindow = null;
@@ -968,9 +970,9 @@ namespace GameEvent
                 if (eventExpDate < 0)
                 {
                     Settings.BankItemSettings bankDeal =
-                        MultitonBehaviour<Settings.BankItemSettings>.AllInstances.FirstOrDefault(
+                        MultitonBehaviour<object, Settings.BankItemSettings>.AllInstances.FirstOrDefault(
                             it => {
-                                Settings.NotificationSettings reminderInfo = MultitonBehaviour<Settings.NotificationSettings>.AllInstances.FirstOrDefault(notif => notif.Id == id);
+                                Settings.NotificationSettings reminderInfo = MultitonBehaviour<object, Settings.NotificationSettings>.AllInstances.FirstOrDefault(notif => notif.Id == id);
                                 return reminderInfo != null && it.Id == reminderInfo.TargetEventId;
                             }
                         );

@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 using System.Text;
 
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace GameEvent
 {

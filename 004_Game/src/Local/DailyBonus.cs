@@ -63,9 +63,13 @@ namespace Local
 		
  		public void TryOpenDailyBonus(Action<Reward> onReceiveSucceeded, Action<ResultType> onReceiveFailed)
     {
+			// The hub carries the routine; with no screen open (no prefabs) Coroutiner does.
 			StateHub state = StateManager.Current as StateHub;
-
-			state.StartCoroutine(DailyBonusCoroutine(onReceiveSucceeded, onReceiveFailed));
+			var routine = DailyBonusCoroutine(onReceiveSucceeded, onReceiveFailed);
+			if (state != null)
+				state.StartCoroutine(routine);
+			else
+				Coroutiner.StartCoroutine(routine);
     }
 
 		public void ApproveDailyBonusUsage(ResultType status, Game.Settings.Reward reward)

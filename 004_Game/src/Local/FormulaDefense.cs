@@ -2,7 +2,7 @@ namespace Local
 {
     public class FormulaDefense : Formula
     {
-        public FormulaDefense(Base.FormulaSettings baseFormula, HeroProgress hero, Battle.Hero battleHero, Battle.Player battlePlayer, PlayerProgress localPlayer = null, ItemProgress localItem = null) :
+        public FormulaDefense(Game.Settings.FormulaSettings baseFormula, HeroProgress hero, Game.Battle.Hero battleHero, Game.Battle.Player battlePlayer, PlayerProgress localPlayer = null, ItemProgress localItem = null) :
             base(baseFormula, hero, battleHero, battlePlayer, localPlayer, localItem)
         {
         }
@@ -12,7 +12,7 @@ namespace Local
         /// </summary>
         protected override float Calc()
         {
-            return hero.BaseHero.BaseDefense;
+            return hero.Settings.BaseDefense;
         }
     }
 }

@@ -5,7 +5,8 @@
  * skipped. A settings object (a class marked [BaseInfo]) is written as the value of its
  * [MultitoneId] field and read back from its multiton by that id. A collection field takes its
  * element type from [GenericCollection]. After reading, a local object whose IBaseOwner.BaseObject
- * is missing becomes null, and every IInitialization read is initialized, inner objects first.
+ * is missing becomes null; then the callback gets the object read, and every IInitialization read
+ * is initialized, inner objects first.
  */
 using System;
 using System.Collections;
@@ -29,22 +30,14 @@ namespace Local
 
 		public static T Deserialize<T>(string json, Action<T> onLoaded = null)
 		{
-			var result = Deserialize(json, typeof(T), null);
-			if (!(result is T))
-			{
-				return default(T);
-			}
-
-			if (onLoaded != null)
-			{
-				onLoaded((T)result);
-			}
-			return (T)result;
+			var result = Deserialize(json, typeof(T), onLoaded == null ? null : (Action<object>)(obj => onLoaded((T)obj)));
+			return result is T ? (T)result : default(T);
 		}
 
 		/// <summary>
 		/// Reads the text into an object of the given type; null when the text is empty or not JSON.
-		/// onLoaded gets the object after it is initialized.
+		/// onLoaded gets the object once it is read and before the objects read are initialized, so
+		/// their Initialize can reach it (a profile read into PlayerProgress.Instance).
 		/// </summary>
 		public static object Deserialize(string json, Type type, Action<object> onLoaded)
 		{
@@ -55,14 +48,14 @@ namespace Local
 
 			var initializations = new List<IInitialization>();
 			var result = FromJson(Json.Deserialize(json), type, null, initializations);
-			foreach (var initialization in initializations)
-			{
-				initialization.Initialize();
-			}
-
 			if (result != null && onLoaded != null)
 			{
 				onLoaded(result);
+			}
+
+			foreach (var initialization in initializations)
+			{
+				initialization.Initialize();
 			}
 			return result;
 		}

@@ -31,10 +31,13 @@ namespace Local
 		public void TryUsingPortal(Action<int[], int[]> onReceiveSucceeded, Action<ResultType> onReceiveFailed,
 			bool isFreeActivation, BankCurrencyType currency)
 		{
+			// The portal screen carries the routine; with no screen open (no prefabs) Coroutiner does.
 			var state = StateManager.Current as PortalScreen;
+			var routine = PortalCoroutine(onReceiveSucceeded, onReceiveFailed, isFreeActivation, currency);
 			if (state != null)
-				state.StartCoroutine(
-					PortalCoroutine(onReceiveSucceeded, onReceiveFailed, isFreeActivation, currency));
+				state.StartCoroutine(routine);
+			else
+				Coroutiner.StartCoroutine(routine);
 		}
 
 		public void ApprovePortalUsage(ResultType status, int[] heroesIds, int[] itemsIds)

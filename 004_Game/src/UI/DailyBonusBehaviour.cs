@@ -32,6 +32,7 @@ namespace UI
         void Awake()
         {
             ActivationClicked += DailyBonusController.Instance.ClaimDailyReward;
+            dailyBonusButton.onClick.AddListener(OnClaimedDailyReward);
             DailyBonusController.Instance.DailyBonusStateChanged += OnDailyBonusStateChanged;
         }
 

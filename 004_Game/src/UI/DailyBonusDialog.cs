@@ -481,7 +481,7 @@ namespace UI
                 currentSound.End(false);
                 currentSound = null;
             }
-            currentSound = new SoundLoop("portal/start", "portal/loop", "portal/end");
+            currentSound = new SoundLoop("portal/start", "portal/loop", "portal/end", 0.5f);
             currentSound.Start();
         }
 
@@ -502,7 +502,7 @@ namespace UI
 			PlayNextAnimation();
             if (currentSound != null)
             {
-                currentSound.End();
+                currentSound.End(true);
             }
         }
 

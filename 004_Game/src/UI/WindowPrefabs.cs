@@ -78,9 +78,11 @@ namespace UI
         private string loaderReceiveCurrencyGoldDialog = "loaderReceiveCurrencyGoldDialog";
         private string loaderReceiveCurrencyDiamondDialog = "loaderReceiveCurrencyDiamondDialog";
         private string loaderDailyBonus = "loaderDailyBonus";
+        private string loaderBattleInfo = "loaderBattleInfo";
 
         private Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
+        public BattleInfo.BattleInfoWindow battleInfoWindowPrefab { get { return WindowFromLoader<BattleInfo.BattleInfoWindow>(loaderBattleInfo); } }
         public HeroInfoWindow heroInfoWindowNewPrefab { get { return WindowFromLoader<HeroInfoWindow>(loaderHeroInfo); } }
         public EquipmentWindow equipmentWindowPrefab { get { return WindowFromLoader<EquipmentWindow>(loaderEquipment); } }
         public EquipmentItemWindow equipmentItemWindowPrefab { get { return WindowFromLoader<EquipmentItemWindow>(loaderEquipmentItem); } }

@@ -139,6 +139,7 @@ namespace UnityEngine
 
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         // No frame is rendered here, so there is nothing to read back.
         public void ReadPixels(Rect source, int destX, int destY) { }

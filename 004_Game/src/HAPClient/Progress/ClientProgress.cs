@@ -485,7 +485,7 @@ namespace HAPClient.Progress
 
             //есть случаи, когда ILoadingPvP приходиться ждать несколько итераций,
             //поэтому берем его каждый раз через Interface
-            ILoadingPvP iLoadingPvP = Match3.Game.Interface.Get<ILoadingPvP>();
+            Match3.Game.Interfaces.ILoadingPvP iLoadingPvP = Match3.Game.Interface.Get<Match3.Game.Interfaces.ILoadingPvP>();
 
             if (iLoadingPvP != null)
             {

@@ -16,6 +16,7 @@ using Game.Common;
 using Game.Settings;
 using System.Linq;
 using System;
+using Reward = Local.Reward;
 
 namespace HAPClient.Progress
 {
@@ -97,7 +98,7 @@ namespace HAPClient.Progress
                         // Each id is matched against every loaded ItemSettings. Ids with no match
                         // add nothing, and repeated ids add the item again: Items [5,5,9], with
                         // only 5 defined, gives two entries for 5.
-                        items.AddRange(MultitonBehaviour<ItemSettings>.AllInstances.Where(i => i.Id == itemId));
+                        items.AddRange(MultitonBehaviour<object, ItemSettings>.AllInstances.Where(i => i.Id == itemId));
                     }
                 }
                 else
@@ -111,7 +112,7 @@ namespace HAPClient.Progress
                     {
                         // Heroes are matched the same way as items, so unknown ids are dropped and
                         // repeated ids add duplicates.
-                        heroes.AddRange(MultitonBehaviour<HeroSettings>.AllInstances.Where(h => h.Id == heroId));
+                        heroes.AddRange(MultitonBehaviour<object, HeroSettings>.AllInstances.Where(h => h.Id == heroId));
                     }
                 }
                 else

@@ -185,7 +185,7 @@ namespace HAPClient.PvP
         {
             get
             {
-                const StateManager.State waitingForStates = StateManager.State.Launch | StateManager.State.LoadingEventPVP | StateManager.State.LoadingPvP | StateManager.State.Battle;
+                const StateManager.State waitingForStates = StateManager.State.None | StateManager.State.LoadingEventPVP | StateManager.State.LoadingPvP | StateManager.State.Battle;
                 return StateManager.IsSwitching || (Session.Instance == null && (StateManager.CurrentState & waitingForStates) == StateManager.CurrentState);
             }
         }
@@ -279,7 +279,7 @@ namespace HAPClient.PvP
                 }
             }
 
-            const StateManager.State pvpStates = StateManager.State.Launch | StateManager.State.Hub | StateManager.State.LoadingPvP | StateManager.State.Battle | StateManager.State.LoadingEventPVP;
+            const StateManager.State pvpStates = StateManager.State.None | StateManager.State.Hub | StateManager.State.LoadingPvP | StateManager.State.Battle | StateManager.State.LoadingEventPVP;
             if (current == ClientBase.StateType.Connected && (StateManager.CurrentState & pvpStates) != StateManager.CurrentState)
             {
                 Warning("Disconnect because current state not available for pvp messages. current state = {0}", StateManager.CurrentState);

@@ -7,8 +7,6 @@ using UnityEngine.UI;
 using Game;
 using Game.Common;
 using Game.Settings;
-using ElsaRex;
-using ElsaRex.Common;
 using Local;
 using OnePF;
 using InApps;

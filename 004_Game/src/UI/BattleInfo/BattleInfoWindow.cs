@@ -86,7 +86,7 @@ namespace UI.BattleInfo
         {
             // The inspector slots must match the configured squad size exactly, otherwise no
             // heroes are shown.
-            int maxSquadSize = Local.PlayerProgress.Instance.Squad.BaseSquad.MaxSquadSize;
+            int maxSquadSize = Local.PlayerProgress.Instance.Squad.Settings.MaxSquadSize;
             if (maxSquadSize != squadSlots.Length)
             {
                 Debug.LogError("ShowSquadHeroes failed : squad size inconsistent with GUI");
@@ -122,7 +122,7 @@ namespace UI.BattleInfo
 
             // On an already completed battle the currency and glory totals show 0 and no loot
             // slots are built.
-            softCurrencyAmount.text = !isCompleted ? r.SoftCurrency.ToString() : "0";
+            softCurrencyAmount.text = !isCompleted ? r.Gold.ToString() : "0";
             gloryAmount.text = !isCompleted ? glory.ToString() : "0";
 
             if (isCompleted) 
@@ -154,7 +154,7 @@ namespace UI.BattleInfo
                     if (member == null)
                         continue;
                     
-                    if (hi == member.BaseHero)
+                    if (hi == member.Settings)
                     {
                         localHero = member;
                         break;

@@ -36,20 +36,20 @@ namespace UI.BattleInfo
                 return;
             }
 
-            base.Build(localHero.BaseHero, localHero);
+            base.Build(localHero.Settings, localHero);
 
             heroPanel.gameObject.SetActive(true);
             noHeroPanel.gameObject.SetActive(false);
 
-            SetUpBackground(localHero.BaseHero.Class);
+            SetUpBackground(localHero.Settings.Class);
 
             // Fitting to the 190x300 frame runs only when a full icon was found.
-            if (SetUpFullIcon(localHero.BaseHero))
+            if (SetUpFullIcon(localHero.Settings))
             {
                 UIHelper.FitImageToSize(heroIcon, FRAME_SIZE);
             }
 
-            globe.Localizer.LocalizeAndShow(name, localHero.BaseHero.ItemName);
+            globe.Localizer.LocalizeAndShow(name, localHero.Settings.ItemName);
 
             // CurrentLevel starts at zero, so level 0 is shown as 1.
             if (level != null)

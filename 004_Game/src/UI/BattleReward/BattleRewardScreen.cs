@@ -257,7 +257,7 @@ namespace UI.BattleReward
 
             switch (PlayerProgress.Instance.Tutorial.CurrentState)
             {
-                case TutorialStep.Battle_end_Party:
+                case Tutorial.State.SecondBattle:
                     if (StateAdventure.LastIsTutorial)
                     {
                         Localization.Localizer.LocalizeAndShow(leftButtonText, "main menu");
@@ -268,7 +268,7 @@ namespace UI.BattleReward
                     }
 
                     break;
-                case TutorialStep.Battle_end_Rewards:
+                case Tutorial.State.FinalWords:
                     Localization.Localizer.LocalizeAndShow(leftButtonText, "rewards exit");
                     break;
                 default:
@@ -534,7 +534,7 @@ namespace UI.BattleReward
 
                         if (icon.SelfHeroLocal != null)
                         {
-                            dialog.Build(icon.SelfHeroLocal, PlayerProgress.Instance.Tutorial.IsComplete);
+                            dialog.Build(icon.SelfHeroLocal, PlayerProgress.Instance.Tutorial.IsComplete, null, false);
                         }
                         else
                         {
@@ -608,7 +608,7 @@ namespace UI.BattleReward
                 {
                     RaritySetEnabled(true, reward.Heroes.First().Rarity);
                     this.heroIcon.gameObject.SetActive(true);
-                    this.heroIcon.sprite = GameObjectsImagesUtils.LoadHeroImageByTypeAndLevel(reward.Heroes.FirstOrDefault(), null);
+                    this.heroIcon.sprite = GameObjectsImagesUtils.LoadHeroImageByTypeAndLevel(reward.Heroes.FirstOrDefault(), null, GameObjectsImagesUtils.HeroImageType.Icon);
                 }
                 else if (reward.SquadSlots > 0)
                 {
@@ -1126,7 +1126,7 @@ namespace UI.BattleReward
         IEnumerator ShowHeroReceiving(HeroProgress hero, bool isTutorial)
         {
             HeroInfoWindow heroInfoWindow = Instantiate(WindowPrefabs.Instance.heroInfoWindowNewPrefab);
-            heroInfoWindow.Build(hero, false, null);
+            heroInfoWindow.Build(hero, false, null, false);
             string confirmButtonText = Localization.Localizer.Instance.Localize(isTutorial ? "tut first hero but" : "ok");
             heroInfoWindow.SetUpReceivingState(confirmButtonText);
             yield return new WaitForEndOfFrame();
@@ -1438,14 +1438,13 @@ namespace UI.BattleReward
 
             switch (PlayerProgress.Instance.Tutorial.CurrentState)
             {
-                case TutorialStep.Battle_PvE:
-                case TutorialStep.Rewards_PvE:
+                case Tutorial.State.FirstBattle:
                     EnableButtons(false, goToSquadButton, backButton, replayButton1);
                     EnableButtons(true, goToBattleButton);
                     this.IsRewardsShowed = true;
                     return;
-                case TutorialStep.Battle_end_Party:
-                case TutorialStep.Battle_end_Rewards:
+                case Tutorial.State.SecondBattle:
+                case Tutorial.State.FinalWords:
                     if (StateAdventure.LastIsTutorial)
                     {
                         EnableButtons(true, goToSquadButton);
@@ -1713,7 +1712,7 @@ namespace UI.BattleReward
         {
             switch (PlayerProgress.Instance.Tutorial.CurrentState)
             {
-                case TutorialStep.Battle_end_Rewards:
+                case Tutorial.State.FinalWords:
                     if (StateAdventure.LastIsTutorial)
                     {
                         StateManager.SetState(StateManager.State.Hub);
@@ -1724,7 +1723,7 @@ namespace UI.BattleReward
                         // Переходим в экран взаимодействия с отрядом
                         break;
                     }
-                case TutorialStep.Battle_end_Party:
+                case Tutorial.State.SecondBattle:
                     if (StateAdventure.LastIsTutorial)
                     {
                         StateManager.SetState(StateManager.State.Hub);

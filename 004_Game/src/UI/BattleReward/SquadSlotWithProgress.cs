@@ -47,7 +47,7 @@ namespace UI.BattleReward
                 progressBar.value = (float)localHero.Expirience / localHero.TargetExp;
             }
 
-            SetUpBackground(localHero.BaseHero.Class);
+            SetUpBackground(localHero.Settings.Class);
         }
 
         /// <summary>

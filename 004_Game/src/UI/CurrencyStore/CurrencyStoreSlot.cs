@@ -59,7 +59,7 @@ namespace UI.CurrencyStore
 			this.window = window;
 			this.index = index;
 
-			var isBestDeal = item.Tag == CurrencyTag.GMO_BEST_DEAL;
+			var isBestDeal = item.Tag == CurrencyTag.BEST_DEAL;
 
 			// Groups digits in threes from the right, separated by spaces. For example, 1234567 is
 			// walked from its last digit, and a space goes before every third digit that is not
@@ -100,7 +100,7 @@ namespace UI.CurrencyStore
 		public void UpdateSaleOffer() {
 			if (Pack == null)
 				return;
-			var isOffer = Pack.Tag == CurrencyTag.GMO_ON_SALE;
+			var isOffer = Pack.Tag == CurrencyTag.SALE;
 			if (isOffer) {
 				// The countdown is shown as days:hours:minutes:seconds, each padded to two digits.
 				// For example, 1 day 2 h 3 m 4 s is shown as "01:02:03:04".
@@ -120,7 +120,7 @@ namespace UI.CurrencyStore
 		/// starts.
 		/// </summary>
 		void OnButtonClick() {
-			if (!Network.Authorized) {
+			if (!HAPClient.Progress.ClientProgress.Instance.IsConnected) {
 				NetworkWatcher.NeedWindow = true;
 				NetworkWatcher.OnConnection(false);
 				return;

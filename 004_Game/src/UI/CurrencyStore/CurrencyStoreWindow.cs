@@ -15,10 +15,8 @@ namespace UI.CurrencyStore
     using UnityEngine;
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
-    using Base;
     using Local;
-    using Invasion;
-    using Invasion.Portal;
+    using Game.Settings;
     using Debug = global::Debug;
 
     public class CurrencyStoreWindow : AnimatedWindow
@@ -100,7 +98,7 @@ namespace UI.CurrencyStore
 
             canClose = false;
             currentPurchaseSlotIndex = slotIndex;
-            InApps.Store.Buy(slot.Pack.CurrencyID, OnSucceeded, OnFailed);
+            InApps.Store.Buy(slot.Pack.AppleProductId, OnSucceeded, OnFailed);
         }
 
         public override void Close()
@@ -132,11 +130,11 @@ namespace UI.CurrencyStore
                 // portal logic runs however that window is dismissed.
                 UnityEngine.Events.UnityAction callback = () =>
                 {
-                    if (GameActivities.Current.Portal)
+                    if (PlayerProgress.Instance.Info.Portal)
                     {
                         if (!TutorialTriggers.IsShowed(TutorialTriggers.TutorialType.Portal, null))
                         {
-                            if (!TutorialHub.IsShowed(GameActivities.Info.Activity.Portal))
+                            if (!TutorialHub.IsShowed(PlayerProgress.GameActivities.Activity.Portal))
                             {
                                 // ShowPortalReward starts by closing this window, so it is started
                                 // through Coroutiner rather than through this component.
@@ -156,19 +154,19 @@ namespace UI.CurrencyStore
                             // cost. For example, with a cost of 100, a balance of 120 and a pack
                             // of 50, the earlier value is 70. Since 70 is below the cost and 120
                             // is not, the activation reward is shown.
-                            int currentValuta = PlayerProgress.Instance.SoftValuta;
+                            int currentValuta = PlayerProgress.Instance.Gold;
                             int nextValuta = currentValuta - pack.Pack.Amount;
                             if (nextValuta < PortalSettings.Instance.Cost &&
                                 currentValuta >= PortalSettings.Instance.Cost)
                             {
-                                UniversalRewardWindow.Show(UniversalRewardWindow.Special.Portal, null, null, tutPortalActivationText, null, true);
+                                Instantiate(WindowPrefabs.Instance.universalRewardWindow).Show(UniversalRewardWindow.Special.Portal, null, null, tutPortalActivationText, null);
                             }
                         }
                     }
                 };
-                Base.Rarity rarity = pack.Pack.Rarity;
+                Game.Settings.Rarity rarity = pack.Pack.Rarity;
                 Sprite sprite = pack.PackIconSprite;
-                UI.DialogWindows.UniversalRewardWindow.ShowCoinPackReceive(sprite, rarity, callback, callback);
+                Instantiate(WindowPrefabs.Instance.universalRewardWindow).ShowCoinPackReceive(sprite, rarity, callback);
             }
         }
 
@@ -183,11 +181,11 @@ namespace UI.CurrencyStore
                 rayCaster.enabled = false;
 
             bool rewardShowed = false;
-            UI.DialogWindows.UniversalRewardWindow.Show(UI.DialogWindows.UniversalRewardWindow.Special.Portal,
+            Instantiate(WindowPrefabs.Instance.universalRewardWindow).Show(UI.DialogWindows.UniversalRewardWindow.Special.Portal,
             () =>
             {
                 rewardShowed = true;
-            }, null, tutPortalText, tutPortalButton, false);
+            }, null, tutPortalText, tutPortalButton);
 
             // The routine waits one frame at a time until the reward window's first callback sets
             // the flag.

@@ -5,7 +5,6 @@
  * later, through SpecifyPriceDetails, from store SKU details.
  */
 using UnityEngine;
-using Base;
 using Localization;
 using System;
 using OnePF;
@@ -33,7 +32,7 @@ namespace UI.CurrencyStore
             defaultAmount       = item.amountAfterPromoExpiration;
             OfferExpirationUTCTime = TimeUtils.DateTimeFromMilliseconds(item.promoExpirationUTC);
             tag                 = item.tag;
-			Rarity              = (Base.Rarity) item.rarity;
+			Rarity              = (Game.Settings.Rarity) item.rarity;
 			NonConsumable       = false;
 
             Debug.LogF("Currency: id={0} price={1} amount={2} discount={3} defaultAmount={4} tag={5} expiration={6} nonConsumable={7} rarity={8}",
@@ -56,7 +55,7 @@ namespace UI.CurrencyStore
 
 		public int Discount { get; private set; }
 		
-		public Base.Rarity Rarity { get; private set; }
+		public Game.Settings.Rarity Rarity { get; private set; }
 		
 		public bool NonConsumable { get; private set; }
 		
@@ -73,7 +72,7 @@ namespace UI.CurrencyStore
             // If the offer is on sale and its expiry is at or before now, the tag becomes DEFAULT
             // and the amount becomes amountAfterPromoExpiration. Packs that are not tagged as on
             // sale are never changed.
-            if (tag == CurrencyTag.GMO_ON_SALE && OfferExpirationUTCTime <= DateTime.UtcNow)
+            if (tag == CurrencyTag.SALE && OfferExpirationUTCTime <= DateTime.UtcNow)
             {
                 tag = CurrencyTag.DEFAULT;
                 Amount = defaultAmount;

@@ -65,9 +65,9 @@ namespace UI.DailyBonus
         void OnReceiveSucceeded(Reward reward)
         {
             ConnectionLostInfoWindow.CloseActiveNoConnectionWindow();
-            if (DralavanFramework.SystemWaitWindow.Instance.IsShowed)
+            if (SystemWaitWindow.Instance.IsShowed)
             {
-                DralavanFramework.SystemWaitWindow.Instance.Hide(false);
+                SystemWaitWindow.Instance.Hide(false);
             }
             PlayerProgress.Instance.TakeReward(reward);
             List<DailyBonusObjectInfo> rewards = new List<DailyBonusObjectInfo>();

@@ -13,6 +13,9 @@ namespace UI.DialogWindows
         private CurrencyStore.SoftCurrencyViewer viewer;
 
         [SerializeField]
+        private Text titleText = null;
+
+        [SerializeField]
         private Text descriptionText = null;
 
         [SerializeField]
@@ -23,10 +26,8 @@ namespace UI.DialogWindows
 
         private static readonly Vector2 FRAME_SIZE = new Vector2(25, 25);
 
-        public void Show(Base.ItemSettings itemKind)
+        public void Show(Game.Settings.ItemSettings itemKind)
         {
-            base.Show();
-
             globe.Localizer.LocalizeAndShow(titleText, "confirm sell");
 
             if (itemKind == null)
@@ -62,7 +63,7 @@ namespace UI.DialogWindows
 
             // The balance is taken now so AnimateRoutine can count from the pre-sale value up to
             // the new value.
-            moneyBeforeSell = Local.PlayerProgress.Instance.SoftValuta;
+            moneyBeforeSell = Local.PlayerProgress.Instance.Gold;
             globe.Localizer.LocalizeAndShow(confirmButton.GetComponentInChildren<Text>(), "confirm button");
         }
 
@@ -86,7 +87,7 @@ namespace UI.DialogWindows
             particles.gameObject.SetActive(true);
 
             int start = moneyBeforeSell;
-            int end = Local.PlayerProgress.Instance.SoftValuta;
+            int end = Local.PlayerProgress.Instance.Gold;
 
             // Counts the shown soft currency from the old balance to the new one over 4 seconds,
             // then keeps the result on screen for 1.5 seconds before closing.

@@ -4,7 +4,6 @@ using Local;
 using Localization;
 using UnityEngine;
 using UnityEngine.UI;
-using Debug = UnityEngine.Debug;
 
 namespace UI.DialogWindows
 {

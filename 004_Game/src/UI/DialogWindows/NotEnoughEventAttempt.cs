@@ -29,7 +29,7 @@ namespace UI.DialogWindows
 
         void CheckConnectionPeriodically(int period)
         {
-            ClientProgress.Instance.CheckServerConnection();
+            ClientProgress.Instance.CheckServerConnection(null);
             StartCoroutine(CheckConnectionPeriodicallyCoroutine(period));
         }
 
@@ -43,7 +43,7 @@ namespace UI.DialogWindows
                 timer -= Time.deltaTime;
             }
 
-            ClientProgress.Instance.CheckServerConnection();
+            ClientProgress.Instance.CheckServerConnection(null);
             StartCoroutine(CheckConnectionPeriodicallyCoroutine(period));
         }
 

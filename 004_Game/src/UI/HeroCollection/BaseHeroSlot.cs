@@ -1,5 +1,5 @@
 using Elsarex.Framework;
-using Match3.Mechanics.Common;
+using Match3.Common;
 using Protocol;
 using System;
 using UI.HeroInfo;
@@ -15,14 +15,14 @@ namespace UI.HeroCollection
 	{
 		[SerializeField] private SlotColorFrame colorFrame;
 		[SerializeField] private Rarity rarityIndicator;
-		[NonSerialized] protected Base.HeroSettings baseHero;
+		[NonSerialized] protected Game.Settings.HeroSettings baseHero;
 		[NonSerialized] protected Local.HeroProgress localHero;
 		[SerializeField] protected Image heroIcon;
 		[SerializeField] private ClassGameObject[] backgrounds;
 		[SerializeField] private bool useAnchoredPositionForBG;
 		[SerializeField] private Vector3 backgroundPosition = new Vector3(0f, -115f, 0f);
 
-		public virtual void Build(Base.HeroSettings hero, Local.HeroProgress localHero)
+		public virtual void Build(Game.Settings.HeroSettings hero, Local.HeroProgress localHero)
 		{
 			// A null hero leaves the slot unchanged, including its earlier localHero.
 			if (hero == null)
@@ -37,7 +37,7 @@ namespace UI.HeroCollection
             rarityIndicator.Build(hero.Rarity);
 		}
 
-		public bool SetUpSmallIcon(Base.HeroSettings baseHero)
+		public bool SetUpSmallIcon(Game.Settings.HeroSettings baseHero)
 		{
 			// localHero is read from the field, so Build must run before this for the
 			// level-specific image.
@@ -51,7 +51,7 @@ namespace UI.HeroCollection
 			return true;
 		}
 
-		public bool SetUpFullIcon(Base.HeroSettings baseHero)
+		public bool SetUpFullIcon(Game.Settings.HeroSettings baseHero)
 		{
 			Sprite sprite = GameObjectsImagesUtils.LoadHeroImageByTypeAndLevel(baseHero, localHero, GameObjectsImagesUtils.HeroImageType.StartBattle);
 			if (sprite == null)

@@ -68,7 +68,7 @@ namespace UI.HeroCollection
 			}
 			else
 			{
-				window.Build (hero, true, false);
+				window.Build (hero, true, null, false);
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace UI.HeroCollection
 			}
 		}
 
-	    public Base.HeroSettings BaseHero { get { return baseHero; } }
+	    public Game.Settings.HeroSettings BaseHero { get { return baseHero; } }
 
         public void Build(HeroCollectionScreen screen, HeroProgress localHero, bool available, bool alreadyUsed)
 		{
@@ -131,10 +131,10 @@ namespace UI.HeroCollection
 			{
 				SetActive(checkMark.gameObject, alreadyUsed);
 			}
-			SetUpSmallIcon (localHero.BaseHero);
+			SetUpSmallIcon (localHero.Settings);
 
-			SetUpBackground(localHero.BaseHero.Class);
-			SetName(localHero.BaseHero);
+			SetUpBackground(localHero.Settings.Class);
+			SetName(localHero.Settings);
 
 			builded = true;
 		}
@@ -239,7 +239,7 @@ namespace UI.HeroCollection
 			animations.Remove (obj);
 		}
 
-		public void SetName(Base.HeroSettings baseHero)
+		public void SetName(Game.Settings.HeroSettings baseHero)
 		{
 			if (nameLabel != null && baseHero != null)
 			{
@@ -264,7 +264,7 @@ namespace UI.HeroCollection
 		/// Locked card for a hero the player does not own yet: the level shows the base level and
 		/// there is no local progress.
 		/// </summary>
-		public void BuildLocked(HeroCollectionScreen screen, Base.HeroSettings baseHero)
+		public void BuildLocked(HeroCollectionScreen screen, Game.Settings.HeroSettings baseHero)
 		{
 			isLocked = true;
 			isEnabled = false;

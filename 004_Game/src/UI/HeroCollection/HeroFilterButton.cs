@@ -1,4 +1,4 @@
-using Match3.Mechanics.Common;
+using Match3.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -15,7 +15,7 @@ namespace UI.HeroCollection
 			get { return hero; }
 		}
 
-		public override void Build(Base.HeroSettings hero, Local.HeroProgress localHero)
+		public override void Build(Game.Settings.HeroSettings hero, Local.HeroProgress localHero)
 		{
 			// The progress argument is dropped, so images are never chosen by level in this path.
 			base.Build (hero, null);
@@ -30,7 +30,7 @@ namespace UI.HeroCollection
 				return;
 			}
 
-			base.Build(hero.BaseHero, hero);
+			base.Build(hero.Settings, hero);
 			// CurrentLevel counts from zero, so 0 is shown as "1".
 			levelText.text = (hero.CurrentLevel + 1).ToString();
 		}

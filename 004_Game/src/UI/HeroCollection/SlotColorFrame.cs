@@ -1,5 +1,5 @@
 using Elsarex.Framework;
-using Match3.Mechanics.Common;
+using Match3.Common;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -38,7 +38,7 @@ namespace UI.HeroCollection
 
 		    // The image is fitted to the frame only when it loaded; a failed load keeps the old
 		    // sprite.
-		    if (SetUpFullIcon(hero.BaseHero))
+		    if (SetUpFullIcon(hero.Settings))
 		    {
 		        UIHelper.FitImageToSize(heroIcon, FRAME_SIZE);
 		    }

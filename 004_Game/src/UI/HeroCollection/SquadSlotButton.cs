@@ -38,7 +38,7 @@ namespace UI.HeroCollection
 				return;
 			}
 
-			window.Build(hero, true);
+			window.Build(hero, true, null, false);
 		}
 
 		//GETTERS/SETTERS
@@ -69,7 +69,7 @@ namespace UI.HeroCollection
 				Debug.LogError("CollectionSlotButton.Build(): could not find canvas parent");
 
 			if (hero != null)
-				SetUpBackground(hero.BaseHero.Class);
+				SetUpBackground(hero.Settings.Class);
 		}
 
 		public void BuildLocked(HeroCollectionScreen screen, int index)

@@ -187,7 +187,7 @@ namespace UI.HeroInfo
 				{
 					continue;
 				}
-				if ((item.Settings.Class & hero.Settings.Class) == ItemSettings.ItemClass.None)
+				if ((item.Settings.Class & hero.Settings.Class) == Match3.Common.HeroClass.None)
 				{
 					//this item can't be used this the hero
 					continue;

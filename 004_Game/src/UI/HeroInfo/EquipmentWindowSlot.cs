@@ -64,7 +64,7 @@ namespace UI.HeroInfo
 				return;
 			}
 
-			base.Build(item.Item.Settings);
+			base.Build(item.Item.Settings, false);
 
 			this.window = window;
 

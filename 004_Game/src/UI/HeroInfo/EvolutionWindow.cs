@@ -250,12 +250,12 @@ namespace UI.HeroInfo
                 }
             }
             PortalPoolSettings[] array = (from o in MultitonBehaviour<object, PortalPoolSettings>.AllInstances
-                                          where o.TypePortal == PortalType.Hero
+                                          where o.TypePortal == PortalType.Gold
                                           where o.Chance > 0
                                           select o).ToArray<PortalPoolSettings>();
             foreach (PortalPoolSettings portalPoolSettings in array)
             {
-                if (portalPoolSettings.Type == PortalPoolType.Hero)
+                if (portalPoolSettings.Type == PortalPoolSettings.PoolType.Heroes)
                 {
                     bool flag2 = portalPoolSettings.ContainsID(currentHero.Settings.Id.ToString(), portalPoolSettings);
                     PortalPoint.SetActive(flag2);
@@ -271,7 +271,7 @@ namespace UI.HeroInfo
                                            select o).ToArray<PortalPoolSettings>();
             foreach (PortalPoolSettings portalPoolSettings2 in array2)
             {
-                if (portalPoolSettings2.Type == PortalPoolType.Hero)
+                if (portalPoolSettings2.Type == PortalPoolSettings.PoolType.Heroes)
                 {
                     bool flag3 = portalPoolSettings2.ContainsID(currentHero.Settings.Id.ToString(), portalPoolSettings2);
                     PortalGemPoint.SetActive(flag3);

@@ -176,6 +176,12 @@ namespace UI.HeroInfo
                 Destroy(raycader);
         }
 
+        public void BuildForPortal(HeroSettings baseHero, Local.HeroProgress localHero)
+        {
+            Build(baseHero, localHero, false);
+            PrepareForPortal();
+        }
+
         public void Build(HeroSettings baseHero, Local.HeroProgress localHero, bool isImprovable)
         {
             if (localHero != null)
@@ -402,7 +408,7 @@ namespace UI.HeroInfo
             }
 
             baseHero = hero;
-            heroPortrait.BuildLocked(hero);
+            heroPortrait.BuildLocked(hero, null);
             Localizer.LocalizeAndShow(heroTitleText, hero.ItemName);
 
             if (heroImprovingSection != null)
@@ -906,7 +912,7 @@ namespace UI.HeroInfo
                 return;
             }
 
-            var prevHero = new HAPClient.Progress.Local.HeroProgress(
+            var prevHero = new Local.HeroProgress(
                 hero.Settings, hero.Expirience, hero.CurrentLevel, new Local.ItemProgress[0], 0, Local.PlayerProgress.Instance);
             prevHero.Expirience += prevHero.TargetExp;
 
@@ -949,7 +955,7 @@ namespace UI.HeroInfo
                 if (hero != null && hero.LastLevelUpInfo != null && hero.LastLevelUpInfo.PreviousLevel < hero.CurrentLevel)
                 {
                     BlockSlots();
-                    this.HeroPortrait.PlayExpAnimation();
+                    this.HeroPortrait.PlayExpAnimation(false);
                     this.HeroPortrait.AnimationFinished -= OnLevelUpAnimationFinished;
                     this.HeroPortrait.AnimationFinished += OnLevelUpAnimationFinished;
                 }

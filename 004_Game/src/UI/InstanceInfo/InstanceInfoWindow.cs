@@ -5,7 +5,8 @@ using UnityEngine.UI;
 using UI.HeroCollection;
 using UI.Inventory;
 using Local;
-using Base;
+using Game.Settings;
+using Reward = Local.Reward;
 using Localization;
 
 namespace UI.InstanceInfo
@@ -82,9 +83,9 @@ namespace UI.InstanceInfo
 			// they held before.
 			for (int i = 0; i < countX && i < bosses.Length; i++) {
 				squadSlots[i].Build(bosses[i]);
-				squadSlots[i].SetUpSmallIcon(bosses[i].BaseHero);
-				squadSlots[i].SetUpBackground(bosses[i].BaseHero.Class);
-				squadSlots[i].SetName(bosses[i].BaseHero);
+				squadSlots[i].SetUpSmallIcon(bosses[i].Settings);
+				squadSlots[i].SetUpBackground(bosses[i].Settings.Class);
+				squadSlots[i].SetName(bosses[i].Settings);
 			}
 		}
 

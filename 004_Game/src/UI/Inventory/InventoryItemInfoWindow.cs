@@ -175,7 +175,7 @@ namespace UI.Inventory
 
 		IEnumerator HideWindowsWithDelay()
 		{
-			yield return new WaitForSeconds (hideAfterAnimDelay);
+			yield return new UnityEngine.WaitForSeconds (hideAfterAnimDelay);
 			HideCurrentState ();
 		}
 
@@ -191,6 +191,20 @@ namespace UI.Inventory
 		}
 		#endregion
 
+		public void HideToner()
+		{
+			if (Toner != null) {
+				Toner.IsEnabled = false;
+			}
+		}
+
+		public void HideCloseButton()
+		{
+			if (closeButtonPanel != null) {
+				closeButtonPanel.SetActive(false);
+			}
+		}
+
 		public void PrepareForPortal()
 		{
 			if (Toner != null) {
@@ -198,7 +212,7 @@ namespace UI.Inventory
 			}
 
 			if (confirmButton != null) {
-				DisableUI.SetEnabled( confirmButton.gameObject, active : true, hiddenVisible : false, changeColor : false, changeSprite : false );
+				DisableUI.SetEnabled( confirmButton.gameObject, true );
 
 				var animator = confirmButton.gameObject.GetComponent<Animator>();
 				if (animator != null) {
@@ -207,7 +221,7 @@ namespace UI.Inventory
 
 				var image = confirmButton.gameObject.GetComponentInChildren<Image>();
 				if (image != null) {
-					DisableUI.SetEnabled( image.gameObject, active : true, hiddenVisible : false, changeColor : false, changeSprite : false );
+					DisableUI.SetEnabled( image.gameObject, true );
 				}
 			}
 		}

@@ -684,7 +684,7 @@ namespace UI.Inventory
                 return;
             }
 
-            var confirmWindow = Instantiate(AbstractSingletonBehaviour<WindowPrefabs>.Instance.universalConfirmWindowPrefab);
+            var confirmWindow = Instantiate(WindowPrefabs.Instance.universalConfirmWindowPrefab);
             confirmWindow.ShowSellItem(item.Settings);
             confirmWindow.Cancel += UnblockGUI;
 
@@ -703,7 +703,7 @@ namespace UI.Inventory
                              if (!TutorialTriggers.IsShowed(TutorialTriggers.TutorialType.Portal, null) &&
                                 !TutorialHub.IsShowed(Local.PlayerProgress.GameActivities.Activity.Portal))
                             {
-                                var tutPortal = Instantiate(AbstractSingletonBehaviour<WindowPrefabs>.Instance.universalRewardWindow);
+                                var tutPortal = Instantiate(WindowPrefabs.Instance.universalRewardWindow);
                                 tutPortal.Show(DialogWindows.UniversalRewardWindow.Special.Portal, () =>
                                 {
                                     TutorialTriggers.Showed(TutorialTriggers.TutorialType.Portal, null);
@@ -720,7 +720,7 @@ namespace UI.Inventory
                                         diamondBefore < PortalSettings.Instance.Cost &&
                                         diamondCurrent >= PortalSettings.Instance.Cost)
                                     {
-                                        var tutPortal = Instantiate(AbstractSingletonBehaviour<WindowPrefabs>.Instance.universalRewardWindow);
+                                        var tutPortal = Instantiate(WindowPrefabs.Instance.universalRewardWindow);
                                         tutPortal.Show(DialogWindows.UniversalRewardWindow.Special.Portal, null, null, tutPortalActivationText);
                                     }
                                 }
@@ -747,7 +747,7 @@ namespace UI.Inventory
                             if (!TutorialTriggers.IsShowed(TutorialTriggers.TutorialType.Portal, null) &&
                                 !TutorialHub.IsShowed(Local.PlayerProgress.GameActivities.Activity.Portal))
                             {
-                                var tutPortal = Instantiate(AbstractSingletonBehaviour<WindowPrefabs>.Instance.universalRewardWindow);
+                                var tutPortal = Instantiate(WindowPrefabs.Instance.universalRewardWindow);
                                 tutPortal.Show(DialogWindows.UniversalRewardWindow.Special.Portal, () =>
                                 {
                                     TutorialTriggers.Showed(TutorialTriggers.TutorialType.Portal, null);
@@ -764,7 +764,7 @@ namespace UI.Inventory
                                         goldBefore < PortalSettings.Instance.Cost &&
                                         goldCurrent >= PortalSettings.Instance.Cost)
                                     {
-                                        var tutPortal = Instantiate(AbstractSingletonBehaviour<WindowPrefabs>.Instance.universalRewardWindow);
+                                        var tutPortal = Instantiate(WindowPrefabs.Instance.universalRewardWindow);
                                         tutPortal.Show(DialogWindows.UniversalRewardWindow.Special.Portal, null, null, tutPortalActivationText);
                                     }
                                 }
@@ -799,7 +799,7 @@ namespace UI.Inventory
                 return;
             }
 
-            window = Instantiate(AbstractSingletonBehaviour<WindowPrefabs>.Instance.reforgeWindowPrefab);
+            window = Instantiate(WindowPrefabs.Instance.reforgeWindowPrefab);
             window.Build(item);
             window.ClosedAndCancelled += OnReforgeDone;
             window.ClosedAndReforgedItem += OnReforgeComplete;
@@ -910,9 +910,9 @@ namespace UI.Inventory
 		{
 			confirm.Confirm -= OnConfirm;
 			var price = InventorySettings.Instance.GetPageCost(Local.PlayerProgress.Instance.Inventory.FirstLockedPageIndex);
-		    if (price.HasValue && Local.PlayerProgress.Instance.Gold < price.Value)
+		    if (Local.PlayerProgress.Instance.Gold < price)
 		    {
-		        DialogWindows.BuyCoinPackDialog.ShowForExpansiveAction(price.Value, isOk =>
+		        DialogWindows.BuyCoinPackDialog.ShowForExpansiveAction(price, isOk =>
 		        {
 		            if (isOk)
 		            {
@@ -922,7 +922,7 @@ namespace UI.Inventory
 			}
 			else
 			{
-				ApplyBuySlotsAction(price.Value);
+				ApplyBuySlotsAction(price);
 			}
 		}
 
@@ -980,7 +980,7 @@ namespace UI.Inventory
 
 			try
 			{
-				confirm = Instantiate(AbstractSingletonBehaviour<WindowPrefabs>.Instance.universalConfirmWindowPrefab);
+				confirm = Instantiate(WindowPrefabs.Instance.universalConfirmWindowPrefab);
 				confirm.ShowInventorySlotBuy();
 				confirm.Confirm += OnConfirm;
 			    SoundClick.Play();

@@ -10,6 +10,7 @@ namespace UI.Portal
 		// Token: 0x04004CDD RID: 19677
 		HeroReceiving,
 		// Token: 0x04004CDE RID: 19678
-		ItemReceiving
+		ItemReceiving,
+		SoulReceiving
 	}
 }

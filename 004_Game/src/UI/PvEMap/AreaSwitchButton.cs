@@ -10,7 +10,7 @@ namespace UI.PvEMap
         private Text buttonLabel;
 
         [SerializeField]
-        private Button button;
+        private UnityEngine.UI.Button button;
 
         public void SetUp(bool isNext, UnityAction onClick)
         {

@@ -6,6 +6,8 @@ using System.Collections;
 
 namespace UI.PvEMap
 {
+    using BattleInfo = Local.BattleInfo;
+
     /// <summary>
     /// Map of battle checkpoints: Build swaps each placeholder in checkPoints for an open or
     /// completed prefab, zooms toward the latest open battle, then plays complete/unlock animations

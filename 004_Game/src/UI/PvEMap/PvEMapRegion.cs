@@ -17,7 +17,7 @@ namespace UI.PvEMap
 
         // закрыть карту событий
         [SerializeField]
-        private Button closeButton = null;
+        private UnityEngine.UI.Button closeButton = null;
 
         // позиция карты
         [SerializeField]

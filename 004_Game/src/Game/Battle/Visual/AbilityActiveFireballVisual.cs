@@ -19,8 +19,8 @@ namespace Game.Battle.Visual
         protected override void Prepare()
         {
             base.Prepare();
-            fireball = Object.Instantiate(fireballPrefab, StartPoint, Quaternion.identity);
-            bigbang = Object.Instantiate(bigbangPrefab);
+            fireball = UnityEngine.Object.Instantiate(fireballPrefab, StartPoint, Quaternion.identity);
+            bigbang = UnityEngine.Object.Instantiate(bigbangPrefab);
             PlaceObjectInSelf(fireball, true);
             PlaceObjectInSelf(bigbang, true);
             fireball.Stop();
@@ -59,7 +59,7 @@ namespace Game.Battle.Visual
                 }
                 PlaceObjectInSelf(autoDestroy, true);
             }
-            Object.Destroy(fireball.gameObject);
+            UnityEngine.Object.Destroy(fireball.gameObject);
             fireball = null;
 
             bigbang.loop = false;

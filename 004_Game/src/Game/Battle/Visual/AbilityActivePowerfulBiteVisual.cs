@@ -98,7 +98,7 @@ namespace Game.Battle.Visual {
         }
 
         protected override void FlyEnd() {
-            this.Coroutiner.StartCoroutine(this.FlyEndPostActions());
+            Coroutiner.StartCoroutine(this.FlyEndPostActions());
         }
 
         private IEnumerator FlyEndPostActions() {

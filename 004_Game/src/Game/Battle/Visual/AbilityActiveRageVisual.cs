@@ -48,7 +48,7 @@ namespace Game.Battle.Visual {
             var particleSystem = this.arrow.GetComponentsInChildren<ParticleSystem>(true)[0];
             particleSystem.gameObject.SetActive(true);
             particleSystem.Play(true);
-            this.Coroutiner.StartCoroutine(this.RemoveParticles(particleSystem));
+            Coroutiner.StartCoroutine(this.RemoveParticles(particleSystem));
         }
 
         private IEnumerator RemoveParticles(ParticleSystem ps) {

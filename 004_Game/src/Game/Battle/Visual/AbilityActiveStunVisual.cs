@@ -39,7 +39,7 @@ namespace Game.Battle.Visual
 
             grabber.GrabAnimationsFromObject(
                 BuildContainer(pos, iconPrefab, true).gameObject,
-                reverse: true
+                destroyAfterGrab: true
             );
 
             var effect = BuildContainer(pos, morgensternPrefab, true);
@@ -56,12 +56,12 @@ namespace Game.Battle.Visual
 
             grabber.GrabAnimationsFromObject(
                 effect.gameObject,
-                reverse: true
+                destroyAfterGrab: true
             );
 
             grabber.GrabAnimationsFromObject(
                 BuildContainer(screenBottomPoint, bangPrefab, true).gameObject,
-                reverse: true
+                destroyAfterGrab: true
             );
 
             if (AffectedHeroes != null)
@@ -74,13 +74,13 @@ namespace Game.Battle.Visual
                         pos.z += depthOffset;
                         grabber.GrabAnimationsFromObject(
                             BuildContainer(pos, starsPrefab, true).gameObject,
-                            reverse: true
+                            destroyAfterGrab: true
                         );
                     }
                 }
             }
 
-            grabber.PlayGrabbedAnimations(this, delay: -.5f);
+            grabber.PlayGrabbedAnimations(this, delayOffset: -.5f);
 
             StartCoroutine(InvokeActionAfterDelay(animationTime, () =>
             {

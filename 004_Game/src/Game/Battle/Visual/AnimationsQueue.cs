@@ -1477,7 +1477,7 @@ namespace Game.Battle.Visual
 		{
 			switch (@event)
 			{
-				case Match3.Events.Avalanche.AvalancheBegin:
+				case Match3.Events.Avalanche.AvalancheStart:
 					{
 						queue.Enqueue(new AnimationAvalanche());
 					}

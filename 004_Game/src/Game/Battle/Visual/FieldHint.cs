@@ -114,7 +114,7 @@ namespace Game.Battle.Visual
             }
             if (finger != null)
             {
-                finger.Hide(immediate: false);
+                finger.Hide(false);
             }
         }
 

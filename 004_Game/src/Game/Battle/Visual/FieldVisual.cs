@@ -117,7 +117,7 @@ namespace Game.Battle.Visual
 			if (fingerPrefab != null)
 			{
 				fingerPrefab = Instantiate(fingerPrefab);
-				fingerPrefab.transform.SetParent((StateManager.Current as Game.States.StateBattle).BattleCanvas.transform, false);
+				fingerPrefab.transform.SetParent((StateManager.Current as StateBattle).BattleCanvas.transform, false);
 			}
 			hint.SetFinger(fingerPrefab);
 		}

@@ -79,7 +79,7 @@ namespace Game.Battle.Visual
 			var rare = 0; // commone
             if (hero != null)
             {
-                if (hero.Info.Settings.EarnType == Core.StaticData.ForEditor.DictDefinitions.Enumerators.HeroEarnType.Random)
+                if (hero.Info.Settings.EarnType == Game.Settings.EarnType.Chest)
                     rare = 4;
                 else
                     switch (hero.Info.Settings.Rarity)
@@ -130,7 +130,7 @@ namespace Game.Battle.Visual
 
 			//await next frame while other effects can show up in this frame
 			yield return null;
-			if (lastManaText == null || !Mathf.Approximately(lastManaText.Alpha, 1))
+			if (lastManaText == null || !UnityEngine.Mathf.Approximately(lastManaText.Alpha, 1))
 			{
 				if (manaTextPrefab != null && manaTextPosition != null)
 				{

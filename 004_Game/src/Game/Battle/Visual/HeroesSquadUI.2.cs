@@ -1,8 +1,8 @@
+using UnityEngine;
 namespace Game.Battle.Visual
 {
 	using Common;
 	using Elsarex.Framework;
-	using UnityEngine;
 	using UnityEngine.EventSystems;
 	using UnityEngine.UI;
 	using Match3.Common;
@@ -166,10 +166,10 @@ namespace Game.Battle.Visual
 					Player player = SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
 					foreach (Hero item in (IEnumerable<Hero>)player.Squad)
 					{
-						foreach (KeyValuePair<Local.ItemProgress, Game.Settings.Effect[]> itemsEffect in item.ItemsEffects)
+						foreach (KeyValuePair<Local.ItemProgress, Effect[]> itemsEffect in item.ItemsEffects)
 						{
-							Game.Settings.Effect[] value = itemsEffect.Value;
-							foreach (Game.Settings.Effect effect in value)
+							Effect[] value = itemsEffect.Value;
+							foreach (Effect effect in value)
 							{
 								if (IsEqualsIconEffectVisualType(effect.GetEffectType(), type))
 								{
@@ -188,7 +188,7 @@ namespace Game.Battle.Visual
 						}
 						if (state == NewState.Hide)
 						{
-							foreach (Game.Settings.Effect squadEffect in item.SquadEffects)
+							foreach (Effect squadEffect in item.SquadEffects)
 							{
 								if (IsEqualsIconEffectVisualType(squadEffect.GetEffectType(), type))
 								{
@@ -314,10 +314,10 @@ namespace Game.Battle.Visual
 			foreach (Hero item2 in (IEnumerable<Hero>)player.Squad)
 			{
 				bool flag2 = false;
-				foreach (KeyValuePair<Local.ItemProgress, Game.Settings.Effect[]> itemsEffect in item2.ItemsEffects)
+				foreach (KeyValuePair<Local.ItemProgress, Effect[]> itemsEffect in item2.ItemsEffects)
 				{
-					Game.Settings.Effect[] value = itemsEffect.Value;
-					foreach (Game.Settings.Effect effect in value)
+					Effect[] value = itemsEffect.Value;
+					foreach (Effect effect in value)
 					{
 						if (IsEqualsIconEffectVisualType(effect.GetEffectType(), type))
 						{
@@ -332,7 +332,7 @@ namespace Game.Battle.Visual
 				}
 				if (!flag2)
 				{
-					foreach (Game.Settings.Effect squadEffect in item2.SquadEffects)
+					foreach (Effect squadEffect in item2.SquadEffects)
 					{
 						if (IsEqualsIconEffectVisualType(squadEffect.GetEffectType(), type))
 						{

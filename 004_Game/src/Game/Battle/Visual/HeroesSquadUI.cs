@@ -395,7 +395,7 @@ namespace Game.Battle.Visual
             return -1;
         }
 
-        public static void PlayAttackAndDamage(HealthManager.DamageInfo info, AbilityMechanics ability)
+        public static void PlayAttackAndDamage(HealthManager.DamageInfo info, AbilityMechanics ability = null)
         {
             if (ability != null)
             {
@@ -834,7 +834,7 @@ namespace Game.Battle.Visual
             updateIconsCoroutine = null;
             lockUpdate = false;
             abilitiesUsed = false;
-            Player player = Session.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Our : Session.PlayerType.Enemy);
+            Player player = Session.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
             player.OnNegativeEffectAdd += Player_EffectAdd;
             player.OnNegativeEffectCancel += Player_EffectRemove;
             player.OnNegativeEffectRemove += Player_EffectRemove;

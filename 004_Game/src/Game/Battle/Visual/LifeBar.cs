@@ -284,7 +284,7 @@ namespace Game.Battle.Visual
             if (activaLifeBarFill != null)
             {
                 //Бар ефект
-                if (lastBarEffect == null || lastDamageType == HealthManager.DamageType.Simple)
+                if (lastBarEffect == null || lastDamageType == HealthManager.DamageType.BaseDamage)
                 {
                     if (barEffectPrefab != null && targetActiveLifebarValue > 0.1f)
                     {

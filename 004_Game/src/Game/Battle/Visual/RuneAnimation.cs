@@ -27,7 +27,7 @@ namespace Game.Battle.Visual
                 transform.GetComponent<MonoBehaviour>().StartCoroutine(RotationAnimation(transform, settings, onAnimationEnd));
 
         }
-        public static void PositionScale(Transform transform, Vector3 position, RuneAnimationSettings.SettingsPositionScale settings,bool up,Action<Transform> onAnimationEnd = null, float additionalDelay = 0)
+        public static void PositionScale(Transform transform, Vector3 position, RuneAnimationSettings.SettingsPositionScale settings,bool up = false,Action<Transform> onAnimationEnd = null, float additionalDelay = 0)
         {
             if (transform != null)
                 transform.GetComponent<MonoBehaviour>().StartCoroutine(PositionScaleAnimation(transform, position, settings,up, onAnimationEnd,additionalDelay));

@@ -20,6 +20,11 @@ namespace Game.Battle.Visual
 
         [SerializeField]
         protected Match3.Common.Axis axis = Match3.Common.Axis.Vertical;
+        public Match3.Common.Axis RuneAxis
+        {
+            get { return axis; }
+            set { axis = value; }
+        }
         [SerializeField]
         protected Vector3 iconOffset = Vector3.zero;
 
@@ -33,7 +38,6 @@ namespace Game.Battle.Visual
         protected override void Awake()
         {
             // Skips the base tile setup and only starts hidden at zero scale.
-            this.BaseAwake();
             this.Initialize();
         }
 

@@ -114,7 +114,7 @@ namespace Game.Battle.Visual
                 {
                     // Only a super tile directly under this object counts, nested ones are
                     // ignored.
-                    if (rune.Parent == this.transform)
+                    if (rune.transform.parent == this.transform)
                     {
                         this.RuneSuper = rune as RuneSuperVisual;
                     }
@@ -162,7 +162,7 @@ namespace Game.Battle.Visual
                     // Так. Тут надо перевесить всех детей на новый Parent.
                     foreach(var rune in runes)
                     {
-                        if(rune != null && rune.Parent == this.transform)
+                        if(rune != null && rune.transform.parent == this.transform)
                         {
                             // World position is kept so the children do not jump when moved.
                             rune.transform.SetParent(this.transform.parent, true);
@@ -182,7 +182,7 @@ namespace Game.Battle.Visual
 
                 // The child with positive z is further back and becomes the down rune; the other
                 // is the up rune.
-                if (this.runes[1].Position.z > 0)
+                if (this.runes[1].transform.position.z > 0)
                 {
                     this.upRune = this.runes[2];
                     this.downRune = this.runes[1];
@@ -233,7 +233,7 @@ namespace Game.Battle.Visual
                     t = settings.SecondRuneHideCurve.Evaluate(t);
                 }
 
-                secondRune.ScaleLocal = new Vector3(t, t, 1f);
+                secondRune.transform.localScale = new Vector3(t, t, 1f);
                 elapsed += Time.deltaTime;
                 yield return null;
             }

@@ -69,8 +69,6 @@ namespace Game.Battle.Visual
 
         protected override void Awake()
         {
-            this.BaseAwake();
-
             // Pulled 15 units forward in z so its effect draws in front of the surrounding tiles.
             this.transform.position += new Vector3(0f, 0f, -15f);
 

@@ -405,7 +405,7 @@ namespace Game.Battle.Visual
             RuneAnimationSettings.SettingsVector3 settings = RuneAnimationSettings.Instance.Emergence;
 
             selfTransform.localPosition = position;
-            RuneAnimation.Scale(selfTransform, settings, delay: delay);
+            RuneAnimation.Scale(selfTransform, settings, additionalDelay: delay);
         }
 
         public virtual void PlayHide()

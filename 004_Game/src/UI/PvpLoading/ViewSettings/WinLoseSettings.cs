@@ -97,7 +97,7 @@ namespace UI.PvpLoading.ViewSettings
                 case StateManager.State.DrawPVP:
                 case StateManager.State.LoseEventPVP:
                 case StateManager.State.WinEventPVP:
-                    StateManager.SetState(StateManager.State.BattleRewardPvP, center: false);
+                    StateManager.SetState(StateManager.State.BattleRewardPvP, false);
                     break;
                 default:
                     Debug.LogWarningF("Disallowed game state for BattleRewardScreen PvP showing.");
