@@ -1,10 +1,4 @@
 using Xunit;
 
-namespace Tests
-{
-    // Tests that run the Unity stand-in's one frame loop and its statics share this collection, so they never run side by side.
-    [CollectionDefinition("Engine", DisableParallelization = true)]
-    public class EngineCollection
-    {
-    }
-}
+// The Unity stand-in's frame loop, PlayerPrefs and the game's singletons are process-wide, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]

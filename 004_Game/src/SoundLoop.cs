@@ -62,7 +62,7 @@ public class SoundLoop
 
     Elsarex.Framework.SoundPlayer.Vocal PlayClip(AudioClip clip, bool loop = false)
     {
-        var sound = new Elsarex.Framework.SoundPlayer.Vocal(StateManager.Current, Elsarex.Framework.SoundPlayer.TimeScaleControlType.UNSCALED);
+        var sound = new Elsarex.Framework.SoundPlayer.Vocal(StateManager.Current, Elsarex.Framework.SoundPlayer.TimeScaleControlType.None);
         sound.Play(clip, 1.0f, loop);
         return sound;
     }

@@ -141,9 +141,9 @@ public static class Sounds
         if (clip != null)
         {
             if (owner != null)
-                new SoundPlayer.Vocal(owner).Play(clip);
+                new SoundPlayer.Vocal(owner, SoundPlayer.TimeScaleControlType.WithoutZeroScale).Play(clip);
             else
-                SoundPlayer.Play(clip);
+                SoundPlayer.Play(clip, 1f, SoundPlayer.TimeScaleControlType.WithoutZeroScale);
             
             // Need to keep sound in the set longer to prevent multiple simultaneous sounds.
             if (antiMultiSoundNormalizedTime > 0f)

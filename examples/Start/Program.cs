@@ -14,6 +14,10 @@ public static class Program
         int frames = args.Length > 0 ? int.Parse(args[0]) : 1800;
         EngineLoop.RealTime = true;
 
+        // The objects of the "preload" prefabs, which are engine assets and not written here, in Preloader's order.
+        new GameObject("LoaderCaller").AddComponent<Game.Settings.LoaderCaller>();
+        new GameObject("ManagerCaller").AddComponent<Local.ManagerCaller>();
+        new GameObject("AreaLoader").AddComponent<AreaLoader>();
         new GameObject("GameCore").AddComponent<GameCore>();
 
         // The scene holds LoadingScreen with its slider already set, as Unity deserializes it before Awake.

@@ -9,6 +9,7 @@
  *   --configs DIR       configs to hand out (base/, instances/, areas/, events/, localization/);
  *                       default: the game's Resources folder when found
  *   --server-version V  clients below V get NewVersionAvailable (default: none)
+ *   --turn-seconds N    length of a PvP turn (default: GameTimerSettings' duration in the configs)
  */
 using System;
 using System.IO;
@@ -34,6 +35,7 @@ namespace GameServer
                     case "--pvp-port": pvpPort = int.Parse(args[i + 1]); break;
                     case "--configs": configs = args[i + 1]; break;
                     case "--server-version": State.ServerVersion = args[i + 1]; break;
+                    case "--turn-seconds": State.TurnSeconds = int.Parse(args[i + 1]); break;
                     default:
                         Console.Error.WriteLine("unknown option " + args[i]);
                         return 2;
@@ -42,6 +44,8 @@ namespace GameServer
 
             State.Configs = State.LoadConfigs(configs ?? FindResources());
             Log.Write("server", State.Configs == null ? "no configs to hand out" : "configs " + State.Configs.AllConfigsSha1);
+            // The game's own settings from the same texts, for the PvP sessions' field and rewards.
+            Game.Settings.Loader.ReadDB(State.Configs == null ? new string[0] : State.Configs.BaseConfigs);
 
             var pvp = new PvPServer();
             pvp.Start(pvpPort);

@@ -3,7 +3,10 @@
  * the auth token, hands out configs the client lacks, gives a new profile its player id, answers
  * ping with the server time, keeps each player's winstreak, treasury and event progress, answers
  * purchase validation, and plays matchmaking: a duel finds a server bot built from the player's own
- * progress, and a ready player is sent to a session of the PvP server.
+ * progress, and a ready player is sent to a session of the PvP server. An event battle's damage goes
+ * to the event's health and the player's scores; an event whose health is gone is finished, and its
+ * players get their EventReward by their place, pushed at once and again with their event progress
+ * until they report it received.
  */
 using System;
 using System.Collections.Generic;
@@ -35,6 +38,7 @@ namespace GameServer
         }
 
         private readonly Dictionary<Connection, ArenaEntry> arena = new Dictionary<Connection, ArenaEntry>();
+        private static readonly HashSet<Connection> connections = new HashSet<Connection>();
         private readonly PvPServer pvp;
 
         public ProgressServer(PvPServer pvp)
@@ -47,7 +51,10 @@ namespace GameServer
         protected override void OnClosed(Connection connection)
         {
             lock(State.Lock)
+            {
                 arena.Remove(connection);
+                connections.Remove(connection);
+            }
         }
 
         protected override IEnumerable<Message> Handle(Connection connection, Message message)
@@ -198,6 +205,8 @@ namespace GameServer
             }
 
             connection.Session = session;
+            lock(State.Lock)
+                connections.Add(connection);
             return new Message[] { new DeliveryConfirmation(auth.Id), new ServerDateTime(State.Now) };
         }
 
@@ -332,7 +341,8 @@ namespace GameServer
         internal static Dictionary<int, JObject> Events()
         {
             var events = new Dictionary<int, JObject>();
-            foreach(var o in ConfigObjects(State.Configs == null ? null : State.Configs.EventsConfigs))
+            // The shipped settings keep their events among the base configs.
+            foreach(var o in ConfigObjects(State.Configs == null ? null : State.Configs.BaseConfigs.Concat(State.Configs.EventsConfigs)))
             {
                 var id = Number(o, "eventId");
                 if(id.HasValue && id.Value >= 0)
@@ -376,6 +386,8 @@ namespace GameServer
                 var e = EventOf(player, pair.Key, pair.Value);
                 replies.Add(new EventProgress(pair.Key, 0, e.IsFinished, e.Health, e.Scores, Place(player, pair.Key),
                     e.AttemptTimer > 0 ? e.AttemptTimer - State.Now : 0, e.AttemptsCount));
+                if(e.IsFinished && !e.RewardReceived)
+                    replies.Add(EventReward(player, pair.Key, pair.Value));
             }
             return replies;
         }
@@ -427,6 +439,65 @@ namespace GameServer
             return new EventAttemptsBoughtStatus(message.Arena, EventAttemptsBoughtStatus.StatusType.NotAvailable, message.PurchaseMethod);
         }
 
+        /// <summary>
+        /// An event battle's damage to the event's enemy: the player's scores grow by it and the
+        /// event's health, shared by its players, falls by it. The event is finished when its
+        /// health is gone, and each of its players is sent its reward.
+        /// </summary>
+        internal static void EventBattleEnded(string playerId, int eventId, long damage)
+        {
+            Player player;
+            JObject settings;
+            if(playerId == null || !State.Players.TryGetValue(playerId, out player) || !Events().TryGetValue(eventId, out settings))
+                return;
+
+            var mine = EventOf(player, eventId, settings);
+            mine.Scores += damage;
+            var health = Math.Max(0, mine.Health - damage);
+            var finished = mine.Health >= 0 && health == 0;
+            foreach(var p in State.Players.Values)
+            {
+                EventState e;
+                if(!p.Events.TryGetValue(eventId, out e))
+                    continue;
+                if(e.Health >= 0)
+                    e.Health = health;
+                e.IsFinished |= finished;
+            }
+
+            if(finished)
+                foreach(var c in connections)
+                {
+                    var p = State.GetPlayer(c.Session);
+                    EventState e;
+                    if(p != null && p.Events.TryGetValue(eventId, out e) && !e.RewardReceived)
+                        c.Send(EventReward(p, eventId, settings));
+                }
+        }
+
+        /// <summary>
+        /// A finished event's reward for the player: the reward of its place in the first group
+        /// (a reward's maxTurns is the last place it goes to; without them, one reward a place and
+        /// the last one for every place after), or none for a player who scored nothing.
+        /// </summary>
+        private static EventReward EventReward(Player player, int eventId, JObject settings)
+        {
+            var e = player.Events[eventId];
+            var place = Place(player, eventId);
+            var rewards = settings.SelectTokens("groups[0].rewards[*]").OfType<JObject>().ToList();
+            if(e.Scores <= 0 || rewards.Count == 0)
+                return new EventReward(eventId, Protocol.Common.EventReward.StatusType.RewardIsNotDeserved, e.Scores, place, 0, 0, new int[0], new int[0]);
+
+            var reward = rewards.FirstOrDefault(r => Number(r, "maxTurns") >= place) ?? rewards[(int)Math.Min(place - 1, rewards.Count - 1)];
+            var ids = new Func<string, int[]>(key => reward[key] == null ? new int[0] : reward[key].Values<int>().ToArray());
+            return State.Make<EventReward>(new
+            {
+                EventId = eventId, Status = Protocol.Common.EventReward.StatusType.YouGetReward, Scores = e.Scores, Place = place,
+                Gold = (int)(Number(reward, "soft") ?? 0), Diamond = (int)(Number(reward, "hard") ?? 0), Glory = (int)(Number(reward, "glory") ?? 0),
+                Items = ids("items"), Heroes = ids("heroes")
+            });
+        }
+
         /// <summary> The arena of an event's settings: its eventType names BigBoss or Invasion. </summary>
         internal static ArenaType ArenaOf(JObject settings)
         {
@@ -451,6 +522,10 @@ namespace GameServer
             if(enter.Arena != ArenaType.Duel)
                 return EnterEventArena(player, enter);
 
+            // A duel costs lives (PlayerSettings' PvP activation cost), which the client sent in its progress.
+            if((ProgressLong(player.ProgressJson, "lifes") ?? 0) < Game.Settings.PlayerSettings.Instance.PvpActivationCostLifes)
+                return new Message[] { new KickedFromArena(KickedFromArena.ReasonType.NotEnoughLifes, ArenaType.Duel) };
+
             var entry = new ArenaEntry { ProgressJson = player.ProgressJson };
             arena[connection] = entry;
             FindEnemyLater(connection, entry);
@@ -469,7 +544,7 @@ namespace GameServer
 
             e.AttemptsCount--;
             var enemyJson = Bot(player.ProgressJson, "Boss");
-            var sessionId = pvp.CreateSession(player.Id, enemyJson, enter.Arena, enter.EventId, 0);
+            var sessionId = pvp.CreateSession(player.Id, enemyJson, enter.Arena, enter.EventId, 0, e.Health > 0 ? e.Health : Duel.HEALTH);
             return new Message[] { new StartFight(State.PvPHost, State.PvPPort, sessionId, new StartFight.EnemyStartInfo(enemyJson), e.Health) };
         }
 
@@ -483,7 +558,7 @@ namespace GameServer
             {
                 case DuelReadyStatus.Ready:
                     arena.Remove(connection);
-                    var sessionId = pvp.CreateSession(player.Id, entry.EnemyJson, ArenaType.Duel, -1, player.WinstreakStep);
+                    var sessionId = pvp.CreateSession(player.Id, entry.EnemyJson, ArenaType.Duel, -1, player.WinstreakStep, Duel.HEALTH);
                     return new Message[] { new StartFight(State.PvPHost, State.PvPPort, sessionId, new StartFight.EnemyStartInfo(entry.EnemyJson), 0) };
 
                 case DuelReadyStatus.SkipEnemy:

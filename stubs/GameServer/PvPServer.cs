@@ -2,9 +2,12 @@
  * Stand-in game server: the PvP session server that ClientPvP connects to after StartFight. The
  * progress server creates a session for a player and a server bot; the client connects with its
  * auth token and the session id and gets the game's start info, then the two sides take turns
- * of the game's timer length (GameTimerSettings' duration in the configs): the player moves or
- * lets the time run out, and on the bot's turn the bot lets its time run out. Surrender ends the
- * game with a defeat.
+ * of the game's timer length (GameTimerSettings' duration in the configs) on the session's field
+ * (Duel): the player moves or lets the time run out; on the bot's turn the bot makes its move on
+ * the field after a short wait and the client plays it. A turn passes when the client reports its
+ * animations over, or when its timer runs out. The game ends when a side's health is gone, with
+ * the duel's reward for a victory; Surrender ends it with a defeat. An event battle's result goes
+ * to the player's event progress.
  */
 using System;
 using System.Collections.Generic;
@@ -12,13 +15,15 @@ using System.Linq;
 using System.Threading.Tasks;
 using Protocol;
 using Protocol.PvP;
+using GameTimerSettings = Game.Settings.GameTimerSettings;
+using PlayerSettings = Game.Settings.PlayerSettings;
 
 namespace GameServer
 {
     public sealed class PvPServer : TcpServer
     {
         private const int DEFAULT_TURN_SECONDS = 15;
-        private const int BOT_TURN_MS = 2000;
+        private const int BOT_MOVE_MS = 500;
 
         private sealed class Session
         {
@@ -36,6 +41,9 @@ namespace GameServer
             public int Turn;
             public DateTime TurnStart;
             public GameEnd End;
+            public Duel Game;
+            public int PlayerTimeouts;
+            public int EnemyTimeouts;
         }
 
         private readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
@@ -44,7 +52,7 @@ namespace GameServer
         protected override string Name { get { return "pvp"; } }
 
         /// <summary> Called by the progress server under State.Lock; returns the new session's id. </summary>
-        public string CreateSession(string playerId, string enemyJson, ArenaType arena, int eventId, int enemyWinstreak)
+        public string CreateSession(string playerId, string enemyJson, ArenaType arena, int eventId, int enemyWinstreak, long enemyHealth)
         {
             var session = new Session
             {
@@ -56,6 +64,7 @@ namespace GameServer
                 EnemyWinstreak = enemyWinstreak,
                 Seed = random.Next()
             };
+            session.Game = new Duel(session.Seed, enemyHealth);
             sessions[session.Id] = session;
             return session.Id;
         }
@@ -114,22 +123,17 @@ namespace GameServer
                 {
                     if(!session.PlayerTurn || session.Moved)
                         return new Message[] { new WrongMove(WrongMove.ReasonType.NotYourTurn, move) };
+                    if(!session.Game.Move(true, move.From, move.To))
+                        return new Message[] { new WrongMove(WrongMove.ReasonType.NoCombinations, move) };
                     session.Moved = true;
                     return null;
                 }
 
                 if(message is AnimationsOver)
-                {
-                    if(session.PlayerTurn && session.Moved)
-                    {
-                        StartTurn(session, false);
-                        return new Message[] { new NextTurn(false, false) };
-                    }
-                    return null;
-                }
+                    return session.Moved ? new Message[] { PassTurn(session, false) } : null;
 
                 if(message is SynchronizeGame)
-                    return new Message[] { TurnState(session) };
+                    return new Message[] { session.Game.State(), TurnState(session) };
 
                 if(message is Surrender)
                     return new Message[] { EndGame(session, GameEnd.StatusType.Defeat, true) };
@@ -156,16 +160,17 @@ namespace GameServer
         {
             get
             {
-                var duration = ProgressServer.ConfigObjects(State.Configs == null ? null : State.Configs.BaseConfigs)
-                    .Where(o => ProgressServer.Number(o, "duration") != null && o["bonusDuration"] != null)
-                    .Select(o => (int)ProgressServer.Number(o, "duration").Value).FirstOrDefault();
+                if(State.TurnSeconds > 0)
+                    return State.TurnSeconds;
+                var duration = (int)GameTimerSettings.Instance.Duration;
                 return duration > 0 ? duration : DEFAULT_TURN_SECONDS;
             }
         }
 
         /// <summary>
-        /// Starts a turn and its timer. The bot's turn ends after a short wait with its time run
-        /// out; the player's turn ends when the timer runs out without a move.
+        /// Starts a turn and its timer. On the bot's turn the bot moves after a short wait; a turn
+        /// whose timer runs out passes with its side's time out, or, when its move was made and the
+        /// client never reported its animations over, passes as after them.
         /// </summary>
         private static void StartTurn(Session session, bool playerTurn)
         {
@@ -174,21 +179,53 @@ namespace GameServer
             session.TurnStart = DateTime.UtcNow;
             var turn = ++session.Turn;
 
-            Task.Delay(playerTurn ? TurnSeconds * 1000 : BOT_TURN_MS).ContinueWith(_ =>
+            if(!playerTurn)
+                Task.Delay(BOT_MOVE_MS).ContinueWith(_ =>
+                {
+                    Move move;
+                    lock(State.Lock)
+                    {
+                        if(session.End != null || session.Turn != turn)
+                            return;
+                        move = session.Game.BotMove();
+                        if(move == null || !session.Game.Move(false, move.From, move.To))
+                            return;
+                        session.Moved = true;
+                    }
+                    Send(session, move);
+                });
+
+            Task.Delay(TurnSeconds * 1000).ContinueWith(_ =>
             {
-                Connection connection;
-                NextTurn next;
+                Message next;
                 lock(State.Lock)
                 {
-                    if(session.End != null || session.Turn != turn || session.Moved)
+                    if(session.End != null || session.Turn != turn)
                         return;
-                    StartTurn(session, !session.PlayerTurn);
-                    connection = session.Connection;
-                    next = new NextTurn(session.PlayerTurn, true);
+                    next = PassTurn(session, !session.Moved);
                 }
-                if(connection != null)
-                    connection.Send(next);
+                Send(session, next);
             });
+        }
+
+        /// <summary> Ends the turn: the game's end when a side's health is gone, else the other side's turn. </summary>
+        private static Message PassTurn(Session session, bool timeIsOut)
+        {
+            if(timeIsOut)
+                session.Game.TimeIsOut(session.PlayerTurn, session.PlayerTurn ? ++session.PlayerTimeouts : ++session.EnemyTimeouts);
+
+            if(session.Game.IsOver)
+                return EndGame(session, session.Game.PlayerHealth > 0 ? GameEnd.StatusType.Victory : GameEnd.StatusType.Defeat, false);
+
+            StartTurn(session, !session.PlayerTurn);
+            return new NextTurn(session.PlayerTurn, timeIsOut);
+        }
+
+        private static void Send(Session session, Message message)
+        {
+            var connection = session.Connection;
+            if(connection != null && message != null)
+                connection.Send(message);
         }
 
         private static TurnState TurnState(Session session)
@@ -197,12 +234,24 @@ namespace GameServer
             return new TurnState(session.PlayerTurn, session.Moved, Math.Max(0f, left));
         }
 
+        /// <summary>
+        /// The game's end: a duel's victory brings the duel's reward (PlayerSettings' glory and
+        /// gold for a PvP win) and moves the winstreak; an event battle's damage goes to the event.
+        /// </summary>
         private static GameEnd EndGame(Session session, GameEnd.StatusType status, bool surrender)
         {
+            session.Turn++;
+            var victory = status == GameEnd.StatusType.Victory;
             var reward = new GameEnd.RewardInfo(0, 0, 0, new int[0], new int[0]);
-            session.End = new GameEnd(session.Id, status, reward, surrender);
             if(session.Arena == ArenaType.Duel)
-                ProgressServer.GameEnded(session.PlayerId, status == GameEnd.StatusType.Victory);
+            {
+                if(victory)
+                    reward = new GameEnd.RewardInfo((int)PlayerSettings.Instance.PvpWinGlory, PlayerSettings.Instance.PvpWinSoftMoney, 0, new int[0], new int[0]);
+                ProgressServer.GameEnded(session.PlayerId, victory);
+            }
+            else
+                ProgressServer.EventBattleEnded(session.PlayerId, session.EventId, session.Game.DamageToEnemy);
+            session.End = new GameEnd(session.Id, status, reward, surrender);
             return session.End;
         }
     }

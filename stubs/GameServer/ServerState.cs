@@ -69,6 +69,8 @@ namespace GameServer
         public static string ProgressHost = "game-server.example";
         public static string PvPHost = "session.pvp.example";
         public static int ProgressPort;
+        /// <summary> Length of a PvP turn; 0: GameTimerSettings' duration in the configs. </summary>
+        public static int TurnSeconds;
         public static int PvPPort;
 
         public static long Now

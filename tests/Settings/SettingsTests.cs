@@ -28,7 +28,7 @@ namespace Tests.Settings
 
             Assert.All(new object[] { FieldSettings.Instance, GameTimerSettings.Instance, BattleCoeffs.Instance, PvE.Instance, RuneBonusBomb.Instance,
                 SquadSettings.Instance, InventorySettings.Instance, HeroUpgrade.Instance, PortalSettings.Instance, ReforgeSettings.Instance,
-                ServerSettings.Instance, GradeRewardsSettings.Instance, GameEvents.Instance, ElsarexCustomAnalytics.Instance }, Assert.NotNull);
+                ServerSettings.Instance, GradeRewardsSettings.Instance, Game.Settings.GameEvents.Instance, ElsarexCustomAnalytics.Instance }, Assert.NotNull);
 
             var knight = HeroSettings.GetInstance(1);
             Assert.Equal(6, HeroSettings.Count);

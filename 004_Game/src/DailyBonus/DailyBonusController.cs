@@ -211,12 +211,14 @@ namespace DailyBonus
 
         public void ClaimDailyReward()
         {
-            ClientProgress.Instance.TreasuryDailyLoginBonus(null);
+            // Pending (take the next bonus time from the treasury) once the server has answered: until then
+            // the treasury still holds the time just passed, and the local day counts.
+            ClientProgress.Instance.TreasuryDailyLoginBonus(() => CurrentState = DailyBonusState.Pending);
 
             DateTime timeNow = GameCore.CurrentTimeUtc;
 
             openingEndTime = timeNow.AddMilliseconds(DAILY_BONUS_OPENING_TIME_PERIOD);
-            CurrentState = DailyBonusState.Pending;
+            CurrentState = DailyBonusState.NotReady;
         }
 
         void Elsarex.Framework.ISubscriber<StateChangeData, StateManager.State>.Event(StateChangeData eventData,

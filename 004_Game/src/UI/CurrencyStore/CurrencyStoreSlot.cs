@@ -121,8 +121,7 @@ namespace UI.CurrencyStore
 		/// </summary>
 		void OnButtonClick() {
 			if (!HAPClient.Progress.ClientProgress.Instance.IsConnected) {
-				NetworkWatcher.NeedWindow = true;
-				NetworkWatcher.OnConnection(false);
+				Instantiate(WindowPrefabs.Instance.noConnectionWindowPrefab).ShowNoConnection();
 				return;
 			}
 			window.BuyItem(this, index);

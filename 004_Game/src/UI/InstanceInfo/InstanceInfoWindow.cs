@@ -59,7 +59,7 @@ namespace UI.InstanceInfo
 				List<ItemSettings> items = new List<ItemSettings>();
 
 				for (int i = 0, count = instance.Count; i < count; i++) {
-					Reward reward = instance.GetBattleInfo(i).GetReward(false);
+					Reward reward = instance.GetBattleInfo(i).GetReward();
 
 					if (reward != null) {
 						foreach (HeroSettings hero in reward.Heroes)
@@ -70,9 +70,9 @@ namespace UI.InstanceInfo
 					}
 				}
 
-				// The three zero arguments leave out every non-hero, non-item part of the combined
-				// reward.
-				return new Reward(0, 0, 0, items.ToArray(), heroes.ToArray());
+				// The zero arguments and the empty chest list leave out every non-hero, non-item part
+				// of the combined reward.
+				return new Reward(0, 0, 0, 0, items.ToArray(), heroes.ToArray(), new TreasureChestSettings[0]);
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace UI.InstanceInfo
 					continue;
 				}
 
-				obj.Build(hero);
+				obj.Build(hero, null);
 				obj.SetUpSmallIcon(hero);
 				parent = obj.transform as RectTransform;
 				parent.anchorMin = Vector2.zero;

@@ -1,0 +1,9 @@
+namespace HAPClient.Balancer
+{
+    internal interface IServerAddressReceiver
+    {
+        void ReceiveServerInfo(Protocol.ServerAddress.Address address);
+
+        void FailedServerInfo(Protocol.ServerType serverType);
+    }
+}

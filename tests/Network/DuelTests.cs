@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Game.Battle;
+using Game.Battle.Visual;
+using Game.Settings;
+using HAPClient;
+using HAPClient.Progress;
+using HAPClient.PvP;
+using Local;
+using Match3.Game;
+using Match3.Game.Interfaces;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Network
+{
+    /// <summary>
+    /// Jobs 6 and 7 against the stand-in server: the calls the duel screen (LoadingPvP) and the event window
+    /// (EventInfoBlock) make, the client's handlers, and the battle on the session server (GameOnlinePvP,
+    /// GameOnlineEvent). The screens' prefabs are engine assets, so a small screen stands in for them: it takes
+    /// the server's answers through the same interfaces and starts the battle as they do.
+    /// </summary>
+    [Collection("Engine")]
+    public class DuelTests : IClassFixture<GameServerProcess>, IDisposable
+    {
+        private readonly GameServerProcess server;
+        private readonly Screen screen = new Screen();
+        private BattleController controller;
+        private readonly List<string> log = new List<string>();
+        private readonly Application.LogCallback record;
+
+        public DuelTests(GameServerProcess server)
+        {
+            this.server = server;
+            record = (message, stack, type) => { lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : "")); };
+            Application.logMessageReceivedThreaded += record;
+        }
+
+        /// <summary> The duel screen: what ILoadingPvP receives, and the battle started as LoadingPvP starts it. </summary>
+        private sealed class Screen : ILoadingPvP
+        {
+            public readonly List<string> Calls = new List<string>();
+            public PvPEnemyInfoWrapper Enemy;
+            public long EventHealth = -1;
+            public Action<PlayerProgress, int, bool> OnCreateBattle;
+
+            public void StartSearch(int enemyTimeout) { Calls.Add("StartSearch"); }
+            public void EnemyFound(PvPEnemyInfoWrapper enemyInfo) { Calls.Add("EnemyFound"); Enemy = enemyInfo; }
+            public void EnemyNotFound() { Calls.Add("EnemyNotFound"); }
+            public void EnemyRefused() { Calls.Add("EnemyRefused"); }
+            public void PlayerRefused() { Calls.Add("PlayerRefused"); }
+            public void NotEnoughLifes() { Calls.Add("NotEnoughLifes"); }
+            public void ExitConfirmation(bool isConfirmed) { Calls.Add("ExitConfirmation"); }
+            public void CanNotSkipEnemy(bool isNoEnoughGold) { Calls.Add("CanNotSkipEnemy"); }
+            public void CreateBattle(PlayerProgress enemyProgress, int fieldSeed, bool allowOnlyMatch3)
+            {
+                Calls.Add("CreateBattle");
+                OnCreateBattle(enemyProgress, fieldSeed, allowOnlyMatch3);
+            }
+            public void CreateBattle(Protocol.PvP.GameState gameState, Protocol.PvP.TurnState turnState) { Calls.Add("Recreate"); }
+            public void InternalError() { Calls.Add("InternalError"); }
+            public void StartFight(PlayerProgress enemyProgress, long eventProgress) { Calls.Add("StartFight"); EventHealth = eventProgress; }
+            public void ReceivedConnectionStatus() { Calls.Add("ConnectionStatus"); }
+        }
+
+        [Fact]
+        public void DuelPlayedWithTheHintedMovesIsWonAndRewarded()
+        {
+            var game = StartDuel();
+            var profile = PlayerProgress.Instance;
+            int glory = profile.Glory, gold = profile.Gold, pvp = profile.PvpCount;
+
+            object lastHint = null;
+            RunUntil(() =>
+            {
+                var hint = game.Player.BotInfo.ComputedMove;
+                if (MyTurn(game) && hint != null && hint != lastHint)
+                {
+                    lastHint = hint;
+                    game.Player.TapOnCell(game.Field.GetCell(hint.From.X, hint.From.Y));
+                    game.Player.TapOnCell(game.Field.GetCell(hint.To.X, hint.To.Y));
+                }
+                return game.IsOver;
+            }, 120);
+
+            Assert.True(game.IsGameEndReceived);
+            Assert.Equal(Session.GameStatus.PlayerWin, game.Status);
+            Assert.Equal(glory + (int)PlayerSettings.Instance.PvpWinGlory, profile.Glory);
+            Assert.Equal(gold + PlayerSettings.Instance.PvpWinSoftMoney, profile.Gold);
+            Assert.Equal(pvp + 1, profile.PvpCount);
+        }
+
+        [Fact]
+        public void DuelWithoutMovesIsLostAtTheThirdTimeOut()
+        {
+            var game = StartDuel();
+            var profile = PlayerProgress.Instance;
+            int glory = profile.Glory, gold = profile.Gold;
+
+            RunUntil(() => game.IsOver, 120);
+
+            Assert.True(game.IsGameEndReceived);
+            Assert.Equal(Session.GameStatus.EnemyWin, game.Status);
+            Assert.Equal(glory, profile.Glory);
+            Assert.Equal(gold, profile.Gold);
+        }
+
+        [Fact]
+        public void SurrenderLosesTheDuel()
+        {
+            var game = StartDuel();
+            RunUntil(() => MyTurn(game));
+
+            controller.GiveUpCurrentGame();
+            RunUntil(() => game.IsOver);
+
+            Assert.True(game.IsGameEndReceived);
+            Assert.Equal(Session.GameStatus.EnemyWin, game.Status);
+        }
+
+        [Fact]
+        public void PlayerWithoutLivesIsKickedFromTheArena()
+        {
+            Connect();
+            PlayerProgress.Instance.Lifes = 0;
+            PlayerProgress.Instance.Save();
+
+            ClientProgress.Instance.EnterInDuelArena();
+            RunUntil(() => screen.Calls.Count > 0);
+
+            Assert.Equal(new[] { "NotEnoughLifes" }, screen.Calls);
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceivedThreaded -= record;
+            if (controller != null && controller.IsInBattle)
+                controller.BattleEnd();
+            Interface.Unregister<ILoadingPvP>();
+        }
+
+        /// <summary>
+        /// A player who has finished the tutorial, with the settings, profile, services and battle parts the game sets
+        /// up (as BattleTests has them), connected to the progress server with the auth answer the server gives.
+        /// </summary>
+        private void Connect()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+            EngineLoop.Reset();
+            Match3.Game.Utils.Coroutiner.Global.AbortAll();
+            typeof(GameEvent.EventsController).GetField("instancesCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+            Interface.Register<IPlayerPrefs>(new GameInterface.PlayerPrefsWrapper());
+            Interface.Register<IDebug>(new GameInterface.DebugWrapper());
+            Interface.Register<ITime>(new GameInterface.TimeWrapper());
+            new GameObject("LoaderCaller").AddComponent<LoaderCaller>();
+            new GameObject("ManagerCaller").AddComponent<ManagerCaller>();
+            new GameObject("AreaLoader").AddComponent<AreaLoader>();
+            PlayerProgress.Instance.Tutorial.SetComplete();
+            PlayerProgress.Instance.Save();
+            Interface.Register<ILoadingPvP>(screen);
+
+            ClientAuth.AuthData = server.Authorize(null);
+            var client = ClientProgress.Instance;
+            typeof(ClientBase).GetProperty("Host").SetValue(client, "game-server.example");
+            typeof(ClientBase).GetProperty("Port").SetValue(client, ClientAuth.AuthData.Port);
+            client.Ping();
+            RunUntil(() => client.State == ClientBase.StateType.Connected);
+            RunUntil(() => !client.WaitForActivity);
+        }
+
+        /// <summary> From the arena request to the first turn, by the calls LoadingPvP makes and takes. </summary>
+        private GameOnlinePvP StartDuel()
+        {
+            Connect();
+            // The battle state's own parts, as its prefab holds them.
+            var state = new GameObject("StateBattle");
+            state.SetActive(false);
+            var battleState = state.AddComponent<StateBattle>();
+            var icons = new GameObject("HeroesIconsManager");
+            icons.SetActive(false);
+            typeof(StateBattle).GetField("battleCanvas", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(battleState, new GameObject("canvas"));
+            typeof(StateBattle).GetField("heroesIconsManagerPrefab", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(battleState, icons.AddComponent<HeroesIconsManager>());
+            state.SetActive(true);
+            var battleScreen = new GameObject("BattleScreen").transform;
+            foreach (var part in new[] { typeof(FieldVisual), typeof(BattleController), typeof(RuneAnimationSettings), typeof(AnimationsQueue), typeof(Controls) })
+                new GameObject(part.Name, part).transform.SetParent(battleScreen, false);
+            controller = BattleController.Instance;
+
+            GameOnlinePvP game = null;
+            screen.OnCreateBattle = (enemy, seed, allowOnlyMatch3) =>
+            {
+                // StartFight took the state to the battle, whose start made the online game.
+                typeof(StateManager).GetField("currentStateGO", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, battleState);
+                Assert.True(controller.BattleStart(BattleController.Mode.PvP));
+                game = Assert.IsType<GameOnlinePvP>(Session.Instance);
+                game.CreateEnemy(enemy);
+                Interface.Get<IBattleController>().ApproveOnlineBattleStartRequest();
+                game.OnStartPvP(seed, allowOnlyMatch3);
+                ClientPvP.Instance.GameScreenLoaded();
+            };
+
+            ClientProgress.Instance.EnterInDuelArena();
+            RunUntil(() => screen.Enemy != null);
+            ClientProgress.Instance.StartFight();
+            RunUntil(() => game != null && game.WhoseTurn != Session.PlayerType.None);
+
+            Assert.Equal(new[] { "StartSearch", "EnemyFound", "StartFight", "CreateBattle", "ConnectionStatus" }, screen.Calls);
+            Assert.True(screen.Enemy.IsBot);
+            return game;
+        }
+
+        private static bool MyTurn(Session game)
+        {
+            return game.WhoseTurn == Session.PlayerType.Local && game.Player.IsInputEnabled;
+        }
+
+        /// <summary> Unity's frames at their own pace, each followed by the battle's coroutines as Preloader pumps them. </summary>
+        private void RunUntil(Func<bool> done, int seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            var frame = TimeSpan.FromSeconds(UnityEngine.Time.captureDeltaTime);
+            for (var next = frame; !done() && clock.Elapsed.TotalSeconds < seconds; next += frame)
+            {
+                EngineLoop.Frame();
+                Match3.Game.Utils.Coroutiner.Update();
+                Match3.Game.Utils.Coroutiner.EndOfFrame();
+                if (next > clock.Elapsed)
+                    Thread.Sleep(next - clock.Elapsed);
+            }
+            string client;
+            lock (log)
+                client = string.Join("\n", log.Where(l => !l.StartsWith("Log")).TakeLast(30));
+            Assert.True(done(), "timed out; client log:\n" + client + "\nserver log:\n" + server.Output);
+        }
+    }
+}

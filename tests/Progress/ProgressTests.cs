@@ -1,0 +1,333 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DailyBonus;
+using Game.Settings;
+using HAPClient.Progress;
+using InApps;
+using Local;
+using Newtonsoft.Json;
+using Protocol.Progress;
+using UI;
+using UI.DailyBonus;
+using UI.DialogWindows;
+using UI.Portal;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Progress
+{
+    /// <summary>
+    /// Jobs 8-14 through the calls their screens make, on the shipped settings and the empty profile. Where a
+    /// job talks to the server, the server's answer (as the stand-in server sends it) goes to the client's
+    /// receiving end, as its handler passes it on.
+    /// </summary>
+    [Collection("Engine")]
+    public class ProgressTests
+    {
+        private sealed class HubState : StateAbstract
+        {
+            public override void OnActivate() { }
+            public override void OnDeactivate() { }
+        }
+
+        private static PlayerProgress NewPlayer()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+            EngineLoop.Reset();
+            new GameObject("LoaderCaller").AddComponent<LoaderCaller>();
+            new GameObject("ManagerCaller").AddComponent<ManagerCaller>();
+            GameCore.ServerTimeMillisFrom1970 = GameCore.ConvertDateTimeToServerTime(DateTime.UtcNow);
+            // The store service, as Preloader registers it, and a screen under the windows (state prefabs are not shipped).
+            Match3.Game.Interface.Register<Match3.Game.Interfaces.IStore>(new GameInterface.StoreWrapper());
+            typeof(StateManager).GetField("currentStateGO", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, new GameObject("hub").AddComponent<HubState>());
+            return PlayerProgress.Instance;
+        }
+
+        // Window prefabs are engine assets that are not shipped; WindowPrefabs gets one as Unity would load it.
+        private static void HandOverWindow<T>(string loader) where T : Component
+        {
+            var prefab = new GameObject(typeof(T).Name);
+            prefab.SetActive(false);
+            var cache = (Dictionary<string, UnityEngine.Object>)typeof(WindowPrefabs)
+                .GetField("cache", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(WindowPrefabs.Instance);
+            cache[loader] = prefab.AddComponent<T>();
+        }
+
+        private static T ServerSends<T>(string json)
+        {
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+
+        private static long ServerTime(TimeSpan fromNow)
+        {
+            return GameCore.ConvertDateTimeToServerTime(DateTime.UtcNow + fromNow);
+        }
+
+        private static Local.Reward Heroes(params int[] ids)
+        {
+            return new Local.Reward(0, 0, 0, 0, new ItemSettings[0], ids.Select(id => HeroSettings.GetInstance(id)).ToArray(), new TreasureChestSettings[0]);
+        }
+
+        [Fact]
+        public void AHeroIsBoughtPutInTheSquadLevelledUpAndEvolved()
+        {
+            var player = NewPlayer();
+            HandOverWindow<WaitingForConnectionWindow>("loaderWaitingForConnectionWindow");
+
+            // The bank's hero lot for gems (BankItem -> BuyCoins -> Store.SoftBuy).
+            bool bought = false;
+            player.BuyCoins("com.elsarex.hero_berserk", 15, 0, sku => bought = true, sku => Assert.Fail("refused"));
+            EngineLoop.Run(150);
+            Assert.True(bought);
+            Assert.Equal(5, player.Diamond);
+            var berserk = player.GetPlayersHero(2);
+
+            // The collection screen drops the berserk on the knight's slot.
+            var knight = player.Squad.Heroes[0];
+            player.Squad.SetHero(berserk, 0);
+            Assert.Same(berserk, player.Squad.Heroes[0]);
+            Assert.Contains(knight, player.AllHeroes);
+
+            // HeroInfoWindow's level-up for gems, once the player's grade lets the hero grow.
+            player.Glory = 200;
+            player.Diamond = 100;
+            player.Diamond -= berserk.NextLevelUpPrice;
+            berserk.Expirience += berserk.TargetExp;
+            Assert.Equal(2, berserk.CurrentLevel);
+            Assert.Equal(50, player.Diamond);
+
+            // A second knight is a soul; EvolutionWindow takes the gold, HeroInfoWindow evolves the knight.
+            player.TakeReward(Heroes(1));
+            Assert.Equal(1, knight.CurrentSoulCount);
+            int gold = player.Gold;
+            player.Gold -= SingletonBehaviour<HeroUpgrade>.Instance.GetHeroRarityUpgradeCost(HeroSettings.GetInstance(knight.Settings.UpgradeTo));
+            var paladin = player.UpgradeRarity(knight);
+            Assert.Equal(6, paladin.Settings.Id);
+            Assert.Equal(0, paladin.CurrentSoulCount);
+            Assert.Null(player.GetPlayersHero(1));
+            Assert.Equal(gold - 100, player.Gold);
+        }
+
+        [Fact]
+        public void AnItemIsEquippedSoldAndReforgedAndAPageOfSlotsIsBought()
+        {
+            var player = NewPlayer();
+            player.TakeReward(new Local.Reward(0, 0, 0, 0, new[] { ItemSettings.GetInstance(1), ItemSettings.GetInstance(2) }, new HeroSettings[0], new TreasureChestSettings[0]));
+            var sword = player.Inventory.Slots[0].Item;
+            var armor = player.Inventory.Slots[1].Item;
+
+            // EquipmentWindow puts the sword in the knight's weapon slot.
+            var knight = player.Squad.Heroes[0];
+            knight.PutItem(0, sword);
+            Assert.True(player.IsItemEquipped(sword));
+
+            // InventoryScreen sells for gold.
+            int gold = player.Gold;
+            Assert.True(armor.Sell(ItemSettings.ItemCurrency.Gold));
+            Assert.InRange(player.Gold - gold, 10, 20);
+            Assert.Null(player.Inventory.GetItemById(armor.Id));
+
+            // ReforgeEquipmentWindow reforges for gold; without the gold it is refused.
+            gold = player.Gold;
+            int value = sword.CurrentValue;
+            ItemProgress reforged = null;
+            player.ReforgeItem(sword, true, item => reforged = item, enough => Assert.Fail("refused"));
+            Assert.Same(sword, reforged);
+            Assert.NotEqual(value, sword.CurrentValue);
+            Assert.Equal(gold - 20, player.Gold);
+            player.Gold = 10;
+            bool? refused = null;
+            player.ReforgeItem(sword, true, item => Assert.Fail("reforged"), enough => refused = !enough);
+            Assert.True(refused);
+            Assert.Equal(10, player.Gold);
+
+            // InventoryScreen buys the first locked page.
+            player.Gold = 100;
+            int page = player.Inventory.FirstLockedPageIndex;
+            int price = InventorySettings.Instance.GetPageCost(page);
+            player.Gold -= price;
+            player.Inventory.UnlockPages(1);
+            Assert.False(player.Inventory.Pages[page].Locked);
+            Assert.Equal(100 - 15, player.Gold);
+        }
+
+        [Fact]
+        public void ThePortalIsFreeThenPaidInGoldOrGemsAndGivesAHeroAnItemOrASoul()
+        {
+            var player = NewPlayer();
+            var portal = new PortalNetwork();
+            var received = new List<PortalObjectInfo>();
+            int failures = 0;
+            portal.ActivationSucceded += objects => received.AddRange(objects);
+            portal.ActivationFailed += () => failures++;
+
+            // No portal timer yet: the first activation is free and starts the timer.
+            Assert.True(portal.ActivatePortal());
+            EngineLoop.Run(3);
+            Assert.Single(received);
+            Assert.Equal(500, player.Gold);
+            Assert.False(PortalNetwork.IsFreeActivation);
+
+            // Not yet free: it costs gold, and without the gold it is refused.
+            Assert.True(portal.ActivatePortal());
+            EngineLoop.Run(3);
+            Assert.Equal(2, received.Count);
+            Assert.Equal(500 - PortalSettings.Instance.Cost, player.Gold);
+            player.Gold = 0;
+            Assert.True(portal.ActivatePortal());
+            EngineLoop.Run(3);
+            Assert.Equal(1, failures);
+            Assert.Equal(2, received.Count);
+
+            // The gem portal: too few gems is refused; with every gem hero owned, the hero comes as a soul.
+            Assert.True(portal.ActivatePortal(BankCurrencyType.Diamond));
+            EngineLoop.Run(3);
+            Assert.Equal(2, failures);
+            Assert.Equal(20, player.Diamond);
+            player.TakeReward(Heroes(3, 4, 5));
+            player.Diamond = 100;
+            Assert.True(portal.ActivatePortal(BankCurrencyType.Diamond));
+            EngineLoop.Run(3);
+            var soul = Assert.Single(received.Skip(2)).BaseHeroInfo;
+            Assert.Equal(1, player.GetPlayersHero(soul.Id).CurrentSoulCount);
+            Assert.Equal(100 - PortalSettings.Instance.GemCost, player.Diamond);
+        }
+
+        [Fact]
+        public void TheDailyBonusIsTakenOnceADay()
+        {
+            var player = NewPlayer();
+            var treasury = new GameObject("TreasuryController").AddComponent<TreasuryController>();
+            var controller = DailyBonusController.Instance;
+            // The hub reached the Android wait screen first; off Android its start throws once.
+            try { var unused = SystemWaitWindow.Instance; } catch (Exception) { }
+
+            // The server's treasury says the bonus is due.
+            treasury.NewTreasuryStatusReceived(ServerSends<Treasury>("{\"Chests\":[null,null],\"DailyBonusTime\":" + ServerTime(TimeSpan.FromMinutes(-1)) + "}"));
+            EngineLoop.Run(3);
+            Assert.Equal(DailyBonusController.DailyBonusState.Ready, controller.CurrentState);
+
+            // The dialog's button takes the reward and claims the day from the server.
+            int gold = player.Gold, diamond = player.Diamond, items = player.Inventory.Slots.Count(slot => slot.Item != null);
+            var received = new List<DailyBonusObjectInfo>();
+            var bonus = new DailyBonusNetwork();
+            bonus.ActivationSucceded += received.AddRange;
+            Assert.True(bonus.ActivateDailyBonus());
+            controller.ClaimDailyReward();
+            EngineLoop.Run(3);
+            var got = Assert.Single(received);
+            Assert.Equal(gold + got.Gold, player.Gold);
+            Assert.Equal(diamond + got.Diamond, player.Diamond);
+            Assert.Equal(items + (got.Type == DailyBonusObjectType.Item ? 1 : 0), player.Inventory.Slots.Count(slot => slot.Item != null));
+
+            // The server moves the next bonus a day on: the controller waits for it.
+            treasury.NewTreasuryStatusReceived(ServerSends<Treasury>("{\"Chests\":[null,null],\"DailyBonusTime\":" + ServerTime(TimeSpan.FromDays(1)) + "}"));
+            EngineLoop.Run(60);
+            Assert.Equal(DailyBonusController.DailyBonusState.NotReady, controller.CurrentState);
+            Assert.True(controller.TimeRemaining() > TimeSpan.FromHours(23));
+        }
+
+        [Fact]
+        public void TreasurySlotsFillAndChestsOpenByWaitingOrForGold()
+        {
+            var player = NewPlayer();
+            var treasury = new GameObject("TreasuryController").AddComponent<TreasuryController>();
+            HandOverWindow<WaitingForConnectionWindow>("loaderWaitingForConnectionWindow");
+            var chest = TreasureChestSettings.GetInstance(1);
+            treasury.NewTreasuryStatusReceived(ServerSends<Treasury>("{\"Chests\":[null,null]}"));
+            Assert.True(treasury.HasEmptySlots());
+
+            // Two chests won in battles fill both slots; a third finds none and is lost.
+            string Chest(long timer) => "{\"Id\":1,\"OpeningTime\":3600000,\"Timer\":" + timer + "}";
+            treasury.TakeChestInPvE(chest);
+            treasury.NewChestAdded(new TreasureAddedChest(TreasureAddedChest.ResultType.Added, 1, 0, null));
+            treasury.NewTreasuryStatusReceived(ServerSends<Treasury>("{\"Chests\":[" + Chest(long.MaxValue) + ",null]}"));
+            treasury.TakeChestInPvE(chest);
+            treasury.NewTreasuryStatusReceived(ServerSends<Treasury>("{\"Chests\":[" + Chest(long.MaxValue) + "," + Chest(long.MaxValue) + "]}"));
+            Assert.False(treasury.HasEmptySlots());
+            treasury.NewChestAdded(new TreasureAddedChest(TreasureAddedChest.ResultType.NotEnoughSlots, 1, -1, null));
+            Assert.Same(chest, treasury.LastLostTreasuryChest);
+
+            // The first opens for free once its timer has run; the second now, for gold.
+            var opened = new List<TreasureChest>();
+            treasury.OnChestReceived += opened.Add;
+            treasury.OpenChest(0, false);
+            Assert.True(treasury.IsLastOperationInProgress);
+            treasury.NewChestStatusReceived(new TreasureChest(0, 1, 3600000, ServerTime(TimeSpan.FromHours(-1)), 50, new int[0], new int[0]));
+            Assert.False(treasury.IsLastOperationInProgress);
+            Assert.Equal(500, player.Gold);
+            treasury.OpenChest(1, true, chest.FastOpeningPrice);
+            Assert.Equal(500 - chest.FastOpeningPrice, player.Gold);
+            treasury.NewChestStatusReceived(new TreasureChest(1, 1, 3600000, ServerTime(TimeSpan.FromMinutes(59)), 50, new int[0], new int[0]));
+            Assert.Equal(2, opened.Count);
+            Assert.True(treasury.IsChestOpenedImmediately(opened[1]));
+            Assert.False(treasury.IsChestOpenedImmediately(opened[0]));
+        }
+
+        [Fact]
+        public void AWinstreakIsKeptUntilItEndsOrIsLostInAdventure()
+        {
+            var player = NewPlayer();
+
+            // The server's winstreak state after two PvP wins.
+            var state = new WinstreakState(2, ServerTime(TimeSpan.FromHours(1)));
+            player.ActualizeWinstreak(state.EndDate, state.Step);
+            Assert.Equal(2, player.WinstreakStep);
+            Assert.InRange(player.WinstreakDuration, 3500, 3600);
+            Assert.Equal(10, player.WinstreakDamage);
+
+            // Losing in adventure drops it, and the next state request sends the drop instead.
+            ClientProgress.Instance.IsWinstreakLostInAdventure = true;
+            Assert.Equal(0, player.WinstreakStep);
+            Assert.True(ClientProgress.Instance.CheckAndSendDroppedWinstreak());
+
+            // One that has run out is over.
+            ClientProgress.Instance.IsWinstreakLostInAdventure = false;
+            player.ActualizeWinstreak(ServerTime(TimeSpan.FromSeconds(-1)), 3);
+            Assert.Equal(0, player.WinstreakDuration);
+            Assert.Equal(0, player.WinstreakStep);
+        }
+
+        [Fact]
+        public void ACoinPackIsBoughtForGemsAndInAppGoodsComeOnlyAfterServerValidation()
+        {
+            var player = NewPlayer();
+            HandOverWindow<WaitingForConnectionWindow>("loaderWaitingForConnectionWindow");
+
+            // BankItem's coin pack for gems; with too few gems it is refused.
+            bool bought = false;
+            player.BuyCoins("com.elsarex.coins500", 10, 500, sku => bought = true, sku => Assert.Fail("refused"));
+            EngineLoop.Run(150);
+            Assert.True(bought);
+            Assert.Equal(new[] { 1000, 10 }, new[] { player.Gold, player.Diamond });
+            player.Diamond = 5;
+            bool refused = false;
+            player.BuyCoins("com.elsarex.coins500", 10, 500, sku => Assert.Fail("bought"), sku => refused = true);
+            Assert.True(refused);
+            Assert.Equal(new[] { 1000, 5 }, new[] { player.Gold, player.Diamond });
+
+            // The gem pack is real money: the billing stand-in leaves it unpaid.
+            HandOverWindow<ConnectionLostInfoWindow>("loaderNoConnection");
+            Store.Init();
+            refused = false;
+            player.Buy("com.elsarex.hp.gem02", sku => Assert.Fail("paid"), sku => refused = true);
+            Assert.True(refused);
+            Assert.Equal(5, player.Diamond);
+
+            // Purchases reach the player only as the server validates them: an invalid one never, a valid one once.
+            typeof(ClientProgress).Assembly.GetType("HAPClient.ClientCredentialsStorage")
+                .GetMethod("UpdatePlayerId", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "player-1" });
+            Purchase Validated(string id, Purchase.ValidationResult result) => new Purchase(id, "com.elsarex.hp.gem02", Protocol.ClientStoreType.GooglePlay,
+                Purchase.Status.Validated, result, "token-" + id, "signature", 0.99);
+            Store.ReceivedPurchasesFromServer(new[] { Validated("cracked", Purchase.ValidationResult.Invalid) });
+            Assert.Equal(5, player.Diamond);
+            Store.ReceivedPurchasesFromServer(new[] { Validated("paid", Purchase.ValidationResult.Valid) });
+            Store.ReceivedPurchasesFromServer(new[] { Validated("paid", Purchase.ValidationResult.Valid) });
+            Assert.Equal(55, player.Diamond);
+        }
+    }
+}
