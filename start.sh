@@ -9,6 +9,6 @@ done
 dotnet build stubs/GameServer -v q -clp:NoSummary
 dotnet build examples/Start -v q -clp:NoSummary
 dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll & server=$!
-trap 'kill $server 2>/dev/null' EXIT
+trap 'kill $server 2>/dev/null' EXIT INT TERM
 sleep 2
 (cd examples/Start/bin/Debug/net10.0 && dotnet Start.dll "${1:-1800}")

@@ -295,12 +295,13 @@ namespace GameServer
         #endregion
 
         /// <summary>
-        /// The stand-in can't check a store receipt, so every purchase comes back validated as
-        /// invalid: the client then never credits an unverified purchase.
+        /// The stand-in can't check a store receipt, so every purchase saved on the client comes back
+        /// validated as invalid: the client then never credits an unverified purchase. Purchases the
+        /// client reports as delivered or consumed are taken as they are (no answer for them).
         /// </summary>
         private static PurchasesBatch Validate(PurchasesBatch batch)
         {
-            var purchases = (batch.Purchases ?? new Purchase[0]).Select(p => new Purchase(p.PurchaseId, p.ProductSku, p.Store,
+            var purchases = (batch.Purchases ?? new Purchase[0]).Where(p => p.CurrentStatus == Purchase.Status.SavedOnClient).Select(p => new Purchase(p.PurchaseId, p.ProductSku, p.Store,
                 Purchase.Status.Validated, Purchase.ValidationResult.Invalid, p.Token, p.Signature, p.Price));
             return new PurchasesBatch(purchases.ToArray());
         }

@@ -60,7 +60,8 @@ namespace Tests.Network
             public void CreateBattle(PlayerProgress enemyProgress, int fieldSeed, bool allowOnlyMatch3)
             {
                 Calls.Add("CreateBattle");
-                OnCreateBattle(enemyProgress, fieldSeed, allowOnlyMatch3);
+                try { OnCreateBattle(enemyProgress, fieldSeed, allowOnlyMatch3); }
+                catch (Exception e) { UnityEngine.Debug.LogException(e); throw; }
             }
             public void CreateBattle(Protocol.PvP.GameState gameState, Protocol.PvP.TurnState turnState) { Calls.Add("Recreate"); }
             public void InternalError() { Calls.Add("InternalError"); }
@@ -234,7 +235,7 @@ namespace Tests.Network
             }
             string client;
             lock (log)
-                client = string.Join("\n", log.Where(l => !l.StartsWith("Log")).TakeLast(30));
+                client = string.Join("\n", log.TakeLast(60));
             Assert.True(done(), "timed out; client log:\n" + client + "\nserver log:\n" + server.Output);
         }
     }
