@@ -49,7 +49,7 @@ namespace Tests.Battle
             Assert.Equal(glory + rewards.Sum(r => r.Glory), profile.Glory);
             Assert.True(profile.Squad.Heroes[0].Expirience > exp);
             Assert.Null(Session.Instance);
-            // and the profile was saved so: a load reads it back.
+            // Saved too: loading the profile reads the new values back.
             ManagerCaller.Instance.LoadProfile();
             Assert.NotSame(profile, PlayerProgress.Instance);
             Assert.Equal(profile.Gold, PlayerProgress.Instance.Gold);
@@ -165,8 +165,8 @@ namespace Tests.Battle
         }
 
         /// <summary>
-        /// Settings, profile and areas as the game loads them, the services and the coroutine pump Preloader sets up,
-        /// the battle prefab's components, then the first forest battle as the map starts it.
+        /// Settings, profile and areas as the game loads them, the services and buffers Preloader sets up, the battle
+        /// prefab's parts, then the first forest battle as the map starts it, up to the player's first turn.
         /// </summary>
         private GameOffline Start()
         {
@@ -181,12 +181,9 @@ namespace Tests.Battle
             new GameObject("LoaderCaller").AddComponent<LoaderCaller>();
             new GameObject("ManagerCaller").AddComponent<ManagerCaller>();
             new GameObject("AreaLoader").AddComponent<AreaLoader>();
-
-            // The parts BattleScreen instantiates from the battle prefab (art left blank), and the field's input.
-            var screen = new GameObject("BattleScreen").transform;
-            foreach (var part in new[] { typeof(FieldVisual), typeof(BattleController), typeof(RuneAnimationSettings), typeof(AnimationsQueue), typeof(Controls) })
-                new GameObject(part.Name, part).transform.SetParent(screen, false);
-            controller = BattleController.Instance;
+            HeroesSquadUI.CreateBuffers();
+            RunesPool.LoadAllPrefabs();
+            controller = BlankBattlePrefab.Build();
 
             InstancesSystem.Instance.Start(InstancesSystem.Instance.GetById(1).GetBattleInfo(0));
             Assert.True(controller.BattleStart(BattleController.Mode.PvE));

@@ -63,7 +63,7 @@ namespace Tests.Network
                 try { OnCreateBattle(enemyProgress, fieldSeed, allowOnlyMatch3); }
                 catch (Exception e) { UnityEngine.Debug.LogException(e); throw; }
             }
-            public void CreateBattle(Protocol.PvP.GameState gameState, Protocol.PvP.TurnState turnState) { Calls.Add("Recreate"); }
+            public void CreateBattle(global::Protocol.PvP.GameState gameState, global::Protocol.PvP.TurnState turnState) { Calls.Add("Recreate"); }
             public void InternalError() { Calls.Add("InternalError"); }
             public void StartFight(PlayerProgress enemyProgress, long eventProgress) { Calls.Add("StartFight"); EventHealth = eventProgress; }
             public void ReceivedConnectionStatus() { Calls.Add("ConnectionStatus"); }

@@ -56,7 +56,7 @@ namespace Tests.Network
         }
 
         /// <summary> The auth form ClientAuth posts, answered by the server's framed packet. </summary>
-        public Protocol.AuthResponse Authorize(string playerId)
+        public global::Protocol.AuthResponse Authorize(string playerId)
         {
             var form = new Dictionary<string, string> { { "Platform", "256" }, { "Version", HAPClient.HAPConfig.ClientVersion } };
             if (playerId != null)
@@ -64,8 +64,8 @@ namespace Tests.Network
             using (var http = new HttpClient())
             {
                 var bytes = http.PostAsync("http://127.0.0.1:" + AuthPort + "/auth.php", new FormUrlEncodedContent(form)).Result.Content.ReadAsByteArrayAsync().Result;
-                var packet = new Protocol.Packet(bytes.Skip(5).ToArray());
-                return packet.Messages.OfType<Protocol.AuthResponse>().Single();
+                var packet = new global::Protocol.Packet(bytes.Skip(5).ToArray());
+                return packet.Messages.OfType<global::Protocol.AuthResponse>().Single();
             }
         }
 

@@ -241,31 +241,41 @@ namespace Tests.Progress
             treasury.NewTreasuryStatusReceived(ServerSends<Treasury>("{\"Chests\":[null,null]}"));
             Assert.True(treasury.HasEmptySlots());
 
-            // Two chests won in battles fill both slots; a third finds none and is lost.
-            string Chest(long timer) => "{\"Id\":1,\"OpeningTime\":3600000,\"Timer\":" + timer + "}";
-            treasury.TakeChestInPvE(chest);
-            treasury.NewChestAdded(new TreasureAddedChest(TreasureAddedChest.ResultType.Added, 1, 0, null));
-            treasury.NewTreasuryStatusReceived(ServerSends<Treasury>("{\"Chests\":[" + Chest(long.MaxValue) + ",null]}"));
-            treasury.TakeChestInPvE(chest);
-            treasury.NewTreasuryStatusReceived(ServerSends<Treasury>("{\"Chests\":[" + Chest(long.MaxValue) + "," + Chest(long.MaxValue) + "]}"));
+            // Chests won in battles fill both slots, the next waits as the extra chest, one more is lost.
+            const string C = "{\"Id\":1,\"OpeningTime\":3600000,\"Timer\":9223372036854775807}";
+            void ServerAdds(TreasureAddedChest.ResultType result, int slot, string chests, string extra)
+            {
+                treasury.TakeChestInPvE(chest);
+                var added = ServerSends<TreasureAddedChest>("{\"Result\":" + (int)result + ",\"ChestId\":1,\"Slot\":" + slot
+                    + ",\"Treasury\":{\"Chests\":[" + chests + "],\"ExtraChest\":" + extra + "}}");
+                treasury.NewChestAdded(added);
+                treasury.NewTreasuryStatusReceived(added.Treasury);
+            }
+            ServerAdds(TreasureAddedChest.ResultType.Added, 0, C + ",null", "null");
+            ServerAdds(TreasureAddedChest.ResultType.Added, 1, C + "," + C, "null");
             Assert.False(treasury.HasEmptySlots());
-            treasury.NewChestAdded(new TreasureAddedChest(TreasureAddedChest.ResultType.NotEnoughSlots, 1, -1, null));
+            ServerAdds(TreasureAddedChest.ResultType.Added | TreasureAddedChest.ResultType.NotEnoughSlots, -1, C + "," + C, C);
+            Assert.Null(treasury.LastLostTreasuryChest);
+            ServerAdds(TreasureAddedChest.ResultType.NotEnoughSlots, -1, C + "," + C, C);
             Assert.Same(chest, treasury.LastLostTreasuryChest);
 
-            // The first opens for free once its timer has run; the second now, for gold.
-            var opened = new List<TreasureChest>();
-            treasury.OnChestReceived += opened.Add;
+            // The first chest's timer starts and, once it has run, the chest opens; the second opens now for gold.
+            var answers = new List<TreasureChest>();
+            treasury.OnChestReceived += answers.Add;
             treasury.OpenChest(0, false);
             Assert.True(treasury.IsLastOperationInProgress);
-            treasury.NewChestStatusReceived(new TreasureChest(0, 1, 3600000, ServerTime(TimeSpan.FromHours(-1)), 50, new int[0], new int[0]));
+            long opensAt = ServerTime(TimeSpan.FromHours(1));
+            treasury.NewChestStatusReceived(new TreasureChest(0, 1, TreasureChest.StateType.TimerStarted, 3600000, opensAt));
             Assert.False(treasury.IsLastOperationInProgress);
+            treasury.OpenChest(0, false);
+            treasury.NewChestStatusReceived(new TreasureChest(0, 1, 3600000, ServerTime(TimeSpan.FromSeconds(-1)), 100, new int[0], new int[0]));
             Assert.Equal(500, player.Gold);
             treasury.OpenChest(1, true, chest.FastOpeningPrice);
             Assert.Equal(500 - chest.FastOpeningPrice, player.Gold);
-            treasury.NewChestStatusReceived(new TreasureChest(1, 1, 3600000, ServerTime(TimeSpan.FromMinutes(59)), 50, new int[0], new int[0]));
-            Assert.Equal(2, opened.Count);
-            Assert.True(treasury.IsChestOpenedImmediately(opened[1]));
-            Assert.False(treasury.IsChestOpenedImmediately(opened[0]));
+            treasury.NewChestStatusReceived(new TreasureChest(1, 1, 3600000, long.MaxValue, 100, new int[0], new int[0]));
+            Assert.Equal(new[] { TreasureChest.StateType.TimerStarted, TreasureChest.StateType.Opened, TreasureChest.StateType.Opened }, answers.Select(a => a.State));
+            Assert.False(treasury.IsChestOpenedImmediately(answers[1]));
+            Assert.True(treasury.IsChestOpenedImmediately(answers[2]));
         }
 
         [Fact]
