@@ -29,6 +29,8 @@ public static class Program
 
         int ran = EngineLoop.Run(frames);
         Console.WriteLine("Frames run: " + ran);
+        // The application ends with its frame loop, as Unity's does, whatever threads the game left running.
+        Environment.Exit(0);
         return 0;
     }
 }

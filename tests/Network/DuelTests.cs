@@ -14,6 +14,7 @@ using HAPClient.PvP;
 using Local;
 using Match3.Game;
 using Match3.Game.Interfaces;
+using Tests.Battle;
 using UnityEngine;
 using Xunit;
 
@@ -86,7 +87,7 @@ namespace Tests.Network
                     game.Player.TapOnCell(game.Field.GetCell(hint.From.X, hint.From.Y));
                     game.Player.TapOnCell(game.Field.GetCell(hint.To.X, hint.To.Y));
                 }
-                return game.IsOver;
+                return !controller.IsInBattle;
             }, 120);
 
             Assert.True(game.IsGameEndReceived);
@@ -103,7 +104,7 @@ namespace Tests.Network
             var profile = PlayerProgress.Instance;
             int glory = profile.Glory, gold = profile.Gold;
 
-            RunUntil(() => game.IsOver, 120);
+            RunUntil(() => !controller.IsInBattle, 120);
 
             Assert.True(game.IsGameEndReceived);
             Assert.Equal(Session.GameStatus.EnemyWin, game.Status);
@@ -118,7 +119,7 @@ namespace Tests.Network
             RunUntil(() => MyTurn(game));
 
             controller.GiveUpCurrentGame();
-            RunUntil(() => game.IsOver);
+            RunUntil(() => !controller.IsInBattle);
 
             Assert.True(game.IsGameEndReceived);
             Assert.Equal(Session.GameStatus.EnemyWin, game.Status);
@@ -178,19 +179,16 @@ namespace Tests.Network
         private GameOnlinePvP StartDuel()
         {
             Connect();
-            // The battle state's own parts, as its prefab holds them.
+            HeroesSquadUI.CreateBuffers();
+            RunesPool.LoadAllPrefabs();
+            controller = BlankBattlePrefab.Build();
+            // The battle state, as its prefab holds it: the battle canvas and the icons manager it copies.
             var state = new GameObject("StateBattle");
             state.SetActive(false);
             var battleState = state.AddComponent<StateBattle>();
-            var icons = new GameObject("HeroesIconsManager");
-            icons.SetActive(false);
-            typeof(StateBattle).GetField("battleCanvas", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(battleState, new GameObject("canvas"));
-            typeof(StateBattle).GetField("heroesIconsManagerPrefab", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(battleState, icons.AddComponent<HeroesIconsManager>());
+            BattleVisualTests.Set(battleState, "battleCanvas", GameObject.Find("BattleCanvas"));
+            BattleVisualTests.Set(battleState, "heroesIconsManagerPrefab", HeroesIconsManager.Instance);
             state.SetActive(true);
-            var battleScreen = new GameObject("BattleScreen").transform;
-            foreach (var part in new[] { typeof(FieldVisual), typeof(BattleController), typeof(RuneAnimationSettings), typeof(AnimationsQueue), typeof(Controls) })
-                new GameObject(part.Name, part).transform.SetParent(battleScreen, false);
-            controller = BattleController.Instance;
 
             GameOnlinePvP game = null;
             screen.OnCreateBattle = (enemy, seed, allowOnlyMatch3) =>

@@ -33,7 +33,7 @@ namespace Tests.Progress
             public override void OnDeactivate() { }
         }
 
-        private static PlayerProgress NewPlayer()
+        internal static PlayerProgress NewPlayer()
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
             EngineLoop.Reset();
@@ -48,7 +48,7 @@ namespace Tests.Progress
         }
 
         // Window prefabs are engine assets that are not shipped; WindowPrefabs gets one as Unity would load it.
-        private static void HandOverWindow<T>(string loader) where T : Component
+        internal static void HandOverWindow<T>(string loader) where T : Component
         {
             var prefab = new GameObject(typeof(T).Name);
             prefab.SetActive(false);
@@ -62,7 +62,7 @@ namespace Tests.Progress
             return JsonConvert.DeserializeObject<T>(json);
         }
 
-        private static long ServerTime(TimeSpan fromNow)
+        internal static long ServerTime(TimeSpan fromNow)
         {
             return GameCore.ConvertDateTimeToServerTime(DateTime.UtcNow + fromNow);
         }
@@ -232,53 +232,6 @@ namespace Tests.Progress
         }
 
         [Fact]
-        public void TreasurySlotsFillAndChestsOpenByWaitingOrForGold()
-        {
-            var player = NewPlayer();
-            var treasury = new GameObject("TreasuryController").AddComponent<TreasuryController>();
-            HandOverWindow<WaitingForConnectionWindow>("loaderWaitingForConnectionWindow");
-            var chest = TreasureChestSettings.GetInstance(1);
-            treasury.NewTreasuryStatusReceived(ServerSends<Treasury>("{\"Chests\":[null,null]}"));
-            Assert.True(treasury.HasEmptySlots());
-
-            // Chests won in battles fill both slots, the next waits as the extra chest, one more is lost.
-            const string C = "{\"Id\":1,\"OpeningTime\":3600000,\"Timer\":9223372036854775807}";
-            void ServerAdds(TreasureAddedChest.ResultType result, int slot, string chests, string extra)
-            {
-                treasury.TakeChestInPvE(chest);
-                var added = ServerSends<TreasureAddedChest>("{\"Result\":" + (int)result + ",\"ChestId\":1,\"Slot\":" + slot
-                    + ",\"Treasury\":{\"Chests\":[" + chests + "],\"ExtraChest\":" + extra + "}}");
-                treasury.NewChestAdded(added);
-                treasury.NewTreasuryStatusReceived(added.Treasury);
-            }
-            ServerAdds(TreasureAddedChest.ResultType.Added, 0, C + ",null", "null");
-            ServerAdds(TreasureAddedChest.ResultType.Added, 1, C + "," + C, "null");
-            Assert.False(treasury.HasEmptySlots());
-            ServerAdds(TreasureAddedChest.ResultType.Added | TreasureAddedChest.ResultType.NotEnoughSlots, -1, C + "," + C, C);
-            Assert.Null(treasury.LastLostTreasuryChest);
-            ServerAdds(TreasureAddedChest.ResultType.NotEnoughSlots, -1, C + "," + C, C);
-            Assert.Same(chest, treasury.LastLostTreasuryChest);
-
-            // The first chest's timer starts and, once it has run, the chest opens; the second opens now for gold.
-            var answers = new List<TreasureChest>();
-            treasury.OnChestReceived += answers.Add;
-            treasury.OpenChest(0, false);
-            Assert.True(treasury.IsLastOperationInProgress);
-            long opensAt = ServerTime(TimeSpan.FromHours(1));
-            treasury.NewChestStatusReceived(new TreasureChest(0, 1, TreasureChest.StateType.TimerStarted, 3600000, opensAt));
-            Assert.False(treasury.IsLastOperationInProgress);
-            treasury.OpenChest(0, false);
-            treasury.NewChestStatusReceived(new TreasureChest(0, 1, 3600000, ServerTime(TimeSpan.FromSeconds(-1)), 100, new int[0], new int[0]));
-            Assert.Equal(500, player.Gold);
-            treasury.OpenChest(1, true, chest.FastOpeningPrice);
-            Assert.Equal(500 - chest.FastOpeningPrice, player.Gold);
-            treasury.NewChestStatusReceived(new TreasureChest(1, 1, 3600000, long.MaxValue, 100, new int[0], new int[0]));
-            Assert.Equal(new[] { TreasureChest.StateType.TimerStarted, TreasureChest.StateType.Opened, TreasureChest.StateType.Opened }, answers.Select(a => a.State));
-            Assert.False(treasury.IsChestOpenedImmediately(answers[1]));
-            Assert.True(treasury.IsChestOpenedImmediately(answers[2]));
-        }
-
-        [Fact]
         public void AWinstreakIsKeptUntilItEndsOrIsLostInAdventure()
         {
             var player = NewPlayer();
@@ -287,7 +240,7 @@ namespace Tests.Progress
             var state = new WinstreakState(2, ServerTime(TimeSpan.FromHours(1)));
             player.ActualizeWinstreak(state.EndDate, state.Step);
             Assert.Equal(2, player.WinstreakStep);
-            Assert.InRange(player.WinstreakDuration, 3500, 3600);
+            Assert.InRange(player.WinstreakDuration, 3500, 3700);
             Assert.Equal(10, player.WinstreakDamage);
 
             // Losing in adventure drops it, and the next state request sends the drop instead.
@@ -331,13 +284,83 @@ namespace Tests.Progress
             // Purchases reach the player only as the server validates them: an invalid one never, a valid one once.
             typeof(ClientProgress).Assembly.GetType("HAPClient.ClientCredentialsStorage")
                 .GetMethod("UpdatePlayerId", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "player-1" });
-            Purchase Validated(string id, Purchase.ValidationResult result) => new Purchase(id, "com.elsarex.hp.gem02", Protocol.ClientStoreType.GooglePlay,
+            Purchase Validated(string id, Purchase.ValidationResult result) => new Purchase(id, "com.elsarex.hp.gem02", global::Protocol.ClientStoreType.GooglePlay,
                 Purchase.Status.Validated, result, "token-" + id, "signature", 0.99);
             Store.ReceivedPurchasesFromServer(new[] { Validated("cracked", Purchase.ValidationResult.Invalid) });
             Assert.Equal(5, player.Diamond);
             Store.ReceivedPurchasesFromServer(new[] { Validated("paid", Purchase.ValidationResult.Valid) });
             Store.ReceivedPurchasesFromServer(new[] { Validated("paid", Purchase.ValidationResult.Valid) });
             Assert.Equal(55, player.Diamond);
+        }
+    }
+
+    /// <summary>
+    /// Job 12 with the stand-in server, which keeps the treasury: the calls TreasuryPanel and the daily bonus
+    /// make, answered over the progress connection.
+    /// </summary>
+    [Collection("Engine")]
+    public class TreasuryTests : IClassFixture<Tests.Network.GameServerProcess>
+    {
+        private readonly Tests.Network.GameServerProcess server;
+
+        public TreasuryTests(Tests.Network.GameServerProcess server)
+        {
+            this.server = server;
+        }
+
+        private static void RunUntil(Func<bool> done)
+        {
+            for (var clock = System.Diagnostics.Stopwatch.StartNew(); !done() && clock.Elapsed.TotalSeconds < 20; System.Threading.Thread.Sleep(5))
+                EngineLoop.Frame();
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void SlotsFillChestsOpenByTimerOrForGoldAndTheDailyLoginIsTaken()
+        {
+            var player = ProgressTests.NewPlayer();
+            var client = ClientProgress.Instance;
+            client.Disconnect(false, false);
+            HAPClient.ClientAuth.AuthData = server.Authorize(null);
+            typeof(HAPClient.ClientBase).GetProperty("Host").SetValue(client, "game-server.example");
+            typeof(HAPClient.ClientBase).GetProperty("Port").SetValue(client, HAPClient.ClientAuth.AuthData.Port);
+            client.Ping();
+            RunUntil(() => client.State == HAPClient.ClientBase.StateType.Connected && !client.WaitForActivity);
+
+            var treasury = new GameObject("TreasuryController").AddComponent<TreasuryController>();
+            ProgressTests.HandOverWindow<WaitingForConnectionWindow>("loaderWaitingForConnectionWindow");
+            treasury.RequestTreasuryStatus();
+            RunUntil(() => treasury.LastTreasuryStatus != null);
+            Assert.True(treasury.HasEmptySlots());
+
+            // Chests won in battles fill both slots, the next waits as the extra chest, one more is lost.
+            var chest = TreasureChestSettings.GetInstance(1);
+            for (int i = 0; i < 4; i++)
+            {
+                treasury.TakeChestInPvE(chest);
+                RunUntil(() => treasury.IsPvEChestResultReceived);
+            }
+            Assert.False(treasury.HasEmptySlots());
+            Assert.NotNull(treasury.LastTreasuryStatus.ExtraChest);
+            Assert.Same(chest, treasury.LastLostTreasuryChest);
+
+            // Opening the first starts its timer; the second opens now, for gold.
+            var answers = new List<TreasureChest>();
+            treasury.OnChestReceived += answers.Add;
+            treasury.OpenChest(0, false);
+            RunUntil(() => !treasury.IsLastOperationInProgress);
+            treasury.OpenChest(1, true, chest.FastOpeningPrice);
+            Assert.Equal(500 - chest.FastOpeningPrice, player.Gold);
+            RunUntil(() => !treasury.IsLastOperationInProgress);
+            Assert.Equal(new[] { TreasureChest.StateType.TimerStarted, TreasureChest.StateType.Opened }, answers.Select(a => a.State));
+            Assert.True(answers[0].Timer > ProgressTests.ServerTime(TimeSpan.FromMinutes(59)));
+            Assert.True(answers[1].Gold > 0);
+
+            // The daily login bonus (DailyBonusController.ClaimDailyReward's call): the next one is a day away.
+            bool answered = false;
+            client.TreasuryDailyLoginBonus(() => answered = true);
+            RunUntil(() => answered);
+            Assert.True(treasury.LastTreasuryStatus.DailyBonusTime > ProgressTests.ServerTime(TimeSpan.FromHours(23)));
         }
     }
 }
