@@ -71,21 +71,29 @@ namespace Tests.Network
         }
 
         [Fact]
-        public void DuelPlayedWithTheHintedMovesIsWonAndRewarded()
+        public void DuelPlayedWithTheBotLogicsMovesIsWonAndRewarded()
         {
             var game = StartDuel();
             var profile = PlayerProgress.Instance;
             int glory = profile.Glory, gold = profile.Gold, pvp = profile.PvpCount;
 
-            object lastHint = null;
+            // The server's stand-in counts the runes the moves destroy and plays no abilities, so none fire here. Online
+            // the field shows no hint: the player makes the move the game's bot logic finds, whose search draws on the
+            // field's random numbers, which are put back so the field stays the one the server holds.
+            game.AllowActivateAbilities = false;
+            var toMove = game.WhoseTurn == Session.PlayerType.Local;
+            game.OnTurnStart += player => toMove = player == Session.PlayerType.Local;
             RunUntil(() =>
             {
-                var hint = game.Player.BotInfo.ComputedMove;
-                if (MyTurn(game) && hint != null && hint != lastHint)
+                if (toMove && controller.IsInBattle && MyTurn(game))
                 {
-                    lastHint = hint;
-                    game.Player.TapOnCell(game.Field.GetCell(hint.From.X, hint.From.Y));
-                    game.Player.TapOnCell(game.Field.GetCell(hint.To.X, hint.To.Y));
+                    toMove = false;
+                    var info = new BotLogic.BotInfo { player = game.Player, squad = game.Player.Squad };
+                    var seed = game.Field.Random.Seed;
+                    for (var search = BotLogic.SimpleLogic(info, true, false); search.MoveNext();) { }
+                    game.Field.Random.Seed = seed;
+                    game.Player.TapOnCell(info.ComputedMove.From);
+                    game.Player.TapOnCell(info.ComputedMove.To);
                 }
                 return !controller.IsInBattle;
             }, 120);
@@ -141,6 +149,7 @@ namespace Tests.Network
         public void Dispose()
         {
             Application.logMessageReceivedThreaded -= record;
+            lock (log) File.WriteAllLines("/tmp/duel-client.log", log); File.WriteAllText("/tmp/duel-server.log", server.Output); // DEBUG
             if (controller != null && controller.IsInBattle)
                 controller.BattleEnd();
             Interface.Unregister<ILoadingPvP>();

@@ -22,9 +22,14 @@ namespace Tests.Network
         private readonly Process process;
         private readonly List<string> output = new List<string>();
 
-        public GameServerProcess()
+        public GameServerProcess() : this(FreePort())
         {
-            AuthPort = FreePort();
+        }
+
+        /// <summary> The server with its auth on the given port (the client itself posts to port 80) and further options. </summary>
+        internal GameServerProcess(int authPort, params string[] options)
+        {
+            AuthPort = authPort;
             ProgressPort = FreePort();
             PvPPort = FreePort();
             var info = new ProcessStartInfo("dotnet")
@@ -35,7 +40,7 @@ namespace Tests.Network
                 WorkingDirectory = Path.GetDirectoryName(Dll())
             };
             foreach (var arg in new[] { Dll(), "--auth-port", AuthPort.ToString(), "--progress-port", ProgressPort.ToString(),
-                "--pvp-port", PvPPort.ToString(), "--turn-seconds", TURN_SECONDS.ToString() })
+                "--pvp-port", PvPPort.ToString(), "--turn-seconds", TURN_SECONDS.ToString() }.Concat(options))
                 info.ArgumentList.Add(arg);
             process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { lock (output) output.Add(e.Data); };
@@ -44,6 +49,11 @@ namespace Tests.Network
             process.BeginErrorReadLine();
             for (var wait = Stopwatch.StartNew(); !Output.Contains("[auth] listening"); Thread.Sleep(50))
                 Assert.True(wait.Elapsed.TotalSeconds < 30 && !process.HasExited, "the server did not start:\n" + Output);
+        }
+
+        public int ProcessId
+        {
+            get { return process.Id; }
         }
 
         public int AuthPort { get; private set; }

@@ -273,15 +273,8 @@ namespace Tests.Progress
             Assert.True(refused);
             Assert.Equal(new[] { 1000, 5 }, new[] { player.Gold, player.Diamond });
 
-            // The gem pack is real money: the billing stand-in leaves it unpaid.
-            HandOverWindow<ConnectionLostInfoWindow>("loaderNoConnection");
-            Store.Init();
-            refused = false;
-            player.Buy("com.elsarex.hp.gem02", sku => Assert.Fail("paid"), sku => refused = true);
-            Assert.True(refused);
-            Assert.Equal(5, player.Diamond);
-
-            // Purchases reach the player only as the server validates them: an invalid one never, a valid one once.
+            // The gem pack is real money (the billing stand-in leaves it unpaid, see SdkStandInJobsTests): its goods
+            // reach the player only as the server validates the purchase, an invalid one never, a valid one once.
             typeof(ClientProgress).Assembly.GetType("HAPClient.ClientCredentialsStorage")
                 .GetMethod("UpdatePlayerId", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "player-1" });
             Purchase Validated(string id, Purchase.ValidationResult result) => new Purchase(id, "com.elsarex.hp.gem02", global::Protocol.ClientStoreType.GooglePlay,

@@ -12,19 +12,27 @@ namespace HAPClient
     {
         public static void Log(string format, params object[] args)
         {
+            Debug.Log(Format(format, args));
         }
 
         public static void Warning(string format, params object[] args)
         {
+            Debug.LogWarning(Format(format, args));
         }
 
         public static void Error(string format, params object[] args)
         {
+            Debug.LogError(Format(format, args));
+        }
+
+        private static string Format(string format, object[] args)
+        {
+            return args == null || args.Length == 0 ? format : string.Format(format, args);
         }
 
         public static string MessageToJson(object message)
         {
-            string messageJson = string.Empty;
+            string messageJson = RemoveLongStrings(JsonConvert.SerializeObject(message, enumConverter));
 
             return messageJson;
         }
