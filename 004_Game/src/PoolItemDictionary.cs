@@ -1,6 +1,6 @@
 /*
  * A pool item kept in one pool per key (Key): Acquire puts it back into the pool of its key. The pool
- * events Deactivated and Activated reach the item as RETURN_TO_POOL and AfterAcquire, and AfterRelease.
+ * events Deactivated and Activated reach the item as RETURN_TO_POOL and AfterRelease, and AfterAcquire.
  */
 using System.Collections.Generic;
 using Elsarex.Framework;
@@ -36,10 +36,10 @@ public abstract class PoolItemDictionary<TKey, TSelf> : PoolItem where TSelf : P
         {
             case Elsarex.Framework.PoolEvent.Deactivated:
                 PoolEventInternal(PoolEvent.RETURN_TO_POOL);
-                PoolEventInternal(PoolEvent.AfterAcquire);
+                PoolEventInternal(PoolEvent.AfterRelease);
                 break;
             case Elsarex.Framework.PoolEvent.Activated:
-                PoolEventInternal(PoolEvent.AfterRelease);
+                PoolEventInternal(PoolEvent.AfterAcquire);
                 break;
         }
     }
