@@ -19,6 +19,8 @@ public static class Program
         new GameObject("ManagerCaller").AddComponent<Local.ManagerCaller>();
         new GameObject("AreaLoader").AddComponent<AreaLoader>();
         new GameObject("GameCore").AddComponent<GameCore>();
+        // The controller that GameCore's "core" prefabs would bring.
+        new GameObject("TreasuryController").AddComponent<TreasuryController>();
 
         // The scene holds LoadingScreen with its slider already set, as Unity deserializes it before Awake.
         var loadingScreen = new GameObject("LoadingScreen");

@@ -4,10 +4,12 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Game.Battle;
 using Game.Battle.Visual;
 using Game.Settings;
+using GameEvent;
 using HAPClient;
 using HAPClient.Progress;
 using HAPClient.PvP;
@@ -29,7 +31,8 @@ namespace Tests.Network
     [Collection("Engine")]
     public class DuelTests : IClassFixture<GameServerProcess>, IDisposable
     {
-        private readonly GameServerProcess server;
+        private const int EVENT_ID = 1;
+        private GameServerProcess server;
         private readonly Screen screen = new Screen();
         private BattleController controller;
         private readonly List<string> log = new List<string>();
@@ -42,7 +45,10 @@ namespace Tests.Network
             Application.logMessageReceivedThreaded += record;
         }
 
-        /// <summary> The duel screen: what ILoadingPvP receives, and the battle started as LoadingPvP starts it. </summary>
+        /// <summary>
+        /// The duel screen: what ILoadingPvP receives, and the battle started as LoadingPvP starts it. The handlers ask
+        /// ILoadingPvP before the event window's IEventStarter, so it takes the event battle's StartFight too.
+        /// </summary>
         private sealed class Screen : ILoadingPvP
         {
             public readonly List<string> Calls = new List<string>();
@@ -77,26 +83,7 @@ namespace Tests.Network
             var profile = PlayerProgress.Instance;
             int glory = profile.Glory, gold = profile.Gold, pvp = profile.PvpCount;
 
-            // The server's stand-in counts the runes the moves destroy and plays no abilities, so none fire here. Online
-            // the field shows no hint: the player makes the move the game's bot logic finds, whose search draws on the
-            // field's random numbers, which are put back so the field stays the one the server holds.
-            game.AllowActivateAbilities = false;
-            var toMove = game.WhoseTurn == Session.PlayerType.Local;
-            game.OnTurnStart += player => toMove = player == Session.PlayerType.Local;
-            RunUntil(() =>
-            {
-                if (toMove && controller.IsInBattle && MyTurn(game))
-                {
-                    toMove = false;
-                    var info = new BotLogic.BotInfo { player = game.Player, squad = game.Player.Squad };
-                    var seed = game.Field.Random.Seed;
-                    for (var search = BotLogic.SimpleLogic(info, true, false); search.MoveNext();) { }
-                    game.Field.Random.Seed = seed;
-                    game.Player.TapOnCell(info.ComputedMove.From);
-                    game.Player.TapOnCell(info.ComputedMove.To);
-                }
-                return !controller.IsInBattle;
-            }, 120);
+            PlayToTheEnd(game);
 
             Assert.True(game.IsGameEndReceived);
             Assert.Equal(Session.GameStatus.PlayerWin, game.Status);
@@ -146,10 +133,63 @@ namespace Tests.Network
             Assert.Equal(new[] { "NotEnoughLifes" }, screen.Calls);
         }
 
+        /// <summary>
+        /// Job 7 on a server whose event boss has the health of one move: the event's progress, the battle
+        /// (GameOnlineEvent) that takes the rest of its health, the progress and rating that follow, and the reward the
+        /// server pushes for the finished event until the client reports it received.
+        /// </summary>
+        [Fact]
+        public void EventBattleFinishesTheEventWithItsRatingAndReward()
+        {
+            using (server = new GameServerProcess(GameServerProcess.FreePort(), "--configs", ConfigsWithEventHealth(3)))
+            {
+                Connect();
+                var events = EventsController.Instance;
+                var progress = new List<EventActualInfo>();
+                var ended = new List<int>();
+                events.EventActualInfoUpdated += progress.Add;
+                events.RemoveGameEvent += ended.Add;
+                EventActualInfo start = null;
+                RunUntil(() => (start = events.GetEventActualInfo(EVENT_ID)) != null);
+                Assert.Equal(new[] { 3L, 0L, 1L }, new[] { start.Health, start.Scores, start.EventAttempts });
+
+                // EventInfoBlock's StartEventBattle: the boss arena; the screen starts the event battle at its StartFight.
+                var game = StartBattle(BattleController.Mode.Event, () => ClientProgress.Instance.EnterInBigBossArena(EVENT_ID));
+                Assert.IsType<GameOnlineEvent>(game);
+                Assert.Equal(3, screen.EventHealth);
+                PlayToTheEnd(game);
+                Assert.Equal(Session.GameStatus.PlayerWin, game.Status);
+                // The boss's death finished the event: its reward came at once, and the event left the hub.
+                RunUntil(() => ended.Contains(EVENT_ID));
+
+                progress.Clear();
+                ClientProgress.Instance.RequestProgressForEvent(EVENT_ID);
+                RunUntil(() => progress.Count > 0 && ended.Count > 1);
+                Assert.False(progress[0].IsActual);
+                Assert.Equal(new[] { 0L, 3L, 1L }, new[] { progress[0].Health, progress[0].Scores, progress[0].Place });
+
+                PlayerRatingInfo[] rating = null;
+                events.RatingsUpdated += players => rating = players;
+                Assert.Null(events.GetEventRating(EVENT_ID));
+                RunUntil(() => rating != null);
+                Assert.Equal(new[] { 1L, 3L }, new[] { rating.Single().Place, rating.Single().Result });
+
+                // The hub hands the reward over (its windows are art) and marks it received; the server, still
+                // sending it with the progress, gets the handler's EventRewardReceived and stops.
+                PlayerProgress.Instance.SetEventRewardReceived(EVENT_ID);
+                ClientProgress.Instance.RequestProgressForEvent(EVENT_ID);
+                RunUntil(() => server.Output.Contains("<- EventRewardReceived"));
+                var rewards = Regex.Matches(server.Output, "-> EventReward ").Count;
+                progress.Clear();
+                ClientProgress.Instance.RequestProgressForEvent(EVENT_ID);
+                RunUntil(() => progress.Count > 0);
+                Assert.Equal(rewards, Regex.Matches(server.Output, "-> EventReward ").Count);
+            }
+        }
+
         public void Dispose()
         {
             Application.logMessageReceivedThreaded -= record;
-            lock (log) File.WriteAllLines("/tmp/duel-client.log", log); File.WriteAllText("/tmp/duel-server.log", server.Output); // DEBUG
             if (controller != null && controller.IsInBattle)
                 controller.BattleEnd();
             Interface.Unregister<ILoadingPvP>();
@@ -164,13 +204,14 @@ namespace Tests.Network
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
             EngineLoop.Reset();
             Match3.Game.Utils.Coroutiner.Global.AbortAll();
-            typeof(GameEvent.EventsController).GetField("instancesCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+            typeof(EventsController).GetField("instancesCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             Interface.Register<IPlayerPrefs>(new GameInterface.PlayerPrefsWrapper());
             Interface.Register<IDebug>(new GameInterface.DebugWrapper());
             Interface.Register<ITime>(new GameInterface.TimeWrapper());
             new GameObject("LoaderCaller").AddComponent<LoaderCaller>();
             new GameObject("ManagerCaller").AddComponent<ManagerCaller>();
             new GameObject("AreaLoader").AddComponent<AreaLoader>();
+            new GameObject("TreasuryController").AddComponent<TreasuryController>();
             PlayerProgress.Instance.Tutorial.SetComplete();
             PlayerProgress.Instance.Save();
             Interface.Register<ILoadingPvP>(screen);
@@ -188,10 +229,26 @@ namespace Tests.Network
         private GameOnlinePvP StartDuel()
         {
             Connect();
+            var game = StartBattle(BattleController.Mode.PvP, () =>
+            {
+                ClientProgress.Instance.EnterInDuelArena();
+                RunUntil(() => screen.Enemy != null);
+                ClientProgress.Instance.StartFight();
+            });
+            Assert.Equal(new[] { "StartSearch", "EnemyFound", "StartFight", "CreateBattle", "ConnectionStatus" }, screen.Calls);
+            Assert.True(screen.Enemy.IsBot);
+            return game;
+        }
+
+        /// <summary>
+        /// The battle prefab's parts and the battle state, then the arena request; at the server's StartFight the state
+        /// goes to the battle, whose BattleStarter starts the online game in the mode, which the session's start builds.
+        /// </summary>
+        private GameOnlinePvP StartBattle(BattleController.Mode mode, Action enterTheArena)
+        {
             HeroesSquadUI.CreateBuffers();
             RunesPool.LoadAllPrefabs();
             controller = BlankBattlePrefab.Build();
-            // The battle state, as its prefab holds it: the battle canvas and the icons manager it copies.
             var state = new GameObject("StateBattle");
             state.SetActive(false);
             var battleState = state.AddComponent<StateBattle>();
@@ -200,31 +257,79 @@ namespace Tests.Network
             state.SetActive(true);
 
             GameOnlinePvP game = null;
+            var eventInfo = mode == BattleController.Mode.Event ? EventSettings.AllInstances.Single(e => e.EventId == EVENT_ID) : null;
             screen.OnCreateBattle = (enemy, seed, allowOnlyMatch3) =>
             {
-                // StartFight took the state to the battle, whose start made the online game.
+                if (eventInfo != null)
+                {
+                    // What the event window's StartLoading keeps for the battle.
+                    EventsController.Instance.LastStartedEventInfo = eventInfo;
+                    EventsController.Instance.EnemyHealth = screen.EventHealth;
+                    EventsController.Instance.EnemyProgress = enemy;
+                }
                 typeof(StateManager).GetField("currentStateGO", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, battleState);
-                Assert.True(controller.BattleStart(BattleController.Mode.PvP));
-                game = Assert.IsType<GameOnlinePvP>(Session.Instance);
+                Assert.True(controller.BattleStart(mode, eventInfo));
+                game = Assert.IsAssignableFrom<GameOnlinePvP>(Session.Instance);
                 game.CreateEnemy(enemy);
                 Interface.Get<IBattleController>().ApproveOnlineBattleStartRequest();
                 game.OnStartPvP(seed, allowOnlyMatch3);
                 ClientPvP.Instance.GameScreenLoaded();
             };
 
-            ClientProgress.Instance.EnterInDuelArena();
-            RunUntil(() => screen.Enemy != null);
-            ClientProgress.Instance.StartFight();
+            enterTheArena();
             RunUntil(() => game != null && game.WhoseTurn != Session.PlayerType.None);
-
-            Assert.Equal(new[] { "StartSearch", "EnemyFound", "StartFight", "CreateBattle", "ConnectionStatus" }, screen.Calls);
-            Assert.True(screen.Enemy.IsBot);
             return game;
+        }
+
+        /// <summary>
+        /// The player makes, once a turn, the move the game's bot logic finds (online the field shows no hint), until
+        /// the battle ends. The bot logic's search draws on the field's random numbers, which are put back so the field
+        /// stays the one the server holds; and since the server's stand-in counts runes and plays no abilities, none
+        /// fire here.
+        /// </summary>
+        private void PlayToTheEnd(Session game)
+        {
+            game.AllowActivateAbilities = false;
+            var toMove = game.WhoseTurn == Session.PlayerType.Local;
+            game.OnTurnStart += player => toMove = player == Session.PlayerType.Local;
+            RunUntil(() =>
+            {
+                if (toMove && controller.IsInBattle && MyTurn(game))
+                {
+                    toMove = false;
+                    var info = new BotLogic.BotInfo { player = game.Player, squad = game.Player.Squad };
+                    var seed = game.Field.Random.Seed;
+                    for (var search = BotLogic.SimpleLogic(info, true, false); search.MoveNext();) { }
+                    game.Field.Random.Seed = seed;
+                    game.Player.TapOnCell(info.ComputedMove.From);
+                    game.Player.TapOnCell(info.ComputedMove.To);
+                }
+                return !controller.IsInBattle;
+            }, 120);
         }
 
         private static bool MyTurn(Session game)
         {
             return game.WhoseTurn == Session.PlayerType.Local && game.Player.IsInputEnabled;
+        }
+
+        /// <summary> The shipped configs in a folder of their own, with the event's boss at the given health. </summary>
+        private static string ConfigsWithEventHealth(long health)
+        {
+            var resources = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(resources.FullName, "004_Game", "Resources")))
+                resources = resources.Parent;
+            var from = Path.Combine(resources.FullName, "004_Game", "Resources");
+            var to = Path.Combine(Path.GetTempPath(), "game-configs-" + Guid.NewGuid().ToString("N"));
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".meta")))
+            {
+                var copy = Path.Combine(to, Path.GetRelativePath(from, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            var events = Path.Combine(to, "base", "events.json");
+            File.WriteAllText(events, Regex.Replace(File.ReadAllText(events), "\"eventStartingHealth\": \\d+", "\"eventStartingHealth\": " + health));
+            return to;
         }
 
         /// <summary> Unity's frames at their own pace, each followed by the battle's coroutines as Preloader pumps them. </summary>

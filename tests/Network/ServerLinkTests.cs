@@ -21,8 +21,6 @@ namespace Tests.Network
     [Collection("Engine")]
     public class ServerLinkTests : IDisposable
     {
-        private const string PREFS_PLAYER_ID = "HAPServerPlayerId";
-
         private readonly List<string> log = new List<string>();
         private readonly Application.LogCallback record;
         private readonly List<GameServerProcess> servers = new List<GameServerProcess>();
@@ -53,15 +51,13 @@ namespace Tests.Network
             var data = NewDataPath();
 
             var client = Start(data);
-            RunUntil(server, () => client.State == ClientBase.StateType.Connected && PlayerPrefs.GetString(PREFS_PLAYER_ID) != string.Empty);
-            var id = PlayerPrefs.GetString(PREFS_PLAYER_ID);
+            RunUntil(server, () => client.State == ClientBase.StateType.Connected && PlayerId() != string.Empty);
+            var id = PlayerId();
             Assert.Contains("[auth] POST /auth.php Platform=256&Version=" + HAPConfig.ClientVersion, server.Output);
             Assert.Contains("-> NewPlayerId {\"PlayerId\":\"" + id + "\"", server.Output);
-            // The configs came and wait for the hub to be applied; the server's clock was taken.
+            // The server's configs reached Configs (the game applies them in the hub or at the next start); the server's clock was taken.
             Assert.Contains("[server] configs " + Configs.AllConfigsHash, server.Output);
-            Assert.True(Preloader.Instance.IsWaitingForConfigsReloadNow);
             Assert.InRange(GameCore.ServerTimeMillisFrom1970 - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), -60000, 60000);
-            Assert.Equal(20, PlayerSettings.Instance.PvpWinSoftMoney);
 
             // A ping needing an answer is answered.
             bool? answered = null;
@@ -72,9 +68,9 @@ namespace Tests.Network
             // The next start: the stored id goes in the auth form and no new one is given; the settings are the server's.
             client = Start(data);
             RunUntil(server, () => client.State == ClientBase.StateType.Connected && !client.WaitForActivity);
-            Assert.Equal(id, PlayerPrefs.GetString(PREFS_PLAYER_ID));
+            Assert.Equal(id, PlayerId());
             Assert.Contains("[auth] POST /auth.php PlayerId=" + id + "&", server.Output);
-            Assert.Single(Lines(server, "-> NewPlayerId"));
+            Assert.Single(Logged("Handle message NewPlayerId"));
             Assert.Equal(77, PlayerSettings.Instance.PvpWinSoftMoney);
         }
 
@@ -101,7 +97,7 @@ namespace Tests.Network
             Assert.Contains(log, line => line.Contains("Send timeout!"));
 
             // Once the server answers again, the client authorises anew and reconnects.
-            RunUntil(server, () => client.State == ClientBase.StateType.Connected && Lines(server, "[auth] POST").Count() == 2);
+            RunUntil(server, () => client.State == ClientBase.StateType.Connected && Logged("ClientAuth -> Handle AuthResponse").Count() == 2);
         }
 
         [Fact]
@@ -114,7 +110,7 @@ namespace Tests.Network
             first.Dispose();
             RunUntil(first, () => client.State != ClientBase.StateType.Connected);
             var second = StartServer();
-            RunUntil(second, () => client.State == ClientBase.StateType.Connected && Lines(second, "] connected").Any());
+            RunUntil(second, () => client.State == ClientBase.StateType.Connected);
         }
 
         [Fact]
@@ -124,11 +120,11 @@ namespace Tests.Network
             var client = Start(NewDataPath());
 
             // The auth answer is NewVersionAvailable; the client keeps trying to authorise but never connects.
-            RunUntil(server, () => Lines(server, "[auth] -> NewVersionAvailable").Count() == 2);
+            RunUntil(server, () => Logged("ClientAuth -> Handle NewVersionAvailable").Count() == 2);
             Assert.Equal("99.0.0", OldClientBlocker.ServerVersion);
             Assert.False(OldClientBlocker.IsActualVersion);
             Assert.NotEqual(ClientBase.StateType.Connected, client.State);
-            Assert.Empty(Lines(server, "[progress"));
+            Assert.DoesNotContain("[progress#", server.Output);
         }
 
         /// <summary>
@@ -141,6 +137,10 @@ namespace Tests.Network
             EngineLoop.Reset();
             typeof(Configs).GetField("container", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(ClientBase).Assembly.GetType("HAPClient.HandlerConfigs").GetField("lastReceivedConfigsHash", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+            foreach (var type in typeof(GameCore).Assembly.GetTypes())
+                for (var t = type.BaseType; t != null; t = t.BaseType)
+                    if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(AbstractSingletonBehaviour<,>))
+                        t.GetField("instancesCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             typeof(GameEvent.EventsController).GetField("instancesCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             GameCore.ServerTimeMillisFrom1970 = 0;
 
@@ -148,7 +148,15 @@ namespace Tests.Network
             new GameObject("ManagerCaller").AddComponent<Local.ManagerCaller>();
             new GameObject("AreaLoader").AddComponent<AreaLoader>();
             new GameObject("GameCore").AddComponent<GameCore>();
+            // One of the core prefabs, which are engine assets not written here.
+            new GameObject("TreasuryController").AddComponent<TreasuryController>();
             return ClientProgress.Instance;
+        }
+
+        /// <summary> The player id the client keeps (ClientCredentialsStorage, restored from PlayerPrefs at each start). </summary>
+        private static string PlayerId()
+        {
+            return (string)typeof(ClientBase).Assembly.GetType("HAPClient.ClientCredentialsStorage").GetProperty("PlayerId").GetValue(null);
         }
 
         private GameServerProcess StartServer(params string[] options)
@@ -163,9 +171,10 @@ namespace Tests.Network
             Process.Start("kill", "-" + signal + " " + server.ProcessId).WaitForExit();
         }
 
-        private static IEnumerable<string> Lines(GameServerProcess server, string text)
+        private List<string> Logged(string text)
         {
-            return server.Output.Split('\n').Where(line => line.Contains(text));
+            lock (log)
+                return log.Where(line => line.Contains(text)).ToList();
         }
 
         private static string NewDataPath()

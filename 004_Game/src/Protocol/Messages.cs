@@ -85,10 +85,7 @@ namespace Protocol
 
         public void Confirm(Message[] responses)
         {
-            if(responses !=  null)
-            {
-                OnConfirm(this, responses);
-            }
+            OnConfirm(this, responses);
         }
 
         public void Sended(bool successfull)

@@ -24,7 +24,7 @@ namespace HAPClient.Progress
         [HandleMethod(HandleMethodAttribute.Parameter.Message, HandleMethodAttribute.Parameter.Client)]
         static void Handle(KickedFromArena message, ClientProgress client)
         {
-            IPvP pvp = Match3.Game.Interface.Get<IPvP>();
+            IPvP pvp = (IPvP)Match3.Game.Interface.Get<ILoadingPvP>() ?? Match3.Game.Interface.Get<IEventStarter>();
 
             switch (message.Reason)
             {
