@@ -37,6 +37,8 @@ namespace Tests.Progress
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
             EngineLoop.Reset();
+            // A state switch that an earlier test left running ended with its coroutine; a new start has none.
+            typeof(StateManager).GetProperty("IsSwitching").SetValue(null, false);
             new GameObject("LoaderCaller").AddComponent<LoaderCaller>();
             new GameObject("ManagerCaller").AddComponent<ManagerCaller>();
             GameCore.ServerTimeMillisFrom1970 = GameCore.ConvertDateTimeToServerTime(DateTime.UtcNow);
