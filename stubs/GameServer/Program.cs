@@ -10,6 +10,7 @@
  *                       default: the game's Resources folder when found
  *   --server-version V  clients below V get NewVersionAvailable (default: none)
  *   --turn-seconds N    length of a PvP turn (default: GameTimerSettings' duration in the configs)
+ *   --seed N            field seed of every PvP session, for games that replay alike (default: random)
  */
 using System;
 using System.IO;
@@ -36,6 +37,7 @@ namespace GameServer
                     case "--configs": configs = args[i + 1]; break;
                     case "--server-version": State.ServerVersion = args[i + 1]; break;
                     case "--turn-seconds": State.TurnSeconds = int.Parse(args[i + 1]); break;
+                    case "--seed": State.Seed = int.Parse(args[i + 1]); break;
                     default:
                         Console.Error.WriteLine("unknown option " + args[i]);
                         return 2;

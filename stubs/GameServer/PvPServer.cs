@@ -62,7 +62,7 @@ namespace GameServer
                 Arena = arena,
                 EventId = eventId,
                 EnemyWinstreak = enemyWinstreak,
-                Seed = random.Next()
+                Seed = State.Seed ?? random.Next()
             };
             session.Game = new Duel(session.Seed, enemyHealth);
             sessions[session.Id] = session;

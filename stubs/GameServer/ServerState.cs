@@ -71,6 +71,8 @@ namespace GameServer
         public static int ProgressPort;
         /// <summary> Length of a PvP turn; 0: GameTimerSettings' duration in the configs. </summary>
         public static int TurnSeconds;
+        /// <summary> Field seed of every PvP session; null: a random one each. </summary>
+        public static int? Seed;
         public static int PvPPort;
 
         public static long Now

@@ -12,12 +12,15 @@ using Xunit;
 namespace Tests.Network
 {
     /// <summary>
-    /// The stand-in game server (stubs/GameServer) in its own process on free loopback ports, with short PvP turns.
+    /// The stand-in game server (stubs/GameServer) in its own process on free loopback ports, with short PvP turns
+    /// on one field seed.
     /// The client reaches it by its own host names, which .ci/run points at this machine in /etc/hosts.
     /// </summary>
     public sealed class GameServerProcess : IDisposable
     {
         public const int TURN_SECONDS = 3;
+        /// <summary> Every PvP session's field seed, so that a duel played alike ends alike. </summary>
+        public const int FIELD_SEED = 1;
 
         private readonly Process process;
         private readonly List<string> output = new List<string>();
@@ -40,7 +43,7 @@ namespace Tests.Network
                 WorkingDirectory = Path.GetDirectoryName(Dll())
             };
             foreach (var arg in new[] { Dll(), "--auth-port", AuthPort.ToString(), "--progress-port", ProgressPort.ToString(),
-                "--pvp-port", PvPPort.ToString(), "--turn-seconds", TURN_SECONDS.ToString() }.Concat(options))
+                "--pvp-port", PvPPort.ToString(), "--turn-seconds", TURN_SECONDS.ToString(), "--seed", FIELD_SEED.ToString() }.Concat(options))
                 info.ArgumentList.Add(arg);
             process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { lock (output) output.Add(e.Data); };
