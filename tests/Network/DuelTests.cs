@@ -141,6 +141,9 @@ namespace Tests.Network
         [Fact]
         public void EventBattleFinishesTheEventWithItsRatingAndReward()
         {
+            // The player is away from the hub (in the battle below), past any state switch an earlier test left unfinished.
+            typeof(StateManager).GetProperty("CurrentState").SetValue(null, StateManager.State.Battle);
+            typeof(StateManager).GetField("switching", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             using (server = new GameServerProcess(GameServerProcess.FreePort(), "--configs", ConfigsWithEventHealth(3)))
             {
                 Connect();
@@ -174,11 +177,22 @@ namespace Tests.Network
                 RunUntil(() => rating != null);
                 Assert.Equal(new[] { 1L, 3L }, new[] { rating.Single().Place, rating.Single().Result });
 
-                // The hub hands the reward over (its windows are art) and marks it received; the server, still
-                // sending it with the progress, gets the handler's EventRewardReceived and stops.
-                PlayerProgress.Instance.SetEventRewardReceived(EVENT_ID);
-                ClientProgress.Instance.RequestProgressForEvent(EVENT_ID);
+                // Back in the hub (StateManager's switch to a stand-in hub prefab), EventsController takes the reward
+                // into the profile, marks it received and tells the server, which stops sending it.
+                var profile = PlayerProgress.Instance;
+                var reward = EventSettings.AllInstances.Single(e => e.EventId == EVENT_ID).Groups[0].Rewards[0];
+                var before = new[] { profile.Gold, profile.Glory, profile.Diamond };
+                Assert.False(profile.IsRewardForEventReceived(EVENT_ID));
+                var states = (Dictionary<StateManager.State, GameObject>)typeof(StateManager).GetField("statesCache", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                states[StateManager.State.Hub] = new GameObject("hub", typeof(StateHubTest));
+                StateManager.SetState(StateManager.State.Hub);
+                RunUntil(() => StateManager.CurrentState == StateManager.State.Hub);
+                // The switch cleared WindowPrefabs' cache; the reminder window comes as Unity would load it (its art,
+                // which ShowWinWindow fills, is not shipped: it stops there, after the reward is taken).
+                Tests.Progress.ProgressTests.HandOverWindow<EventNotificationScreen>("loaderEventNotificationWindow");
                 RunUntil(() => server.Output.Contains("<- EventRewardReceived"));
+                Assert.True(profile.IsRewardForEventReceived(EVENT_ID));
+                Assert.Equal(new[] { before[0] + reward.Gold, before[1] + reward.Glory, before[2] + reward.Diamond }, new[] { profile.Gold, profile.Glory, profile.Diamond });
                 var rewards = Regex.Matches(server.Output, "-> EventReward ").Count;
                 progress.Clear();
                 ClientProgress.Instance.RequestProgressForEvent(EVENT_ID);
