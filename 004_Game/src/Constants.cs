@@ -34,7 +34,7 @@ public static class Constants
 
     public const string PlatformName = "Android";
 
-    public const string AppLinkInStore = "https://store.example/heroes-and-puzzles";
+    public const string AppLinkInStore = "https://store.example/app";
 
     public static string DeviceName
     {

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    public static int Main(string[] args)
+    public static void Main(string[] args)
     {
         int frames = args.Length > 0 ? int.Parse(args[0]) : 1800;
         EngineLoop.RealTime = true;
@@ -33,6 +33,5 @@ public static class Program
         Console.WriteLine("Frames run: " + ran);
         // The application ends with its frame loop, as Unity's does, whatever threads the game left running.
         Environment.Exit(0);
-        return 0;
     }
 }

@@ -170,6 +170,14 @@ namespace Tests.Battle
         /// </summary>
         private GameOffline Start()
         {
+            var game = StartFirstBattle(out controller);
+            Assert.IsType<PlayerBot>(game.Enemy);
+            game.OnStatusChange += results.Add;
+            return game;
+        }
+
+        internal static GameOffline StartFirstBattle(out BattleController controller)
+        {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
             EngineLoop.Reset();
             Match3.Game.Utils.Coroutiner.Global.AbortAll();
@@ -188,13 +196,11 @@ namespace Tests.Battle
             InstancesSystem.Instance.Start(InstancesSystem.Instance.GetById(1).GetBattleInfo(0));
             Assert.True(controller.BattleStart(BattleController.Mode.PvE));
             var game = Assert.IsType<GameOffline>(Session.Instance);
-            Assert.IsType<PlayerBot>(game.Enemy);
-            game.OnStatusChange += results.Add;
             RunUntil(() => MyTurn(game));
             return game;
         }
 
-        private static bool MyTurn(Session game)
+        internal static bool MyTurn(Session game)
         {
             return game.WhoseTurn == Session.PlayerType.Local && game.Player.IsInputEnabled;
         }
@@ -227,7 +233,7 @@ namespace Tests.Battle
         }
 
         /// <summary>Unity's frames, each followed by the battle's coroutines as Preloader pumps them.</summary>
-        private static void RunUntil(Func<bool> done, int frames = 5000)
+        internal static void RunUntil(Func<bool> done, int frames = 5000)
         {
             for (int i = 0; i < frames && !done(); i++)
             {

@@ -27,7 +27,7 @@ namespace Tests.Battle
         [Fact]
         public void PlayedBattleWaitsForTheQueueBetweenTurns()
         {
-            var game = Start();
+            var game = BattleTests.StartFirstBattle(out controller);
             var queue = AnimationsQueue.Instance;
             int done = 0, doneAtLastTurn = 0;
             var turns = new List<bool>();
@@ -40,12 +40,12 @@ namespace Tests.Battle
             };
 
             object lastHint = null;
-            RunUntil(() =>
+            BattleTests.RunUntil(() =>
             {
                 if (!controller.IsInBattle)
                     return true;
                 var hint = game.Player.BotInfo.ComputedMove;
-                if (MyTurn(game) && hint != null && hint != lastHint)
+                if (BattleTests.MyTurn(game) && hint != null && hint != lastHint)
                 {
                     lastHint = hint;
                     game.Player.TapOnCell(game.Field.GetCell(hint.From.X, hint.From.Y));
@@ -63,7 +63,7 @@ namespace Tests.Battle
         [Fact]
         public void AnimationWithAPauseHoldsTheQueueUntilThePauseIsOver()
         {
-            var game = Start();
+            var game = BattleTests.StartFirstBattle(out controller);
             var queue = AnimationsQueue.Instance;
             int done = 0;
             queue.OnAnimationsDone += () => done++;
@@ -78,7 +78,7 @@ namespace Tests.Battle
             game.Player.TapOnCell(cell);
             Assert.False(queue.AnimationsDone);
             float start = Time.time;
-            RunUntil(() => done > 0);
+            BattleTests.RunUntil(() => done > 0);
 
             Assert.True(Time.time - start >= pause);
             Assert.True(queue.AnimationsDone);
@@ -89,52 +89,6 @@ namespace Tests.Battle
         {
             if (controller != null && controller.IsInBattle)
                 controller.BattleEnd();
-        }
-
-        /// <summary>
-        /// Settings, profile and areas as the game loads them, the services and buffers Preloader sets up, the battle
-        /// prefab's parts, then the first forest battle as the map starts it, up to the player's first turn.
-        /// </summary>
-        private GameOffline Start()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
-            EngineLoop.Reset();
-            Match3.Game.Utils.Coroutiner.Global.AbortAll();
-            // Reset destroyed the DontDestroyOnLoad EventsController; a fresh start would create it anew.
-            typeof(GameEvent.EventsController).GetField("instancesCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-            Interface.Register<IPlayerPrefs>(new GameInterface.PlayerPrefsWrapper());
-            Interface.Register<IDebug>(new GameInterface.DebugWrapper());
-            Interface.Register<ITime>(new GameInterface.TimeWrapper());
-            new GameObject("LoaderCaller").AddComponent<LoaderCaller>();
-            new GameObject("ManagerCaller").AddComponent<ManagerCaller>();
-            new GameObject("AreaLoader").AddComponent<AreaLoader>();
-            HeroesSquadUI.CreateBuffers();
-            RunesPool.LoadAllPrefabs();
-
-            controller = BlankBattlePrefab.Build();
-
-            InstancesSystem.Instance.Start(InstancesSystem.Instance.GetById(1).GetBattleInfo(0));
-            Assert.True(controller.BattleStart(BattleController.Mode.PvE));
-            var game = Assert.IsType<GameOffline>(Session.Instance);
-            RunUntil(() => MyTurn(game));
-            return game;
-        }
-
-        private static bool MyTurn(Session game)
-        {
-            return game.WhoseTurn == Session.PlayerType.Local && game.Player.IsInputEnabled;
-        }
-
-        /// <summary>Unity's frames, each followed by the battle's coroutines as Preloader pumps them.</summary>
-        private static void RunUntil(Func<bool> done, int frames = 5000)
-        {
-            for (int i = 0; i < frames && !done(); i++)
-            {
-                EngineLoop.Frame();
-                Match3.Game.Utils.Coroutiner.Update();
-                Match3.Game.Utils.Coroutiner.EndOfFrame();
-            }
-            Assert.True(done());
         }
 
         internal static object Get(object target, string field)

@@ -111,7 +111,7 @@ namespace Tests.Network
         public void SurrenderLosesTheDuel()
         {
             var game = StartDuel();
-            RunUntil(() => MyTurn(game));
+            RunUntil(() => Tests.Battle.BattleTests.MyTurn(game));
 
             controller.GiveUpCurrentGame();
             RunUntil(() => !controller.IsInBattle);
@@ -308,7 +308,7 @@ namespace Tests.Network
             game.OnTurnStart += player => toMove = player == Session.PlayerType.Local;
             RunUntil(() =>
             {
-                if (toMove && controller.IsInBattle && MyTurn(game))
+                if (toMove && controller.IsInBattle && Tests.Battle.BattleTests.MyTurn(game))
                 {
                     toMove = false;
                     var info = new BotLogic.BotInfo { player = game.Player, squad = game.Player.Squad };
@@ -320,11 +320,6 @@ namespace Tests.Network
                 }
                 return !controller.IsInBattle;
             }, 120);
-        }
-
-        private static bool MyTurn(Session game)
-        {
-            return game.WhoseTurn == Session.PlayerType.Local && game.Player.IsInputEnabled;
         }
 
         /// <summary> The shipped configs in a folder of their own, with the event's boss at the given health. </summary>

@@ -60,7 +60,7 @@ namespace GameInterface
 
 		string IPlayerPrefs.LocalPlayerKey
 		{
-			get { return "PlayerKey"; }
+			get { return Local.ManagerCaller.PLAYER_KEY; }
 		}
 	}
 }
