@@ -120,14 +120,18 @@ namespace Tests.App
                 Assert.Contains(recorder.Events, e => e.NewState == StateManager.State.Hub && e.OldState == StateManager.State.None && e.Event == StateManager.StateEvent.Start);
                 Assert.Contains(recorder.Events, e => e.NewState == StateManager.State.Hub && e.Event == StateManager.StateEvent.StartCompleted);
 
-                // Two windows open; the back key (StateManager calls the top window's Clicked) closes the top one only.
+                // Two windows open; the back key, pressed on the device once the portal tutorial was shown, closes the top one only.
                 var first = new GameObject("first").AddComponent<AnimatedWindow>();
                 var second = new GameObject("second").AddComponent<AnimatedWindow>();
                 EngineLoop.Frame();
                 Assert.Same(second, BaseWindow.TopWindow());
                 Assert.Same(first, BaseWindow.Current);
 
-                BaseWindow.TopWindow().Clicked();
+                TutorialTriggers.Showed(TutorialTriggers.TutorialType.PortalInfo);
+                Input.PressKey(KeyCode.Escape);
+                EngineLoop.Frame();
+                Input.ReleaseKey(KeyCode.Escape);
+                EngineLoop.Frame();
                 Assert.Single(BaseWindow.AllWindows);
                 Assert.Same(first, BaseWindow.TopWindow());
                 EngineLoop.Run(30);

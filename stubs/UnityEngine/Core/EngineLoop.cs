@@ -47,7 +47,7 @@ namespace UnityEngine
         // ---------- the loop ----------
 
         // One frame: advance Time, Start for new behaviours, Update, due Invokes, coroutines,
-        // LateUpdate, end-of-frame coroutines, then the Destroys that are due.
+        // LateUpdate, end-of-frame coroutines, the Destroys that are due, then Input's one-frame states cleared.
         public static void Frame()
         {
             if (!s_InitializeMethodsRun)
@@ -82,6 +82,7 @@ namespace UnityEngine
             }
 
             RunDestroys();
+            Input.EndFrame();
         }
 
         // Runs frames until maxFrames have run or Application.Quit was called; returns the frames run.
@@ -104,7 +105,7 @@ namespace UnityEngine
             return frames;
         }
 
-        // For tests: destroys every object, drops coroutines, Invokes and Destroys, and resets Time,
+        // For tests: destroys every object, drops coroutines, Invokes and Destroys, and resets Time, Input,
         // the quit flag and the loaded level.
         public static void Reset()
         {
@@ -124,6 +125,7 @@ namespace UnityEngine
             s_InEndOfFrame = false;
             Time.ResetClock();
             Application.ResetState();
+            Input.ResetState();
         }
 
         private static void CallUpdate(string message)
