@@ -407,6 +407,12 @@ namespace UnityEngine
                 {
                     object value = field.GetValue(copy);
                     if (value == null) continue;
+                    if (value is Events.UnityEventBase)
+                    {
+                        // Unity copies only the listeners set in the editor (none here); runtime ones stay with the original.
+                        field.SetValue(copy, Activator.CreateInstance(value.GetType(), true));
+                        continue;
+                    }
                     Object reference = value as Object;
                     Object mapped;
                     if (reference != null)
