@@ -150,7 +150,7 @@ namespace Tests.Battle
             return controller;
         }
 
-        private static T Part<T>(Transform parent, Transform assets, Action<T> set = null) where T : Component
+        internal static T Part<T>(Transform parent, Transform assets, Action<T> set = null) where T : Component
         {
             var part = (T)Blank(typeof(T), parent, assets, 4);
             set?.Invoke(part);
@@ -182,6 +182,12 @@ namespace Tests.Battle
                     {
                         var child = Blank(kind, field.Name.EndsWith("Prefab") ? assets : owner, assets, depth - 1);
                         child.gameObject.SetActive(true);
+                        field.SetValue(target, child);
+                    }
+                    else if (kind == typeof(GameObject) && depth > 0)
+                    {
+                        var child = new GameObject(field.Name, typeof(RectTransform));
+                        child.transform.SetParent(owner, false);
                         field.SetValue(target, child);
                     }
                     else if (kind.IsArray)

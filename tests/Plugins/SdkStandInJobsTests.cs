@@ -9,29 +9,25 @@ using InApps;
 using LocalNotifications;
 using Protocol.Progress;
 using Socials;
+using Tests.Battle;
+using Tests.Progress;
 using UI;
+using UI.Bank;
 using UI.DialogWindows;
+using UI.HeroInfo;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Plugins
 {
     /// <summary>
     /// Job 18 and the bank's billing: the game's own controllers run to the answers of the SDK stand-ins
-    /// (stubs/Plugins): not signed in, no ad, billing not supported, notifications kept in a list.
+    /// (stubs/Plugins): not signed in, no ad, billing left unpaid, notifications kept in a list.
     /// </summary>
     [Collection("Engine")]
     public class SdkStandInJobsTests
     {
-        const string HeroPackSku = "com.elsarex.hp.hero_pack";
-
-        sealed class GrantRecorder : IStoreBuyableActivity
-        {
-            public readonly List<string> Granted = new List<string>();
-            public void OnBuyStoreProductSuccess(string productSku) { Granted.Add(productSku); }
-            public void OnBuyStoreProductFail(string productSku) { }
-        }
-
         [Fact]
         public void SignInEndsNotSignedIn()
         {
@@ -54,26 +50,60 @@ namespace Tests.Plugins
         }
 
         [Fact]
-        public void BuyingAHeroPackFailsAndGrantsNothing()
+        public void GemLotsAreSoldAndTheStoreLeavesEveryPurchaseUnpaid()
         {
-            // The no-connection window is an engine prefab that is not shipped; WindowPrefabs gets one as Unity would load it.
-            var prefab = new GameObject("ConnectionLostInfoWindow");
-            prefab.SetActive(false);
-            var cache = (Dictionary<string, UnityEngine.Object>)typeof(WindowPrefabs)
-                .GetField("cache", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(WindowPrefabs.Instance);
-            cache["loaderNoConnection"] = prefab.AddComponent<ConnectionLostInfoWindow>();
+            var player = ProgressTests.NewPlayer();
+            player.Diamond = 25;
+            ProgressTests.HandOverWindow<WaitingForConnectionWindow>("loaderWaitingForConnectionWindow");
+            ProgressTests.HandOverWindow<UniversalConfirmDialog>("loaderUniversalConfirm");
+            ProgressTests.HandOverWindow<ConfirmBuyCurrencyDialog>("loaderBuyCurrencyConfirm");
+            ProgressTests.HandOverWindow<ConfirmBuyPackDialog>("loaderBuyPackConfirm");
+            ProgressTests.HandOverWindow<UniversalRewardWindow>("loaderUniversalReward");
+            ProgressTests.HandOverWindow<RewardCoinPack>("loaderRewardCoinPack");
+            ProgressTests.HandOverWindow<HeroInfoWindow>("loaderHeroInfo");
+            // The hero window's prefab holds a frame per rarity and a slot per item.
+            var heroWindow = WindowPrefabs.Instance.heroInfoWindowNewPrefab;
+            BattleVisualTests.Set(BattleVisualTests.Get(heroWindow, "heroPortrait"), "rarityIndicators",
+                Enum.GetValues(typeof(Game.Settings.Rarity)).Cast<Game.Settings.Rarity>().Select(rarity => new GameObject(rarity.ToString())).ToList());
+            BattleVisualTests.Set(heroWindow, "equipmentSlots", Enumerable.Range(0, 3).Select(i => BlankBattlePrefab.Part<HeroItemSlot>(heroWindow.transform, heroWindow.transform)).ToList());
+            var unpaid = new List<int>();
+            OpenIABEventManager.purchaseFailedEvent += (code, error) => unpaid.Add(code);
+            new GameObject("AreaLoader").AddComponent<AreaLoader>();
+            Store.Init(); // as Preloader does
+            EngineLoop.Run(1);
 
-            var shop = new GrantRecorder();
-            Store.RegisterBuyableActivity(shop);
-            Store.Init();
-            bool completed = false, failed = false;
-            Store.Buy(HeroPackSku, () => completed = true, () => failed = true);
-            Store.UnregisterBuyableActivity(shop);
+            // The collection screen opens a locked hero's window; its buy button goes to the store, which answers "user cancelled".
+            var window = UnityEngine.Object.Instantiate(WindowPrefabs.Instance.heroInfoWindowNewPrefab);
+            window.BuildLocked(HeroSettings.GetInstance(2), true);
+            ((Button)BattleVisualTests.Get(BattleVisualTests.Get(window, "heroImprovingSection"), "button")).onClick.Invoke();
+            EngineLoop.Run(200);
+            Assert.Equal(new[] { 1 }, unpaid);
+            Assert.Null(player.GetPlayersHero(2));
 
-            Assert.False(Store.IsProductListInitialized);
-            Assert.True(failed);
-            Assert.False(completed);
-            Assert.Empty(shop.Granted);
+            // StateBank builds each lot from its item prefab; the player taps its buy button, then the confirm button.
+            var assets = new GameObject("Assets").transform;
+            assets.gameObject.SetActive(false);
+            var textItem = BlankBattlePrefab.Part<TextBankItem>(assets, assets);
+            var bigItem = BlankBattlePrefab.Part<BigBankItem>(assets, assets, prefab =>
+                BattleVisualTests.Set(prefab, "rewardSlotsRoot", new List<Transform> { new GameObject("slot").transform }));
+            void Buy(BankItem prefab, int lot, bool confirm)
+            {
+                var item = UnityEngine.Object.Instantiate(prefab);
+                item.Build(BankItemSettings.GetInstance(lot), null);
+                ((Button)BattleVisualTests.Get(item, "buyButton")).onClick.Invoke();
+                if (confirm)
+                    ((Button)BattleVisualTests.Get(BaseWindow.TopWindow(), "confirmButton")).onClick.Invoke();
+                EngineLoop.Run(200);
+            }
+
+            Buy(textItem, 1, true); // 500 gold for 10 gems
+            Assert.Equal(new[] { 1000, 15 }, new[] { player.Gold, player.Diamond });
+            Buy(bigItem, 4, true); // the berserk for 15 gems
+            Assert.NotNull(player.GetPlayersHero(2));
+            Assert.Equal(0, player.Diamond);
+            Buy(textItem, 2, false); // 50 gems for money: unpaid again
+            Assert.Equal(new[] { 1, 1 }, unpaid);
+            Assert.Equal(new[] { 1000, 0 }, new[] { player.Gold, player.Diamond });
         }
 
         [Fact]

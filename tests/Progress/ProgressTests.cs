@@ -49,14 +49,15 @@ namespace Tests.Progress
             return PlayerProgress.Instance;
         }
 
-        // Window prefabs are engine assets that are not shipped; WindowPrefabs gets one as Unity would load it.
+        // Window prefabs are engine assets that are not shipped; WindowPrefabs gets one as Unity would load it,
+        // its art left blank (see BlankBattlePrefab).
         internal static void HandOverWindow<T>(string loader) where T : Component
         {
-            var prefab = new GameObject(typeof(T).Name);
-            prefab.SetActive(false);
+            var assets = new GameObject("Assets").transform;
+            assets.gameObject.SetActive(false);
             var cache = (Dictionary<string, UnityEngine.Object>)typeof(WindowPrefabs)
                 .GetField("cache", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(WindowPrefabs.Instance);
-            cache[loader] = prefab.AddComponent<T>();
+            cache[loader] = Tests.Battle.BlankBattlePrefab.Part<T>(assets, assets);
         }
 
         private static T ServerSends<T>(string json)

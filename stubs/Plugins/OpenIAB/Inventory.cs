@@ -1,5 +1,5 @@
 // Stand-in for the OpenIAB (OnePF) plugin's Inventory: the products and owned purchases a store
-// query returns. The billing stand-in never answers a query, so nothing here is filled.
+// query returns. The billing stand-in fills in the requested skus and never a purchase.
 using System.Collections.Generic;
 
 namespace OnePF
@@ -8,6 +8,11 @@ namespace OnePF
     {
         private readonly List<SkuDetails> skus = new List<SkuDetails>();
         private readonly List<Purchase> purchases = new List<Purchase>();
+
+        internal void AddSkuDetails(SkuDetails details)
+        {
+            skus.Add(details);
+        }
 
         public List<SkuDetails> GetAllAvailableSkus()
         {

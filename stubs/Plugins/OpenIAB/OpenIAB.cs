@@ -1,13 +1,16 @@
-// Stand-in for the OpenIAB (OnePF) billing plugin's OpenIAB entry points. No store can be reached
-// here, so billing is never supported: every request answers through OpenIABEventManager with its
-// failure event, and no purchase ever succeeds.
+// Stand-in for the OpenIAB (OnePF) billing plugin's OpenIAB entry points. It answers through
+// OpenIABEventManager as a store where the player never pays: billing is supported, a query lists each
+// requested sku with no price and no purchases, every purchase ends cancelled by the user, and with no
+// purchases there is nothing to consume or restore.
+using System.Linq;
+
 namespace OnePF
 {
     public static class OpenIAB
     {
-        // Google Play's billing response code for "billing unavailable".
-        private const int BILLING_UNAVAILABLE = 3;
-        private const string NOT_SUPPORTED = "Billing not supported: no billing service on this device";
+        // Google Play's billing response code for "user canceled".
+        private const int BILLING_USER_CANCELED = 1;
+        private const string USER_CANCELED = "User canceled: no payment is made here";
 
         public static void enableDebugLogging(bool enabled)
         {
@@ -15,7 +18,7 @@ namespace OnePF
 
         public static void init(Options options)
         {
-            OpenIABEventManager.RaiseBillingNotSupported(NOT_SUPPORTED);
+            OpenIABEventManager.RaiseBillingSupported();
         }
 
         public static void mapSku(string sku, string storeName, string storeSku)
@@ -24,22 +27,29 @@ namespace OnePF
 
         public static void queryInventory(string[] skus)
         {
-            OpenIABEventManager.RaiseQueryInventoryFailed(NOT_SUPPORTED);
+            var inventory = new Inventory();
+            foreach (var sku in skus.Distinct())
+            {
+                var details = new JSON();
+                details["sku"] = sku;
+                inventory.AddSkuDetails(new SkuDetails(details.serialized));
+            }
+            OpenIABEventManager.RaiseQueryInventorySucceeded(inventory);
         }
 
         public static void purchaseProduct(string sku, string developerPayload)
         {
-            OpenIABEventManager.RaisePurchaseFailed(BILLING_UNAVAILABLE, NOT_SUPPORTED);
+            OpenIABEventManager.RaisePurchaseFailed(BILLING_USER_CANCELED, USER_CANCELED);
         }
 
         public static void consumeProduct(Purchase purchase)
         {
-            OpenIABEventManager.RaiseConsumePurchaseFailed(NOT_SUPPORTED);
+            OpenIABEventManager.RaiseConsumePurchaseFailed("Item not owned");
         }
 
         public static void restoreTransactions()
         {
-            OpenIABEventManager.RaiseRestoreFailed(NOT_SUPPORTED);
+            OpenIABEventManager.RaiseRestoreSucceeded();
         }
     }
 

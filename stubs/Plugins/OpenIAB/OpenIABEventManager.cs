@@ -1,5 +1,5 @@
 // Stand-in for the OpenIAB (OnePF) plugin's OpenIABEventManager: the scene object through which the
-// native billing side reports back. Here only the OpenIAB stand-in raises its failure events.
+// native billing side reports back. Here only the OpenIAB stand-in raises its events.
 using System;
 using OnePF;
 using UnityEngine;
@@ -18,14 +18,14 @@ public class OpenIABEventManager : MonoBehaviour
     public static event Action restoreSucceededEvent;
     public static event Action<string> restoreFailedEvent;
 
-    internal static void RaiseBillingNotSupported(string error)
+    internal static void RaiseBillingSupported()
     {
-        if (billingNotSupportedEvent != null) billingNotSupportedEvent(error);
+        if (billingSupportedEvent != null) billingSupportedEvent();
     }
 
-    internal static void RaiseQueryInventoryFailed(string error)
+    internal static void RaiseQueryInventorySucceeded(Inventory inventory)
     {
-        if (queryInventoryFailedEvent != null) queryInventoryFailedEvent(error);
+        if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(inventory);
     }
 
     internal static void RaisePurchaseFailed(int errorCode, string error)
@@ -38,8 +38,8 @@ public class OpenIABEventManager : MonoBehaviour
         if (consumePurchaseFailedEvent != null) consumePurchaseFailedEvent(error);
     }
 
-    internal static void RaiseRestoreFailed(string error)
+    internal static void RaiseRestoreSucceeded()
     {
-        if (restoreFailedEvent != null) restoreFailedEvent(error);
+        if (restoreSucceededEvent != null) restoreSucceededEvent();
     }
 }
