@@ -6,7 +6,8 @@
  * progress, and a ready player is sent to a session of the PvP server. An event battle's damage goes
  * to the event's health and the player's scores; an event whose health is gone is finished, and its
  * players get their EventReward by their place, pushed at once and again with their event progress
- * until they report it received.
+ * until they report it received. A duel's end that moves a player's winstreak is pushed to the
+ * player's connections as its WinstreakState.
  */
 using System;
 using System.Collections.Generic;
@@ -640,7 +641,7 @@ namespace GameServer
 
         #endregion
 
-        /// <summary> Applies the end of a PvP game to the player's winstreak. </summary>
+        /// <summary> Applies the end of a PvP game to the player's winstreak and sends the player its new state. </summary>
         internal static void GameEnded(string playerId, bool victory)
         {
             Player player;
@@ -652,11 +653,17 @@ namespace GameServer
                 player.WinstreakStep++;
                 player.WinstreakEndDate = State.Now + DAY_MS;
             }
+            else if(player.WinstreakStep == 0 && player.WinstreakEndDate == 0)
+                return;
             else
             {
                 player.WinstreakStep = 0;
                 player.WinstreakEndDate = 0;
             }
+
+            foreach(var c in connections)
+                if(State.GetPlayer(c.Session) == player)
+                    c.Send(new WinstreakState(player.WinstreakStep, player.WinstreakEndDate));
         }
     }
 }

@@ -120,6 +120,28 @@ namespace Tests.Network
             Assert.Equal(Session.GameStatus.EnemyWin, game.Status);
         }
 
+        /// <summary> The server pushes each duel's move of the winstreak; the client neither asks for it nor reconnects. </summary>
+        [Fact]
+        public void DuelsWonRaiseTheWinstreakAndASurrenderResetsIt()
+        {
+            var game = StartDuel();
+            var asked = Regex.Matches(server.Output, "progress#\\d+\\] <- (Auth|WinstreakQuery)").Count;
+            var coefs = PlayerSettings.Instance.WinstrickDamage.Multiplier.Coefs;
+            foreach (var step in new[] { 1, 2 })
+            {
+                PlayToTheEnd(game);
+                RunUntil(() => PlayerProgress.Instance.WinstreakStep == step);
+                Assert.Equal(Convert.ToInt32(coefs[step]), PlayerProgress.Instance.WinstreakDamage);
+                game = StartDuel(false);
+            }
+
+            RunUntil(() => Tests.Battle.BattleTests.MyTurn(game));
+            controller.GiveUpCurrentGame();
+            RunUntil(() => PlayerProgress.Instance.WinstreakStep == 0);
+            Assert.Equal(0, PlayerProgress.Instance.WinstreakDamage);
+            Assert.Equal(asked, Regex.Matches(server.Output, "progress#\\d+\\] <- (Auth|WinstreakQuery)").Count);
+        }
+
         [Fact]
         public void PlayerWithoutLivesIsKickedFromTheArena()
         {
@@ -240,9 +262,18 @@ namespace Tests.Network
         }
 
         /// <summary> From the arena request to the first turn, by the calls LoadingPvP makes and takes. </summary>
-        private GameOnlinePvP StartDuel()
+        private GameOnlinePvP StartDuel(bool connect = true)
         {
-            Connect();
+            if (connect)
+                Connect();
+            else
+            {
+                // The duel screen's OnActivate leaves the last session.
+                ClientPvP.Instance.Disconnect(sayGoodbye: true);
+                RunUntil(() => ClientPvP.Instance.State == ClientBase.StateType.Notconnected);
+            }
+            screen.Calls.Clear();
+            screen.Enemy = null;
             var game = StartBattle(BattleController.Mode.PvP, () =>
             {
                 ClientProgress.Instance.EnterInDuelArena();
