@@ -213,6 +213,7 @@ namespace Tests.Network
                 // which ShowWinWindow fills, is not shipped: it stops there, after the reward is taken).
                 Tests.Progress.ProgressTests.HandOverWindow<EventNotificationScreen>("loaderEventNotificationWindow");
                 RunUntil(() => server.Output.Contains("<- EventRewardReceived"));
+                profile = PlayerProgress.Instance; // configs new to the client reload the saved profile (Preloader.ReloadConfigs)
                 Assert.True(profile.IsRewardForEventReceived(EVENT_ID));
                 Assert.Equal(new[] { before[0] + reward.Gold, before[1] + reward.Glory, before[2] + reward.Diamond }, new[] { profile.Gold, profile.Glory, profile.Diamond });
                 var rewards = Regex.Matches(server.Output, "-> EventReward ").Count;
