@@ -10,7 +10,7 @@ namespace Elsarex.Framework {
 	}
 
 	public abstract class FunctionSingelton<T> : Function where T : Function, new() {
-		private T instance = null;
+		private static T instance = null;
 		public T Instance {
 			get{
 				if(instance == null) instance = new T();
