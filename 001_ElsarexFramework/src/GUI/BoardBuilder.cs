@@ -197,11 +197,16 @@ namespace Elsarex.Framework.GUI
                 Matrix4x4 matrix = combineInstance.transform;
                 Bounds combineInstancBounds = combineInstance.mesh.bounds;
 
-                float scaleX = matrix.GetRow(0).magnitude;
-                float scaleY = matrix.GetRow(1).magnitude;
+                float scaleX = matrix.GetColumn(0).magnitude;
+                float scaleY = matrix.GetColumn(1).magnitude;
                 Vector3 combineInstancSize = combineInstancBounds.size;
                 combineInstancSize.x *= scaleX;
                 combineInstancSize.y *= scaleY;
+                Vector3 combineInstancCenter = combineInstancBounds.center;
+                combineInstancCenter.x *= scaleX;
+                combineInstancCenter.y *= scaleY;
+                combineInstancBounds.center = combineInstancCenter;
+                combineInstancBounds.size = combineInstancSize;
                 Vector3 combineInstanceOffset = matrix.GetColumn(3);
                 combineInstancBounds.center += combineInstanceOffset;
 
