@@ -20,7 +20,7 @@ namespace Elsarex.Framework.GUI
 
         [SerializeField, HideInInspector]
         private Vector2 textAnchor = Vector2.zero;
-        [SerializeField, HideInInspector]
+        [field: SerializeField, HideInInspector]
         public FontGeneratorDynamic Text { get; private set; }
 
         public Bounds OuterBounds { get; private set; }
