@@ -92,6 +92,7 @@ namespace Elsarex.Framework.Input
 
         private TouchTimeWatch[] touchTimeWatch;
         private double timer;
+        private int timerFrame = -1;
 
         protected float doubleClickTimeOut = 0.5f;
         protected float normalFingerDistance = 0.05f;
@@ -117,7 +118,8 @@ namespace Elsarex.Framework.Input
             mousePos.x /= UnityEngine.Screen.width;
             mousePos.y /= UnityEngine.Screen.height;
 
-            float deltaTimer = UnityEngine.Time.deltaTime;
+            float deltaTimer = (UnityEngine.Time.frameCount != timerFrame) ? UnityEngine.Time.deltaTime : 0f;
+            timerFrame = UnityEngine.Time.frameCount;
             timer += deltaTimer;
 
             switch (state)
@@ -198,9 +200,8 @@ namespace Elsarex.Framework.Input
                                 {
                                     return false;
                                 }
-                                UpdateTouchArray(0, ScreenTouchPhase.Began, mousePos, 0);
-                                UpdateTouchArray(1, ScreenTouchPhase.Began, mousePos, 0);
-                                timer = 0;
+                                UpdateTouchArray(0, ScreenTouchPhase.Began, mousePos, timer);
+                                UpdateTouchArray(1, ScreenTouchPhase.Began, mousePos, timer);
                                 state = State.InputScrollEmulation;
                                 return true;
                             }
