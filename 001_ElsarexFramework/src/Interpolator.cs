@@ -64,7 +64,7 @@ namespace Elsarex.Framework {
 				}else{
 					timeDelta = Time.deltaTime;
 				}
-				timeDelta = time != 0? timeDelta / time : 0;
+				timeDelta = time != 0? timeDelta / time : 1;
 
 				UpdateValue(timePublisher.UpdateTimer(timeDelta));
 			}
