@@ -16,7 +16,7 @@ namespace Elsarex.Framework {
 			} 
 			set {
 				musicVolume = value;
-				musicPlayer.Volume = musicVolume;
+				musicPlayer.Volume = Volume;
 			} 
 		}
 		
