@@ -11,7 +11,9 @@ namespace Elsarex.Framework {
 
 		public static void Clear(){
 			T prefab = Prefab;
-			prefab.PrefabStaticEvent(PrefabStaticEventType.Clear);
+			if(prefab != null){
+				prefab.PrefabStaticEvent(PrefabStaticEventType.Clear);
+			}
 			
 			Prefab = null;
 		}
