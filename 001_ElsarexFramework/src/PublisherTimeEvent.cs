@@ -69,7 +69,9 @@ namespace Elsarex.Framework {
 			}
 
 			if(modT < prevT){
+				float elapsed = timeElapsed;
 				ResetTimer();
+				timeElapsed = elapsed;
 			}else{
 				prevT = modT;
 			}
@@ -174,6 +176,7 @@ namespace Elsarex.Framework {
 
 		public void ClearSubscrubers(){
 			eventOp.Clear();
+			isModified = true;
 		}
 
 		public void ResetTimer(){
