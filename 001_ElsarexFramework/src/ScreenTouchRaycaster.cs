@@ -148,7 +148,7 @@ namespace Elsarex.Framework {
 						}
 						break;
 					default:
-						if(lockUnit != null){
+						if(lockDic.TryGetValue(fingerId, out lockUnit)){
 							while(lockUnit.Count > 0){
 								ScreenTouchReceiver receiver = lockUnit.Dequeue();
 								receiver.ScreenTouchRaycastEvent(new RaycastData(fingerId, RaycastEvent.End), ref eventData);
