@@ -90,7 +90,7 @@ namespace Elsarex.Framework
             set
             {
                 soundVolume = value;
-                AudioListener.volume = soundVolume;
+                AudioListener.volume = ( soundEnable ) ? soundVolume : 0f;
             }
         }
 
@@ -147,6 +147,7 @@ namespace Elsarex.Framework
             {
                 kvp.Key.Stop();
                 kvp.Key.clip = null;
+                kvp.Value.Player = null;
             }
 
             soundSourceFreeStack.Clear();
@@ -606,7 +607,7 @@ namespace Elsarex.Framework
 
             private bool InternalUpdate()
             {
-                if (queueList.Count > 0 && owner != null && owner.enabled)
+                if ((queueList.Count > 0 || (audioSource != null && audioSource.isPlaying)) && owner != null && owner.enabled)
                 {
                     if (!audioSource.isPlaying)
                     {
@@ -816,7 +817,9 @@ namespace Elsarex.Framework
 
                 if( fadeOutCallback != null )
                 {
-                    fadeOutCallback.Invoke();
+                    System.Action callback = fadeOutCallback;
+                    fadeOutCallback = null;
+                    callback.Invoke();
                 }
             }
 
