@@ -62,7 +62,9 @@ namespace Elsarex.Framework {
 			cm.cullingMask = cullingMask;
 			cm.clearFlags = CameraClearFlags.Nothing;
 			cm.useOcclusionCulling = useOcclusionCulling;
-			viewList.Add(this);
+			if(!viewList.Contains(this)){
+				viewList.Add(this);
+			}
 			viewList.Sort();
 
 			return cm;
