@@ -64,7 +64,7 @@ public class AbilityInfoWindow : UI.SimpleWindow
 
         abilityIcon.sprite = GameObjectsImagesUtils.LoadAbilityIcon(upgradedHero.Settings.AbilityActive.ImageFileName);
 
-        HeroInfoWindow.SetUpAbilityName(abilityNameText[0], hero.Settings.AbilityActive.ItemName, upgradedHero.Settings.Rarity);
+        HeroInfoWindow.SetUpAbilityName(abilityNameText[0], hero.Settings.AbilityActive.ItemName, hero.Settings.Rarity);
         HeroInfoWindow.SetUpAbilityName(abilityNameText[1], upgradedHero.Settings.AbilityActive.ItemName, upgradedHero.Settings.Rarity);
 
         Localizer.LocalizeAndShow(abilityDescriptionText, upgradedHero.Settings.AbilityActive.Description);
