@@ -134,7 +134,7 @@ public class AdventureMap : MonoBehaviour
         else
         {
             var maxMasteryViewCountFloor = battlesCount/4;
-            var mul = (float) maxMasteryViewCountFloor/(maxMasteryViewCountFloor - 1);
+            var mul = maxMasteryViewCountFloor > 1 ? (float) maxMasteryViewCountFloor/(maxMasteryViewCountFloor - 1) : 1f;
             result = (1.2f*lastBattleIndex + 0.9f*(lastBattleIndex - 3) + 0.9f*(lastBattleIndex - 4))/3*mul/battlesCount;
         }
         return result;
