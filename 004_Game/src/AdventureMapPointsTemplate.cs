@@ -36,7 +36,7 @@ public class AdventureMapPointsTemplate : MonoBehaviour
             if (nextPoint != null)
                 minimalHeightOn = point.IsUsed && !nextPoint.IsUsed;
             else
-                minimalHeightOn = !point.IsUsed;
+                minimalHeightOn = point.IsUsed;
             if (minimalHeightOn)
             {
                 var localPosOnCanvas = RectTransformUtility.WorldToScreenPoint(Camera.main, point.transform.position);
