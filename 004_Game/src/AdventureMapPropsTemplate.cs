@@ -36,7 +36,7 @@ public class AdventureMapPropsTemplate : MonoBehaviour
             if (nextProp != null)
                 minimalHeightOn = prop.IsUsed && !nextProp.IsUsed;
             else
-                minimalHeightOn = !prop.IsUsed;
+                minimalHeightOn = prop.IsUsed;
             if (minimalHeightOn)
             {
                 var localPosOnCanvas = RectTransformUtility.WorldToScreenPoint(Camera.main, prop.transform.position);
