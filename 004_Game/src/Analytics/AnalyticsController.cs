@@ -99,7 +99,7 @@ namespace Analytics
 		}
 
 		internal void Error(string formattedMessage, params object[] args) {
-			Debug.LogF("<color=red>[AnalyticsManager]</color>" + formattedMessage, args);
+			Debug.LogErrorF("<color=red>[AnalyticsManager]</color>" + formattedMessage, args);
 		}
 		#endregion
 
