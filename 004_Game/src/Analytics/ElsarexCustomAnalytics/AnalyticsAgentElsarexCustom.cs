@@ -53,7 +53,7 @@ namespace Analytics.ElsarexCustomAnalytics
 					// Null or empty values are left out. With androidId empty and appVersion 1.0,
 					// the result holds appVersion=1.0 but no androidId pair, and no parameters at
 					// all gives just ?.
-					if (!String.IsNullOrEmpty(kvp.Value)) kvpairs.Add(String.Format("{0}={1}", kvp.Key, kvp.Value));
+					if (!String.IsNullOrEmpty(kvp.Value)) kvpairs.Add(String.Format("{0}={1}", kvp.Key, Uri.EscapeDataString(kvp.Value)));
 				}
 				return "?" + String.Join("&", kvpairs.ToArray());
 			}
@@ -184,7 +184,7 @@ namespace Analytics.ElsarexCustomAnalytics
 		{
 			this.appVersion = appVersion;
 			this.platformName = platformName;
-			this.androidId = GetAndroiId ();
+			this.androidId = Application.platform == RuntimePlatform.Android ? GetAndroiId () : string.Empty;
 			this.iosIDFA = GetIosIDFA ();
 
 			// The buffer is loaded before ProcessBuffer, so messages saved in an earlier run are
