@@ -111,7 +111,7 @@ public class AssetBundleLoader : MonoCached
 
     /// <summary>
     /// Removes matching requests from every bundle and drops loaders left empty. Their coroutine
-    /// sees the key missing after its next wait and ends without calling back.
+    /// is stopped and ends without calling back.
     /// </summary>
     public void CancelLoadingPrefab(string prefabName, Type prefabType, ILoader subscriber)
     {
@@ -138,6 +138,7 @@ public class AssetBundleLoader : MonoCached
 
         foreach(var l in loadersToDelete)
         {
+            StopCoroutine(l.Value.worker);
             loaders.Remove(l.Key);
         }
     }
@@ -190,7 +191,10 @@ public class AssetBundleLoader : MonoCached
 
     protected void OnDestroy()
     {
-        instance = null;
+        if(instance == this)
+        {
+            instance = null;
+        }
         ClearBundlesCache();
     }
 
@@ -241,16 +245,22 @@ public class AssetBundleLoader : MonoCached
                             Debug.LogWarning("Can't load assetBundle " + fileUri + ": " + loader.error);
 
                             var subscribers = loaders[fileUri].subscribers;
-                            // Every request still queued is answered with null. Since nothing was
-                            // cached, the next queued request starts a new download.
+                            // Every request still queued is answered with null, and the queue is
+                            // emptied.
                             for(int si = 0; si < subscribers.Count; ++si)
                             {
                                 subscribers[si].Send(null);
                             }
+                            subscribers.Clear();
+                            allDone = true;
                         }
 
                         loader.Dispose();
                         loader = null;
+                        if(allDone)
+                        {
+                            break;
+                        }
                     }
 
                     var subscriber= loaders[fileUri].subscribers[i];
