@@ -41,7 +41,7 @@ public class BackgroundStub : MonoBehaviour
     {
         isEnabled = enabled;
         image = image ?? GetComponent<RawImage>();
-        tonerTexture = image.texture;
+        if (image.texture != null) tonerTexture = image.texture;
         image.enabled = isEnabled;
 
         if (isEnabled)
