@@ -112,7 +112,7 @@ namespace Base
         public override string ToString()
         {
             return $@"[id]: {Id}, [priority]: {priority}, [appearance]: {appearance},
-				[isBestDeal]: {IsBestDeal}, [isPeriodic]: {IsPeriodic}, [descrLocKey]: {descrLocKey}, [dealFinish]: {DealExpirationUTCTime}, 
+				[isBestDeal]: {IsBestDeal}, [isPeriodic]: {IsPeriodic}, [descrLocKey]: {descrLocKey}, [dealFinish]: {dealExpirationUTCTime}, 
 				[heroes]: {ListToString(Heroes)}, [items]: {ListToString(Items)}, [coinPacks]: {ListToString(CoinPacks)}, [boosters]: {ListToString(Boosters)}, [premiums]: {ListToString(Premiums)},
 				[isCoinsReplacingDescr]: {isCoinsReplacingDescr}, [isShowing]: {isActual}, [itemsPriority]: {ListToString(ItemsPriority)}
 				[dealReplacerId]: {dealReplacerId}, [isConsumable]: {isConsumable}";
