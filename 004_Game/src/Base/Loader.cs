@@ -71,9 +71,13 @@ namespace Base
                 var result = new List<object>();
                 foreach (var asset in json)
                 {
-                    // Passing a null or empty asset string makes AddRange throw, because the
-                    // single-asset Parse returns null for it.
-                    result.AddRange(Parser.Parse(asset));
+                    // A null or empty asset string is skipped, because the single-asset Parse
+                    // returns null for it.
+                    var parsed = Parser.Parse(asset);
+                    if (parsed != null)
+                    {
+                        result.AddRange(parsed);
+                    }
                 }
                 // Must run after every asset is read; an id that no entry defined makes the
                 // dictionary lookup throw here.
@@ -258,9 +262,9 @@ namespace Base
                         return null;
                     }
 
-                    // Integers and longs are both read through Int64 and narrowed; a value beyond
-                    // the int range makes Convert throw an overflow error.
-                    if (CheckType(type, typeof (int), json) || CheckType(type, typeof (long), json))
+                    // Integers, and longs held in object fields, are read through Int64 and narrowed;
+                    // a value beyond the int range makes Convert throw an overflow error.
+                    if (CheckType(type, typeof (int), json) || (type != typeof (long) && CheckType(type, typeof (long), json)))
                     {
                         return ParseInt(json);
                     }
@@ -463,7 +467,7 @@ namespace Base
 
                                 // An int read into a class-typed field is treated as a reference
                                 // and held for SetReferences.
-                                if (fieldInfo.FieldType.IsClass && value is int)
+                                if (fieldInfo.FieldType.IsClass && value is int && !typeof (object).Equals(fieldInfo.FieldType))
                                 {
                                     if (!references.ContainsKey(instance))
                                     {
