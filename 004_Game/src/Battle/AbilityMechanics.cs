@@ -109,8 +109,8 @@ namespace Battle
             }
             else
             {
-                // If ability is null, reading ability.Id here throws.
-                Match3.Debug.LogWarning("Effects for ability (id = " + ability.Id + ") is not defined!");
+                // If ability is null, the id is logged as null.
+                Match3.Debug.LogWarning("Effects for ability (id = " + (ability != null ? (object)ability.Id : "null") + ") is not defined!");
                 effects = new Effect[0];
             }
         }
