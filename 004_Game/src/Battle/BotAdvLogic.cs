@@ -86,9 +86,8 @@ namespace Battle
                         break;
 
                     case HeroAbility.DamageBuff:
-                        // This divides by squad size minus one, so a single-hero squad divides by
-                        // zero.
-                        abilityPriority = (GetAbilitiesCount(player, HeroAbility.Damage) + GetAbilitiesCount(player, HeroAbility.Bleeding)) / (float)(player.heroes.Length - 1);
+                        // This divides by squad size minus one, but never by less than one.
+                        abilityPriority = (GetAbilitiesCount(player, HeroAbility.Damage) + GetAbilitiesCount(player, HeroAbility.Bleeding)) / (float)Mathf.Max(1, player.heroes.Length - 1);
                         break;
 
                     case HeroAbility.ManaBuff:
@@ -246,7 +245,7 @@ namespace Battle
 
                     case HeroAbility.Heal:
                         turnPriority = (player.player.Health < player.player.HealthMax)
-                            ? (player.player.NormalizedHealth * 0.85f + 0.15f) : 0f;
+                            ? ((1f - player.player.NormalizedHealth) * 0.85f + 0.15f) : 0f;
                         break;
 
                     case HeroAbility.Clean:
@@ -269,7 +268,7 @@ namespace Battle
                     // plus current mana) over max mana. For example, best mana 6 over 2 same-class
                     // heroes is 3, plus 4 current mana over a max of 10, which multiplies the
                     // priority by 1.7.
-                    turnPriority *= (1f + (Mathf.CeilToInt(field.MaxMana[this] / (float)GetClassCount(@class, player)) + hero.Mana) / hero.ManaMax);
+                    turnPriority *= (1f + (Mathf.CeilToInt(field.MaxMana[this] / (float)GetClassCount(@class, player)) + hero.Mana) / (float)hero.ManaMax);
                 }
 
                 // At intellectuality 0 every priority becomes 1, and at 1 the computed value is
