@@ -109,7 +109,7 @@ namespace Battle
       {
         // Heroes that cannot yet afford their ability want mana. Damage abilities get top
         // priority.
-        if(hero.AbilityActive.ManaCost > hero.Mana)
+        if(hero != null && hero.AbilityActive != null && hero.AbilityActive.ManaCost > hero.Mana)
         {
           if(hero.AbilityActive.IsDamage)
           {
