@@ -576,9 +576,10 @@ namespace Battle
                 return;
             // OnTurnStart and the formula reset fire only when control actually changes side. A
             // bonus turn for the same side skips them.
-            if (whoseTurn != PlayerType.Local && null != OnTurnStart)
+            if (whoseTurn != PlayerType.Local)
             {
-                OnTurnStart(PlayerType.Local);
+                if (null != OnTurnStart)
+                    OnTurnStart(PlayerType.Local);
                 Local.FormulaApi.Reset();
             }
 
@@ -594,9 +595,10 @@ namespace Battle
         {
             if (this.gameOver)
                 return;
-            if (whoseTurn != PlayerType.Enemy && null != OnTurnStart)
+            if (whoseTurn != PlayerType.Enemy)
             {
-                OnTurnStart(PlayerType.Enemy);
+                if (null != OnTurnStart)
+                    OnTurnStart(PlayerType.Enemy);
                 Local.FormulaApi.Reset();
             }
 
@@ -843,6 +845,9 @@ namespace Battle
             // Setting Status runs the life and timer updates in its setter. Experience is applied
             // afterwards, so ExperienceMultiplier reads the final status: 1.5 for a win or draw, 1
             // for a loss.
+            if (player == null)
+                yield break;
+
             Status = newStatus;
             player.ApplyExperience(ExperienceMultiplier);
 
