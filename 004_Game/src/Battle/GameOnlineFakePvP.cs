@@ -245,7 +245,10 @@ namespace Battle
 			// Only moves recorded outside catch-up are sent; moves replayed during catch-up are
 			// not sent again.
 			if (lastMove != null)
+			{
 				lastMove.Send();
+				lastMove = null;
+			}
 
 			global::Match3.Game.Utils.Coroutiner.Global.Start(InvokeAfterAnimationsDone(() => global::Match3.Game.Utils.Coroutiner.Global.Start(InvokeAfterWaitForServer(() => base.EndOfTurn()))));
 		}
@@ -365,7 +368,7 @@ namespace Battle
 				// Scales time so that about 20 nominal 60 fps frames pass each real frame. At 30
 				// fps the unscaled delta is 1/30, so the scale is 10.
 				Time.timeScale = 20f / (Time.unscaledDeltaTime / (1f / 60f));
-				syncElapsed -= (1f / 60f) * Time.timeScale;
+				syncElapsed -= Time.unscaledDeltaTime * Time.timeScale;
 				// Input stays off during the player's turn so the player cannot act while play is
 				// sped up.
 				if (WhoseTurn == PlayerType.Local)
