@@ -677,11 +677,11 @@ namespace Battle
             switch(Status)
             {
                 case GameStatus.PlayerWin:
-                // A draw counts as a win. Each counted win also sets MaxWinStreak to the new
-                // streak, even if lower than before.
+                // A draw counts as a win. Each counted win also raises MaxWinStreak when the new
+                // streak exceeds it.
                 case GameStatus.Draw:
                     PlayerProgress.Instance.WinCount++;
-                    PlayerProgress.Instance.MaxWinStreak=++PlayerProgress.Instance.WinstrickLength;
+                    PlayerProgress.Instance.MaxWinStreak=Math.Max(PlayerProgress.Instance.MaxWinStreak, ++PlayerProgress.Instance.WinstrickLength);
                     PlayerProgress.Instance.PvpCount++;
                     break;
                 case GameStatus.EnemyWin:
