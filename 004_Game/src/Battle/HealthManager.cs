@@ -134,7 +134,7 @@ namespace Battle
         #region Helpers
         private void Hit(int damage, List<Hero> heroes = null)
         {
-            Add(new DamageInfo(DamageType.BaseDamage, 0, Game.Instance.WhoseTurn, Game.Instance.GetEnemyOf(Game.Instance.WhoseTurn), true, heroes));
+            Add(new DamageInfo(DamageType.BaseDamage, damage, Game.Instance.WhoseTurn, Game.Instance.GetEnemyOf(Game.Instance.WhoseTurn), true, heroes));
         }
 
         /// <summary>
