@@ -403,9 +403,12 @@ namespace Battle
             if (mana == 0)
                 return;
 
-            // Clamped to 0..ManaMax, yet the event reports the requested amount, not the applied
-            // one.
+            // Clamped to 0..ManaMax; the event reports the applied amount.
+            int old = this.mana;
             this.mana = Mathf.Clamp(this.mana + mana, 0, ManaMax);
+            mana = this.mana - old;
+            if (mana == 0)
+                return;
 
             if (mana > 0)
                 Actions.Send(Actions.ManaEvent.Getting, initiator, this, mana);
