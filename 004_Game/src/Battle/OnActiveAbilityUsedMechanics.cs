@@ -8,6 +8,7 @@ namespace Battle
     {
         private Base.OnActiveAbilityUsedMechanics info;
         private int turns;
+        private bool active;
         public OnActiveAbilityUsedMechanics(Base.OnActiveAbilityUsedMechanics info) : base(info)
         {
             this.info = info;
@@ -26,7 +27,7 @@ namespace Battle
             }
 
             // Countdown runs on FINISH_TURN only while active.
-            if (turns == 0)
+            if (!active)
             {
                 return;
             }
@@ -45,12 +46,14 @@ namespace Battle
         protected void ActivateMechanics()
         {
             turns = info.Duration;
+            active = true;
             ApplyForEachEffect(new OnActivateAbilityArgs());
         }
 
         protected void DeactivateMechanics()
         {
             turns = 0;
+            active = false;
             foreach (var element in Effects)
             {
                 element.Cancel();
