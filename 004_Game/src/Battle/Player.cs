@@ -226,7 +226,7 @@ namespace Battle
                 // Heroes with no active ability get int.MaxValue and sort last.
                 int p1 = (a == null || a.AbilityActive == null) ? int.MaxValue : a.AbilityActive.ActivationPriority;
                 int p2 = (b == null || b.AbilityActive == null) ? int.MaxValue : b.AbilityActive.ActivationPriority;
-                return p1.CompareTo(p2);
+                return (p1 != p2) ? p1.CompareTo(p2) : Array.IndexOf(squad, a).CompareTo(Array.IndexOf(squad, b));
             });
             abilities = heroesList.ToArray();
 
@@ -393,9 +393,10 @@ namespace Battle
         public virtual void YourTurn()
         {
             // unselect hero
-            if (selectedHero != null && onHeroUnselect != null)
+            if (selectedHero != null)
             {
-                onHeroUnselect(selectedHero);
+                if (onHeroUnselect != null)
+                    onHeroUnselect(selectedHero);
                 selectedHero = null;
             }
             if (onTurnStart != null) onTurnStart();
@@ -519,9 +520,10 @@ namespace Battle
         public virtual void TurnOfTheEnemy()
         {
             // unselect ability
-            if (selectedHero != null && onHeroUnselect != null)
+            if (selectedHero != null)
             {
-                onHeroUnselect(selectedHero);
+                if (onHeroUnselect != null)
+                    onHeroUnselect(selectedHero);
                 selectedHero = null;
             }
 
@@ -689,7 +691,7 @@ namespace Battle
 
                     //! activation of ability
                     useAbility = selectedHero;
-                    if (beforeActivateAbility != null) beforeActivateAbility(hero, null, hero.AbilityActive);      // try to fix Passive ability
+                    if (beforeActivateAbility != null) beforeActivateAbility(selectedHero, hero, selectedHero.AbilityActive);      // try to fix Passive ability
                     if (selectedHero.ActivateActiveAbility(hero))
                     { if (onActiveAbility != null) onActiveAbility(selectedHero, hero, selectedHero.AbilityActive); }
                     useAbility = null;
