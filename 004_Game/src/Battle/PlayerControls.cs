@@ -15,6 +15,7 @@ namespace Battle
     public class PlayerControls : Player
     {
         BotLogic.BotInfo botInfo;
+        int botTurn;
 
         /// <summary>
         /// Input starts disabled and is only turned on in YourTurn.
@@ -86,14 +87,22 @@ namespace Battle
             this.IsInputEnabled = true;
             base.YourTurn();
 
+            botTurn++;
             if (botInfo != null)
-                Coroutiner.Global.Start(BotLogic.SimpleLogic(botInfo, !Tutorial.IsComplete, false));
+                Coroutiner.Global.Start(RunWhileTurn(BotLogic.SimpleLogic(botInfo, !Tutorial.IsComplete, false), botTurn));
         }
 
         public override void TurnOfTheEnemy()
         {
+            botTurn++;
             base.TurnOfTheEnemy();
             this.IsInputEnabled = false;
+        }
+
+        private System.Collections.IEnumerator RunWhileTurn(System.Collections.IEnumerator logic, int turn)
+        {
+            while (turn == botTurn && logic.MoveNext())
+                yield return logic.Current;
         }
     }
 }
