@@ -69,7 +69,7 @@ namespace Battle.Visual
         {
             base.FlyStart();
 
-            axe = (GameObject)Instantiate(axePrefab, StartPoint, Quaternion.identity);
+            axe = (GameObject)Instantiate(axePrefab, Vector3.zero, Quaternion.identity);
             axe.transform.SetParent(this.transform, false);
             this.transform.position = StartPoint;
         }
