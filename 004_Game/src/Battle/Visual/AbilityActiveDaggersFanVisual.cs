@@ -50,7 +50,7 @@ namespace Battle.Visual
             Vector3 endPoint = EndPoint;
             endPoint.z += depthOffset;
             //CAST TO VECTOR2 to prevent jumping
-            Vector2 distByCoordinates = (EndPoint - StartPoint).normalized * spearPeakOffset;
+            Vector2 distByCoordinates = ((Vector2)(EndPoint - StartPoint)).normalized * spearPeakOffset;
             endPoint.x += distByCoordinates.x;
             endPoint.y += distByCoordinates.y;
             EndPoint = endPoint;
