@@ -74,10 +74,10 @@ namespace Battle.Visual
             float elapsed = 0f;
             while (elapsed <= time)
             {
-                // t is computed before elapsed advances, so the first frame starts at 0. The clamp
+                // t is computed after elapsed advances, so the last frame passes the end. The clamp
                 // makes the final frame use exactly 1 before the curve.
-                float t = elapsed / time;
                 elapsed += Time.deltaTime;
+                float t = elapsed / time;
                 if (t > 1f)
                 {
                     t = 1f;
@@ -108,7 +108,7 @@ namespace Battle.Visual
         {
             currentAnimationTotalTime += Time.deltaTime;
 
-            // runesPulsed is never reset by DestroyObjects, so later shows skip the pulse.
+            // runesPulsed is reset by DestroyObjects, so each show pulses once.
             if ((!runesPulsed) && (currentAnimationTotalTime >= runesPulseDelay))
             {
                 foreach (RuneVisualMultiton rvm in MultitonBehaviour<Rune, RuneVisualMultiton>.AllInstances)
@@ -130,11 +130,12 @@ namespace Battle.Visual
         }
 
         /// <summary>
-        /// iconLight is never destroyed here.
+        /// Destroys spawned objects and resets per-show state.
         /// </summary>
         private void DestroyObjects()
         {
             currentAnimationTotalTime = 0f; // just in case - reset time accumulator
+            runesPulsed = false;
             if (animalHead != null)
             {
                 Destroy(animalHead.gameObject);
@@ -149,6 +150,11 @@ namespace Battle.Visual
             {
                 Destroy(smoke.gameObject);
                 smoke = null;
+            }
+            if (iconLight != null)
+            {
+                Destroy(iconLight.gameObject);
+                iconLight = null;
             }
         }
     }
