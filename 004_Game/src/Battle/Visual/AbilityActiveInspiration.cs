@@ -38,7 +38,7 @@ namespace Battle.Visual
       // The timers run on a child object rather than on this component, and that object is
       // destroyed only after the containers are gone.
       GameObject coroutinerHolder = new GameObject("coroutiner");
-      coroutiner = coroutinerHolder.AddComponent<MonoBehaviour>();
+      coroutiner = coroutinerHolder.AddComponent<Coroutiner>();
       PlaceObjectInSelf(coroutinerHolder);
 
       dudes = BuildContainer(Point, dudesPrefab);
@@ -62,6 +62,8 @@ namespace Battle.Visual
       coroutiner.StartCoroutine(TakeMana());
       coroutiner.StartCoroutine(DeactivateWithDelay(animationLength));
     }
+
+    private class Coroutiner : MonoBehaviour { }
 
     IEnumerator TakeMana()
     {
