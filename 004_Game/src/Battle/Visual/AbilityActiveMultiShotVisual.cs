@@ -65,7 +65,7 @@ namespace Battle.Visual
     {
       base.FlyStart();
 
-      arrow = Instantiate(arrowPrefab, StartPoint, Quaternion.identity) as GameObject;
+      arrow = Instantiate(arrowPrefab, Vector3.zero, Quaternion.identity) as GameObject;
       arrow.transform.SetParent(transform, false);
 
       transform.position = StartPoint;
@@ -99,7 +99,18 @@ namespace Battle.Visual
 
     IEnumerator FlyEndPostActions()
     {
+      var shot = arrow;
       yield return new WaitForSeconds(flyEndDelay);
+      if (arrow != shot)
+        yield break;
+      ReleaseArrow();
+      OnDeactivate();
+    }
+
+    void ReleaseArrow()
+    {
+      if (arrow == null)
+        return;
       // Particle objects that destroy themselves are moved out of the arrow and stop emitting
       // before the arrow is destroyed, so they can fade out on their own.
       var dontDestroy = arrow.GetComponentsInChildren<ParticleSystemAutoDestroy>();
@@ -115,14 +126,14 @@ namespace Battle.Visual
       }
       Destroy(arrow);
       arrow = null;
-      OnDeactivate();
     }
 
     protected override void OnEffectCancel()
     {
       base.OnEffectCancel();
       Fly(EndPoint);
-      FlyEnd();
+      CreateDamage();
+      ReleaseArrow();
     }
   }
 }
