@@ -153,7 +153,7 @@ namespace Battle.Visual
         }
         else
         {
-          position = Mathf.Lerp(StartPoint, EndPoint, flySpeedCurve.Evaluate(t));
+          position = Vector3.Lerp(StartPoint, EndPoint, t);
         }
         // Each flight position is set to StartPoint.z plus depthOffset, whatever z the curve
         // gives.
