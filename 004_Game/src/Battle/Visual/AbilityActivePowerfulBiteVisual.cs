@@ -81,6 +81,7 @@ namespace Battle.Visual
 
             arrow = (GameObject)Instantiate(arrowPrefab, StartPoint, Quaternion.identity);
             arrow.transform.SetParent(transform, false);
+            arrow.transform.localPosition = Vector3.zero;
             transform.position = StartPoint;
             transform.rotation = Quaternion2DHelper.RotationWithDirection(EndPoint - StartPoint, -Mathf.PI / 2);
 
