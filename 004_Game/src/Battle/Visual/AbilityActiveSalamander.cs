@@ -81,7 +81,7 @@ namespace Battle.Visual
             // A separate helper object runs the animations and the deactivation timer
             // independently of this object's own coroutines.
             var container = new GameObject("coroutiner");
-            coroutiner = container.AddComponent<MonoBehaviour>();
+            coroutiner = container.AddComponent<CoroutineHost>();
             PlaceObjectInSelf(container);
 
             if (IsMainEffect)
@@ -149,6 +149,10 @@ namespace Battle.Visual
             base.OnEffectCancel();
             Fly(EndPoint);
             FlyEnd();
+        }
+
+        private class CoroutineHost : MonoBehaviour
+        {
         }
     }
 }
