@@ -58,7 +58,7 @@ namespace Battle.Visual
         {
             base.FlyStart();
 
-            arrow = (GameObject)Instantiate(arrowPrefab, StartPoint, Quaternion.identity);
+            arrow = (GameObject)Instantiate(arrowPrefab, Vector3.zero, Quaternion.identity);
             arrow.transform.SetParent(transform, false);
             // This object carries the arrow; Fly moves this object, not the arrow.
             transform.position = StartPoint;
@@ -98,7 +98,7 @@ namespace Battle.Visual
             yield return new WaitForSeconds(flyEndDelay);
             // Auto-destroy particle systems stop looping and move out of the arrow before it is
             // destroyed, so their trails can finish.
-            var dontDestroy = arrow.GetComponentsInChildren<ParticleSystemAutoDestroy>();
+            var dontDestroy = arrow != null ? arrow.GetComponentsInChildren<ParticleSystemAutoDestroy>() : new ParticleSystemAutoDestroy[0];
             foreach (var i in dontDestroy)
             {
                 ParticleSystem ps = i.GetComponent<ParticleSystem>();
@@ -109,7 +109,8 @@ namespace Battle.Visual
                 }
                 PlaceObjectInSelf(i);
             }
-            Destroy(arrow);
+            if (arrow != null)
+                Destroy(arrow);
             arrow = null;
             CreateDamage();
             OnDeactivate();
