@@ -33,6 +33,10 @@ namespace Battle.Visual
         private float startDelay;
         private Vector3 originalEndPoint = Vector3.zero;
 
+        private class Coroutiner : MonoBehaviour
+        {
+        }
+
         public bool IsMainEffect { get; set; }
 
         public int ShotIndex { get; set; }
@@ -65,7 +69,7 @@ namespace Battle.Visual
             // A helper object is created as a child so the animations and the timer run apart from
             // this component's state.
             var container = new GameObject("coroutiner");
-            coroutiner = container.AddComponent<MonoBehaviour>();
+            coroutiner = container.AddComponent<Coroutiner>();
             PlaceObjectInSelf(container);
 
             if (IsMainEffect)
@@ -103,8 +107,9 @@ namespace Battle.Visual
         {
             base.Fly(position);
             // Undoes the depth offset added in Prepare, so the spear flies at the path's z minus
-            // depthOffset. The spear must exist by now, since Wait builds it.
-            spear.position = position - Vector3.forward * depthOffset;
+            // depthOffset. The spear may not exist yet if the effect ends before Wait builds it.
+            if (spear != null)
+                spear.position = position - Vector3.forward * depthOffset;
         }
 
         protected override void FlyEnd()
