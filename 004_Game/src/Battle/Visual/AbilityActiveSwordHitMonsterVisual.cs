@@ -81,7 +81,7 @@ namespace Battle.Visual
 
             SheduleObjectAnimation(swordContainer, swordDelay);
             // The tween targets swordXOffset as an absolute world x, not an offset from the start.
-            StartCoroutine(TweenSwordPosition(swordContainer, swordTweenDelay, swordXOffset, swordTweenTime));
+            StartCoroutine(TweenSwordPosition(swordContainer, swordDelay + swordTweenDelay, swordXOffset, swordTweenTime));
 
             if (AffectedHeroes != null)
             {
@@ -130,6 +130,10 @@ namespace Battle.Visual
 
                 yield return null;
             }
+
+            var endPos = sword.position;
+            endPos.x = originalX;
+            sword.position = endPos;
         }
 
         /// <summary>
