@@ -26,6 +26,11 @@ namespace Battle.Visual
         private Transform damageEffectPrefab;
 
         private MonoBehaviour coroutiner;
+
+        private class CoroutineHost : MonoBehaviour
+        {
+        }
+
         private Transform shell;
         private Transform castHero;
         private Transform damageEffect;
@@ -90,7 +95,7 @@ namespace Battle.Visual
             var coroutineGO = new GameObject("coroutiner");
             // A child object runs the animations and lifetime timer so they go on apart from this
             // component.
-            coroutiner = coroutineGO.AddComponent<MonoBehaviour>();
+            coroutiner = coroutineGO.AddComponent<CoroutineHost>();
             PlaceObjectInSelf(coroutineGO, true);
 
             if (IsMainEffect)
@@ -128,12 +133,15 @@ namespace Battle.Visual
         }
 
         /// <summary>
-        /// Needs the shell built in Wait; a fly before that throws on the null shell.
+        /// Moves the shell built in Wait; before that only the base flight is moved.
         /// </summary>
         protected override void Fly(Vector3 position)
         {
             base.Fly(position);
-            shell.position = position;
+            if (shell != null)
+            {
+                shell.position = position;
+            }
         }
 
         protected override void FlyEnd()
