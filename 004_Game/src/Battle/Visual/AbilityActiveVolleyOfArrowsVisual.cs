@@ -86,7 +86,7 @@ namespace Battle.Visual
         protected override void FlyStart()
         {
             base.FlyStart();
-            arrow = (GameObject) Instantiate(arrowPrefab, StartPoint, Quaternion.identity);
+            arrow = (GameObject) Instantiate(arrowPrefab, Vector3.zero, Quaternion.identity);
             arrow.gameObject.SetActive(false);
             arrow.transform.SetParent(transform, false);
             // This object, not the arrow, carries the position and rotation; the arrow sits at its
