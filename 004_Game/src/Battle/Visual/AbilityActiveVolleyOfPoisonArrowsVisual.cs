@@ -58,9 +58,9 @@ namespace Battle.Visual
 		{
 			base.FlyStart();	
 			
-			// The arrow is parented with worldPositionStays false, so its StartPoint position
-			// becomes a local offset under this object, which is itself moved to StartPoint below.
-			arrow = (GameObject)Object.Instantiate(arrowPrefab, StartPoint, Quaternion.identity);
+			// The arrow is parented with worldPositionStays false at a zero local offset under this
+			// object, which is itself moved to StartPoint below.
+			arrow = (GameObject)Object.Instantiate(arrowPrefab, Vector3.zero, Quaternion.identity);
 			arrow.transform.SetParent(transform, false);
 			
 			transform.position = StartPoint;	
