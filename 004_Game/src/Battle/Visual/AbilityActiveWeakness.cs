@@ -19,6 +19,10 @@ namespace Battle.Visual
 		AnimatorUtilityGrabber grabber = new AnimatorUtilityGrabber ();
 		AnimatorUtilityGrabber grabberShell = new AnimatorUtilityGrabber ();
 		
+		private class Coroutiner : MonoBehaviour
+		{
+		}
+		
 		public bool IsMainEffect { get; set; }
 		
 		protected override void Prepare ()
@@ -39,7 +43,7 @@ namespace Battle.Visual
 			// A child object runs the coroutines, so they stop when it is destroyed at the end of
 			// DeactivateWithDelay.
 			GameObject go = new GameObject ("coroutiner");
-			coroutiner = go.AddComponent<MonoBehaviour> ();
+			coroutiner = go.AddComponent<Coroutiner> ();
 			PlaceObjectInSelf(go, true);
 			
 			castHero = BuildContainer (StartPoint, castHeroPrefab);
