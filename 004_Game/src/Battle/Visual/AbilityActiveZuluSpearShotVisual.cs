@@ -30,6 +30,10 @@ namespace Battle.Visual
 		Vector3 originalEndPoint = Vector3.zero;
 		float startDelay;
 		int castHeroSibling;
+
+		private class CoroutineRunner : MonoBehaviour
+		{
+		}
 		
 		public bool IsMainEffect { get; set; }
 		public int ShotIndex { get; set; }
@@ -63,7 +67,7 @@ namespace Battle.Visual
 			originalEndPoint.z = pos.z;
 
 			GameObject go = new GameObject ("coroutiner");
-			coroutiner = go.AddComponent<MonoBehaviour> ();
+			coroutiner = go.AddComponent<CoroutineRunner> ();
 			PlaceObjectInSelf(go, true);
 			
 			if(IsMainEffect)
