@@ -574,6 +574,8 @@ namespace Battle.Visual
             /// </summary>
             public AnimationAvalanche()
             {
+                AnimationConversion.ResetStateOnAvalanche();
+                AnimationDestroy.ResetStateOnAvalanche();
                 settings = RuneAnimationSettings.Instance.Fall;
                 Actions.OnActionRune += OnActionRune;
                 Actions.OnEvent += OnEvent;
@@ -630,8 +632,6 @@ namespace Battle.Visual
             /// <param name="previousAnimation">Предыдущая анимация.</param>
             public override void Execute(Animation nextAnimation, Animation previousAnimation)
             {
-                AnimationConversion.ResetStateOnAvalanche();
-                AnimationDestroy.ResetStateOnAvalanche();
                 if (!IsValid)
                     return;
                 if (listenEvents)
@@ -795,7 +795,7 @@ namespace Battle.Visual
                 if (manaReceiver != null)
                     for (int i = 0, count = manaReceiver.Count; i < count; i++)
                         manaReceivers.Add(new ManaReceiverInfo() { hero = manaReceiver[i], mana = mana[i], suitable = (manaReceiver[i].Class == action.Class) });
-                manaReceivers.Sort((a, b) => a.suitable == b.suitable ? UnityEngine.Random.Range(-1, 2) : b.suitable.CompareTo(a.suitable));
+                manaReceivers = manaReceivers.OrderByDescending(r => r.suitable).ThenBy(r => UnityEngine.Random.value).ToList();
 
                 if (Runes == null || Runes.Count < 1 || Center == null)
                     return;
@@ -918,7 +918,7 @@ namespace Battle.Visual
                             }
                         }
                     }
-                    if (Runes[i] is RuneBaseVisual)
+                    if (Runes[i] is RuneBaseVisual && Center != null)
                     {
                         if (action.Type == CombinationType.BonusLine || action.Type == CombinationType.BonusBomb || action.Type == CombinationType.Super)
                         {
@@ -932,7 +932,7 @@ namespace Battle.Visual
                         }
                     }
                 }
-                if (Runes.Count > 0)
+                if (Runes.Count > 0 && Center != null)
                 {
                     RuneVisual rune = Runes[Runes.Count - 1];
                     animationLength = rune.GetTotalDestroyDuration(Center, FieldVisual.Instance.DistanceBetweenCells(Center.Position, rune.PositionLocal));
@@ -1201,7 +1201,7 @@ namespace Battle.Visual
                                 Center.PlayConvertIn(Center);
                             }
                         }
-                        else
+                        else if (Center != null)
                             Center.PlayConvertIn(lastConvertedMixture, distanceToLastConvertedCenter);
                         break;
                     case 1:
@@ -1224,7 +1224,7 @@ namespace Battle.Visual
                                 if (pair.Key == HeroClass.None || pair.Key == HeroClass.All)
                                     continue;
                                 List<RuneVisual> runesClass = RunesAll.Where(rune => rune.Class == pair.Key).ToList();
-                                runesClass.Sort((a, b) => UnityEngine.Random.Range(-1, 2));
+                                runesClass = runesClass.OrderBy(rune => UnityEngine.Random.value).ToList();
                                 List<Hero> receivers = pair.Value.Keys.ToList();
                                 List<int> mana = pair.Value.Values.ToList();
                                 if (runesClass.Count >= pair.Value.Count)
@@ -1544,7 +1544,7 @@ namespace Battle.Visual
                     if (pair.Key == HeroClass.None || pair.Key == HeroClass.All)
                         continue;
                     List<RuneVisual> runesClass = RunesAll.Where(rune => rune.Class == pair.Key).ToList();
-                    runesClass.Sort((a, b) => UnityEngine.Random.Range(-1, 2));
+                    runesClass = runesClass.OrderBy(rune => UnityEngine.Random.value).ToList();
                     List<Hero> receivers = pair.Value.Keys.ToList();
                     List<int> mana = pair.Value.Values.ToList();
                     if (runesClass.Count >= pair.Value.Count)
@@ -1605,12 +1605,12 @@ namespace Battle.Visual
                         RunesAll[i].ActivePlayer = activePlayer;
                     if (RunesAll[i] != Center)
                     {
-                        int distanceToCenter = FieldVisual.Instance.DistanceBetweenCells(Center.Position, RunesAll[i].PositionLocal);
+                        int distanceToCenter = Center == null ? 0 : FieldVisual.Instance.DistanceBetweenCells(Center.Position, RunesAll[i].PositionLocal);
                         RunesAll[i].PlayDestroy(rune2, distanceToCenter, preDestroyDuration);
                     }
                 }
                 if (withoutDelivers.Count > 0)
-                    SingletonMonoBehaviour<AnimationsQueue>.Instance.StartCoroutine(ShowMana(withoutDelivers, Center.GetRune()));
+                    SingletonMonoBehaviour<AnimationsQueue>.Instance.StartCoroutine(ShowMana(withoutDelivers, Center == null ? null : Center.GetRune()));
             }
 
             /// <summary>
