@@ -85,10 +85,14 @@ namespace Battle.Visual
 			{
 				if(target != null)
 				{
-					// A swipe is sent as two taps. The source is tapped first only when nothing is
-					// selected yet, so an existing selection is not toggled off.
-					if(Game.Instance.SelectedCell == null)
+					// A swipe is sent as taps. The source is tapped first only when it is not
+					// selected yet, so it is not toggled off; another selection is toggled off first.
+					if(Game.Instance.SelectedCell != this.selected)
+					{
+						if(Game.Instance.SelectedCell != null)
+							Game.Instance.Player.TapOnCell(Game.Instance.SelectedCell);
 						Game.Instance.Player.TapOnCell(this.selected);
+					}
 					Game.Instance.Player.TapOnCell(target);
 				}
 
