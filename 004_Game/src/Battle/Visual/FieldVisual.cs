@@ -79,9 +79,8 @@ namespace Battle.Visual
         {
             position -= startPos;
             x = Mathf.RoundToInt(position.x / cellSize.x);
-            // The row is divided by cellSize.x, not cellSize.y, so this inverse matches
-            // GetCellPosition only while cells are square, as the default 1.542857 by 1.542857 is.
-            y = Mathf.RoundToInt(position.y / cellSize.x);
+            // The row is divided by cellSize.y, so this inverse matches GetCellPosition.
+            y = Mathf.RoundToInt(position.y / cellSize.y);
         }
 
         public int DistanceBetweenCells(Cell a, Cell b)
@@ -91,7 +90,7 @@ namespace Battle.Visual
                 return 0;
             }
 
-            return DistanceBetweenCells(new Vector3(a.X, a.Y), new Vector3(b.X, b.Y));
+            return DistanceBetweenCells(GetCellPosition(a), GetCellPosition(b));
         }
 
         public int DistanceBetweenCells(Vector3 a, Vector3 b)
