@@ -484,8 +484,11 @@ namespace Battle.Visual
                 lastManaText.SetText("+" + (lastManaInt += mana));
             }
 
-            // manaBar is not null-checked here, unlike elsewhere in this class.
-            manaBar.ReceiveMana(mana);
+            // manaBar is null-checked here, as elsewhere in this class.
+            if (manaBar != null)
+            {
+                manaBar.ReceiveMana(mana);
+            }
         }
 
         /// <summary>
