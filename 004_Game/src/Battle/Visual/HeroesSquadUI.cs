@@ -524,6 +524,7 @@ namespace Battle.Visual
             // The side is taken from isLocalPlayer, not from a stored player. Every effect lookup
             // below repeats the same choice, so both must stay in step.
             Player player = Game.Instance.GetPlayer(isLocalPlayer ? Game.PlayerType.Player : Game.PlayerType.Enemy);
+            effectsPlayer = player;
             player.OnNegativeEffectAdd += Player_EffectAdd;
             player.OnNegativeEffectCancel += Player_EffectRemove;
             player.OnNegativeEffectRemove += Player_EffectRemove;
@@ -559,8 +560,10 @@ namespace Battle.Visual
 
             // Both players' ability activations lock the icon update, not only this side's, so
             // icons stay frozen while any ability animation plays.
-            Game.Instance.Player.BeforeActivateAbility += Player_OnActiveAbility;
-            Game.Instance.Enemy.BeforeActivateAbility += Player_OnActiveAbility;
+            abilityPlayer = Game.Instance.Player;
+            abilityEnemy = Game.Instance.Enemy;
+            abilityPlayer.BeforeActivateAbility += Player_OnActiveAbility;
+            abilityEnemy.BeforeActivateAbility += Player_OnActiveAbility;
 
             Game.Instance.OnTurnStart += Instance_OnTurnStart;
             Actions.OnCombination += Actions_OnCombination;
@@ -596,9 +599,40 @@ namespace Battle.Visual
             }
             effectsIcons.Clear();
             updateForIcons.Clear();
+            foreach (var modifier in allModifiers.Keys)
+                modifier.OnChange -= Modifier_OnChange;
             allModifiers.Clear();
+            UnsubscribeFromPlayers();
             this.StopAllCoroutines();
             Actions.OnCombination -= Actions_OnCombination;
+        }
+
+        private void UnsubscribeFromPlayers()
+        {
+            if (effectsPlayer != null)
+            {
+                effectsPlayer.OnNegativeEffectAdd -= Player_EffectAdd;
+                effectsPlayer.OnNegativeEffectCancel -= Player_EffectRemove;
+                effectsPlayer.OnNegativeEffectRemove -= Player_EffectRemove;
+                effectsPlayer.OnPositiveEffectAdd -= Player_EffectAdd;
+                effectsPlayer.OnPositiveEffectCancel -= Player_EffectRemove;
+                effectsPlayer.OnPositiveEffectRemove -= Player_EffectRemove;
+                foreach (var hero in effectsPlayer.Squad)
+                {
+                    var mechanics = hero.AbilityActive.Mechanics as OnActivateInstantAbilityMechanics;
+                    if (mechanics != null)
+                        mechanics.OnBlockChange -= HeroesSquadUI_OnBlockChange;
+                }
+                effectsPlayer = null;
+            }
+            if (abilityPlayer != null)
+                abilityPlayer.BeforeActivateAbility -= Player_OnActiveAbility;
+            if (abilityEnemy != null)
+                abilityEnemy.BeforeActivateAbility -= Player_OnActiveAbility;
+            abilityPlayer = null;
+            abilityEnemy = null;
+            if (Game.Instance != null)
+                Game.Instance.OnTurnStart -= Instance_OnTurnStart;
         }
 
         /// <summary>
@@ -1110,8 +1144,10 @@ namespace Battle.Visual
         {
             yield return null;
 
-            foreach (var icon in updateForIcons)
+            while (updateForIcons.Count > 0)
             {
+                var icon = new List<KeyValuePair<HeroesIconsManager.IconEffectVisualType, NewState>>(updateForIcons)[0];
+                updateForIcons.Remove(icon.Key);
                 switch (icon.Value)
                 {
                     case NewState.Show:
@@ -1155,9 +1191,7 @@ namespace Battle.Visual
                 yield return new WaitForSeconds(0.2f);
             }
 
-            // Requests added while this coroutine waited between icons are cleared here as well,
-            // without being shown.
-            updateForIcons.Clear();
+            // Requests added while this coroutine waited between icons are taken by the loop too.
             updateIconsCoroutine = null;
         }
 
@@ -1192,6 +1226,9 @@ namespace Battle.Visual
         private bool lockUpdate = false;
         private bool moveCompleted;
         private bool abilitiesUsed;
+        private Player effectsPlayer;
+        private Player abilityPlayer;
+        private Player abilityEnemy;
 
         /// <summary>
         /// Picks the side this component represents: the static slot it fills, whose player data it
@@ -1337,6 +1374,7 @@ namespace Battle.Visual
         private void OnDestroy()
         {
             BattleController.OnBattleStart -= Battle_BattleController_OnBattleStart;
+            DestroyIcons();
 
             if (isLocalPlayer == true)
             {
@@ -1455,6 +1493,8 @@ namespace Battle.Visual
                     icon.LinkWithSquadUI(this);
             }
 
+            if (rank != null)
+                Destroy(rank.gameObject);
             rank = Instantiate(rankPrefab);
             rank.transform.SetParent(rankRoot, false);
             rank.SetPlayer(player.Info, false);
@@ -2751,10 +2791,9 @@ namespace Battle.Visual
                 {
                     ability.OnDeactivateEvent -= OnDeactivateShot;
                     
-                    // Each deactivation lowers the count. Only the one that brings it below 1
-                    // destroys its own shot object.
-                    if ((this.count = this.count - 1) < 1)
-                        Destroy(ability.gameObject);
+                    // Each deactivation lowers the count and destroys its own shot object.
+                    this.count = this.count - 1;
+                    Destroy(ability.gameObject);
                 }
             }
         }
