@@ -112,6 +112,7 @@ namespace Battle.Visual
         }
 
         private bool damageIsPlay = false;
+        private int damageAnimationsCount = 0;
 
         private UnityEngine.Vector3 battleScreenWorldSize = UnityEngine.Vector3.zero;
 
@@ -227,6 +228,7 @@ namespace Battle.Visual
         /// </summary>
         private IEnumerator DamageAnimation(float value, int intDamage, HealthManager.DamageType damageType)
         {
+            damageAnimationsCount++;
             damageIsPlay = true;
 
             // These fields are cleared every time, so the merge branches further down always build
@@ -318,19 +320,22 @@ namespace Battle.Visual
                     lastDamageEffect.transform.localScale = UnityEngine.Vector3.one;
                 }
 
-                var pos = lastDamageEffect.transform.position;
-                // Clamped to within 1.75 world units of each screen edge so the number stays on
-                // screen.
-                var sidePadding = 1.75f;
-                if (pos.x < -this.battleScreenWorldSize.x + sidePadding)
+                if (lastDamageEffect != null)
                 {
-                    pos.x = -this.battleScreenWorldSize.x + sidePadding;
+                    var pos = lastDamageEffect.transform.position;
+                    // Clamped to within 1.75 world units of each screen edge so the number stays on
+                    // screen.
+                    var sidePadding = 1.75f;
+                    if (pos.x < -this.battleScreenWorldSize.x + sidePadding)
+                    {
+                        pos.x = -this.battleScreenWorldSize.x + sidePadding;
+                    }
+                    if (pos.x > this.battleScreenWorldSize.x - sidePadding)
+                    {
+                        pos.x = this.battleScreenWorldSize.x - sidePadding;
+                    }
+                    lastDamageEffect.transform.position = pos;
                 }
-                if (pos.x > this.battleScreenWorldSize.x - sidePadding)
-                {
-                    pos.x = this.battleScreenWorldSize.x - sidePadding;
-                }
-                lastDamageEffect.transform.position = pos;
             }
 
 
@@ -353,7 +358,8 @@ namespace Battle.Visual
                 yield return null;
             }
 
-            damageIsPlay = false;
+            damageAnimationsCount--;
+            damageIsPlay = damageAnimationsCount > 0;
         }
 
         /// <summary>
@@ -576,6 +582,11 @@ namespace Battle.Visual
 
         private void OnDestroy()
         {
+            var game = SingletonBehaviour<Game>.Instance;
+            var gamePlayer = game != null ? game.GetPlayer(this.player) : null;
+            if (gamePlayer != null)
+                gamePlayer.OnHealthMaxChanged -= OnHealthMaxChanged;
+
             if (this.player == Game.PlayerType.Enemy)
                 LifeBar.EnemyBar = null;
             else
