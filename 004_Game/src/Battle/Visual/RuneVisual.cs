@@ -329,6 +329,8 @@ namespace Battle.Visual
             transform.localScale = Vector2.zero;
             transform.position = new Vector3(-100500, 0);
             alreadyDestroyed = false;
+            IsConvertedFromAnotherRune = false;
+            parentRune = null;
             pool.Push(this);
             transform.parent = null;
 
@@ -477,7 +479,7 @@ namespace Battle.Visual
             }
             // Sends the mana stored for this hero, or 0 if none is stored. Portrait feedback is
             // shown only for a hero of this rune's class.
-            PlayFlyIconToPoint(t, 0, hero, Mana == null || !Mana.ContainsKey(hero) ? 0 : Mana[hero]);
+            PlayFlyIconToPoint(t, 0, hero, hero == null || Mana == null || !Mana.ContainsKey(hero) ? 0 : Mana[hero]);
         }
 
         public virtual void PlayFakeRunePulse()
@@ -486,17 +488,17 @@ namespace Battle.Visual
             var pos = runeRoot.position;
             pos.z--;
             t.position = pos;
-            t.localScale = runeNull.lossyScale;
-            t.rotation = runeNull.rotation;
+            t.localScale = runeRoot.lossyScale;
+            t.rotation = runeRoot.rotation;
 
             GameObject parent = new GameObject("fakeRuneContainer");
             parent.transform.position = pos;
             parent.transform.localScale = Vector3.one;
             parent.transform.rotation = Quaternion.identity;
 
-            t.SetParent(parent.transform, false);
+            t.SetParent(parent.transform, true);
 
-            var behaviour = parent.gameObject.AddComponent<MonoBehaviour>();
+            var behaviour = parent.gameObject.AddComponent<CoroutineHost>();
             behaviour.StartCoroutine(RuneNoFlyPulse(parent.transform));
         }
 
@@ -1079,6 +1081,8 @@ namespace Battle.Visual
                 delay -= Time.deltaTime;
                 yield return null;
             }
+            if (!icon.IsChildOf(transform))
+                Destroy(icon.gameObject);
             ReturnToPool();
         }
 
@@ -1110,13 +1114,15 @@ namespace Battle.Visual
                 yield return null;
             }
 
+            if (!icon.IsChildOf(transform))
+                Destroy(icon.gameObject);
             ReturnToPool();
         }
 
         /// <summary>
         /// Pulse for the clone made by PlayFakeRunePulse: stops its particles, plays IconNoFly on
-        /// its animators, waits IconNoFlyAnimationTime, then returns this rune to the pool. The
-        /// coroutine runs on the container's behaviour, so it keeps going after this rune is
+        /// its animators, waits IconNoFlyAnimationTime, then destroys the container with the clone.
+        /// The coroutine runs on the container's behaviour, so it keeps going after this rune is
         /// pooled.
         /// </summary>
         protected IEnumerator RuneNoFlyPulse(Transform rune)
@@ -1142,9 +1148,13 @@ namespace Battle.Visual
                 yield return null;
             }
 
-            ReturnToPool();
+            Destroy(rune.gameObject);
         }
 
+
+        private class CoroutineHost : MonoBehaviour
+        {
+        }
 
         #region MonoBehaviorSupport
 
