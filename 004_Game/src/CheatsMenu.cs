@@ -39,6 +39,7 @@ public class CheatsMenu : IDebugConsole
 	private static int currentHeroId = -1;
 	readonly bool[] showOnlyInHub = { false, false, true, true, true, true, true, true, true, true, false, false, false, true, true, true, true, true, true };
 	private bool changed = false;
+	private static bool notificationScheduled = false;
 
 	public CheatsMenu()
 	{
@@ -319,6 +320,11 @@ public class CheatsMenu : IDebugConsole
 	
 	private void ScheduleNotification()
 	{
+		if (notificationScheduled)
+		{
+			return;
+		}
+		notificationScheduled = true;
 		Debug.Log("[DEBUG]:CheatMenu:ScheduleNotification - Adding notification push notification");
 
 		LocalNotificationsController.Instance.OnSheduleNotifications += delegate
