@@ -42,6 +42,7 @@ public sealed class CompoundSprite : MonoCached
     /// </summary>
     [NonSerialized] private Vector3[] vertices = null;
     [NonSerialized] private Color32[] colors = null;
+    [NonSerialized] private bool hiddenWhenEmpty = false;
 
     [SerializeField]
     private Vector2 scale = Vector2.one;
@@ -161,8 +162,15 @@ public sealed class CompoundSprite : MonoCached
         // With no meshes, the renderer is hidden and the previous merged mesh is left as it was.
         if (this.meshes == null || this.meshes.Length < 1)
         {
+            this.hiddenWhenEmpty |= Visible;
             Visible = false;
             return;
+        }
+
+        if (this.hiddenWhenEmpty)
+        {
+            this.hiddenWhenEmpty = false;
+            Visible = true;
         }
 
         if (this.mesh == null)
@@ -255,6 +263,9 @@ public sealed class CompoundSprite : MonoCached
     }
 
     private void RebuildColor() {
+        if (this.colors == null) {
+            return;
+        }
         var color32 = (Color32)this.color;
         // Overwrites every cached colour, and the array length stays as the last Rebuild set it.
         for (int i = 0, count = this.colors.Length; i < count; ++i) {
@@ -264,6 +275,9 @@ public sealed class CompoundSprite : MonoCached
     }
 
     private void RebuildPosition() {
+        if (this.meshes == null || this.vertices == null) {
+            return;
+        }
         var voff = 0;
         foreach (var mesh in this.meshes) {
             if (mesh == null) {
