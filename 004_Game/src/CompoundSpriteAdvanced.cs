@@ -194,11 +194,11 @@ public sealed class CompoundSpriteAdvanced : MonoCached, IEnumerable<CompoundSpr
                                                                 (bounds.center.y * scale.y + offset.y) * owner.scale.y + owner.offset.y, 0f);
                 }
 
-                // Size is multiplied by half the combined scale and can be negative when a scale
+                // Size is multiplied by the combined scale and can be negative when a scale
                 // is negative.
                 var size = bounds.size;
-                size.x *= 0.5f * scale.x * owner.scale.x;
-                size.y *= 0.5f * scale.y * owner.scale.y;
+                size.x *= scale.x * owner.scale.x;
+                size.y *= scale.y * owner.scale.y;
 
                 return new Bounds(center, size);
             }
