@@ -272,7 +272,7 @@ public static class Configs
                     inString = true;
             }
 
-            wasSlash = x == '\\';
+            wasSlash = x == '\\' && !wasSlash;
         }
 
         return res.ToString();
@@ -294,6 +294,7 @@ public static class Configs
         var wasSlash = false;
 
         var wasTag = false;
+        var text = new StringBuilder();
 
         try
         {
@@ -336,12 +337,19 @@ public static class Configs
                 }
                 else if (x == '<')
                 {
+                    if (text.ToString().Trim().Length > 0)
+                        res.Append(text.ToString());
+                    text.Length = 0;
                     res.Append(x);
                     wasTag = true;
                 }
+                else
+                {
+                    text.Append(x);
+                }
             }
 
-            wasSlash = x == '\\';
+            wasSlash = x == '\\' && !wasSlash;
         }
 
         return res.ToString();
