@@ -1,6 +1,7 @@
 /*
  * Provides one shared crash reporter that forwards Unity errors and exceptions to a native Android
- * reporter. Instance creates the Android implementation on first access and keeps it in a static
+ * reporter. Instance creates the Android implementation on first access (a dummy one on other
+ * platforms and in the editor) and keeps it in a static
  * field. Callers then invoke Initialize, which loads the Java classes, starts the reporting
  * session and registers LogCallBack. From then on, every logged Error or Exception except
  * failed-connection messages is sent with its stack trace to the Java side.
@@ -18,7 +19,7 @@ public abstract class CrashReporterAbstract
     public static CrashReporterAbstract Instance{
 		get{
 			if(instance == null)	//об задачи не делать Singleton, т.к. класс вспомогательный и поэтому должен "выжить" после смены/reload сцен.
-				 instance = new CrashReporterAndroid();
+				 instance = Application.platform == RuntimePlatform.Android ? (CrashReporterAbstract)new CrashReporterAndroid() : new CrashReporterDummy();
 			return instance;
 		}
 	}
