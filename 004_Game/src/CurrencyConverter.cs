@@ -62,6 +62,10 @@ public static class CurrencyConverter {
             {
                 Debug.LogErrorF("Exception while parse currency convertation info for \"{0}\": {1}", currency, ex);
             }
+            finally
+            {
+                www.Dispose();
+            }
 
             if (responce == null)
             {
