@@ -139,33 +139,35 @@ public class DebugConsole : MonoCached {
     private void Application_logMessageReceived(string log, string stackTrace, LogType type) {
         Color color = Color.white;
         log = ReplaseTabs(log);
-        switch (type) {
-            case LogType.Warning:
-                color = Color.yellow;
-                warningsCount += 1;
-                break;
-            case LogType.Error:
-                color = Color.red;
-                log += " stack trace: " + stackTrace;
-                errorsCount += 1;
-                break;
-            case LogType.Exception:
-                color = new Color(1f, 0.5f, 0.5f);
-                log += " stack trace: " + stackTrace;
-                consoleButtonTextColor = Color.yellow;
-                consoleButtonTitle = "Debug\n+EXCEPTION!";
-                exceptionsCount += 1;
-                break;
-            case LogType.Assert:
-                color = Color.blue;
-                log += " stack trace: " + stackTrace;
-                break;
-            default:
-                color = Color.white;
-                break;
-        }
+        lock (logs) {
+            switch (type) {
+                case LogType.Warning:
+                    color = Color.yellow;
+                    warningsCount += 1;
+                    break;
+                case LogType.Error:
+                    color = Color.red;
+                    log += " stack trace: " + stackTrace;
+                    errorsCount += 1;
+                    break;
+                case LogType.Exception:
+                    color = new Color(1f, 0.5f, 0.5f);
+                    log += " stack trace: " + stackTrace;
+                    consoleButtonTextColor = Color.yellow;
+                    consoleButtonTitle = "Debug\n+EXCEPTION!";
+                    exceptionsCount += 1;
+                    break;
+                case LogType.Assert:
+                    color = Color.blue;
+                    log += " stack trace: " + stackTrace;
+                    break;
+                default:
+                    color = Color.white;
+                    break;
+            }
 
-        logs.Add(new LogInfo { messsage = log, color = color });
+            logs.Add(new LogInfo { messsage = log, color = color });
+        }
 
         // apply shift up if on touch
         if (!touched) {
@@ -260,8 +262,10 @@ public class DebugConsole : MonoCached {
                     if (GUILayout.Button("Send log", GUILayout.Height(height / 20f))) {
                         var htmlLog = new StringBuilder();
                         htmlLog.AppendLine("<html><body style=\"background-color:#202020;font-family:consolas;\">");
-                        foreach (var log in logs) {
-                            htmlLog.AppendLine(string.Format("<font color=\"#{1}\">{0}</font><br/>", log.messsage, ColorUtility.ToHtmlStringRGB(log.color)));
+                        lock (logs) {
+                            foreach (var log in logs) {
+                                htmlLog.AppendLine(string.Format("<font color=\"#{1}\">{0}</font><br/>", log.messsage, ColorUtility.ToHtmlStringRGB(log.color)));
+                            }
                         }
                         htmlLog.AppendLine("</body></html>");
                         string htmlText = htmlLog.ToString();
@@ -272,22 +276,26 @@ public class DebugConsole : MonoCached {
                         Coroutiner.StartCoroutine(SendLogToServer(jsonText));
                     }
                     if (GUILayout.Button("Clear log", GUILayout.Height(height / 20f))) {
-                        logs.Clear();
-                        warningsCount = 0;
-                        errorsCount = 0;
-                        exceptionsCount = 0;
+                        lock (logs) {
+                            logs.Clear();
+                            warningsCount = 0;
+                            errorsCount = 0;
+                            exceptionsCount = 0;
+                        }
                     }
                     GUILayout.EndHorizontal();
                     scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.Width(width), GUILayout.Height(height - (customConsoleIndex < 0 && !showNetDebug ? 100f : 50f) - height / 20f));
                     logScrollView = true;
                     var prevColor = GUI.color;
                     var prevLogColor = Color.black;
-                    for (int i = Mathf.Max(0, logs.Count - 500), count = logs.Count; i < count; i++) {
-                        var log = logs[i];
-                        // prev color for visualising of same logs (for example, logs from updates)
-                        GUI.color = log.color != prevLogColor ? log.color : log.color * new Color(0.85f, 0.85f, 0.85f, 1f);
-                        prevLogColor = log.color != prevLogColor ? log.color : Color.black;
-                        GUILayout.Label(log.messsage, logStyle, GUILayout.Height(logStyle.CalcHeight(new GUIContent(log.messsage + "\n"), width)));
+                    lock (logs) {
+                        for (int i = Mathf.Max(0, logs.Count - 500), count = logs.Count; i < count; i++) {
+                            var log = logs[i];
+                            // prev color for visualising of same logs (for example, logs from updates)
+                            GUI.color = log.color != prevLogColor ? log.color : log.color * new Color(0.85f, 0.85f, 0.85f, 1f);
+                            prevLogColor = log.color != prevLogColor ? log.color : Color.black;
+                            GUILayout.Label(log.messsage, logStyle, GUILayout.Height(logStyle.CalcHeight(new GUIContent(log.messsage + "\n"), width)));
+                        }
                     }
                     GUI.color = prevColor;
                     logScrollView = false;
@@ -367,7 +375,7 @@ public class DebugConsole : MonoCached {
         }
         GUILayout.BeginHorizontal();
 
-        var consoleDisclosureStyle = GUI.skin.button;
+        var consoleDisclosureStyle = new GUIStyle(GUI.skin.button);
         consoleDisclosureStyle.normal.textColor = consoleButtonTextColor;
         if (GUILayout.Button(consoleButtonTitle, consoleDisclosureStyle, GUILayout.ExpandHeight(true), GUILayout.ExpandWidth(false), GUILayout.MinWidth(150f)) || customConsoleClosedAndReset) {
             // add condition if active net debug or custom console (standalone or in case of touch on standalone)
@@ -391,13 +399,14 @@ public class DebugConsole : MonoCached {
                 touched = false; // skip all touches until draged log view again
                 scrollPosition.y = float.MaxValue; // For some reasons it not works out of list event. So we use this always
                 if (!showDebug) {
-                    try
-                    {
-                        for (var i = customConsoles.Count - 1; i > -1; i--) {
+                    for (var i = customConsoles.Count - 1; i > -1; i--) {
+                        try
+                        {
                             customConsoles[i].Close();
+                        } catch (Exception e) {
+                            // don't know why this crash; keep closing the rest
+                            UnityEngine.Debug.LogException(e);
                         }
-                    } catch (Exception) {
-                        // don't know why this crash. logs are clear
                     }
                 }
             }
