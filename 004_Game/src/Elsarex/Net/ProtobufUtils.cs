@@ -141,8 +141,11 @@ namespace Elsarex.Net
 						else if (type.IsArray)
 						{
 							text2 = text2 + "= array " + str + "\n";
-							// Arrays are treated as byte[] and shown as base64.
-							text2 = text2 + text + "    base64: " + Convert.ToBase64String(value as byte[]) + "\n";
+							// Byte arrays are shown as base64; other arrays show only their type.
+							if (value is byte[])
+							{
+								text2 = text2 + text + "    base64: " + Convert.ToBase64String(value as byte[]) + "\n";
+							}
 						}
 						else if (type.IsClass)
 						{
