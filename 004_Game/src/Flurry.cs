@@ -30,7 +30,9 @@ public class Flurry : MonoBehaviour
     {
         DontDestroyOnLoad(gameObject);
         Debug.Log("Initialize Flurry...");
+#if UNITY_IOS || UNITY_ANDROID
         NativeInit();
+#endif
     }
 
 #if UNITY_IOS
