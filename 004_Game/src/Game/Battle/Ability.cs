@@ -65,6 +65,9 @@ namespace Game.Battle
         public int ActivationPriority { get { return info.ActivationPriority; } }
         public bool IsDamage {
             get {
+                if (mechanics == null) {
+                    return false;
+                }
                 foreach (var effect in mechanics.Effects) {
                     if (effect.IsDamageEffect) {
                         return true;
@@ -102,7 +105,10 @@ namespace Game.Battle
 
         private void OnBattleStart()
         {
-            mechanics.Init(this, hero, playerOwner.Squad, Session.Instance.GetEnemyOf(playerOwner).Squad);
+            if (mechanics != null)
+            {
+                mechanics.Init(this, hero, playerOwner.Squad, Session.Instance.GetEnemyOf(playerOwner).Squad);
+            }
         }
 
         private static Dictionary<string, Type> GetClasses(string nameSpace)
