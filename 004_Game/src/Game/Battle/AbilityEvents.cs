@@ -21,6 +21,19 @@ namespace Game.Battle
 		public void Halt()
 		{
 			subscribers.Clear();
+
+			Actions.OnDamage -= Actions_OnDamage;
+			if (Session.Instance.Player != null)
+				Session.Instance.Player.OnTurnEnd -= Player_OnTurnEnd;
+			if (Session.Instance.Enemy != null)
+				Session.Instance.Enemy.OnTurnEnd -= Enemy_OnTurnEnd;
+
+			Actions.OnActionRune -= Actions_OnActionRune;
+			Actions.OnDestroy -= Actions_OnDestroy;
+			Session.Instance.OnTurnStart -= Game_Instance_OnTurnStart;
+			Actions.OnManaDeprive -= Actions_OnManaChange;
+			Actions.OnManaGetting -= Actions_OnManaChange;
+			Actions.OnManaSpend -= Actions_OnManaChange;
 		}
 
 		public void OnCombination(Match3.Mechanics.Combination obj, int mana, List<Hero> manaReceiver)
@@ -278,7 +291,9 @@ namespace Game.Battle
 				{
 					for (int i = 0; i < player.Squad.Count(); i++)
 					{
-						effect = EffectFactory.GetEffect(setOfHeroes.settings.Effect, hero, setProgress, player, null);
+						var squadHero = player.Squad.ElementAt(i);
+						if (squadHero == null) continue;
+						effect = EffectFactory.GetEffect(setOfHeroes.settings.Effect, squadHero, setProgress, player, null);
 						effect.Apply(null, true);
 					}
 				}
@@ -298,7 +313,7 @@ namespace Game.Battle
 			{
 				foreach (var hero in player.Squad)
 				{
-					if (EventsExtensions.Contains(eventInfo.VulnerableClasses, hero.Class))
+					if (hero != null && EventsExtensions.Contains(eventInfo.VulnerableClasses, hero.Class))
 					{
 						hero.ModifierDamagePersent.Positive += eventInfo.VulnerablePercent;
 						hero.ModifierAbilityDamagePersent.Positive += eventInfo.VulnerablePercent;
