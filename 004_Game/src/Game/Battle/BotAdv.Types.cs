@@ -81,7 +81,7 @@ namespace Game.Battle
 
 					case HeroAbility.DamageBuff:
 					{
-						abilityPriority = (float)(GetAbilitiesCount(player, HeroAbility.Damage) + GetAbilitiesCount(player, HeroAbility.Bleeding)) / (float)(player.heroes.Length - 1);
+						abilityPriority = player.heroes.Length > 1 ? (float)(GetAbilitiesCount(player, HeroAbility.Damage) + GetAbilitiesCount(player, HeroAbility.Bleeding)) / (float)(player.heroes.Length - 1) : 0.0f;
 						break;
 					}
 
@@ -247,7 +247,7 @@ namespace Game.Battle
 					
 					case HeroAbility.Heal:
 					{
-						turnPriority = player.player.Health < player.player.HealthMax ? player.player.NormalizedHealth * 0.85f + 0.15f : 0.0f;
+						turnPriority = player.player.Health < player.player.HealthMax ? (1.0f - player.player.NormalizedHealth) * 0.85f + 0.15f : 0.0f;
 						break;
 					}
 					
@@ -315,7 +315,7 @@ namespace Game.Battle
 					if (h == hero || h.ability != hero.ability)
 						continue;
 
-					baseEffect = hero.hero.AbilityActive.Mechanics.Effects[0].BaseEffect;
+					baseEffect = h.hero.AbilityActive.Mechanics.Effects[0].BaseEffect;
 					valueFormula = baseEffect.ValueFormula;
 					var	d = (int)baseEffect.ModifyValue(valueFormula != null ? FormulaManager.GetFormula(valueFormula, h.hero.Info).ValueInt : 0);
 					if (h.ability == HeroAbility.Damage)
