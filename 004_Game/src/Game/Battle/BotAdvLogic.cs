@@ -98,7 +98,7 @@ namespace Game.Battle
 			var	power = 1.0f;
 			foreach (var combo in move.Type)
 			{
-				value += comboObviousness[combo] * power;
+				value += (comboObviousness.ContainsKey(combo) ? comboObviousness[combo] : 0) * power;
 				power *= info.intellectuality;
 			}
 
@@ -111,7 +111,7 @@ namespace Game.Battle
 				power = 1.0f;
 				foreach (var combo in m.Type)
 				{
-					average += comboObviousness[combo] * power;
+					average += (comboObviousness.ContainsKey(combo) ? comboObviousness[combo] : 0) * power;
 					power *= info.intellectuality;
 				}
 			}
