@@ -72,6 +72,12 @@ namespace Game.Battle
 			{
 				heroes.Clear();
 
+				if (Session.Instance == null)
+				{
+					info.logic = null;
+					yield break;
+				}
+
 				if (Session.Instance.GameTimer.Duration - Session.Instance.GameTimer.Time > 3f)
 				{
 					for (int i = 0, iend = info.squad.Length; i < iend; ++i)
@@ -90,8 +96,6 @@ namespace Game.Battle
 
 				if (heroes.Count > 0)
 				{
-					heroes.Sort((a, b) => Random.value.CompareTo(Random.value));
-
 					if (Session.Instance == null)
 					{
 						info.logic = null;
@@ -99,7 +103,7 @@ namespace Game.Battle
 					}
 
 					var enemy = Session.Instance.GetEnemyOf(info.player);
-					var activeHero = heroes[0];
+					var activeHero = heroes[Random.Range(0, heroes.Count)];
 
 					if (activeHero.IsActiveAbilityParametrized)
 					{
@@ -142,9 +146,19 @@ namespace Game.Battle
 							yield break;
 						}
 
-						Hero target = null;
-						while (target == null)
-							target = enemy.Squad[Random.Range(0, enemy.Squad.Length)];
+						var targets = new List<Hero>(enemy.Squad.Length);
+						foreach (var h in enemy.Squad)
+							if (h != null)
+								targets.Add(h);
+
+						if (targets.Count == 0)
+						{
+							info.selectedHero = null;
+							activations[activeHero] = 2;
+							continue;
+						}
+
+						Hero target = targets[Random.Range(0, targets.Count)];
 
 						if (Session.Instance.Status != Session.GameStatus.Battle)
 							yield break;
@@ -185,7 +199,7 @@ namespace Game.Battle
 
 			foreach (var hero in info.squad)
 			{
-				if (hero != null && hero.AbilityActive.ManaCost > hero.Mana)
+				if (hero != null && hero.AbilityActive != null && hero.AbilityActive.ManaCost > hero.Mana)
 				{
 					if (hero.AbilityActive.IsDamage)
 						classPriority |= hero.Class;
