@@ -458,7 +458,7 @@ namespace Game.Battle
       }
 
       Player[] targets = Targets;
-      if (targets.Length > 0)
+      if (targets.Length > 0 && baseEffect.IsPercent && !baseEffect.IsNegative)
       {
         Modifier curVal = targets[0].ModifierDefencePersent;
         int limit = SingletonBehaviour<BattleCoeffs>.Instance.DefencePositiveLimit;
