@@ -344,7 +344,7 @@ namespace Game.Battle
             bool isSameUser = Player != null && Enemy != null && Player.Info.Name == Enemy.Info.Name;
             if (Player != null)
             {
-                error = error || Player.Synchronize(lastServerState.Player, isSameUser ? "LocalPlayer" : null, log);
+                error = Player.Synchronize(lastServerState.Player, isSameUser ? "LocalPlayer" : null, log) || error;
             }
             #region difference
             if (log.Length > difference)
@@ -355,7 +355,7 @@ namespace Game.Battle
             #endregion
             if (Enemy != null)
             {
-                error = error || Enemy.Synchronize(lastServerState.Enemy, isSameUser ? "RemotePlayer" : null , log);
+                error = Enemy.Synchronize(lastServerState.Enemy, isSameUser ? "RemotePlayer" : null , log) || error;
             }
             #region difference
             if (log.Length > difference)
@@ -825,6 +825,11 @@ namespace Game.Battle
                 {
                     Debug.Log("Play draw because server error");
                     Draw();
+                    isGameEndDone = true;
+                    if (timer != null)
+                    {
+                        timer.Tick -= OnTick;
+                    }
                     yield break;
                 }
 
