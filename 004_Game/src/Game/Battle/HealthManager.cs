@@ -173,7 +173,7 @@ namespace Game.Battle
 
 		private void Hit(int damage, List<Hero> heroes = null)
 		{
-			Add(new DamageInfo(DamageType.BaseDamage, 0, SingletonBehaviour<Session>.Instance.WhoseTurn,
+			Add(new DamageInfo(DamageType.BaseDamage, damage, SingletonBehaviour<Session>.Instance.WhoseTurn,
 				SingletonBehaviour<Session>.Instance.GetEnemyOf(SingletonBehaviour<Session>.Instance.WhoseTurn), true, heroes));
 		}
 
