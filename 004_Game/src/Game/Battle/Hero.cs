@@ -324,7 +324,13 @@ namespace Game.Battle
             {
                 return;
             }
+            int old = this.mana;
             this.mana = Mathf.Clamp(this.mana + mana, 0, ManaMax);
+            mana = this.mana - old;
+            if (mana == 0)
+            {
+                return;
+            }
 
             if (mana > 0)
             {
@@ -555,20 +561,20 @@ namespace Game.Battle
                 }
                 mana = heroState.Mana;
             }
-            hasDifferences = hasDifferences || modifierAbilityDamage.Synchronize(heroState.AbilityDamage, prefix + ".modifierAbilityDamage", log);
-            hasDifferences = hasDifferences || modifierAbilityDamagePersent.Synchronize(heroState.AbilityDamagePersent, prefix + ".modifierAbilityDamagePersent", log);
-            hasDifferences = hasDifferences || modifierDamage.Synchronize(heroState.Damage, prefix + ".modifierDamage", log);
-            hasDifferences = hasDifferences || modifierDamagePersent.Synchronize(heroState.DamagePersent, prefix + ".modifierDamagePersent", log);
-            hasDifferences = hasDifferences || modifierManaDeprive.Synchronize(heroState.ManaDeprive, prefix + ".modifierManaDeprive", log);
-            hasDifferences = hasDifferences || modifierManaDeprivePersent.Synchronize(heroState.ManaDeprivePersent, prefix + ".modifierManaDeprivePersent", log);
-            hasDifferences = hasDifferences || modifierManaGetting.Synchronize(heroState.ManaGetting, prefix + ".modifierManaGetting", log);
-            hasDifferences = hasDifferences || modifierManaGettingPersent.Synchronize(heroState.ManaGettingPersent, prefix + ".modifierManaGettingPersent", log);
-            hasDifferences = hasDifferences || modifierManaGettingForRunes.Synchronize(heroState.ManaGettingForRunes, prefix + ".modifierManaGettingForRunes", log);
-            hasDifferences = hasDifferences || modifierManaGettingForRunesPersent.Synchronize(heroState.ManaGettingForRunesPersent, prefix + ".modifierManaGettingForRunesPersent", log);
-            hasDifferences = hasDifferences || modifierHealth.Synchronize(heroState.Health, prefix + ".modifierHealth", log);
-            hasDifferences = hasDifferences || modifierHealthPersent.Synchronize(heroState.HealthPersent, prefix + ".modifierHealthPersent", log);
-            hasDifferences = hasDifferences || modifierPeriodicDamage.Synchronize(heroState.PeriodicDamage, prefix + ".modifierPeriodicDamage", log);
-            hasDifferences = hasDifferences || modifierPeriodicDamagePersent.Synchronize(heroState.PeriodicDamagePersent, prefix + ".modifierPeriodicDamagePersent", log);
+            hasDifferences = modifierAbilityDamage.Synchronize(heroState.AbilityDamage, prefix + ".modifierAbilityDamage", log) || hasDifferences;
+            hasDifferences = modifierAbilityDamagePersent.Synchronize(heroState.AbilityDamagePersent, prefix + ".modifierAbilityDamagePersent", log) || hasDifferences;
+            hasDifferences = modifierDamage.Synchronize(heroState.Damage, prefix + ".modifierDamage", log) || hasDifferences;
+            hasDifferences = modifierDamagePersent.Synchronize(heroState.DamagePersent, prefix + ".modifierDamagePersent", log) || hasDifferences;
+            hasDifferences = modifierManaDeprive.Synchronize(heroState.ManaDeprive, prefix + ".modifierManaDeprive", log) || hasDifferences;
+            hasDifferences = modifierManaDeprivePersent.Synchronize(heroState.ManaDeprivePersent, prefix + ".modifierManaDeprivePersent", log) || hasDifferences;
+            hasDifferences = modifierManaGetting.Synchronize(heroState.ManaGetting, prefix + ".modifierManaGetting", log) || hasDifferences;
+            hasDifferences = modifierManaGettingPersent.Synchronize(heroState.ManaGettingPersent, prefix + ".modifierManaGettingPersent", log) || hasDifferences;
+            hasDifferences = modifierManaGettingForRunes.Synchronize(heroState.ManaGettingForRunes, prefix + ".modifierManaGettingForRunes", log) || hasDifferences;
+            hasDifferences = modifierManaGettingForRunesPersent.Synchronize(heroState.ManaGettingForRunesPersent, prefix + ".modifierManaGettingForRunesPersent", log) || hasDifferences;
+            hasDifferences = modifierHealth.Synchronize(heroState.Health, prefix + ".modifierHealth", log) || hasDifferences;
+            hasDifferences = modifierHealthPersent.Synchronize(heroState.HealthPersent, prefix + ".modifierHealthPersent", log) || hasDifferences;
+            hasDifferences = modifierPeriodicDamage.Synchronize(heroState.PeriodicDamage, prefix + ".modifierPeriodicDamage", log) || hasDifferences;
+            hasDifferences = modifierPeriodicDamagePersent.Synchronize(heroState.PeriodicDamagePersent, prefix + ".modifierPeriodicDamagePersent", log) || hasDifferences;
             return hasDifferences;
         }
 
@@ -978,6 +984,7 @@ namespace Game.Battle
         public void Cancel()
         {
             DeactivateMechanics();
+            Turns = 0;
         }
 
         protected override void DeactivateMechanics()
