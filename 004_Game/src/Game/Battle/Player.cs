@@ -83,7 +83,7 @@ namespace Game.Battle
                             var valueA = (a != null && a.AbilityActive != null) ? a.AbilityActive.ActivationPriority : int.MaxValue;
                             var valueB = (b != null && b.AbilityActive != null) ? b.AbilityActive.ActivationPriority : int.MaxValue;
 
-                            return valueA.CompareTo(valueB);
+                            return valueA != valueB ? valueA.CompareTo(valueB) : Array.IndexOf(squad, a).CompareTo(Array.IndexOf(squad, b));
                         });
 
             abilities = heroes.ToArray();
@@ -272,9 +272,10 @@ namespace Game.Battle
         /// </summary>
         public virtual void YourTurn()
         {
-            if(selectedHero != null && OnHeroUnselect != null)
+            if(selectedHero != null)
             {
-                OnHeroUnselect(selectedHero);
+                if(OnHeroUnselect != null)
+                    OnHeroUnselect(selectedHero);
                 selectedHero = null;
             }
 
@@ -468,12 +469,12 @@ namespace Game.Battle
                     OnHealthMaxChanged(this);
             }
 
-            fail = fail || modifierAttack.Synchronize(playerState.Attack, logName + ".modifierAttack", log);
-            fail = fail || modifierAttackPersent.Synchronize(playerState.AttackPersent, logName + ".modifierAttackPersent", log);
-            fail = fail || modifierDefence.Synchronize(playerState.Defence, logName + ".modifierDefence", log);
-            fail = fail || modifierDefencePersent.Synchronize(playerState.DefencePersent, logName + ".modifierDefencePersent", log);
-            fail = fail || modifierExperience.Synchronize(playerState.Experience, logName + ".modifierExperience", log);
-            fail = fail || modifierExperiencePersent.Synchronize(playerState.ExperiencePersent, logName + ".modifierExperiencePersent", log);
+            fail = modifierAttack.Synchronize(playerState.Attack, logName + ".modifierAttack", log) || fail;
+            fail = modifierAttackPersent.Synchronize(playerState.AttackPersent, logName + ".modifierAttackPersent", log) || fail;
+            fail = modifierDefence.Synchronize(playerState.Defence, logName + ".modifierDefence", log) || fail;
+            fail = modifierDefencePersent.Synchronize(playerState.DefencePersent, logName + ".modifierDefencePersent", log) || fail;
+            fail = modifierExperience.Synchronize(playerState.Experience, logName + ".modifierExperience", log) || fail;
+            fail = modifierExperiencePersent.Synchronize(playerState.ExperiencePersent, logName + ".modifierExperiencePersent", log) || fail;
 
             int localCount = Squad.Where(h => h != null).Count();
             int serverCount = playerState.Heroes.Where(state => state != null).Count();
@@ -487,9 +488,9 @@ namespace Game.Battle
 
             foreach(var state in playerState.Heroes)
             {
-                var hero = Squad.FirstOrDefault(h => (h != null) && (h.PrototypeId == state.Id));
+                var hero = Squad.FirstOrDefault(h => (h != null) && (state != null) && (h.PrototypeId == state.Id));
                 if(hero != null)
-                    fail = fail || hero.Synchronize(state, logName + ".", log);
+                    fail = hero.Synchronize(state, logName + ".", log) || fail;
             }
 
             return fail;
@@ -586,7 +587,7 @@ namespace Game.Battle
 
                     useAbility = selectedHero;
                     var beforeActivate = BeforeActivateAbility;
-                    if (beforeActivate != null) beforeActivate(hero, null, hero.AbilityActive);
+                    if (beforeActivate != null) beforeActivate(selectedHero, hero, selectedHero.AbilityActive);
                     if (selectedHero.ActivateActiveAbility(hero))
                     {
                         if (OnActiveAbility != null)
