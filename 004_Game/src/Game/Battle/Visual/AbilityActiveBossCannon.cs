@@ -53,7 +53,6 @@ namespace Game.Battle.Visual
                 ShotIndex = i;
                 StartCoroutine(StartWithDelay(iconInterval * ShotIndex, () =>
                 {
-                    BuildContainer(HeroPoint, iconPrefab);
                     var instance = Instantiate(iconPrefab, HeroPoint, Quaternion.identity);
 
                     BuildContainerBaseWithoutInit(HeroPoint, instance);
