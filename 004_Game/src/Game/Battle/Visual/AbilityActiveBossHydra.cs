@@ -43,7 +43,6 @@ namespace Game.Battle.Visual
                 ShotIndex = i;
                 StartCoroutine(StartWithDelay(iconInterval * (iconOrder[ShotIndex] - 1), () =>
                 {
-                    BuildContainer(HeroPoint, iconPrefab);
                     var instance = Instantiate(iconPrefab, HeroPoint, Quaternion.identity);
 
                     BuildContainerBaseWithoutInit(HeroPoint, instance);
