@@ -84,8 +84,8 @@ namespace Game.Battle.Visual
                     var lineNumber = HeroesSquadUI.CaclulateHeroIndex(Point, Squad);
                     if (Mathf.Abs(lineNumber - 1.5f) > 1)
                     {
-                        Vector2 scale = new Vector3(shellSideCorrection, shellSideCorrection, 0);
-                        fly.localScale = scale;
+                        Vector3 scale = new Vector3(shellSideCorrection, shellSideCorrection, 1);
+                        fly.localScale = Vector3.Scale(fly.localScale, scale);
                     }
                 }));
             }
