@@ -81,8 +81,8 @@ namespace Game.Battle.Visual
             float elapsed = 0f;
             while (elapsed <= time)
             {
-                float t = elapsed / time;
                 elapsed += Time.deltaTime;
+                float t = elapsed / time;
 
                 if (t > 1f)
                     t = 1f;
@@ -132,6 +132,7 @@ namespace Game.Battle.Visual
         void DestroyObjects()
         {
             currentAnimationTotalTime = 0;
+            runesPulsed = false;
 
             if (animalHead != null)
             {
@@ -147,6 +148,11 @@ namespace Game.Battle.Visual
             {
                 Destroy(smoke.gameObject);
                 smoke = null;
+            }
+            if (iconLight != null)
+            {
+                Destroy(iconLight.gameObject);
+                iconLight = null;
             }
         }
     }
