@@ -72,7 +72,7 @@ namespace Game.Battle.Visual
         {
             base.FlyStart();
 
-            arrow = Instantiate(arrowPrefab, StartPoint, Quaternion.identity);
+            arrow = Instantiate(arrowPrefab, Vector3.zero, Quaternion.identity);
             arrow.transform.SetParent(transform, false);
             transform.position = StartPoint;
             transform.rotation = Quaternion2DHelper.RotationWithDirection(EndPoint - StartPoint, -Mathf.PI / 2);
@@ -94,7 +94,10 @@ namespace Game.Battle.Visual
 
         private IEnumerator FlyEndPostActions()
         {
+            var shot = arrow;
             yield return new WaitForSeconds(flyEndDelay);
+            if (arrow != shot)
+                yield break;
 
             Destroy(arrow);
 
@@ -107,7 +110,10 @@ namespace Game.Battle.Visual
         {
             base.OnEffectCancel();
             Fly(EndPoint);
-            FlyEnd();
+            CreateDamage();
+            if (arrow != null)
+                Destroy(arrow);
+            arrow = null;
         }
     }
 }
