@@ -174,7 +174,7 @@ namespace Game.Battle.Visual
                 }
                 else
                 {
-                    position = Mathf.Lerp(StartPoint, EndPoint, flySpeedCurve.Evaluate(t));
+                    position = Vector3.Lerp(StartPoint, EndPoint, t);
                 }
 
                 position.z = StartPoint.z + depthOffset;
