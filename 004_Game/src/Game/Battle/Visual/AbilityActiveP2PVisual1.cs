@@ -50,7 +50,7 @@ namespace Game.Battle.Visual
                 }
                 else
                 {
-                    position = Mathf.Lerp(StartPoint, EndPoint, flySpeedCurve.Evaluate(t));
+                    position = Vector3.Lerp(StartPoint, EndPoint, t);
                 }
 
                 Fly(position);
