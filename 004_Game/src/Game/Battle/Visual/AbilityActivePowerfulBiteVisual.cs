@@ -43,7 +43,7 @@ namespace Game.Battle.Visual {
         protected override void FlyStart() {
             base.FlyStart();
 
-            this.arrow = Object.Instantiate(this.arrowPrefab, this.StartPoint, Quaternion.identity);
+            this.arrow = Object.Instantiate(this.arrowPrefab, Vector3.zero, Quaternion.identity);
             this.arrow.transform.SetParent(this.transform, false);
             this.transform.position = this.StartPoint;
             this.transform.rotation = Quaternion2DHelper.RotationWithDirection(this.EndPoint - this.StartPoint, -90f * Mathf.Deg2Rad);
