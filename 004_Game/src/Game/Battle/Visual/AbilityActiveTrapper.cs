@@ -88,6 +88,10 @@ namespace Game.Battle.Visual
 
 				yield return null;
 			}
+
+			var endPos = sword.position;
+			endPos.x = originalX;
+			sword.position = endPos;
 		}
 
 		private void SheduleObjectAnimation(Transform obj, float delay, bool nonUI = false)
