@@ -29,7 +29,7 @@ namespace Game.Battle.Visual
 			var e = StartPoint;
 			e.z -= 10;
 			StartPoint = e;
-			e = (Vector3) v;
+			e = new Vector3(v.x, v.y, EndPoint.z);
 			e.z -= 10;
 			EndPoint = e;
 
@@ -56,7 +56,7 @@ namespace Game.Battle.Visual
 		protected override void FlyStart ()
 		{
 			base.FlyStart();
-			arrow = Instantiate (arrowPrefab, StartPoint, Quaternion.identity);
+			arrow = Instantiate (arrowPrefab, Vector3.zero, Quaternion.identity);
 			arrow.transform.SetParent(transform, false);
 			transform.position = StartPoint;
 			transform.rotation = Quaternion2DHelper.RotationWithDirection(EndPoint - StartPoint, -1.5707965f);
