@@ -171,6 +171,8 @@ namespace Game.Battle.Visual
 
             public AnimationAvalanche()
             {
+                AnimationConversion.ResetStateOnAvalanche();
+                AnimationDestroy.ResetStateOnAvalanche();
                 settings = SingletonMonoBehaviour<RuneAnimationSettings>.Instance.Fall;
                 Actions.OnActionRune += new Action<Match3.Events.Rune>(OnActionRune);
                 Actions.OnEvent += new Action<Match3.Events.Avalanche>(OnEvent);
@@ -222,9 +224,6 @@ namespace Game.Battle.Visual
 
             public override void Execute(Animation nextAnimation, Animation previousAnimation)
             {
-                AnimationConversion.ResetStateOnAvalanche();
-                AnimationDestroy.ResetStateOnAvalanche();
-
                 if (!IsValid)
                     return;
 
@@ -291,6 +290,7 @@ namespace Game.Battle.Visual
                     }
                 }
 
+                Shuffle(manaReceivers);
                 manaReceivers.Sort(delegate (ManaReceiverInfo a, ManaReceiverInfo b)
                 {
                     // Если mana receiver соответствует классу руны - то в самое начало сортировать.
@@ -298,7 +298,7 @@ namespace Game.Battle.Visual
                     {
                         return b.suitable.CompareTo(a.suitable);
                     }
-                    return UnityEngine.Random.Range(-1, 2);
+                    return 0;
                 });
             }
 
@@ -665,7 +665,7 @@ namespace Game.Battle.Visual
                                 Center.PlayConvertIn(Center, 0);
                             }
                         }
-                        else
+                        else if (Center != null)
                         {
                             Center.PlayConvertIn(lastConvertedMixture, distanceToLastConvertedCenter);
                         }
@@ -1012,9 +1012,10 @@ namespace Game.Battle.Visual
                         continue;
 
                     List<RuneVisual> runesOfReceiver = RunesAll.Where(rune => rune.Class == pair.Key).ToList();
+                    Shuffle(runesOfReceiver);
                     runesOfReceiver.Sort(delegate(RuneVisual a, RuneVisual b)
                     {
-                        return UnityEngine.Random.Range(-1, 2);
+                        return 0;
                     });
 
                     List<Hero> heroes = pair.Value.Keys.ToList();
@@ -1098,14 +1099,14 @@ namespace Game.Battle.Visual
 
                     if (RunesAll[i] != Center)
                     {
-                        int distance = SingletonMonoBehaviour<FieldVisual>.Instance.DistanceBetweenCells(Center.transform.position, RunesAll[i].transform.localPosition);
+                        int distance = Center != null ? SingletonMonoBehaviour<FieldVisual>.Instance.DistanceBetweenCells(Center.transform.position, RunesAll[i].transform.localPosition) : 0;
                         RunesAll[i].PlayDestroy(lastConverted, distance, preDestroyDuration);
                     }
                 }
 
                 if (withoutDelivers.Count > 0)
                 {
-                    SingletonMonoBehaviour<AnimationsQueue>.Instance.StartCoroutine(ShowMana(withoutDelivers, Center.GetRune()));
+                    SingletonMonoBehaviour<AnimationsQueue>.Instance.StartCoroutine(ShowMana(withoutDelivers, Center != null ? Center.GetRune() : null));
                 }
             }
 
@@ -1291,6 +1292,17 @@ namespace Game.Battle.Visual
         private Queue<Animation> queue = new Queue<Animation>();
 
         private bool pause = false;
+
+        private static void Shuffle<T>(List<T> list)
+        {
+            for (int i = list.Count - 1; i > 0; i--)
+            {
+                int j = UnityEngine.Random.Range(0, i + 1);
+                T tmp = list[i];
+                list[i] = list[j];
+                list[j] = tmp;
+            }
+        }
 
         // Event fired when animation has been completed
         public event Action OnAnimationsDone;
