@@ -162,8 +162,12 @@ namespace Game.Battle.Visual
             {                                
                 if (secondCell != null)
                 {
-                    if (SingletonBehaviour<Session>.Instance.SelectedCell == null)
+                    if (SingletonBehaviour<Session>.Instance.SelectedCell != selected)
                     {
+                        if (SingletonBehaviour<Session>.Instance.SelectedCell != null)
+                        {
+                            SingletonBehaviour<Session>.Instance.Player.TapOnCell(SingletonBehaviour<Session>.Instance.SelectedCell);
+                        }
                         SingletonBehaviour<Session>.Instance.Player.TapOnCell(selected);
                     }
                     SingletonBehaviour<Session>.Instance.Player.TapOnCell(secondCell);
