@@ -43,7 +43,7 @@ namespace Game.Battle.Visual
 		{
 			position -= startPos;
 			x = Mathf.RoundToInt(position.x / cellSize.x);
-			y = Mathf.RoundToInt(position.y / cellSize.x);
+			y = Mathf.RoundToInt(position.y / cellSize.y);
 		}
 
 		public int DistanceBetweenCells(Match3.Field.Cell a, Match3.Field.Cell b)
@@ -53,7 +53,7 @@ namespace Game.Battle.Visual
 				return 0;
 			}
             
-			return DistanceBetweenCells(new Vector3(a.X, a.Y), new Vector3(b.X, b.Y));
+			return DistanceBetweenCells(GetCellPosition(a), GetCellPosition(b));
 		}
 
 		public int DistanceBetweenCells(Vector3 a, Vector3 b)
