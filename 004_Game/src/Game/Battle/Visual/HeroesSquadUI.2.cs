@@ -588,6 +588,7 @@ namespace Game.Battle.Visual
                 {
 					continue;
                 }
+				updateForIcons.Remove(iconKey);
 				try
 				{
 					switch (iconValue)
@@ -597,7 +598,11 @@ namespace Game.Battle.Visual
 							if (!effectsIcons.ContainsKey(iconKey) || (iconValue == NewState.Show && iconKey == HeroesIconsManager.IconEffectVisualType.Bleeding))
 							{
 								EffectIcon effectIcon = Instantiate(effectIconPrefab);
-								effectsIcons.Add(iconKey, effectIcon);
+								if (effectsIcons.ContainsKey(iconKey) && effectsIcons[iconKey] != null)
+								{
+									effectsIcons[iconKey].Hide();
+								}
+								effectsIcons[iconKey] = effectIcon;
 								effectIcon.Set(iconKey);
 								effectIcon.transform.SetParent(effectsIconsGroup.transform, false);
 								if (isLocalPlayer)
@@ -632,7 +637,11 @@ namespace Game.Battle.Visual
 				}
 				yield return new WaitForSeconds(0.2f);
 			}
-			updateForIcons.Clear();
+			if (updateForIcons.Count > 0)
+			{
+				yield return UpdateIconsCoroutine();
+				yield break;
+			}
 			updateIconsCoroutine = null;
 		}
 
