@@ -122,7 +122,7 @@ namespace Game.Battle.Visual
 
 			protected override ShowTaskAbility.ExecuteResult Execute()
 			{
-				var enemys = !IsSelfEnemy ? PlayerSquad : EnemySquad;
+				var enemys = IsSelfEnemy ? PlayerSquad : EnemySquad;
 				float delayBeforeShow = 0;
 				float totalAnimationDuration = 0;
 				for(int i = 0; i < enemys.icons.Count; ++i)
