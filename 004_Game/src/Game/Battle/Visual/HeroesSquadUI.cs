@@ -673,7 +673,8 @@ namespace Game.Battle.Visual
                                 var pixelUv = icon.IconSprite.textureRect;
 
                                 float texWidth = tex.width;
-                                Rect uv = new Rect(pixelUv.x / texWidth, pixelUv.y / texWidth, pixelUv.width / texWidth, pixelUv.height / texWidth);
+                                float texHeight = tex.height;
+                                Rect uv = new Rect(pixelUv.x / texWidth, pixelUv.y / texHeight, pixelUv.width / texWidth, pixelUv.height / texHeight);
 
                                 Graphics.DrawTexture(pixelSprite, tex, uv, 0, 0, 0, 0);
 
