@@ -75,6 +75,7 @@ namespace Game.Battle.Visual
         private Vector3 battleScreenWorldSize = Vector3.zero;
 
         private bool damageIsPlay = false;
+        private int damageAnimationsCount = 0;
 
         public event System.Action<LifeBar> OnDamage = a => {};
 
@@ -247,6 +248,7 @@ namespace Game.Battle.Visual
         private IEnumerator DamageAnimation(float value, int intDamage, HealthManager.DamageType damageType)
         {
             damageIsPlay = true;
+            damageAnimationsCount++;
 
             lastBarEffect = null;
             lastDamageEffect = null;
@@ -342,7 +344,7 @@ namespace Game.Battle.Visual
                 }
 
                 //Проверка на то, что урон с учётом его отступа от краёв не должен выходить за пределы игрового экрана
-                Vector3 validDamageTextPosition = lastDamageEffect.transform.position;
+                Vector3 validDamageTextPosition = lastDamageEffect != null ? lastDamageEffect.transform.position : Vector3.zero;
                 float minDistanceFromCameraEdgeToDamageText = 1.75f;
 
                 //Слева
@@ -358,7 +360,8 @@ namespace Game.Battle.Visual
                 }
 
                 //Применение
-                lastDamageEffect.transform.position = validDamageTextPosition;
+                if (lastDamageEffect != null)
+                    lastDamageEffect.transform.position = validDamageTextPosition;
             }
 
             //Проигрывание основных анимаций
@@ -380,7 +383,8 @@ namespace Game.Battle.Visual
                 if (this == null) yield break;
             }
 
-            damageIsPlay = false;
+            damageAnimationsCount--;
+            damageIsPlay = damageAnimationsCount > 0;
         }
 
         private IEnumerator ScaleBar()
@@ -551,6 +555,13 @@ namespace Game.Battle.Visual
 
         private void OnDestroy()
         {
+            var session = SingletonBehaviour<Session>.Instance;
+            var sessionPlayer = session != null ? session.GetPlayer(player) : null;
+            if (sessionPlayer != null)
+            {
+                sessionPlayer.OnHealthMaxChanged -= OnHealthMaxChanged;
+            }
+
             if (player == Session.PlayerType.Enemy)
             {
                 EnemyBar = null;
