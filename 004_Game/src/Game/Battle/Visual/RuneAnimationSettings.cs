@@ -546,7 +546,7 @@ namespace Game.Battle.Visual
 
                 public float WaitForDestoyAfterMove
                 {
-                    get { return waitForDestoyAfterMove; }
+                    get { return waitForDestoyAfterMove * SPEED_MULTIPLIER; }
                 }
 
                 public AnimationCurve MoveToCenterCurve
