@@ -329,6 +329,8 @@ namespace Game.Battle.Visual
             transform.localScale = Vector2.zero; // в X и Y нулевой скейл
             transform.position = new Vector3(-100500f, 0);
             alreadyDestroyed = false;
+            IsConvertedFromAnotherRune = false;
+            parentRune = null;
             transform.parent = null;
 
             RefreshAnimatorsAndParticlesList();
@@ -444,7 +446,7 @@ namespace Game.Battle.Visual
                 HeroesSquadUI.EnergyIconFlyToHero(hero);
             }
 
-            PlayFlyIconToPoint(fake, 0f, hero, Mana != null && Mana.ContainsKey(hero) ? Mana[hero] : 0);
+            PlayFlyIconToPoint(fake, 0f, hero, hero != null && Mana != null && Mana.ContainsKey(hero) ? Mana[hero] : 0);
         }
 
         public virtual void PlayFakeRunePulse()
@@ -454,15 +456,15 @@ namespace Game.Battle.Visual
             Vector3 pos = runeRoot.position;
             pos.z--;
             fake.position = pos;
-            fake.localScale = runeNull.lossyScale;
-            fake.rotation = runeNull.rotation;
+            fake.localScale = runeRoot.lossyScale;
+            fake.rotation = runeRoot.rotation;
 
             GameObject fakeRuneContainer = new GameObject("fakeRuneContainer");
             fakeRuneContainer.transform.position = pos;
             fakeRuneContainer.transform.localScale = Vector3.one;
             fakeRuneContainer.transform.rotation = Quaternion.identity;
 
-            fake.SetParent(fakeRuneContainer.transform, false);
+            fake.SetParent(fakeRuneContainer.transform, true);
 
             CoroutineHost container = fakeRuneContainer.gameObject.AddComponent<CoroutineHost>();
             container.StartCoroutine(RuneNoFlyPulse(fakeRuneContainer.transform));
@@ -931,6 +933,10 @@ namespace Game.Battle.Visual
                 yield return null;
             }
 
+            if (!icon.IsChildOf(transform)) {
+                UnityEngine.Object.Destroy(icon.gameObject);
+            }
+
             ReturnToPool();
         }
 
@@ -958,6 +964,10 @@ namespace Game.Battle.Visual
                 yield return null;
             }
 
+            if (!icon.IsChildOf(transform)) {
+                UnityEngine.Object.Destroy(icon.gameObject);
+            }
+
             ReturnToPool();
         }
 
@@ -981,7 +991,7 @@ namespace Game.Battle.Visual
                 yield return null;
             }
 
-            ReturnToPool();
+            UnityEngine.Object.Destroy(rune.gameObject);
         }
 
         public enum RuneAnimationType
