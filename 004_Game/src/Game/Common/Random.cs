@@ -6,6 +6,7 @@ namespace Game.Common
 	{
 		private static int seed;
 		private static System.Random random;
+		private static readonly object sync = new object();
 
 		static Random()
 		{
@@ -17,14 +18,14 @@ namespace Game.Common
 		{
 			get
 			{
-				lock (random)
+				lock (sync)
 				{
 					return seed;
 				}
 			}
 			set
 			{
-				lock (random)
+				lock (sync)
 				{
 					random = new System.Random(seed = value);
 				}
@@ -35,7 +36,7 @@ namespace Game.Common
 		{
 			get
 			{
-				lock (random)
+				lock (sync)
 				{
 					return (float)random.NextDouble();
 				}
@@ -44,7 +45,7 @@ namespace Game.Common
 
 		public static int Range(int min, int max)
 		{
-			lock (random)
+			lock (sync)
 			{
 				return random.Next(min, max);
 			}
