@@ -55,7 +55,7 @@ namespace Game.Common
 				}
 				catch (Exception ex)
 				{
-					throw new Exception(string.Format("ReflectionUtils.ExecuteMethod(\"{0}\", \"{1}\") Error: {2}", obj, method, ex.StackTrace));
+					throw new Exception(string.Format("ReflectionUtils.ExecuteMethod(\"{0}\", \"{1}\") Error: {2}", obj, method, ex.StackTrace), ex);
 				}
 			}
 			
