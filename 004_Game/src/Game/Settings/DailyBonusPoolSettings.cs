@@ -81,7 +81,12 @@ namespace Game.Settings
 
 		public bool ContainsID(string ID = "", DailyBonusPoolSettings pool = null)
 		{
-			for (int i = 0; i < items.Length; i++)
+			if (pool == null)
+			{
+				pool = this;
+			}
+
+			for (int i = 0; i < pool.items.Length; i++)
 			{
 				if (pool.items[i].Id.ToString() == ID)
 				{
