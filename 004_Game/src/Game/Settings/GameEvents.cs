@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Game.Common;
 using Match3.Common;
 
@@ -17,7 +18,7 @@ namespace Game.Settings
                 DateTime result = DateTime.MinValue;
                 try
                 {
-                    result = DateTime.Parse(comingSoonEventDateUTC).ToUniversalTime();
+                    result = DateTime.Parse(comingSoonEventDateUTC, null, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
                 }
                 catch
                 {
