@@ -73,7 +73,11 @@ namespace Game.Settings
 				var result = new List<object>();
 				foreach(var file in json)
 				{
-					result.AddRange(Parse(file));
+					var parsed = Parse(file);
+					if (parsed != null)
+					{
+						result.AddRange(parsed);
+					}
 				}
 
 				SetReferences();
@@ -220,6 +224,7 @@ namespace Game.Settings
 				if (dic == null)
 				{
 					LogError("json type = " + json.GetType() + " " + json);
+					return result.ToArray();
                 }
 
                 foreach (var pair in dic)
@@ -278,7 +283,7 @@ namespace Game.Settings
 							WriteTypesStackTrace();
 							ex.Source = "Checked";
 						}
-						LogError(string.Format(ex.ToString(), new object[] { }));
+						LogError(ex.ToString());
 						throw;
 					}
 					finally
@@ -344,7 +349,7 @@ namespace Game.Settings
 
 					//parse tpe
 					//int
-					if (CheckType(type, typeof(int), json) || CheckType(type, typeof(long), json))
+					if (CheckType(type, typeof(int), json) || (CheckType(type, typeof(long), json) && type != typeof(long)))
 					{
 						return ParseInt(json);
 					}
@@ -505,7 +510,7 @@ namespace Game.Settings
 					object result = Activator.CreateInstance(type, true);
 					for (System.Type currentType = result.GetType(); currentType != null && currentType != typeof(object); currentType = currentType.BaseType)
 					{
-						var fields = currentType.GetFields(Loader.SEARCH_FLAGS);
+						var fields = currentType.GetFields(Loader.SEARCH_FLAGS | BindingFlags.DeclaredOnly);
                         //Field fields
                         foreach (var field in fields)
 						{
@@ -539,7 +544,7 @@ namespace Game.Settings
 							if (dic.ContainsKey(fieldName))
 							{
                                 var value = GetObject(dic[fieldName], field.FieldType);
-								if (field.FieldType.IsClass && value is int)
+								if (field.FieldType.IsClass && value is int && !typeof(object).Equals(field.FieldType))
 								{
 									if (!references.ContainsKey(result))
 									{
