@@ -165,12 +165,12 @@ namespace Game.Settings
 				[isBestDeal]: {3}, [isPeriodic]: {4}, [descrLocKey]: {5}, [dealFinish]: {6}, 
 				[heroes]: {7}, [items]: {8}, [coinPacks]: {9},[diamondPacks]: {10},[slotPacks]:{11} ,[boosters]: {12}, [premiums]: {13},
 				[isCoinsReplacingDescr]: {14}, [isDiamondsReplacingDescr]: {15}, [isShowing]: {16}, [itemsPriority]: {17}
-				[dealReplacerId]: {18}, [isConsumable]: {19}, [currencyType]: {20}, [bigPackCost]:{21}, [bigPackName]:{22}, [tabType]:{23},[dealStartUTCTime]:{24} }",
+				[dealReplacerId]: {18}, [isConsumable]: {19}, [currencyType]: {20}, [bigPackCost]:{21}, [bigPackName]:{22}, [tabType]:{23},[dealStartUTCTime]:{24} }}",
 
 
 				Id, priority, appearance,
-				IsBestDeal, IsPeriodic, descrLocKey, DealExpirationUTCTime,
-				 ListToString(Heroes), ListToString(Items), ListToString(CoinPacks), ListToString(DiamondPacks), ListToString(SlotPacks), ListToString(Boosters), ListToString(Premiums),
+				IsBestDeal, IsPeriodic, descrLocKey, dealExpirationUTCTime,
+				 ListToString(Heroes), ListToString(Items), ListToString(CoinPacks), ListToString(DiamondPacks), ListToString(SlotPacks ?? new System.Collections.Generic.List<SlotPack>()), ListToString(Boosters), ListToString(Premiums),
 				isCoinsReplacingDescr, isDiamondsReplacingDescr, isActual, ListToString(ItemsPriority),
 				dealReplacerId, isConsumable, currencyType, bigPackCost, bigPackName, tabType, DealStartUTCTime);
 		}
