@@ -53,7 +53,7 @@ namespace Game.Settings
         {
             get
             {
-                if (chancedItems == null)
+                if (chancedItems == null || chancedItems.Length == 0)
                 {
                     return -1;
                 }
@@ -179,7 +179,8 @@ namespace Game.Settings
 
         public bool ContainsID(string ID = "", PortalPoolSettings pool = null)
         {
-            for (int i = 0; i < items.Length; i++)
+            pool = pool ?? this;
+            for (int i = 0; i < pool.items.Length; i++)
             {
                 if (pool.items[i].Id.ToString() == ID)
                 {
