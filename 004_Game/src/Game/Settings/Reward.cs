@@ -49,9 +49,9 @@ namespace Game.Settings
 				glory, 
                 Gold, 
                 SquadSlots,
-                string.Join(",", items.Select(x => x.Id.ToString()).ToArray()),
-                string.Join(",", heroes.Select(x => x.Id.ToString()).ToArray()),
-                string.Join(",", chests.Select(x => x.Id.ToString()).ToArray()),
+                string.Join(",", (items ?? new ItemSettings[0]).Select(x => x.Id.ToString()).ToArray()),
+                string.Join(",", (heroes ?? new HeroSettings[0]).Select(x => x.Id.ToString()).ToArray()),
+                string.Join(",", (chests ?? new TreasureChestSettings[0]).Select(x => x.Id.ToString()).ToArray()),
                 Diamond
 			);
 			return i;
