@@ -106,6 +106,10 @@ using UnityEngine;
 
             PlayerProgress.Instance.FirstDateTime = DateTime.UtcNow;
         }
+        if (!UnityEngine.PlayerPrefs.HasKey(PREFS_FIRST_GAME_START_DATE))
+        {
+            UnityEngine.PlayerPrefs.SetString(PREFS_FIRST_GAME_START_DATE, DateTime.UtcNow.ToString());
+        }
         var secondStart = new Analytics.AnalyticsEventInfo("StartSession")
             .AddValue("number", startedSetsCount)
             .AddValue("time", startedGameHour)
@@ -402,12 +406,12 @@ using UnityEngine;
     {
         if (eventId > 0)
         {
-            IncreaseTotalCounterForKey("anCtrOpnEvntRtng_" + eventId);
+            var ratingNumber = IncreaseTotalCounterForKey("anCtrOpnEvntRtng_" + eventId);
             
             var analyticsEvent = new Analytics.AnalyticsEventInfo("OpenRatingScreen")
                 .AddValue("id", eventId);
 
-            AddIncreasedNumber(analyticsEvent, "anCtrOpnEvntRtng_" + eventId);
+            analyticsEvent.AddValue("number", ratingNumber);
 
             analyticsEvent.Track();
         }
@@ -1007,7 +1011,7 @@ using UnityEngine;
 	public static void TriggerAdjust(string andToken, string itoken, double price = 0, string productId = null, string orderId = null, string currencyCode = "")
 	{
 		var playerId = ClientCredentialsStorage.PlayerId;
-		var eventToken = andToken;
+		var eventToken = Application.platform == RuntimePlatform.IPhonePlayer ? itoken : andToken;
 
 		var adjustEvent = new AdjustEvent(eventToken);
 		adjustEvent.addCallbackParameter("PlayerID", playerId);
