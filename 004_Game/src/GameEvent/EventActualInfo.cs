@@ -51,7 +51,7 @@ namespace GameEvent
         private DateTime updateTimeStamp;
         public bool IsDataOutdated
         {
-            get { return (DateTime.UtcNow - updateTimeStamp).TotalSeconds >= ACTUAL_INFO_LIFETIME; }
+            get { return (GameCore.CurrentTimeUtc - updateTimeStamp).TotalSeconds >= ACTUAL_INFO_LIFETIME; }
         }
 
         private int attempts;
