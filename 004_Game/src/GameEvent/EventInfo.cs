@@ -126,7 +126,8 @@ namespace GameEvent
 
             Coroutiner.InvokeAfterDelay(0.01f, () =>
             {
-                UpdateRewards();
+                if (this != null)
+                    UpdateRewards();
             });
         }
 
@@ -180,6 +181,7 @@ namespace GameEvent
             else
             {
                 imageUrl = EventInfoSettings.WindowImageUrl;
+                isImageLoadingStarted = false;
                 imageView.ReplaceWaitingSprite(GameObjectsImagesUtils.LoadEventBanner("event_image"));
             }
         }
@@ -417,11 +419,13 @@ namespace GameEvent
             {
                 EventsController.Instance.ClearEventActualInfo(EventInfoSettings.EventId);
                 ForcedCloseWindow(isEventFinished: true);
-                eventTimerText.text = "--:--:--:--";
+                if (eventTimerText != null)
+                    eventTimerText.text = "--:--:--:--";
                 return true;
             }
 
-            eventTimerText.text =
+            if (eventTimerText != null)
+                eventTimerText.text =
                 string.Format("{0:D2}:{1:D2}:{2:D2}:{3:D2}",
                               timeToFinish.Days,
                               timeToFinish.Hours,
@@ -434,7 +438,8 @@ namespace GameEvent
         protected virtual void UpdateEventProgress(EventActualInfo actualEventInfo)
         {
             int oldGroup = -1;
-            EventInfo.eventsGroupCache.TryGetValue(this.eventId, out oldGroup);
+            if (!EventInfo.eventsGroupCache.TryGetValue(this.eventId, out oldGroup))
+                oldGroup = -1;
 
             if (actualEventInfo != null)
             {                
