@@ -369,13 +369,13 @@ namespace GameEvent
         {
             isServerAnswer = true;
             
-            var dialog = Instantiate(AbstractSingletonBehaviour<WindowPrefabs, WindowPrefabs>
-                .Instance.eventNotAvailableDialog);
-
             if (EventInfoSettings == null || EventInfoSettings.EventId != eventId)
             {
                 return;
             }
+
+            var dialog = Instantiate(AbstractSingletonBehaviour<WindowPrefabs, WindowPrefabs>
+                .Instance.eventNotAvailableDialog);
 
             isActualized = false;
             dialog.SetUp(EventInfoSettings, reason);
@@ -386,7 +386,7 @@ namespace GameEvent
         {
             isServerAnswer = true;
             this.attemptsCount = attemptsCount;
-            attempsRecoveryDate = DateTime.MinValue;
+            attempsRecoveryDate = timer;
             
             if (attemptBuyWindow != null)
             {
