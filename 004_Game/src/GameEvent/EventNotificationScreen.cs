@@ -322,7 +322,10 @@ namespace GameEvent
         private void SetTheme(NotificationSettings reminderInfo)
         {
             var color = Color.red;
-            ColorUtility.TryParseHtmlString("#" + reminderInfo.WindowThemeColor, out color);
+            if (!ColorUtility.TryParseHtmlString("#" + reminderInfo.WindowThemeColor, out color))
+            {
+                color = Color.red;
+            }
             titleBackground.color = color;
             descrBackground.color = color;
         }
@@ -516,6 +519,7 @@ namespace GameEvent
 
             if (!rewardsExists)
             {
+                confirmButtonWithoutRewards.onClick.RemoveListener(OnConfirmClick);
                 confirmButtonWithoutRewards.onClick.AddListener(OnConfirmClick);
                 return;
             }
@@ -547,9 +551,15 @@ namespace GameEvent
                         showerObject = SlotShowers[invokeIndex - 1];
                     }
 
+                    showerObject.gameObject.SetActive(true);
                     showerObject.transform.SetParent(rewardSlotRoot, false);
                     showerObject.BuildForReward(part, false, false, true, true);
                 }
+            }
+
+            for (var i = invokeIndex; i < showersCount; i++)
+            {
+                SlotShowers[i].gameObject.SetActive(false);
             }
         }
 
