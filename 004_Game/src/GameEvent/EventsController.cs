@@ -317,6 +317,7 @@ namespace GameEvent
         {
             if (StateManager.CurrentState != StateManager.State.Hub)
             {
+                IsReminderWindowShowing = false;
                 return;
             }
 
@@ -368,7 +369,7 @@ namespace GameEvent
             shownReminders.Add(eventOku);
 
             EventActualInfo actualInfo = null;
-            actualEvents.TryGetValue(eventOku, out actualInfo);
+            actualEvents.TryGetValue(eventId, out actualInfo);
 
             EventNotificationScreen notificationWindow = Instantiate(WindowPrefabs.Instance.eventNotificationWindow);
 
