@@ -197,6 +197,12 @@ namespace GameEvent
 					if(receivedTexture == null || isTexCorrupted(receivedTexture))
 					{
 						UnityEngine.Object.Destroy(receivedTexture);
+						if (imageInfo != null)
+						{
+							// drop broken local image info so it is downloaded again
+							manifest.Remove(imageInfo);
+							SaveManifest();
+						}
 						Debug.LogWarning( string.Format("[NotificationsTexturesController](GetImageByUrl): Downloaded texture is corrupted!") );
 					}
 					else
