@@ -16,6 +16,12 @@ namespace GameEvent
             Refresh();
         }
 
+        private void OnDestroy()
+        {
+            if (EventsController.Instance != null)
+                EventsController.Instance.EventActualInfoUpdated -= OnEventActualInfoUpdated;
+        }
+
         private void OnEventActualInfoUpdated(EventActualInfo actualInfo)
         {
             if (actualInfo != null)
