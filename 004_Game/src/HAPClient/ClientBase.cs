@@ -990,7 +990,7 @@ namespace HAPClient
 
                     if(field.FieldType.IsValueType)
                     {
-                        if(valueA != valueB)
+                        if(!Equals(valueA, valueB))
                             return false;
                     }
                     else if(!IsMessagesEqual(valueA, valueB))
