@@ -213,7 +213,6 @@ namespace HAPClient.Progress
 
                     if (noNeedResponses[0] is DeliveryConfirmation) // server has no intems in backlog
                     {
-                        GameEvent.EventsController.Instance.NoActualEvents();
                         HandlerUniqueSkuProgress.SetFirstProgressStateReceivedFlag();
                     }
                 };
@@ -242,7 +241,6 @@ namespace HAPClient.Progress
 
                     if (noNeedResponses[0] is DeliveryConfirmation) // server has no intems in backlog
                     {
-                        GameEvent.EventsController.Instance.NoActualEvents();
                         HandlerUniqueSkuProgress.SetFirstProgressStateReceivedFlag();
                     }
                 };
