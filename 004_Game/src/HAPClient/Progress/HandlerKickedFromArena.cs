@@ -127,7 +127,7 @@ namespace HAPClient.Progress
                 yield return new WaitForSeconds(WAITING_INTERVALS);
             }
 
-            if (isSynced)
+            if (isSynced || StateManager.CurrentState == StateManager.State.Battle)
             {
                 waitingDialog.Confirm -= onConfirm;
                 waitingDialog.Close();
