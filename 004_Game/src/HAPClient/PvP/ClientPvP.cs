@@ -409,7 +409,7 @@ namespace HAPClient.PvP
             }
             yield return new WaitForSeconds(waitTime);
 
-            act = null;
+            act();
         }
 
         private IEnumerator CheckAndAct(Func<bool> waitingCondition, Func<bool> executeCondition, Action act, bool isCloseConnectionOnFail,
