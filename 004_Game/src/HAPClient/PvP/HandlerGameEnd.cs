@@ -68,7 +68,7 @@ namespace HAPClient.PvP
             }
             var rewardList = ClientUtils.ConvertNetRewardToLocalReward(gameEndInfo.Reward);
             game.GameEnd(
-                gameEndInfo.Status == Protocol.PvP.GameEnd.StatusType.InternalError && GameOnlinePvP.IsStartTresholdTimePassed,
+                gameEndInfo.Status == Protocol.PvP.GameEnd.StatusType.InternalError && !GameOnlinePvP.IsStartTresholdTimePassed,
                 gameEndInfo.Status == Protocol.PvP.GameEnd.StatusType.Victory,
                 rewardList,
                 gameEndInfo.Surrender);
