@@ -122,6 +122,10 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 			bool active = hero.CurrentSoulCount >= upgradeTarget;
 			evolutionPossibleIndicator.SetActive(active);
 		}
+		else if (evolutionPossibleIndicator != null)
+		{
+			evolutionPossibleIndicator.SetActive(false);
+		}
 	}
 
 	public void SetLevelText(Local.HeroProgress hero)
@@ -158,6 +162,10 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 
 	private void UpdateUniqueHeroIcon()
 	{
+		if (SelfHero == null)
+		{
+			return;
+		}
 		UpdateUniqueState();
 	}
 
