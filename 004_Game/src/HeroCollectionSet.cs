@@ -163,6 +163,11 @@ public class HeroCollectionSet : MonoBehaviour
         this.heroesSet = heroesSet;
         this.rootTransform = rootTransform;
 
+        foreach (var oldIcon in icons)
+        {
+            if (oldIcon != null)
+                Destroy(oldIcon.gameObject);
+        }
         icons.Clear();
         var heroes = heroesSet.Heroes;
         const int iconCount = 4;
