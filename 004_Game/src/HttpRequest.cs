@@ -101,6 +101,7 @@ public sealed class HttpRequest : IHttpRequest
                     i.Close();
                 }
             }
+            HttpRequest.allClients.Clear();
         }
         lock (HttpRequest.allThreads)
         {
@@ -152,8 +153,7 @@ public sealed class HttpRequest : IHttpRequest
     private void SendCheckViaSocket(object thread)
     {
         int repeat = 5;
-        // Every one of the five passes sends the check request, because this loop has no break
-        // after success.
+        // Up to five attempts. The loop breaks on the first attempt that throws nothing.
         for (int i = 0; i < repeat; ++i)
         {
             try
@@ -168,6 +168,7 @@ public sealed class HttpRequest : IHttpRequest
                 var request = new byte[header.Length];
                 Array.Copy(header, request, header.Length);
                 SendViaSocket(request);
+                break;
             }
             catch (Exception e)
             {
@@ -266,6 +267,10 @@ public sealed class HttpRequest : IHttpRequest
         catch (Exception e)
         {
             // Closes the connection and rethrows, so the retry loop records the error.
+            lock (HttpRequest.allClients)
+            {
+                HttpRequest.allClients.Remove(client);
+            }
             client.Close();
             throw e;
         }
