@@ -39,7 +39,7 @@ public class HubClouds : PolyMesh
         {
 			// Pulls each point 20% to 40% of the way toward its edge point, at random. Assumes
 			// edgePoints is at least as long as points.
-			ps[i] = Mathf.Lerp(ps[i], edgePoints[i], 0.3f + UnityEngine.Random.Range(-0.1f, 0.1f));
+			ps[i] = Vector3.Lerp(ps[i], edgePoints[i], 0.3f + UnityEngine.Random.Range(-0.1f, 0.1f));
 		}
 		
         // перимерт
@@ -86,8 +86,7 @@ public class HubClouds : PolyMesh
 			{
                 di /= ds;
 
-				// Every cloud on one edge is placed at the edge start p, as the point is never
-				// moved along di.
+				// Each cloud on one edge is placed by moving p along di by the remaining spacing.
 				while (ds + d >= dist)
 				{
                     float right = dist - d;
@@ -95,6 +94,7 @@ public class HubClouds : PolyMesh
 					
 					d = 0;
 
+                    p += di * right;
                     this.CreateCloud(p);
                 }
 				
