@@ -85,9 +85,10 @@ using UnityEngine.UI;
             if (Local.PlayerProgress.Instance == null)
                 return;
             
+            var prevLifes = lastLifes;
             if (lifes != null && lastLifes != Local.PlayerProgress.Instance.Lifes && ChangeLifesText())
             {
-                var down = lastLifes > Local.PlayerProgress.Instance.Lifes;
+                var down = prevLifes > Local.PlayerProgress.Instance.Lifes;
 
                 if (!down || animationAllowedStates.Contains(StateManager.LastState))
                 {
@@ -95,7 +96,7 @@ using UnityEngine.UI;
                     if (BaseWindow.AllWindows.Count == 0)
                         animators[1].SetTrigger(down ? ANIMATION_DOWN : ANIMATION_UP);
                 }
-                else if (lifes.Length > 0)
+                else if (lifes.Length > 1)
                 {
                     lifes[1].text = lifes[0].text;
                 }
