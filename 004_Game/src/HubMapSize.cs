@@ -27,6 +27,7 @@ public class HubMapSize : MonoBehaviour
     /// loaded area or an earlier entry.
     /// </summary>
     [SerializeField] private ComingSoonInfo[] comingSoonInfo;
+    private readonly List<int> lockedAreaIDs = new List<int>();
     #pragma warning restore 649 // Variable '...' is never assigned to, and will always have its default value 'null'
 
     [System.Serializable]
@@ -133,6 +134,7 @@ public class HubMapSize : MonoBehaviour
             }
 
             lockedAreas.Add(prefab);
+            lockedAreaIDs.Add(comingSoonInfo[i].id);
             Magic(ref len, ref count, ref step);
             areaIDs.Add(comingSoonInfo[i].id);
         }
@@ -149,7 +151,7 @@ public class HubMapSize : MonoBehaviour
     {
         if ((++count) >= len)
         {
-            step = Mathf.Repeat(step + 1, 4);
+            step = (step + 1) % 4;
             if (step % 2 == 0)
             {
                 if (step != 0 || len != 1)
@@ -207,7 +209,7 @@ public class HubMapSize : MonoBehaviour
                 break;
             }
 
-            if (areaIDs.Contains(comingSoonInfo[i].id))
+            if (areaIDs.Contains(lockedAreaIDs[i]))
             {
                 continue;
             }
@@ -217,7 +219,7 @@ public class HubMapSize : MonoBehaviour
             SetUpTransform(lastArea, step, area);
             Magic(ref len, ref count, ref step);
             lastArea = area;
-            areaIDs.Add(comingSoonInfo[i].id);
+            areaIDs.Add(lockedAreaIDs[i]);
         }
     }
 
