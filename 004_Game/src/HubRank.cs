@@ -132,7 +132,7 @@ public class HubRank : MonoBehaviour {
                     
                     var botFlagInfo = botFlagsInfo.FirstOrDefault(i => i.flagType == flag);
 
-                    if (botFlag.sprite != null)
+                    if (botFlagInfo.sprite != null)
                     {
                         botFlag.sprite = botFlagInfo.sprite;
                         botFlag.gameObject.SetActive(true);
