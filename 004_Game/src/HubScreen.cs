@@ -89,6 +89,15 @@ public class HubScreen : MonoBehaviour, StateManager.ISubscriber, ISubscriber
         StateManager.UnSubscribe(this, StateManager.State.All);
     }
 
+    void OnDestroy()
+    {
+        var events = GameEvent.EventsController.Instance;
+        if (events == null)
+            return;
+        events.NewGameEvent -= UpdateEventButtonState;
+        events.RemoveGameEvent -= RemoveEventButton;
+    }
+
     private IEnumerator Start()
 	{
 		if (!GameEvent.EventsController.CanShowEventsButtonsNow)
@@ -117,7 +126,7 @@ public class HubScreen : MonoBehaviour, StateManager.ISubscriber, ISubscriber
 			btnToSetup.SetUpForEvent(buttonInfo);
 			UpdateHubAppearance();
 		}
-		else if (!isActiveAndEnabled)
+		else if (!alreadyExists)
 		{
 			AddEventButton(buttonInfo, GameEvent.EventsController.CanShowEventsButtonsNow);
 			UpdateHubAppearance();
