@@ -163,7 +163,7 @@ public class InventoryScroll : MonoBehaviour, IDragHandler, IBeginDragHandler, I
 		// hard fling slows down over a few frames.
 		velocity = Mathf.Lerp(velocity, Mathf.Clamp(velocity, -maxVelocity, maxVelocity), Time.unscaledDeltaTime * elasticity);
 		var current = scroll.content.localPosition;
-		current.x += velocity * Time.deltaTime;
+		current.x += velocity * Time.unscaledDeltaTime;
 		scroll.content.localPosition = current;
 		// The desired velocity grows with the remaining distance from minus target to the current
 		// x, scaled by moveTime over the frame time, and elasticity sets how quickly the velocity
