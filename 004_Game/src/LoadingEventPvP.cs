@@ -167,7 +167,11 @@ public class LoadingEventPvP : MonoBehaviour
                 {
                     while (slotIdx < slotsLen)
                     {
-                        slots[slotIdx++].BuildLocked();
+                        var lockedSlot = slots[slotIdx++];
+                        if (lockedSlot != null)
+                        {
+                            lockedSlot.BuildLocked();
+                        }
                     }
                     return;
                 }
@@ -185,7 +189,11 @@ public class LoadingEventPvP : MonoBehaviour
                 ++slotIdx;
                 while (slotIdx < slotsLen)
                 {
-                    slots[slotIdx++].BuildLocked();
+                    var lockedSlot = slots[slotIdx++];
+                    if (lockedSlot != null)
+                    {
+                        lockedSlot.BuildLocked();
+                    }
                 }
             }
             ++heroIdx;
