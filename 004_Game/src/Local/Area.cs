@@ -92,7 +92,7 @@ namespace Local
 
 		public InstancePoint GetPointByIndex(int index)
 		{
-			return index == 0 ? instances[0] : null;
+			return index == 0 && instances != null && instances.Length > 0 ? instances[0] : null;
 		}
 
 		void IInitialization.Initialize()
@@ -162,7 +162,7 @@ namespace Local
 				return true;
 
 			var starsCount = 0;
-			for (var i = 1; i < AreaSystem.Instance.Count; i++)
+			for (var i = 0; i < AreaSystem.Instance.Count; i++)
 			{
 				var area = AreaSystem.Instance.GetByIndex(i);
 				if (area == this)
