@@ -191,7 +191,7 @@ namespace Local
 						{
 							this.exp = Mathf.Clamp (val, 0, this.TargetExp);
 							if (this.IsCurrentMaxLevel)
-								rec = val < this.TargetExp ? prevTargetExp - resetExpirience + val : this.TargetExp;
+								rec = val < this.TargetExp ? prevTargetExp - resetExpirience + val : prevTargetExp - resetExpirience + this.TargetExp;
 							else
 								rec = prevTargetExp - resetExpirience + val;
 						}
@@ -501,7 +501,7 @@ namespace Local
 				for (int i = 0, count = this.equipment.Length; i < count; i++)
 					this.equipment[i] = -1;
 			}
-			else if (this.equipment.Length < this.settings.Inventory.Length)
+			else if (this.settings.Inventory != null && this.equipment.Length < this.settings.Inventory.Length)
 			{
 				var tempLength = this.equipment.Length;
 				Array.Resize (ref this.equipment, this.settings.Inventory.Length);
