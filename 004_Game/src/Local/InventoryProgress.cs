@@ -21,6 +21,7 @@ namespace Local
 		{
 			this.baseInventory = SingletonBehaviour<InventorySettings>.Instance;
 			this.pages = new InventoryPage[0];
+			this.AddPages (this.baseInventory.PagesOnScreen);
 			this.Add (null);
 		}
 		
@@ -146,7 +147,7 @@ namespace Local
 			{
 				var length = this.pages.Length;
 				var temp = this.AddLockedScreen ();
-				for (int i = length; i < temp; i++)
+				for (int i = length; i < temp && count > 0; i++)
 				{
 					this.pages [i].Unlock ();
 					--count;
@@ -239,7 +240,7 @@ namespace Local
 					}
 				}
 			}
-			return true;
+			return removedPage != null;
 		}
 		
 		private int AddLockedScreen ()
