@@ -158,6 +158,8 @@ namespace Local
 			{
 				this.currentValue = reforgedItem.currentValue;
 				this.values = reforgedItem.values;
+				this.valueByKey.Clear ();
+				((IInitialization)this).Initialize ();
 			}
 			else
 			{
