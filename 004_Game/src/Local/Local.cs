@@ -166,7 +166,7 @@ namespace Local
             {
                 if (instance == null) return;
                 if (Progress != null)
-                    Progress.ChangeStars(GetIndex(), value);
+                    Progress.ChangePrevStars(GetIndex(), value);
             }
         }
 
@@ -525,7 +525,7 @@ namespace Local
             }
 
             if (field == null) return;
-            if (field.Length != FieldSettings.Instance.Width)
+            if (field.Length != FieldSettings.Instance.Height)
             {
                 Debug.LogWarning("Instance.Battle(id = " + id + ").field size is not valid");
                 field = null;
@@ -533,7 +533,7 @@ namespace Local
             }
             for (int i = 0, len = field.Length; i < len; i++)
             {
-                if (field[i] == null || field[i].Length != FieldSettings.Instance.Height)
+                if (field[i] == null || field[i].Length != FieldSettings.Instance.Width)
                 {
                     Debug.LogWarning("Instance.Battle(id = " + id + ").field size is not valid");
                     field = null;
