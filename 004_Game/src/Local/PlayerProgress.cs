@@ -1404,7 +1404,7 @@ namespace Local
                         {
                             onSuccess(productId);
                         }
-                    }, (id) => { onFailed(productId); });
+                    }, (id) => { Diamond += price; onFailed(productId); });
                 }
                 else
                 {
@@ -2044,6 +2044,12 @@ namespace Local
             if (!CanUpgradeRarity(heroSettings))
             {
                 Debug.Log("Hero " + heroSettings.Id + ": no hero for upgrading to");
+                return null;
+            }
+
+            if (GetPlayersHero(heroSettings.UpgradeTo) != null)
+            {
+                Debug.Log("Hero " + heroSettings.Id + ": upgraded hero already owned");
                 return null;
             }
 
