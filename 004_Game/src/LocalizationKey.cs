@@ -9,7 +9,7 @@ public class LocalizationKey
     private string key = string.Empty;
     public string Key
     {
-        set { key = value; }
+        set { key = value; constField = null; cachedString = null; }
         get { return key; }
     }
 
