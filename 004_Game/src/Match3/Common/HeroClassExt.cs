@@ -47,7 +47,7 @@ namespace Match3.Common
             StringBuilder sb = new StringBuilder();
             foreach (HeroClass value in Enum.GetValues(typeof(HeroClass)))
             {
-                if (value == HeroClass.All)
+                if (value == HeroClass.None || value == HeroClass.All)
                 {
                     continue;
                 }
