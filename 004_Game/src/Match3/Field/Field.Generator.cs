@@ -14,6 +14,7 @@ namespace Match3.Field
       private readonly GameRandom rnd;
       private readonly HeroClass[] cells;
       private readonly RandomChances<HeroClass> classTable = new RandomChances<HeroClass>();
+      private HeroClass tableClasses = HeroClass.None;
 
       internal Generator(int width, int height, GameRandom random)
       {
@@ -27,7 +28,11 @@ namespace Match3.Field
       internal void SetChances(IEnumerable<KeyValuePair<HeroClass, int>> runeChances)
       {
         foreach (var pair in runeChances)
+        {
           classTable.AddOrChange(pair.Value, pair.Key);
+          if (pair.Key != HeroClass.All)
+            tableClasses = pair.Value > 0 ? tableClasses | pair.Key : tableClasses & ~pair.Key;
+        }
       }
 
       internal void Reset()
@@ -48,7 +53,7 @@ namespace Match3.Field
         if (resetCurrent)
           Reset();
 
-        HeroClass allClasses = All;
+        HeroClass allClasses = All & tableClasses;
 
         for (int y = 0; y < h; y++)
           for (int x = 0; x < w; x++)
