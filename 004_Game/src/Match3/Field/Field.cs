@@ -139,9 +139,7 @@ namespace Match3.Field
         return null;
 
       Rune rune = SpawnRune(generator.Get(cell.X, cell.Y), cell, false);
-      if (rune != null)
-        Events.Send(Match3.Events.Rune.Type.Fall, cell, cell);
-      return cell;
+      return rune != null ? cell : null;
     }
 
     #endregion
@@ -615,7 +613,7 @@ namespace Match3.Field
       centerX /= cells.Count;
       centerY /= cells.Count;
 
-      cells.Sort((a, b) => Math.Abs(a.X - centerX).CompareTo(Math.Abs(b.X - centerX)) + Math.Abs(a.Y - centerY).CompareTo(Math.Abs(b.Y - centerY)));
+      cells.Sort((a, b) => (Math.Abs(a.X - centerX) + Math.Abs(a.Y - centerY)).CompareTo(Math.Abs(b.X - centerX) + Math.Abs(b.Y - centerY)));
       DestroyRunes(cells.Select(cell => cell.Rune).ToList(), cells[0], false, false);
     }
 
@@ -652,7 +650,12 @@ namespace Match3.Field
         return;
 
       var destroyedRunes = needDestroy ? new List<Rune>() : null;
-      ForEachRune(center, axis, radius, rune => ConvertRune(destroyedRunes, rune.Cell, center, onlyBase, createRune, needDestroy));
+      var visitedCells = new HashSet<Cell>();
+      ForEachRune(center, axis, radius, rune =>
+      {
+        if (visitedCells.Add(rune.Cell))
+          ConvertRune(destroyedRunes, rune.Cell, center, onlyBase, createRune, needDestroy);
+      });
       if (needDestroy)
         DestroyRunes(destroyedRunes, center);
     }
@@ -1048,16 +1051,16 @@ namespace Match3.Field
 
           for (int i = y_next; i < height; i++)
           {
-            for (int j = x_next, index_i = i * width; j < width; j++)
+            for (int j = i == y_next ? x_next : 0, index_i = i * width; j < width; j++)
             {
               Cell cell_next = cells[j + index_i];
               Rune rune_next = cell_next.Rune;
 
               SwapRunes(cell, cell_next);
 #pragma warning disable 168
-              if (rune.Class == HeroClass.None || !CheckForBaseCombinations(cell_next))
+              if (rune == null || rune.Class == HeroClass.None || !CheckForBaseCombinations(cell_next))
               {
-                if (rune_next.Class == HeroClass.None || !CheckForBaseCombinations(cell))
+                if (rune_next == null || rune_next.Class == HeroClass.None || !CheckForBaseCombinations(cell))
                 {
                   if (CheckForMovementPossibility())
                     return;
