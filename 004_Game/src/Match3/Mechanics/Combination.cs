@@ -106,7 +106,7 @@ namespace Match3.Mechanics
 
             if (Center != null)
             {
-                Array.Sort(Cells, (a, b) => { return Math.Abs(a.X - Center.X).CompareTo(Math.Abs(b.X - Center.X)) + Math.Abs(a.Y - Center.Y).CompareTo(Math.Abs(b.Y - Center.Y)); });
+                Array.Sort(Cells, (a, b) => { return (Math.Abs(a.X - Center.X) + Math.Abs(a.Y - Center.Y)).CompareTo(Math.Abs(b.X - Center.X) + Math.Abs(b.Y - Center.Y)); });
 
                 Center.Field.Events.Send(this);
             }
