@@ -31,7 +31,8 @@ namespace Match3.Mechanics.Common
         {
             try
             {
-                return (Elsarex.Net.Protocol.HeroClass)Enum.Parse(typeof(Elsarex.Net.Protocol.HeroClass), @class.ToString(), true);
+                if (Enum.IsDefined(typeof(HeroClass), @class))
+                    return (Elsarex.Net.Protocol.HeroClass)Enum.Parse(typeof(Elsarex.Net.Protocol.HeroClass), @class.ToString(), true);
             }
             catch (Exception) { }
             return Elsarex.Net.Protocol.HeroClass.Paladin;
