@@ -214,9 +214,7 @@ namespace Match3.Mechanics.Field
                 // A top-row cell has nothing above, so it is refilled in place; the fall event
                 // uses the same cell as both source and target.
                 var rune = SpawnRune(generator.Get(cell.X, cell.Y), cell, false);
-                if (rune != null)
-                    Events.Send(Type.Fall, cell, cell);
-                return cell;
+                return rune != null ? cell : null;
             }
 
             return null;
@@ -275,11 +273,10 @@ namespace Match3.Mechanics.Field
             // centerX = 1.
             centerX /= cells.Count;
             centerY /= cells.Count;
-            // This comparer adds two comparisons, so it can return 0 for cells that differ on both
-            // axes. cells[0] is only roughly the nearest to the centroid, and that cell is used as
-            // the destruction centre.
-            cells.Sort((a, b) => Math.Abs(a.X - centerX).CompareTo(Math.Abs(b.X - centerX)) +
-                                 Math.Abs(a.Y - centerY).CompareTo(Math.Abs(b.Y - centerY)));
+            // Cells are ordered by their distance (|dx| + |dy|) from the centroid; cells[0], the
+            // nearest, is used as the destruction centre.
+            cells.Sort((a, b) => (Math.Abs(a.X - centerX) + Math.Abs(a.Y - centerY)).CompareTo(
+                                 Math.Abs(b.X - centerX) + Math.Abs(b.Y - centerY)));
             DestroyRunes(cells.Select(cell => cell.Rune).ToList(), cells[0], false, false);
         }
         public void Destroy(Cell cell)
@@ -811,7 +808,7 @@ namespace Match3.Mechanics.Field
                     int ii = j >= w - 1 ? i + 1 : i;
                     for(int k = ii; k < h; ++k)
                     {
-                        int l = jj, kw = k * w;
+                        int l = k == ii ? jj : 0, kw = k * w;
                         for(;l < w;++l)
                         {
                             Cell cellB = cells[l + kw];
@@ -819,9 +816,9 @@ namespace Match3.Mechanics.Field
                             SwapRunes(cellA, cellB);
                             // Class None (such as a super rune) is let through without a line
                             // check, since it cannot form a base combination.
-                            if(runeA.Class == HeroClass.None || !CheckForBaseCombinations(cellB))
+                            if(runeA == null || runeA.Class == HeroClass.None || !CheckForBaseCombinations(cellB))
                             {
-                                if (runeB.Class == HeroClass.None || !CheckForBaseCombinations(cellA))
+                                if (runeB == null || runeB.Class == HeroClass.None || !CheckForBaseCombinations(cellA))
                                 {
                                     if (CheckForMovementPossibility())
                                         return;
