@@ -107,13 +107,12 @@ namespace Match3.Mechanics.Mechanics
                     cell.Rune.IsMarked = true;
             if (Center == null)
                 return;
-            // Orders cells by their distance from Center, but the comparer adds two CompareTo
-            // results, so the order is only a rough nearest-first ordering.
+            // Orders cells by their distance (|dx| + |dy|) from Center, nearest first.
             Array.Sort(Cells, delegate(Cell a, Cell b)
             {
                 int ax = Math.Abs(a.X - Center.X);
                 int bx = Math.Abs(b.X - Center.X);
-                return ax.CompareTo(bx) + Math.Abs(a.Y - Center.Y).CompareTo(Math.Abs(b.Y - Center.Y));
+                return (ax + Math.Abs(a.Y - Center.Y)).CompareTo(bx + Math.Abs(b.Y - Center.Y));
             });
             // The sort runs before the event is sent, so anything listening to the event sees
             // Cells already in center-first order.
@@ -288,12 +287,12 @@ namespace Match3.Mechanics.Mechanics
         {
             // Looks for the first cell that has a partner in its own row and another in its own
             // column; the cell where the two lines cross becomes Center.
-            for (int line1 = 0, lineN1 = Cells.Length - 1; line1 < lineN1; line1++)
+            for (int line1 = 0, lineN1 = Cells.Length - 1; line1 <= lineN1; line1++)
             {
                 bool isVertical = false;
                 bool isHorizontal = false;
                 Cell cell1 = Cells[line1];
-                for (int line2 = line1 + 1, lineN2 = lineN1+1; line2 < lineN2; line2++)
+                for (int line2 = 0, lineN2 = lineN1+1; line2 < lineN2; line2++)
                 {
                     Cell cell2 = Cells[line2];
                     if (cell1.X != cell2.X && cell1.Y == cell2.Y)
