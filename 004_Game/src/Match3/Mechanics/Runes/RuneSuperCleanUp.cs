@@ -43,7 +43,7 @@ namespace Match3.Mechanics.Runes
 			get
 			{
 				var list = new List<Cell>(this.Field.Width * this.Field.Height);
-				this.Field.ForEachRune<RuneColored>(rune => list.Add(rune.Cell), true);
+				this.Field.ForEachRune<RuneColored>(rune => { if(rune.Class != HeroClass.None) list.Add(rune.Cell); }, true);
 				// Returns HeroClass.None when the board has no coloured runes.
 				return list.Count > 0 ? list[this.Field.Random.Range(0, list.Count)].Class : HeroClass.None;
 			}
