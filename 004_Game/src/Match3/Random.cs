@@ -14,7 +14,7 @@ namespace Match3
     {
       get 
       {
-        lock(random)
+        lock(sync)
         { 
           return seed; 
         }
@@ -22,7 +22,7 @@ namespace Match3
       
       set 
       {
-        lock(random)
+        lock(sync)
         { 
           random = new System.Random(seed = value); 
         }
@@ -33,7 +33,7 @@ namespace Match3
     {
       get 
       {
-        lock(random) 
+        lock(sync) 
         {
           return (float)random.NextDouble();
         }
@@ -42,7 +42,7 @@ namespace Match3
     
     public static int Range(int min, int max) 
     {
-      lock(random) 
+      lock(sync) 
       {
         return random.Next(min, max);
       }
@@ -50,5 +50,6 @@ namespace Match3
     
     private static int seed;
     private static System.Random random;
+    private static readonly object sync = new object();
   }
 }
