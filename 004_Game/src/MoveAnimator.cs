@@ -43,7 +43,7 @@ public class MoveAnimator : StateMachineBehaviour
     public bool WorldSpace { get { return worldSpace; } set { worldSpace = value; } }
     public string ParameterX { get { return xParameter; } set { if (xParameter != value) { xParameter = value; needUpdateHashX = true; } } }
     public string ParameterY { get { return yParameter; } set { if (yParameter != value) { yParameter = value; needUpdateHashY = true; } } }
-    public string ParameterZ { get { return zParameter; } set { if (zParameter != value) { zParameter = value; needUpdateHashY = true; } } }
+    public string ParameterZ { get { return zParameter; } set { if (zParameter != value) { zParameter = value; needUpdateHashZ = true; } } }
     public AnimationCurve CurveX { get { return xCurve; } set { xCurve = value ?? new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)); } }
     public AnimationCurve CurveY { get { return yCurve; } set { yCurve = value ?? new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)); } }
     public AnimationCurve CurveZ { get { return zCurve; } set { zCurve = value ?? new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)); } }
