@@ -127,5 +127,35 @@ namespace Tests.Framework
             Assert.Equal(1, PlayerPrefs.GetInt("musicEnabled"));
             EngineLoop.Reset();
         }
+
+        class Owner : MonoBehaviour
+        {
+        }
+
+        [Fact]
+        public void QueuePlaysItsLastClipOutAndAFadeOutCallsBackOnce()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+            NewStart();
+            var clip = new AudioClip();
+
+            var queue = new SoundPlayer.Queue(new GameObject("owner").AddComponent<Owner>(), SoundPlayer.TimeScaleControlType.None);
+            queue.PlayLast(clip);
+            EngineLoop.Run(5);
+            Assert.True(queue.IsPlaying);
+
+            var calls = 0;
+            var sequence = new SoundPlayer.Sequence(new[] { clip });
+            sequence.PlayFadeIn(0, 0f, 1f, SoundPlayer.Sequence.PlayMode.Loop);
+            EngineLoop.Run(2);
+            sequence.StopFadeOut(0.1f, () => calls++);
+            EngineLoop.Run(10);
+            Assert.Equal(1, calls);
+            sequence.PlayFadeIn(0, 0f, 1f, SoundPlayer.Sequence.PlayMode.Loop);
+            EngineLoop.Run(2);
+            sequence.Stop();
+            Assert.Equal(1, calls);
+            EngineLoop.Reset();
+        }
     }
 }
