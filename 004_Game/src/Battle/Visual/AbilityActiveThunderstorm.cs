@@ -23,6 +23,11 @@ namespace Battle.Visual
         private Transform damageEffectPrefab;
 
         private MonoBehaviour coroutiner;
+
+        private class CoroutineHost : MonoBehaviour
+        {
+        }
+
         private Transform shell;
         private Transform castHero;
         private Transform damageEffect;
@@ -90,7 +95,7 @@ namespace Battle.Visual
             var coroutineGO = new GameObject("coroutiner");
             // A child object runs the animations and the lifetime timer so they are not bound to
             // this component.
-            coroutiner = coroutineGO.AddComponent<MonoBehaviour>();
+            coroutiner = coroutineGO.AddComponent<CoroutineHost>();
             PlaceObjectInSelf(coroutineGO, true);
 
             if (IsMainEffect)
