@@ -30,6 +30,11 @@ namespace Battle.Visual
         
         private AnimatorUtilityGrabber grabber = new AnimatorUtilityGrabber();
         private MonoBehaviour coroutiner;
+
+        private class CoroutineHost : MonoBehaviour
+        {
+        }
+
         private Transform castHero;
         private Animator bangA;
 
@@ -47,7 +52,7 @@ namespace Battle.Visual
             GameObject go = new GameObject("coroutiner");
             // Coroutines run on this child object so that destroying it stops every pending timer
             // at once.
-            coroutiner = go.AddComponent<MonoBehaviour>();
+            coroutiner = go.AddComponent<CoroutineHost>();
             PlaceObjectInSelf(go);
 
             castHero = BuildContainer(StartPoint + Vector3.forward * depthOffset, castHeroPrefab);
