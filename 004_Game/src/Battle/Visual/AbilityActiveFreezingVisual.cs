@@ -35,6 +35,11 @@ namespace Battle.Visual
         public int ShotIndex { get; set; }
         
         private MonoBehaviour coroutiner;
+
+        private class CoroutineHost : MonoBehaviour
+        {
+        }
+
         private Transform spear;
         private Transform castHero;
         private Transform damageEffect;
@@ -73,7 +78,7 @@ namespace Battle.Visual
             originalEndPoint.z = endPointTemp.z;
 
             GameObject go = new GameObject("coroutiner");
-            coroutiner = go.AddComponent<MonoBehaviour>();
+            coroutiner = go.AddComponent<CoroutineHost>();
             PlaceObjectInSelf(go);
 
             if (IsMainEffect)
@@ -117,7 +122,8 @@ namespace Battle.Visual
         {
             base.Fly(position);
 
-            spear.position = position;
+            if (spear != null)
+                spear.position = position;
         }
 
         protected override void FlyEnd()
