@@ -164,6 +164,10 @@ namespace Battle.Visual
 
                 yield return null;
             }
+
+            var endPos = sword.position;
+            endPos.x = originalX;
+            sword.position = endPos;
         }
 
         /// <summary>
