@@ -74,7 +74,9 @@ namespace Battle
         {
             get
             {
-                // Throws when mechanics is null, unlike the other properties here.
+                // Null mechanics give false, as in the other properties here.
+                if (mechanics == null)
+                    return false;
                 foreach(var effect in mechanics.Effects)
                 {
                     if (effect.IsDamageEffect)
@@ -115,7 +117,8 @@ namespace Battle
         {
             // Mechanics are initialised only when BATTLE_START arrives, since the enemy squad is
             // needed.
-            mechanics.Init(this, hero, playerOwner.Squad, Game.Instance.GetEnemyOf(playerOwner).Squad);
+            if (mechanics != null)
+                mechanics.Init(this, hero, playerOwner.Squad, Game.Instance.GetEnemyOf(playerOwner).Squad);
         }
 		
         private static Dictionary<string, Type> GetClasses(string nameSpace)
