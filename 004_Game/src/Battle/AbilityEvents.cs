@@ -29,12 +29,27 @@ namespace Battle
         }
 
         /// <summary>
-        /// Only empties the subscriber list; the game event handlers added during Initialize stay
-        /// attached.
+        /// Empties the subscriber list and removes the game event handlers added during
+        /// Initialize.
         /// </summary>
         public void Halt()
         {
             subscribers.Clear();
+
+            Actions.OnDamage -= Actions_OnDamage;
+            Actions.OnActionRune -= Actions_OnActionRune;
+            Actions.OnDestroy -= Actions_OnDestroy;
+            Actions.OnManaDeprive -= Actions_OnManaChange;
+            Actions.OnManaGetting -= Actions_OnManaChange;
+            Actions.OnManaSpend -= Actions_OnManaChange;
+            var game = SingletonBehaviour<Game>.Instance;
+            if (game == null)
+                return;
+            game.OnTurnStart -= Game_Instance_OnTurnStart;
+            if (game.Player != null)
+                game.Player.OnTurnEnd -= Player_OnTurnEnd;
+            if (game.Enemy != null)
+                game.Enemy.OnTurnEnd -= Enemy_OnTurnEnd;
         }
 
         public void OnCombination(Match3.Mechanics.Mechanics.Combination obj, int mana, List<Hero> manaReceiver)
