@@ -127,8 +127,9 @@ namespace Tests.Battle
         public void ThirdTimeoutInARowTakesTheWholeHealth()
         {
             var game = Start();
-            // Only the timer may hurt the bot here.
+            // Only the timer may hurt the bot here: combinations hit through its defence, the timer sets defence aside.
             game.AllowActivateAbilities = false;
+            game.Enemy.ModifierDefencePersent.Positive = 100;
             for (int timeout = 1; timeout <= 3; timeout++)
             {
                 RunUntil(() => HintReady(game));

@@ -28,6 +28,8 @@ namespace Tests.Battle
         public void PlayedBattleWaitsForTheQueueBetweenTurns()
         {
             var game = BattleTests.StartFirstBattle(out controller);
+            // The bot's defence takes the player's hits, so the battle lasts some turns.
+            game.Enemy.ModifierDefencePersent.Positive = 100;
             var queue = AnimationsQueue.Instance;
             int done = 0, doneAtLastTurn = 0;
             var turns = new List<bool>();
