@@ -8,6 +8,7 @@ namespace Game.Battle
 	{
 		private Game.Settings.OnActiveAbilityUsedMechanics	info;
 		private int							turns;
+		private bool						active;
 
 
 
@@ -27,7 +28,7 @@ namespace Game.Battle
 				ActivateMechanics();
 			}
 
-			if (turns == 0)
+			if (!active)
 				return;
 
 			if (_event.EventType == Game.Settings.AbilityMechanics.EventType.FINISH_TURN)
@@ -40,11 +41,13 @@ namespace Game.Battle
 		protected void ActivateMechanics()
 		{
 			turns = info.Duration;
+			active = true;
 			ApplyForEachEffect ( new OnActivateAbilityArgs() );
 		}
 		protected void DeactivateMechanics()
 		{
 			turns = 0;
+			active = false;
 			foreach (Effect effect in base.Effects)
 				effect.Cancel();
 		}
