@@ -390,9 +390,10 @@ namespace Game.Battle
         {
             if (gameOver) return;
 
-            if (WhoseTurn != PlayerType.Local && OnTurnStart != null)
+            if (WhoseTurn != PlayerType.Local)
             {
-                OnTurnStart.Invoke(PlayerType.Local);
+                if (OnTurnStart != null)
+                    OnTurnStart.Invoke(PlayerType.Local);
                 Local.FormulaApi.Reset();
             }
 
@@ -406,9 +407,10 @@ namespace Game.Battle
         {
             if (gameOver) return;
 
-            if (WhoseTurn != PlayerType.Enemy && OnTurnStart != null)
+            if (WhoseTurn != PlayerType.Enemy)
             {
-                OnTurnStart.Invoke(PlayerType.Enemy);
+                if (OnTurnStart != null)
+                    OnTurnStart.Invoke(PlayerType.Enemy);
                 Local.FormulaApi.Reset();
             }
 
@@ -604,6 +606,9 @@ namespace Game.Battle
             {
                 Debug.LogWarningF("Force stop battle end: " + (Visual.AnimationsQueue.Instance != null ? Visual.AnimationsQueue.Instance.AnimationsDoneStatusDebug : string.Empty));
             }
+
+            if (player == null)
+                yield break;
 
             Status = newStatus;
             player.ApplyExperience(ExperienceMultiplier);
