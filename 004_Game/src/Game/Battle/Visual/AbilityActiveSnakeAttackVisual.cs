@@ -55,7 +55,7 @@ namespace Game.Battle.Visual
         protected override void FlyStart()
         {
             base.FlyStart();
-            arrow = Instantiate(arrowPrefab, StartPoint, Quaternion.identity);
+            arrow = Instantiate(arrowPrefab, Vector3.zero, Quaternion.identity);
             arrow.transform.SetParent(transform, false);
             
             transform.position = StartPoint;
@@ -88,7 +88,7 @@ namespace Game.Battle.Visual
         {
             yield return new WaitForSeconds(flyEndDelay);
 
-            var dontDestroy = arrow.GetComponentsInChildren<ParticleSystemAutoDestroy>();
+            var dontDestroy = arrow != null ? arrow.GetComponentsInChildren<ParticleSystemAutoDestroy>() : new ParticleSystemAutoDestroy[0];
 
             foreach (var particle in dontDestroy)
             {
@@ -102,7 +102,8 @@ namespace Game.Battle.Visual
                 PlaceObjectInSelf(particle, true);
             }
 
-            Destroy(arrow);
+            if (arrow != null)
+                Destroy(arrow);
             arrow = null;
 
             CreateDamage();
