@@ -97,7 +97,8 @@ namespace Game.Battle.Visual
             if (!isAnimPositioning)
             {
                 base.Fly(position);
-                spear.position = position - Vector3.forward * depthOffset;
+                if (spear != null)
+                    spear.position = position - Vector3.forward * depthOffset;
             }
         }
 
