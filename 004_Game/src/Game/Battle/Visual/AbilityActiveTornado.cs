@@ -115,7 +115,8 @@ namespace Game.Battle.Visual
         protected override void Fly(Vector3 position)
         {
             base.Fly(position);
-            shell.position = position;
+            if (shell != null)
+                shell.position = position;
         }
 
         protected override void FlyEnd()
