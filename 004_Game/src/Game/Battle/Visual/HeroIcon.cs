@@ -154,7 +154,8 @@ namespace Game.Battle.Visual
 				lastManaText.SetText("+" + (lastManaInt += mana));
 			}
 
-			manaBar.ReceiveMana(mana);
+			if (manaBar != null)
+				manaBar.ReceiveMana(mana);
 		}
 
 		protected override void Awake()
