@@ -60,7 +60,7 @@ namespace Game.Battle.Visual
 		protected override void FlyStart ()
 		{
 			base.FlyStart();
-			arrow = Instantiate (arrowPrefab, StartPoint, Quaternion.identity);
+			arrow = Instantiate (arrowPrefab, Vector3.zero, Quaternion.identity);
 			arrow.gameObject.SetActive(false);
 			arrow.transform.SetParent(transform, false);
 			transform.position = StartPoint;
