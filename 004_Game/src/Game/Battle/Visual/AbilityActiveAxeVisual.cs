@@ -86,7 +86,7 @@ namespace Game.Battle.Visual
         {
             base.FlyStart();
 
-            axe = Instantiate(axePrefab, StartPoint, Quaternion.identity);
+            axe = Instantiate(axePrefab, Vector3.zero, Quaternion.identity);
             axe.transform.SetParent(this.transform, false);
             this.transform.position = this.StartPoint;
         }
