@@ -44,7 +44,7 @@ namespace Game.Battle.Visual
 			StartPoint = start;
 			var end = EndPoint;
 			end.z += depthOffset;
-			var offset = (Vector2)((EndPoint - StartPoint).normalized * spearPeakOffset);
+			var offset = ((Vector2)(EndPoint - StartPoint)).normalized * spearPeakOffset;
 			end.x += offset.x;
 			end.y += offset.y;
 			EndPoint = end;
