@@ -63,7 +63,7 @@ namespace Game.Battle.Visual
             SheduleObjectAnimation(sword, swordDelay);
             if (tweenSword)
             {
-                StartCoroutine(TweenSwordPosition(sword, swordTweenDelay, swordTweenTime, swordXOffset, swordYOffset));
+                StartCoroutine(TweenSwordPosition(sword, swordTweenDelay + swordDelay, swordTweenTime, swordXOffset, swordYOffset));
             }
 
             if (AffectedHeroes != null)
@@ -113,6 +113,14 @@ namespace Game.Battle.Visual
                 time += Time.deltaTime;
                 yield return null;
             }
+
+            var endPos = sword.position;
+            endPos.x = targetX;
+            if (targetY < 100499)
+            {
+                endPos.y = targetY;
+            }
+            sword.position = endPos;
         }
 
         private void SheduleObjectAnimation(Transform obj, float delay, bool nonUI = false)
