@@ -84,6 +84,18 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void CombinationTakesHealthFromTheEnemy()
+        {
+            var game = Start();
+            Layout(game, "BRTZRB", "ZTBRZT", "RBZTBR", "TZRBTZ", "ZRWTZB", "WWTBRZ");
+            int health = game.Enemy.Health;
+
+            Move(game, 2, 1, 2, 0);
+
+            Assert.True(game.Enemy.Health < health);
+        }
+
+        [Fact]
         public void FourInALineSetOffABonusRuneAndTheTurnPasses()
         {
             var game = Start();
