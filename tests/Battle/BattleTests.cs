@@ -33,6 +33,8 @@ namespace Tests.Battle
             var profile = PlayerProgress.Instance;
             var battle = InstancesSystem.Instance.CurrentBattleInfo;
             int gold = profile.Gold, glory = profile.Glory, exp = profile.Squad.Heroes[0].Expirience;
+            // The player's defence takes the bot's hits, so the player wins.
+            game.Player.ModifierDefencePersent.Positive = 100;
 
             // The player makes the moves the field hint computes for it; abilities fire as their mana fills.
             RunUntil(() =>
