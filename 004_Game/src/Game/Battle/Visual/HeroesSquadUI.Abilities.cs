@@ -17,10 +17,8 @@ namespace Game.Battle.Visual
 				if (ability != null)
 				{
 					ability.OnDeactivateEvent -= OnDeactivateShot;
-					if ((--count) < 1)
-					{
-						UnityEngine.Object.Destroy(ability.gameObject);
-					}
+					--count;
+					UnityEngine.Object.Destroy(ability.gameObject);
 				}
 			}
 		}
