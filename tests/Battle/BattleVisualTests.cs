@@ -28,8 +28,9 @@ namespace Tests.Battle
         public void PlayedBattleWaitsForTheQueueBetweenTurns()
         {
             var game = BattleTests.StartFirstBattle(out controller);
-            // The bot's defence takes the player's hits, so the battle lasts some turns.
-            game.Enemy.ModifierDefencePersent.Positive = 100;
+            // Both sides get five times the health, so no single move ends the battle: it lasts some turns.
+            foreach (var hero in game.Player.Squad.Concat(game.Enemy.Squad).Where(h => h != null))
+                hero.ModifierHealthPersent.Positive = 400;
             var queue = AnimationsQueue.Instance;
             int done = 0, doneAtLastTurn = 0;
             var turns = new List<bool>();
