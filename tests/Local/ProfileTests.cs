@@ -45,5 +45,26 @@ namespace Tests.Profile
             Assert.Equal(3, loaded.GetInstanceStarsSum(1));
             Assert.Contains(loaded.AllHeroes, hero => hero.Settings == HeroSettings.GetInstance(5) && hero.Owner == loaded);
         }
+
+        [Fact]
+        public void TheNextAreaOpensWhenTheFirstAreasBattlesHoldItsStars()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+            EngineLoop.Reset();
+            new GameObject("LoaderCaller").AddComponent<LoaderCaller>();
+            new GameObject("AreaLoader").AddComponent<AreaLoader>();
+            new GameObject("ManagerCaller").AddComponent<ManagerCaller>();
+            var player = PlayerProgress.Instance;
+            var first = AreaSystem.Instance.GetByIndex(0);
+            var second = AreaSystem.Instance.GetByIndex(1);
+
+            // The shipped first area (instance 1, three battles) asks for 6 stars.
+            player.AddBattle(1, 0, 3);
+            player.AddBattle(1, 1, 2);
+            Assert.False(second.IsOpened(player));
+            player.AddBattle(1, 2, 1);
+            Assert.Equal(first.StarsCountToComplete, player.GetInstanceStarsSum(1));
+            Assert.True(second.IsOpened(player));
+        }
     }
 }
