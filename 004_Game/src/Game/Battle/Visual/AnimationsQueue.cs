@@ -290,7 +290,7 @@ namespace Game.Battle.Visual
                     }
                 }
 
-                Shuffle(manaReceivers);
+                manaReceivers = manaReceivers.OrderBy(r => UnityEngine.Random.value).ToList();
                 manaReceivers.Sort(delegate (ManaReceiverInfo a, ManaReceiverInfo b)
                 {
                     // Если mana receiver соответствует классу руны - то в самое начало сортировать.
@@ -1011,12 +1011,7 @@ namespace Game.Battle.Visual
                     if (pair.Key == HeroClass.None || pair.Key == HeroClass.All)
                         continue;
 
-                    List<RuneVisual> runesOfReceiver = RunesAll.Where(rune => rune.Class == pair.Key).ToList();
-                    Shuffle(runesOfReceiver);
-                    runesOfReceiver.Sort(delegate(RuneVisual a, RuneVisual b)
-                    {
-                        return 0;
-                    });
+                    List<RuneVisual> runesOfReceiver = RunesAll.Where(rune => rune.Class == pair.Key).OrderBy(rune => UnityEngine.Random.value).ToList();
 
                     List<Hero> heroes = pair.Value.Keys.ToList();
                     List<int> manas = pair.Value.Values.ToList();
@@ -1292,17 +1287,6 @@ namespace Game.Battle.Visual
         private Queue<Animation> queue = new Queue<Animation>();
 
         private bool pause = false;
-
-        private static void Shuffle<T>(List<T> list)
-        {
-            for (int i = list.Count - 1; i > 0; i--)
-            {
-                int j = UnityEngine.Random.Range(0, i + 1);
-                T tmp = list[i];
-                list[i] = list[j];
-                list[j] = tmp;
-            }
-        }
 
         // Event fired when animation has been completed
         public event Action OnAnimationsDone;

@@ -564,7 +564,6 @@ namespace Game.Battle.Visual
         {
             private const string PREFAB_NAME_EFFECT = "AbilityEffectFearEffect";
             private const string PREFAB_NAME = "AbilityEffectFear";
-            private int count;
             protected override List<string> VisualPrefabsNames {
                 get { return new List<string> { PREFAB_NAME_EFFECT, PREFAB_NAME }; }
             }
@@ -583,7 +582,6 @@ namespace Game.Battle.Visual
                 float damageOffset = 0f;
                 float total = 0f;
                 Canvas sqrt = UIHelper.FindParent<Canvas>(effect.CasterIcon.gameObject);
-                count = 0;
                 for (int i = 0, n = enemySquad.HeroesCount; i < n; ++i)
                 {
                     var ability = CreateAbilityVisualByPrefabName<AbilityActiveFearVisual>(PREFAB_NAME);
@@ -600,7 +598,6 @@ namespace Game.Battle.Visual
             private IEnumerator ShotWithDelay( AbilityActiveFearVisual shot, float delay, Vector3 target)
             {
                 yield return new WaitForSeconds(delay);
-                count++;
                 shot.OnDeactivateEvent += OnDeactivateShot;
                 shot.StartPoint = PositionOfSelfHero();
                 shot.EndPoint = target;

@@ -17,7 +17,6 @@ namespace Game.Battle.Visual
 				if (ability != null)
 				{
 					ability.OnDeactivateEvent -= OnDeactivateShot;
-					--count;
 					UnityEngine.Object.Destroy(ability.gameObject);
 				}
 			}
