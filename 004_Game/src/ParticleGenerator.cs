@@ -85,6 +85,16 @@ public class ParticleGenerator : MonoCached
 
     }
 
+    private void OnDestroy()
+    {
+        if (particles == null) return;
+        foreach (var stack in particles)
+            foreach (var p in stack)
+                if (p != null) Destroy(p.gameObject);
+        foreach (var p in activeParticles)
+            if (p != null) Destroy(p.gameObject);
+    }
+
     void Update()
     {
         if (particles == null || !isPlay) return;
