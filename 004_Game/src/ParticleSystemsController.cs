@@ -134,8 +134,10 @@ public partial class ParticleSystemsController : MonoCached
                 // Z is set, not added, so the offset's depth is always velocity.z.
                 positionOffset.z = velocity.z;
 
-                // A destroyed Transform compares equal to null in Unity, so emission falls back to
-                // EmitPosition. For transform tasks that value was never set, so it is zero.
+                // A destroyed Transform compares equal to null in Unity. A transform task whose target
+                // is gone ends here instead of falling back to EmitPosition, which it never set.
+                if (!object.ReferenceEquals(EmitTransform, null) && EmitTransform == null)
+                    return true;
                 if (EmitTransform == null)
                     Cache.EmitInPosition(EmitPosition, EmitCount, positionOffset);
                 else
