@@ -27,6 +27,10 @@ public sealed class PlayerName : MonoBehaviour
                     StartCoroutine(WaitForPlayerExist());
                 }
             }
+            else
+            {
+                StartCoroutine(WaitForPlayerExist());
+            }
         }
     }
 
