@@ -290,8 +290,8 @@ public class PortalScreen : StateAbstract
     }
 
     /// <summary>
-    /// Moves the hero icon into a new info window. Level 0 unlocks "continue" straight away; any
-    /// other level waits for the exp animation and the level-up window.
+    /// Moves the hero icon into a new info window. Level 0 or no level-up record unlocks "continue"
+    /// straight away; otherwise it waits for the exp animation and the level-up window.
     /// </summary>
     private System.Collections.IEnumerator HeroReceieveAnimation(PortalObjectInfo receivedObj)
     {
@@ -314,8 +314,8 @@ public class PortalScreen : StateAbstract
         itemObject.gameObject.SetActive(false);
         transitObj.GetComponent<Animator>().SetTrigger(heroTransitionTrigger);
 
-        // A level-0 hero has no LastLevelUpInfo to animate from.
-        if (hero.CurrentLevel == 0)
+        // A level-0 hero, or one without LastLevelUpInfo, has nothing to animate from.
+        if (hero.CurrentLevel == 0 || hero.LastLevelUpInfo == null)
         {
             SetActivateButtonState(CONTINUE_LOC_KEY, true);
         }
