@@ -10,6 +10,10 @@ public class RaycasterSwitch : MonoBehaviour
         TutorialPvE.OnShowOrHide -= RaycastEnable;
         TutorialPvE.OnShowOrHide += RaycastEnable;
     }
+    private void OnDestroy()
+    {
+        TutorialPvE.OnShowOrHide -= RaycastEnable;
+    }
     private void RaycastEnable(object sender, EventArgs e)
     {
         if (this == null) return;
