@@ -27,6 +27,7 @@ public sealed class ReadyToFightTimer : MonoBehaviour
     public void StartTimer(float seconds)
     {
         endTime = DateTime.UtcNow + TimeSpan.FromSeconds(Mathf.RoundToInt(seconds) + 1f);
+        timerEndInvoked = false;
         enabled = true;
     }
 
