@@ -113,7 +113,7 @@ public class RewardSlotShower : MonoBehaviour, IPointerClickHandler
                 return BuildHero();
             }
 
-            if (baseItem != null || localItem != null)
+            if (baseItem != null)
             {
                 return BuildItem();
             }
