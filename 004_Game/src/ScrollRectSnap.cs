@@ -221,7 +221,7 @@ public class ScrollRectSnap : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
 				points [i] = i * stepSize;
 			}
 		} else {
-			points [0] = 0;
+			points = new float[] { 0f };
 		}
 
 		ActivePage = 0;		
