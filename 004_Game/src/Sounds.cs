@@ -137,7 +137,7 @@ public static class Sounds
     {
         activeSounds.Add(soundName);
         if (delay > 0f)
-            yield return new WaitForSeconds(delay);
+            yield return Wait(delay);
         if (clip != null)
         {
             if (owner != null)
@@ -147,9 +147,16 @@ public static class Sounds
             
             // Need to keep sound in the set longer to prevent multiple simultaneous sounds.
             if (antiMultiSoundNormalizedTime > 0f)
-                yield return new WaitForSeconds(clip.length * antiMultiSoundNormalizedTime);
+                yield return Wait(clip.length * antiMultiSoundNormalizedTime);
         }
         activeSounds.Remove(soundName);
+    }
+
+    // Scaled time, as the sound's pitch follows the time scale; real time while the scale is zero,
+    // where the pitch stays 1 and a scaled wait would never end.
+    private static object Wait(float seconds)
+    {
+        return Time.timeScale > 0f ? (object)new WaitForSeconds(seconds) : new WaitForSecondsRealtime(seconds);
     }
 
     private static IEnumerator buttonsClickTracker = null;
@@ -203,8 +210,8 @@ public static class Sounds
             int touchId = -1;
             bool isTouched = Input.GetMouseButtonDown(0);
 
-            isTouched = Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began;
-            if (isTouched) touchId = Input.GetTouch(0).fingerId;
+            isTouched = isTouched || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began);
+            if (isTouched && Input.touchCount > 0) touchId = Input.GetTouch(0).fingerId;
 
             if (isTouched)
             {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's yield instructions (UnityEngine): YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame, CustomYieldInstruction and AsyncOperation/ResourceRequest, which the EngineLoop's coroutine runner waits on.
+// Stand-in for Unity's yield instructions (UnityEngine): YieldInstruction, Coroutine, WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, CustomYieldInstruction and AsyncOperation/ResourceRequest, which the EngineLoop's coroutine runner waits on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,6 +57,19 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
 
         public virtual void Reset() { }
+    }
+
+    // Waits on the unscaled clock, so a time scale of zero does not hold it.
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        private readonly float m_WaitUntil;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            m_WaitUntil = Time.unscaledTime + time;
+        }
+
+        public override bool keepWaiting { get { return Time.unscaledTime < m_WaitUntil; } }
     }
 
     public class AsyncOperation : YieldInstruction
