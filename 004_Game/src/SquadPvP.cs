@@ -87,9 +87,12 @@ public sealed class SquadPvP : MonoBehaviour, UnityEngine.EventSystems.IPointerC
         }
         Initialize();
         rank.SetPlayer(player, false);
-        playerName.text = player.Name;
+        playerName.text = player != null ? player.Name : string.Empty;
         BuildWinstreak(player, buildForBattleEnd);
-        BuildsSlots(player);
+        if (player != null)
+        {
+            BuildsSlots(player);
+        }
     }
 
     /// <summary>
