@@ -32,6 +32,7 @@ public sealed class StateBattleReward : StateAbstract
 
 	public override void OnDeactivate()
 	{
+		PlayerProgress.Instance.onHeroUpgrade -= OnHeroUpgrade;
 		PlayerProgress.Instance.Save();
 		ManagerCaller.Instance.LoadProfile();
 	}
