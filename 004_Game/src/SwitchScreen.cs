@@ -80,6 +80,8 @@ public class SwitchScreen : SingletonMonoBehaviour<SwitchScreen>
     {
         base.Awake();
         enabled = false;
+        CreateTexture(ref screenStart);
+        CreateTexture(ref screenEnd);
         if (animationLength <= 0f)
         {
             animationLength = DEFAULT_ANIMATION_LENGTH;
