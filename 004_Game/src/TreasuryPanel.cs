@@ -423,6 +423,7 @@ public class TreasuryPanel : MonoBehaviour
             else
             {
               Debug.LogErrorF("Price of chest is 0!");
+              currentExtraShower = null;
             }
           }));
         }
@@ -472,6 +473,7 @@ public class TreasuryPanel : MonoBehaviour
     if(Preloader.Instance.IsWaitingForConfigsReloadNow)
     {
       Debug.LogWarning("Waiting for new configs update now. Skip extra chest showing.");
+      currentExtraShower = null;
       yield break;
     }
 
