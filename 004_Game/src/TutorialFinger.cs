@@ -227,7 +227,7 @@ public sealed class TutorialFinger : MonoBehaviour
 		this.particles.GetComponent<ParticleSystem>().Clear();
 		this.particles.SetActive(false);
 
-		this.StartCoroutine(this.ChangeAlpha(0, 1, SHOW_HIDE_TIME, onShowed));
+		this.StartCoroutine(this.fingerAnimation = this.ChangeAlpha(0, 1, SHOW_HIDE_TIME, onShowed));
 	}
 
 	private IEnumerator ChangeAlpha(float from, float to, float animationLength, System.Action onComplete)
