@@ -309,6 +309,7 @@ public sealed class TutorialHeroes : TutorialBase
 
         if (icon == null)
         {
+            Showed(TutorialType.EquipItem);
             yield break;
         }
 
