@@ -34,6 +34,7 @@ public sealed class TutorialHighlight : SingletonMonoBehaviour<TutorialHighlight
         else
         {
             StopCoroutine(animation);
+            ((IDisposable)animation).Dispose();
             StartHighlight(obj, canvas, onEnd);
         }
     }
@@ -68,7 +69,7 @@ public sealed class TutorialHighlight : SingletonMonoBehaviour<TutorialHighlight
 
         if (toner != null)
         {
-            Destroy(toner);
+            Destroy(toner.gameObject);
         }
         toner = new GameObject("tutorialToner").AddComponent<Image>();
         var canvasScaler = canvas.GetComponent<CanvasScaler>();
@@ -112,48 +113,54 @@ public sealed class TutorialHighlight : SingletonMonoBehaviour<TutorialHighlight
             objCanvas.sortingOrder = 101;
         }
 
-        float time = 0f;
-        while ((time += Time.unscaledDeltaTime) < ANIMATION_LENGTH)
+        try
         {
-            yield return null;
-            toner.color = new Color(0f, 0f, 0f, CalcTonerAlpha(time / ANIMATION_LENGTH));
-        }
-        toner.color = new Color(0f, 0f, 0f, TONER_ALPHA);
-        while (!canEnd)
-        {
-            yield return null;
-        }
-        time = 0f;
-        while ((time += Time.unscaledDeltaTime) < ANIMATION_LENGTH)
-        {
-            yield return null;
-            if (toner == null)
+            float time = 0f;
+            while ((time += Time.unscaledDeltaTime) < ANIMATION_LENGTH)
             {
-                break;
+                yield return null;
+                toner.color = new Color(0f, 0f, 0f, CalcTonerAlpha(time / ANIMATION_LENGTH));
             }
-            toner.color = new Color(0f, 0f, 0f, CalcTonerAlpha(1f - time / ANIMATION_LENGTH));
-        }
-        if (toner != null)
-        {
-            toner.color = new Color(0f, 0f, 0f, 0f);
-        }
-        if (obj != null)
-        {
-            Canvas objCanvas = obj.GetComponent<Canvas>();
-            if (!objCanvasComponent)
+            toner.color = new Color(0f, 0f, 0f, TONER_ALPHA);
+            while (!canEnd)
             {
-                objCanvas.overrideSorting = false;
-                Destroy(objCanvas);
+                yield return null;
             }
-            else
+            time = 0f;
+            while ((time += Time.unscaledDeltaTime) < ANIMATION_LENGTH)
             {
-                objCanvas.overrideSorting = objOverrideSorting;
-                objCanvas.sortingOrder = objSortingOrder;
+                yield return null;
+                if (toner == null)
+                {
+                    break;
+                }
+                toner.color = new Color(0f, 0f, 0f, CalcTonerAlpha(1f - time / ANIMATION_LENGTH));
+            }
+            if (toner != null)
+            {
+                toner.color = new Color(0f, 0f, 0f, 0f);
             }
         }
-        if (toner != null)
+        finally
         {
-            Destroy(toner.gameObject);
+            if (obj != null)
+            {
+                Canvas objCanvas = obj.GetComponent<Canvas>();
+                if (!objCanvasComponent)
+                {
+                    objCanvas.overrideSorting = false;
+                    Destroy(objCanvas);
+                }
+                else
+                {
+                    objCanvas.overrideSorting = objOverrideSorting;
+                    objCanvas.sortingOrder = objSortingOrder;
+                }
+            }
+            if (toner != null)
+            {
+                Destroy(toner.gameObject);
+            }
         }
         if (onEnd != null)
         {
