@@ -297,6 +297,9 @@ public sealed class TutorialHub : TutorialBase {
 
             // показать туторскую подсветку, по нажатию на которую скроем ИКС и отобразим туторскую панельку
             TutorialHighlight.Instance.Highlight(target, canvas);
+        } else if (target == null) {
+            // No hub button to point at, so move on to the next entry.
+            ShowNext();
         } else {
             // нам нужен мгновенный клик в тех случаях, когда:
             // - можно кликнуть прямо на портал. иначе туторскую панельку не будем скрывать
