@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using UI;
 using Game.Common;
 using UnityEngine.UI;
+using UnityEngine.Events;
 
 public sealed class TutorialSetName : MonoBehaviour
 {
@@ -27,15 +28,24 @@ public sealed class TutorialSetName : MonoBehaviour
 	[SerializeField]
 	private List<string> desc;
 
+	private UnityAction<string> endEditListener;
+
 	public void SetName()
 	{
-		inputField.onEndEdit.AddListener((name) => {
+		if (endEditListener != null)
+			inputField.onEndEdit.RemoveListener(endEditListener);
+
+		endEditListener = (name) => {
+			inputField.onEndEdit.RemoveListener(endEditListener);
+			endEditListener = null;
+
 			TutorialHighlight.Instance.Reset();
 
 			TutorialPanel.Hide();
 
 			Coroutiner.InvokeAtEndOfFrame(() => enabled = false);
-		});
+		};
+		inputField.onEndEdit.AddListener(endEditListener);
 
 		List<GameAnalyticsTracker.TutorialSteps> step7 = new List<GameAnalyticsTracker.TutorialSteps> { GameAnalyticsTracker.TutorialSteps.TutorialStep17 } ;
 
