@@ -20,13 +20,14 @@ namespace UI
         public UnityAction AfterClosing = delegate { };
 
         /// <summary>
-        /// Close returns early once the close routine has destroyed the object, so a second close
+        /// Close returns early once a close has begun, so a second close
         /// request cannot replay the sound, callbacks or Destroy.
         /// </summary>
         public override void Close()
         {
             if (isDestroyed)
                 return;
+            isDestroyed = true;
 
             base.Close();
             // Clear the shared current-window slot only if this window holds it, so another window
