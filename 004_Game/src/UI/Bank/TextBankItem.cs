@@ -36,7 +36,7 @@ namespace UI.Bank
             }
             else
             {
-                Destroy(newBankSlotShower);
+                Destroy(newBankSlotShower.gameObject);
                 Debug.LogWarning("[TextBankItem](BuildItemIcon): Empty text item!");
             }
         }
