@@ -126,7 +126,10 @@ namespace UI
                 {
                     action(listener);
                 }
-                catch { }
+                catch (Exception e)
+                {
+                    Debug.LogWarningF("Error while invoking windows state listener: {0}", e);
+                }
             }
         }
 
