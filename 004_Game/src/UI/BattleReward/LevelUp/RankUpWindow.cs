@@ -74,7 +74,7 @@ namespace UI.BattleReward.LevelUp
             }
             else if (reward.Diamond > 0)
             {
-                rewardDesc = "reward coins";
+                rewardDesc = "reward gems";
                 gemsPackIcon.gameObject.SetActive(true);
             }
             else if (reward.Items != null && reward.Items.Length > 0)
