@@ -54,6 +54,7 @@ namespace UI
                     }
                     else
                     {
+                        dailyBonusButtonText.text = timeString;
                         currentState = DailyState.Open;
                     }
                 }
