@@ -353,6 +353,7 @@ namespace UI
             // no soul - no animation
             if( hero.CurrentSoulCount==0 )
             {
+                heroInfoWindow.Closed += PlayNextAnimation;
             }
             // has soul
             else
@@ -393,7 +394,7 @@ namespace UI
             window.ShowTreasuryChest(receivedObj.ChestInfo.Id, "chest_title_get", "chest_title_get", "chest_btn_get");
             window.Closed += PlayNextAnimation;
 
-            this.chestWindowAnimator = this.chestWindow.GetComponent<Animator>();
+            this.chestWindowAnimator = window.GetComponent<Animator>();
 
             yield return null;
 
