@@ -79,6 +79,8 @@ namespace UI.DialogWindows
         public void BuildForLockedSlot(int costCoins, string titleLocKey, string descriptionLocKey, string buttonLocKey)
         {
             chestIconImageBottom.enabled = false;
+            chestIconImageTop.enabled = false;
+            HideFrames();
             lockedSlotImage.enabled = true;
             BuildInternal(costCoins, titleLocKey, descriptionLocKey, buttonLocKey);
         }
