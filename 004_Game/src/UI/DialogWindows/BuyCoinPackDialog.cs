@@ -118,6 +118,10 @@ namespace UI.DialogWindows
                     {
                         Local.PlayerProgress.Instance.BuyCoins(sku, this.price, amount, OnBuySuccess, OnBuyFailed);
                     }
+                    else
+                    {
+                        this.buyableAction(false);
+                    }
                 }, BuyDiamondPackDialog.ShowType.Other);
             }
             else
