@@ -109,7 +109,10 @@ namespace UI.DialogWindows
                 if (Application.isEditor)
                     hasIAPPrice = true;
                 else
+                {
                     DisableUI.SetEnabled(buyIAPButton.gameObject, false);
+                    Coroutiner.StartCoroutine(SkuTimer());
+                }
             }
             
             if(buyHCButton != null)
@@ -210,8 +213,12 @@ namespace UI.DialogWindows
 
         IEnumerator SkuTimer()
         {
-            while (lotInfo == null)
-                yield return new WaitForSeconds(WAIT_SKU_TIME);
+            while (this != null && lotInfo == null)
+            {
+                CheckSkuDetails();
+                if (lotInfo == null)
+                    yield return new WaitForSeconds(WAIT_SKU_TIME);
+            }
         }
 
         void CheckSkuDetails()
