@@ -227,6 +227,13 @@ namespace UI.HeroCollection
 				yield return null;
 			}
 
+			foreach (var image in animated)
+			{
+				var color = image.Key.color;
+				color.a = !active ? 0f : colors[image.Key];
+				image.Key.color = color;
+			}
+
 			// The object is only hidden a second after the fade ends, so a newer call within that
 			// time finds this routine still registered.
 			yield return new WaitForUnscaledSeconds(1f);
@@ -286,9 +293,10 @@ namespace UI.HeroCollection
 				SetActive(checkMark.gameObject, false);
 			}
 
-			// Build is called after the level is set, but HeroSlot's override then writes "1" over
+			// HeroSlot's override of Build writes "1" over the level, so it is set again after
 			// it.
 			Build(baseHero, null);
+			levelText.text = baseHero.BaseLevel.ToString();
 			SetUpSmallIcon(baseHero);
 
 			builded = true;
