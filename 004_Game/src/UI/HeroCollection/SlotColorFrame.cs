@@ -33,8 +33,9 @@ namespace UI.HeroCollection
 		{
 			Color32 result = DefaultColor;
 			// On a miss TryGetValue sets the result to default, transparent black, not
-			// DefaultColor, so unlisted classes get invisible frames.
-			colors.TryGetValue(heroClass, out result);
+			// DefaultColor, so unlisted classes are set back to DefaultColor.
+			if (!colors.TryGetValue(heroClass, out result))
+				result = DefaultColor;
 
 		    for (int i = 0; i < frameSprites.Length; i++)
 		    {
