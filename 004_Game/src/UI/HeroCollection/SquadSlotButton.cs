@@ -21,8 +21,8 @@ namespace UI.HeroCollection
 		//UNITY_CALLS
 		void IPointerClickHandler.OnPointerClick(PointerEventData eventData)
 		{
-			// An empty or locked slot has no hero, so a tap only logs a warning.
-			if (hero == null)
+			// A tap on an empty or locked slot only logs a warning.
+			if (hero == null || isLocked || isEmpty)
 			{
 				Debug.LogWarning("SquadSlotButton.OnPointerClick(): the slot is empty");
 				return;
