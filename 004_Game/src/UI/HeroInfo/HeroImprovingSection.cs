@@ -82,6 +82,7 @@ namespace UI.HeroInfo
         public void SetUpLevelUp(HeroProgress hero, bool isImprovable)
         {
             DisableUI.SetEnabled(button.gameObject, !hero.IsCurrentMaxLevel && isImprovable);
+            isBuying = false;
             if (hero.IsMaxLevel)
             {
                 Localizer.LocalizeAndShow(buttonLabel, "hero have max level", new object[0]);
