@@ -194,10 +194,10 @@ namespace UI.HeroInfo
             }
 
             var soulsSpawn = heroPortrait.soulProgressBar.GetComponent<SoulsSlider>();
-            if (soulsSpawn != null)
+            if (soulsSpawn != null && localHero != null)
             {
                 soulsSpawn.autoUpdate = false;
-                soulsSpawn.ChangeSlider(this.hero.CurrentSoulCount - 1);
+                soulsSpawn.ChangeSlider(localHero.CurrentSoulCount - 1);
             }
         }
 
