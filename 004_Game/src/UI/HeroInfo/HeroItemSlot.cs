@@ -83,9 +83,13 @@ namespace UI.HeroInfo
 				equipIcons.ForEach((icon) => {
 					icon.SetActive(type.ToString() == icon.name);
 				});
+
+				itemIcon.sprite = null;
+				itemIcon.enabled = false;
 			}
 			else
 			{
+				itemIcon.enabled = true;
 				string path = string.Format("{0}/{1}", "items", item.Settings.ImageFileName);
 				itemIcon.sprite = Resources.Load<Sprite>(path);
 
