@@ -21,6 +21,7 @@ namespace UI.InstanceInfo
 		[SerializeField] private RectTransform lootSlotsParent;
 		[SerializeField] private ScrollRect lootSlotsScrollRect;
 		private Instance instance;
+		private bool pinLootScrollToTop;
 
 		//PUBLIC_INTERFACE
 		public void Show(Instance instance) {
@@ -45,9 +46,11 @@ namespace UI.InstanceInfo
 
 		//UNITY_CALLS
 		private void Update() {
-			// The loot list is pinned to its top every frame, so it cannot be scrolled away from
-			// the first row.
-			lootSlotsScrollRect.verticalNormalizedPosition = 1f;
+			// The loot list is pinned to its top once after it is shown, then scrolls freely.
+			if (pinLootScrollToTop) {
+				lootSlotsScrollRect.verticalNormalizedPosition = 1f;
+				pinLootScrollToTop = false;
+			}
 		}
 
 		//PRIVATES
@@ -156,6 +159,7 @@ namespace UI.InstanceInfo
 
 			lootSlotsScrollRect.verticalNormalizedPosition = 1f;
 			lootSlotsScrollRect.velocity = Vector2.zero;
+			pinLootScrollToTop = true;
 			lootSlotsParent.localPosition = new Vector3(lootSlotsParent.localPosition.x, 0f, 0f);
 		}
 		
