@@ -138,9 +138,8 @@ namespace UI.Inventory
             }
 
             var grid = openedSlotsPanel.GetChild(0).GetComponent<GridLayoutGroup>();
-            var hLayout = collectionTransform.GetComponent<HorizontalLayoutGroup>();
 
-            pageWidth = (grid.cellSize.x * 4 + grid.spacing.x * 3 + grid.padding.left + grid.padding.right) * screens.Count + hLayout.spacing * (screens.Count - 1);
+            pageWidth = grid.cellSize.x * 4 + grid.spacing.x * 3 + grid.padding.left + grid.padding.right;
 
             Refresh();
 
@@ -148,6 +147,7 @@ namespace UI.Inventory
 
             UpdatePagesScrolling();
 
+            snapScroll.GetComponentInChildren<InventoryScreenControl>().OnClick -= OnScreenClick;
             snapScroll.GetComponentInChildren<InventoryScreenControl>().OnClick += OnScreenClick;
 
             SelectItem(0);
@@ -533,7 +533,7 @@ namespace UI.Inventory
                 }
             }
 
-            return pages.Length;
+            return 0;
         }
 
         private int GetUIPagesCount(Local.InventoryProgress inventory)
@@ -589,7 +589,9 @@ namespace UI.Inventory
                 return;
             }
 
-            collectionTransform.sizeDelta = new Vector2(pageWidth, collectionTransform.sizeDelta.y);
+            var hLayout = collectionTransform.GetComponent<HorizontalLayoutGroup>();
+            var totalWidth = pageWidth * screens.Count + hLayout.spacing * Mathf.Max(0, screens.Count - 1);
+            collectionTransform.sizeDelta = new Vector2(totalWidth, collectionTransform.sizeDelta.y);
 
             RefreshLockedScreens();
             UpdatePagesScrolling();
@@ -731,6 +733,10 @@ namespace UI.Inventory
                             GameAnalyticsTracker.SaleItem(item.Settings.Id, diamondBefore);
                         }
                     }
+                    else
+                    {
+                        UnblockGUI();
+                    }
                 };
             }
             else
@@ -774,6 +780,10 @@ namespace UI.Inventory
                         {
                             GameAnalyticsTracker.SaleItem(item.Settings.Id, goldBefore);
                         }
+                    }
+                    else
+                    {
+                        UnblockGUI();
                     }
                 };
             }
