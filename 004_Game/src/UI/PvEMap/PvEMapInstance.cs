@@ -167,8 +167,8 @@ namespace UI.PvEMap
 
         IEnumerator BuildRoutine(Instance instance, AnimationCurve mapZoomCurve)
         {
+            yield return null;
             Build(instance, mapZoomCurve);
-            yield break;
         }
         
         private void ShowAnimations()
@@ -204,11 +204,14 @@ namespace UI.PvEMap
 
         private IEnumerator UnlockBattleRoutine(int index)
         {
-            // An index of -1 means no battle to unlock; scrolling is restored and nothing is
-            // animated.
+            // An index of -1 means no battle to unlock; nothing is animated and
+            // ShowAnimationsRoutine restores scrolling once completion ends.
             if (checkPoints.Length <= index || index < 0)
             {
-				UnblockUI();
+				if (index >= 0)
+				{
+					UnblockUI();
+				}
                 yield break;
             }
 
