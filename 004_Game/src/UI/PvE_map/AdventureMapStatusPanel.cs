@@ -87,8 +87,8 @@ namespace UI.PvE_map
             bool isBattlesCompleted = completedCount >= battlesCount;
             bool isCompleted = isStarsCompleted && isBattlesCompleted;
 
-            SetImageAlpha(starsStatsCheckboxImage, isCompleted ? 1f : inactiveCheckboxAlpha);
-            SetImageAlpha(battlesStatsCheckboxImage, isCompleted ? 1f : inactiveCheckboxAlpha);
+            SetImageAlpha(starsStatsCheckboxImage, isStarsCompleted ? 1f : inactiveCheckboxAlpha);
+            SetImageAlpha(battlesStatsCheckboxImage, isBattlesCompleted ? 1f : inactiveCheckboxAlpha);
 
             starsStatsLabel.text = $"{actualStarsCount}/{needStarsCount}";
             battlesStatsLabel.text = $"{completedCount}/{battlesCount}";
