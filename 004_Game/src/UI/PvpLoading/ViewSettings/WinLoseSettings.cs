@@ -44,11 +44,13 @@ namespace UI.PvpLoading.ViewSettings
             if (animator != null && !string.IsNullOrEmpty(stateWin))
             {
                 animator.Play(stateWin, 0);
-                Coroutiner.StartCoroutine(WaitForEndOfAnimation(animator, stateWin));
+                currentAnimationCoroutine = WaitForEndOfAnimation(animator, stateWin);
+                Coroutiner.StartCoroutine(currentAnimationCoroutine);
             }
             else
             {
-                Coroutiner.StartCoroutine(WaitForEndOfAnimation(null, null));
+                currentAnimationCoroutine = WaitForEndOfAnimation(null, null);
+                Coroutiner.StartCoroutine(currentAnimationCoroutine);
             }
         }
 
@@ -65,11 +67,13 @@ namespace UI.PvpLoading.ViewSettings
             if (animator != null && !string.IsNullOrEmpty(stateLose))
             {
                 animator.Play(stateLose, 0);
-                Coroutiner.StartCoroutine(WaitForEndOfAnimation(animator, stateLose));
+                currentAnimationCoroutine = WaitForEndOfAnimation(animator, stateLose);
+                Coroutiner.StartCoroutine(currentAnimationCoroutine);
             }
             else
             {
-                Coroutiner.StartCoroutine(WaitForEndOfAnimation(null, null));
+                currentAnimationCoroutine = WaitForEndOfAnimation(null, null);
+                Coroutiner.StartCoroutine(currentAnimationCoroutine);
             }
         }
 
