@@ -70,7 +70,7 @@ namespace UI
 			playerPlaceText.text = (playerInfo.Place < 0 || playerInfo.Place == long.MaxValue) ? "--" : (playerInfo.Place + 1).ToString();
 			resultText.text = (playerInfo.Result < 0) ? "--" : playerInfo.Result.ToString();
 			resultIconImage.sprite = resultImage;
-			if (playerInfo.Result > 0)
+			if (playerInfo.IsSelf && playerInfo.Result > 0)
 			{
 				GameEvent.EventsController.Instance.PlayerResultInLastPvpEvent = playerInfo.Result;
 			}
