@@ -81,8 +81,19 @@ namespace UI
 			{
 				return;
 			}
+			if (obj.EventId != EventId)
+			{
+				return;
+			}
 			string localeTitle = "rating_group_" + obj.Group;
 			ratingHeader.text = obj.Group >= 0 ? Localization.Localizer.Instance.Localize(localeTitle) : Localization.Localizer.Instance.Localize("rating loc key");
+		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+
+			GameEvent.EventsController.Instance.EventActualInfoUpdated -= SetTitlePostponed;
 		}
 
 		public static RatingWindow Show(PlayerRatingInfo[] rating, Sprite resultIconImage, int eventId)
