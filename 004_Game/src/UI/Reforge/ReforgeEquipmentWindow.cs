@@ -204,7 +204,8 @@ namespace UI.Reforge
 			Closed = (UnityEngine.Events.UnityAction)System.Delegate.Remove (Closed, new UnityEngine.Events.UnityAction (OnClose));
 			Closed = (UnityEngine.Events.UnityAction)System.Delegate.Combine (Closed, new UnityEngine.Events.UnityAction (OnClose));
 
-			Coroutiner.StartCoroutine(TrackButtonsClick());
+			checkAuthorize = TrackButtonsClick();
+			Coroutiner.StartCoroutine(checkAuthorize);
 		}
 
 		protected override void OnDestroy()
