@@ -23,7 +23,17 @@ namespace UI.Tab
         public bool NeedRefresh
         {
             get { return needRefresh; }
-            set { needRefresh = value; }
+            set
+            {
+                needRefresh = value;
+
+                // Update does not run while this tab is hidden, so refresh right away
+                if (value && !gameObject.activeSelf)
+                {
+                    needRefresh = false;
+                    RefreshTab();
+                }
+            }
         }
 
         public UITabListener Listener
@@ -87,6 +97,9 @@ namespace UI.Tab
 
         public override void OnPointerClick(PointerEventData eventData)
         {
+            if (!IsActive() || !IsInteractable())
+                return;
+
             EnableTab(true);
 
             base.OnPointerClick(eventData);
@@ -111,7 +124,7 @@ namespace UI.Tab
         {
             if (Application.isPlaying)
             {
-                if (childPanel != null && childPanel.gameObject.GetComponentsInChildren<RectTransform>().Length > 2)
+                if (childPanel != null && childPanel.gameObject.GetComponentsInChildren<RectTransform>(true).Length > 2)
                 {
                     this.gameObject.SetActive(true);
                     listener.OnActivateTab(this, true);
