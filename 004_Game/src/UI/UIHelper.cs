@@ -146,6 +146,7 @@ namespace UI
             {
                 img.color = new Color(1f, 1f, 1f, start);
                 yield return new WaitForSeconds(time);
+                yield break;
             }
 
             if (time <= 0)
@@ -183,6 +184,7 @@ namespace UI
             {
                 onUpdate(start);
                 yield return new WaitForSeconds(time);
+                yield break;
             }
 
             if (time <= 0)
