@@ -57,17 +57,19 @@ namespace Utils.Visual
                 if (currentPos == this.lastPos[i]) continue;
                 float currentScale = this.useScale ? child.lossyScale.x : 1;
 
-                // This returns rather than continues, so a scale of 0.1 or less skips every
-                // remaining trail for this frame.
+                // A scale of 0.1 or less skips this trail for this frame.
                 if (currentScale <= 0.1f)
-                    return;
+                {
+                    this.lastPos[i] = currentPos;
+                    continue;
+                }
 
                 // Vector2.Distance drops z, so only x/y movement counts. The distance is measured
                 // in the trail's unscaled units and then multiplied by scale.
                 float dist = (Vector2.Distance(currentPos, this.lastPos[i]) / currentScale) * this.scale;
                 // Example at rate 10: a dist of 0.04 gives n = 0 and carries 0.04. A following
-                // dist of 0.35 gives n = floor(10 × 0.39) = 3, and the carry becomes max(0, 0.04 -
-                // 0.3 - 0.39) = 0.
+                // dist of 0.35 gives n = floor(10 × 0.39) = 3, and the carry becomes max(0, 0.39 -
+                // 0.3) = 0.09.
                 int n = Mathf.FloorToInt(trail.emission.rate.constantMax * (dist + this.accumDist[i]));
 
                 if (n < 1)
@@ -76,7 +78,7 @@ namespace Utils.Visual
                 }
                 else
                 {
-                    this.accumDist[i] = Mathf.Max(0, this.accumDist[i] - (n / trail.emission.rate.constantMax) - (dist + this.accumDist[i]));
+                    this.accumDist[i] = Mathf.Max(0, (dist + this.accumDist[i]) - (n / trail.emission.rate.constantMax));
                 }
 
                 trail.Emit(n);
