@@ -441,7 +441,7 @@ namespace GameEvent
             if (!EventInfo.eventsGroupCache.TryGetValue(this.eventId, out oldGroup))
                 oldGroup = -1;
 
-            if (actualEventInfo != null)
+            if (actualEventInfo != null && actualEventInfo.EventId == this.eventId)
             {                
                 EventInfo.eventsGroupCache[this.eventId] = eventGroup = actualEventInfo.Group;
             }
