@@ -68,6 +68,7 @@ namespace GameEvent
 
 		public override void OnDeactivate()
 		{
+			EventsController.Instance.EventActualInfoUpdated -= SetTitlePostponed;
 		}
 
 		public void Show(Game.Settings.EventType eventType, int eventId)
