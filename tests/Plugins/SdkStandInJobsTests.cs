@@ -107,6 +107,31 @@ namespace Tests.Plugins
         }
 
         [Fact]
+        public void ACoinPackDeclinedForLackOfGemsAnswersTheWaitingAction()
+        {
+            var player = ProgressTests.NewPlayer();
+            player.Gold = 0;
+            player.Diamond = 0;
+            ProgressTests.HandOverWindow<BuyCoinPackDialog>("loaderNotEnoughCoinsWithBuy");
+            ProgressTests.HandOverWindow<BuyDiamondPackDialog>("loaderNotEnoughDiamondsWithBuy");
+            Store.Init(); // as Preloader does
+            EngineLoop.Run(1);
+
+            // An action that costs gold the player lacks: the coin pack is offered; the player buys it, has too few gems
+            // for it, and cancels the gem offer.
+            bool? answer = null;
+            BuyCoinPackDialog.ShowForExpansiveAction(100, isOk => answer = isOk);
+            ((Button)BattleVisualTests.Get(BaseWindow.TopWindow(), "confirmButton")).onClick.Invoke();
+            EngineLoop.Run(60);
+            var gemOffer = Assert.IsType<BuyDiamondPackDialog>(BaseWindow.TopWindow());
+            ((Button)BattleVisualTests.Get(gemOffer, "cancelButton")).onClick.Invoke();
+            EngineLoop.Run(60);
+
+            Assert.False(answer);
+            Assert.Equal(new[] { 0, 0 }, new[] { player.Gold, player.Diamond });
+        }
+
+        [Fact]
         public void TreasuryChestSchedulesALocalNotification()
         {
             if (TreasureChestSettings.Count == 0) new GameObject("LoaderCaller").AddComponent<LoaderCaller>();
