@@ -603,14 +603,14 @@ public class AbilityActiveTargetVisual : MonoBehaviour
                     case Type.Position:
                         if (transform != null)
                         {
-                            transform.localPosition = Vector3.Lerp(from, to, weight);
+                            transform.localPosition = Mathf.Lerp(from, to, weight);
                         }
                         break;
 
                     case Type.Scale:
                         if (transform != null)
                         {
-                            transform.localScale = Vector3.Lerp(from, to, weight);
+                            transform.localScale = Mathf.Lerp(from, to, weight);
                         }
                         break;
 

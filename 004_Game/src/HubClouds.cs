@@ -39,7 +39,7 @@ public class HubClouds : PolyMesh
         {
 			// Pulls each point 20% to 40% of the way toward its edge point, at random. Assumes
 			// edgePoints is at least as long as points.
-			ps[i] = Vector3.Lerp(ps[i], edgePoints[i], 0.3f + UnityEngine.Random.Range(-0.1f, 0.1f));
+			ps[i] = Mathf.Lerp(ps[i], edgePoints[i], 0.3f + UnityEngine.Random.Range(-0.1f, 0.1f));
 		}
 		
         // перимерт

@@ -77,7 +77,7 @@ public class LoadingScreen : MonoBehaviour
 
             // Blends the slider toward the load progress with factor 0.25 each frame instead of
             // jumping to it.
-            slider.normalizedValue = Mathf.Lerp(slider.normalizedValue, progress.progress, 0.25f);
+            slider.normalizedValue = Mathf.LerpClamp(slider.normalizedValue, progress.progress, 0.25f);
         }
 
         slider.normalizedValue = 1f;

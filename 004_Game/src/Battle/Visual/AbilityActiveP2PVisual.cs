@@ -153,7 +153,7 @@ namespace Battle.Visual
         }
         else
         {
-          position = Vector3.Lerp(StartPoint, EndPoint, t);
+          position = Mathf.Lerp(StartPoint, EndPoint, t);
         }
         // Each flight position is set to StartPoint.z plus depthOffset, whatever z the curve
         // gives.

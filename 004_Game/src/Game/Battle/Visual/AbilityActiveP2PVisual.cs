@@ -174,7 +174,7 @@ namespace Game.Battle.Visual
                 }
                 else
                 {
-                    position = Vector3.Lerp(StartPoint, EndPoint, t);
+                    position = Mathf.Lerp(StartPoint, EndPoint, t);
                 }
 
                 position.z = StartPoint.z + depthOffset;

@@ -50,7 +50,7 @@ namespace Game.Battle.Visual
                 }
                 else
                 {
-                    position = Vector3.Lerp(StartPoint, EndPoint, t);
+                    position = Mathf.Lerp(StartPoint, EndPoint, t);
                 }
 
                 Fly(position);
