@@ -23,7 +23,7 @@ using Xunit;
 namespace Tests.Network
 {
     /// <summary>
-    /// Jobs 6 and 7 against the stand-in server: the calls the duel screen (LoadingPvP) and the event window
+    /// Duels and event battles against the stand-in server: the calls the duel screen (LoadingPvP) and the event window
     /// (EventInfoBlock) make, the client's handlers, and the battle on the session server (GameOnlinePvP,
     /// GameOnlineEvent). The screens' prefabs are engine assets, so a small screen stands in for them: it takes
     /// the server's answers through the same interfaces and starts the battle as they do.
@@ -156,7 +156,7 @@ namespace Tests.Network
         }
 
         /// <summary>
-        /// Job 7 on a server whose event boss has the health of one move: the event's progress, the battle
+        /// An event battle on a server whose event boss has the health of one move: the event's progress, the battle
         /// (GameOnlineEvent) that takes the rest of its health, the progress and rating that follow, and the reward the
         /// server pushes for the finished event until the client reports it received.
         /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.Network
 {
     /// <summary>
-    /// Job 4, the server link, from the program's start (the scene's objects as the start program creates them) against
+    /// The server link from the program's start (the scene's objects as the start program creates them) against
     /// the stand-in server started by the test. The client posts its auth form to its own address, port 80
     /// (HAPConfig.AUTH_ADDRESS), so the server's auth listens there; the progress server's port comes in the auth answer.
     /// </summary>

@@ -22,11 +22,11 @@ using Xunit;
 namespace Tests.Plugins
 {
     /// <summary>
-    /// Job 18 and the bank's billing: the game's own controllers run to the answers of the SDK stand-ins
+    /// Sign-in, ads, notifications and the bank's billing: the game's own controllers run to the answers of the SDK stand-ins
     /// (stubs/Plugins): not signed in, no ad, billing left unpaid, notifications kept in a list.
     /// </summary>
     [Collection("Engine")]
-    public class SdkStandInJobsTests
+    public class SdkStandInTests
     {
         [Fact]
         public void SignInEndsNotSignedIn()

@@ -20,9 +20,9 @@ using Xunit;
 namespace Tests.Progress
 {
     /// <summary>
-    /// Jobs 8-14 through the calls their screens make, on the shipped settings and the empty profile. Where a
-    /// job talks to the server, the server's answer (as the stand-in server sends it) goes to the client's
-    /// receiving end, as its handler passes it on.
+    /// Heroes, items, the portal, the daily bonus, the winstreak and the bank through the calls their screens make, on
+    /// the shipped settings and the empty profile. Where a screen talks to the server, the server's answer (as the
+    /// stand-in server sends it) goes to the client's receiving end, as its handler passes it on.
     /// </summary>
     [Collection("Engine")]
     public class ProgressTests
@@ -276,7 +276,7 @@ namespace Tests.Progress
             Assert.True(refused);
             Assert.Equal(new[] { 1000, 5 }, new[] { player.Gold, player.Diamond });
 
-            // The gem pack is real money (the billing stand-in leaves it unpaid, see SdkStandInJobsTests): its goods
+            // The gem pack is real money (the billing stand-in leaves it unpaid, see SdkStandInTests): its goods
             // reach the player only as the server validates the purchase, an invalid one never, a valid one once.
             typeof(ClientProgress).Assembly.GetType("HAPClient.ClientCredentialsStorage")
                 .GetMethod("UpdatePlayerId", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "player-1" });
@@ -291,7 +291,7 @@ namespace Tests.Progress
     }
 
     /// <summary>
-    /// Job 12 with the stand-in server, which keeps the treasury: the calls TreasuryPanel and the daily bonus
+    /// The treasury with the stand-in server, which keeps it: the calls TreasuryPanel and the daily bonus
     /// make, answered over the progress connection.
     /// </summary>
     [Collection("Engine")]
