@@ -102,8 +102,8 @@ namespace Elsarex.Framework
 
 		public void Set(K key, V value)
 		{
-			V tmp;
-			if (dic.TryGetValue(key, out tmp))
+			V oldValue;
+			if (dic.TryGetValue(key, out oldValue))
 			{
 				dic[key] = value;
 			}

@@ -48,9 +48,9 @@ namespace Elsarex.Framework {
 			if(timeElapsed >= TimeInterval){
 				if(Loop){
 					timeElapsed %= TimeInterval;
-					float temp = timeElapsed;
+					float elapsed = timeElapsed;
 					CheckEvent(TimeInterval);
-					timeElapsed = temp;
+					timeElapsed = elapsed;
 				}else{
 					timeElapsed = TimeInterval;
 				}

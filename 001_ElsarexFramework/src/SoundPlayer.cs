@@ -168,7 +168,7 @@ namespace Elsarex.Framework
         private static AudioSource GetAudioSource( ISoundPlayer player, TimeScaleControlType timeScaleType )
         {
 
-            AudioSource    as1 = null;
+            AudioSource audioSource = null;
             PlayInfo playInfo = new PlayInfo { Player = player, TimeScaleType = timeScaleType };
 
             if (soundSourceFreeStack.Count == 0) {
@@ -188,36 +188,36 @@ namespace Elsarex.Framework
 
             if( soundSourceFreeStack.Count > 0 )
             {
-                as1 = soundSourceFreeStack.Pop();
+                audioSource = soundSourceFreeStack.Pop();
             }
             else
             {
-                as1 = BuildAudioSource();
+                audioSource = BuildAudioSource();
             }
             
             // emulating a dictionary with missing keys ( as if they were null )
-            if( soundSources.ContainsKey( as1 ) )
+            if( soundSources.ContainsKey( audioSource ) )
             {
-                soundSources[as1] = playInfo;
+                soundSources[audioSource] = playInfo;
             }
             else
             {
-                soundSources.Add( as1, playInfo );
+                soundSources.Add( audioSource, playInfo );
             }
 
-            as1.enabled = true;
+            audioSource.enabled = true;
             
             switch( timeScaleType )
             {
                 case TimeScaleControlType.WithoutZeroScale:
-                    as1.pitch = ( Time.timeScale == 0f ) ? 1f : Time.timeScale; 
+                    audioSource.pitch = ( Time.timeScale == 0f ) ? 1f : Time.timeScale; 
                     break;
                 case TimeScaleControlType.WithZeroScale:
-                    as1.pitch = Time.timeScale; 
+                    audioSource.pitch = Time.timeScale; 
                     break;
             }
 
-            return as1;
+            return audioSource;
         }
 
         private static AudioSource TakeSource( ISoundPlayer player, TimeScaleControlType timeScaleType )
