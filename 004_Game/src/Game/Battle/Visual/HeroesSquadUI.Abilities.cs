@@ -37,8 +37,8 @@ namespace Game.Battle.Visual
 			protected override ExecuteResult Execute()
 			{
 				HeroesSquadUI heroesSquadUI = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
-				float num = 0f;
-				float num2 = 0f;
+				float delayBeforePlayDamageAnimation = 0f;
+				float totalAnimationDuration = 0f;
 				for (int i = 0; i < heroesSquadUI.icons.Count; i++)
 				{
 					AbilityActiveFearReskin visual = CreateAbilityVisualByPrefabName<AbilityActiveFearReskin>(Prefab);
@@ -46,14 +46,14 @@ namespace Game.Battle.Visual
 					{
 						visual.IsMainEffect = true;
 					}
-					num = visual.DelayBeforePlayDamageAnimation;
-					num2 = visual.TotalAnimationDuration;
+					delayBeforePlayDamageAnimation = visual.DelayBeforePlayDamageAnimation;
+					totalAnimationDuration = visual.TotalAnimationDuration;
 					visual.OnDeactivateEvent += OnDeactivateEvent;
 					visual.StartPoint = PositionOfSelfHero();
 					visual.EndPoint = heroesSquadUI.icons[i].transform.position;
 					visual.Execute(IsSelfEnemy);
 				}
-				return new ExecuteResult(num, num2);
+				return new ExecuteResult(delayBeforePlayDamageAnimation, totalAnimationDuration);
 			}
 
 			private void OnDeactivateEvent(AbilityVisual ability)

@@ -55,7 +55,7 @@ namespace Game.Battle.Visual
 			}
         }
 
-        private void Instance_OnTurnStart(Session.PlayerType obj)
+        private void Instance_OnTurnStart(Session.PlayerType playerType)
 		{
 			moveCompleted = false;
 			foreach (KeyValuePair<HeroesIconsManager.IconEffectVisualType, EffectIcon> icon in effectsIcons)
@@ -64,7 +64,7 @@ namespace Game.Battle.Visual
 				{
 					case HeroesIconsManager.IconEffectVisualType.Bleeding:
 					case HeroesIconsManager.IconEffectVisualType.Poison:
-						if ((obj == Session.PlayerType.Local) == isLocalPlayer)
+						if ((playerType == Session.PlayerType.Local) == isLocalPlayer)
 						{
 							icon.Value.SetTurn(GetTurns(icon.Key));
 						}
@@ -72,7 +72,7 @@ namespace Game.Battle.Visual
 					case HeroesIconsManager.IconEffectVisualType.ManaPositive:
 					case HeroesIconsManager.IconEffectVisualType.DamagePositive:
 					case HeroesIconsManager.IconEffectVisualType.DefencePositive:
-						if ((obj == Session.PlayerType.Local) != isLocalPlayer)
+						if ((playerType == Session.PlayerType.Local) != isLocalPlayer)
 						{
 							icon.Value.SetTurn(GetTurns(icon.Key));
 						}
@@ -81,7 +81,7 @@ namespace Game.Battle.Visual
 					case HeroesIconsManager.IconEffectVisualType.DamageNegative:
 					case HeroesIconsManager.IconEffectVisualType.DefenceNegative:
 					case HeroesIconsManager.IconEffectVisualType.Stun:
-						if ((obj == Session.PlayerType.Local) == isLocalPlayer)
+						if ((playerType == Session.PlayerType.Local) == isLocalPlayer)
 						{
 							icon.Value.SetTurn(GetTurns(icon.Key));
 						}
@@ -103,40 +103,40 @@ namespace Game.Battle.Visual
             }
 		}
 
-		private void Player_OnActiveAbility(Hero arg1, Hero arg2, Ability arg3)
+		private void Player_OnActiveAbility(Hero hero, Hero target, Ability ability)
 		{
 			lockUpdate = true;
 			abilitiesUsed = true;
-			StartCoroutine(WaitForAbility(arg3.AnimationDuration - 0.5f));
+			StartCoroutine(WaitForAbility(ability.AnimationDuration - 0.5f));
 		}
 
-		private void Modifier_OnChange(Modifier obj)
+		private void Modifier_OnChange(Modifier modifier)
 		{
-			ModifierInfo value = allModifiers[obj];
-			if (value.lastPositive != obj.Positive)
+			ModifierInfo info = allModifiers[modifier];
+			if (info.lastPositive != modifier.Positive)
 			{
-				if (obj.Positive < 1)
+				if (modifier.Positive < 1)
 				{
-					UpdateEffectIcon(value.positiveType, NewState.Hide);
+					UpdateEffectIcon(info.positiveType, NewState.Hide);
 				}
 				else
 				{
-					UpdateEffectIcon(value.positiveType, (value.lastPositive < obj.Positive) ? NewState.Increase : NewState.Decrease);
+					UpdateEffectIcon(info.positiveType, (info.lastPositive < modifier.Positive) ? NewState.Increase : NewState.Decrease);
 				}
 			}
-			if (value.lastNegative != obj.Negative)
+			if (info.lastNegative != modifier.Negative)
 			{
-				if (obj.Negative < 1)
+				if (modifier.Negative < 1)
 				{
-					UpdateEffectIcon(value.negativeType, NewState.Hide);
+					UpdateEffectIcon(info.negativeType, NewState.Hide);
 				}
 				else
 				{
-					UpdateEffectIcon(value.negativeType, (value.lastNegative < obj.Negative) ? NewState.Increase : NewState.Decrease);
+					UpdateEffectIcon(info.negativeType, (info.lastNegative < modifier.Negative) ? NewState.Increase : NewState.Decrease);
 				}
 			}
-			value.lastNegative = obj.Negative;
-			value.lastPositive = obj.Positive;
+			info.lastNegative = modifier.Negative;
+			info.lastPositive = modifier.Positive;
 		}
 
 		private void Player_EffectAdd(ICancellable effect)
@@ -159,14 +159,14 @@ namespace Game.Battle.Visual
 
 		private void UpdateEffectIcon(HeroesIconsManager.IconEffectVisualType type, NewState state)
 		{
-			if (type != 0 && type != HeroesIconsManager.IconEffectVisualType.Count)
+			if (type != HeroesIconsManager.IconEffectVisualType.Empty && type != HeroesIconsManager.IconEffectVisualType.Count)
 			{
 				if (state == NewState.Hide)
 				{
 					Player player = SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
-					foreach (Hero item in (IEnumerable<Hero>)player.Squad)
+					foreach (Hero hero in player.Squad)
 					{
-						foreach (KeyValuePair<Local.ItemProgress, Effect[]> itemsEffect in item.ItemsEffects)
+						foreach (KeyValuePair<Local.ItemProgress, Effect[]> itemsEffect in hero.ItemsEffects)
 						{
 							Effect[] value = itemsEffect.Value;
 							foreach (Effect effect in value)
@@ -188,7 +188,7 @@ namespace Game.Battle.Visual
 						}
 						if (state == NewState.Hide)
 						{
-							foreach (Effect squadEffect in item.SquadEffects)
+							foreach (Effect squadEffect in hero.SquadEffects)
 							{
 								if (IsEqualsIconEffectVisualType(squadEffect.GetEffectType(), type))
 								{
@@ -204,11 +204,11 @@ namespace Game.Battle.Visual
 					}
 					if (state == NewState.Hide)
 					{
-						foreach (ICancellable allCancelable in player.AllCancelable)
+						foreach (ICancellable cancellable in player.AllCancelable)
 						{
-							if (IsEqualsIconEffectVisualType(allCancelable.GetEffectType(), type))
+							if (IsEqualsIconEffectVisualType(cancellable.GetEffectType(), type))
 							{
-								if (allCancelable.GetEffectType() == EffectType.Bleeding && type != GetEffectType(allCancelable))
+								if (cancellable.GetEffectType() == EffectType.Bleeding && type != GetEffectType(cancellable))
 								{
 									continue;
 								}
@@ -282,81 +282,81 @@ namespace Game.Battle.Visual
 		{
 			Player player = SingletonBehaviour<Session>.Instance.GetPlayer(isLocalPlayer ? Session.PlayerType.Local : Session.PlayerType.Enemy);
 			EffectIcon effectIcon = effectsIcons[type];
-			bool flag = false;
-			foreach (ICancellable allCancelable in player.AllCancelable)
+			bool animatorGiven = false;
+			foreach (ICancellable cancellable in player.AllCancelable)
 			{
-				if (IsEqualsIconEffectVisualType(allCancelable.GetEffectType(), type))
+				if (IsEqualsIconEffectVisualType(cancellable.GetEffectType(), type))
 				{
-					Transform transform = UIHelper.FindRootCanvas(icons[0]).transform;
+					Transform canvasTransform = UIHelper.FindRootCanvas(icons[0]).transform;
 					BuffIcon buffIcon = Instantiate(buffIconPrefab);
-					buffIcon.transform.SetParent(transform, false);
-					buffIcon.Set(type, flag ? null : effectIcon.Animator, effectIcon.transform, true);
-					flag = true;
+					buffIcon.transform.SetParent(canvasTransform, false);
+					buffIcon.Set(type, animatorGiven ? null : effectIcon.Animator, effectIcon.transform, true);
+					animatorGiven = true;
 				}
 			}
 			if (abilitiesUsed)
 			{
-				foreach (Hero item in (IEnumerable<Hero>)player.Squad)
+				foreach (Hero hero in player.Squad)
 				{
-					HeroIcon heroIcon = HeroIconByBattleHero(item);
+					HeroIcon heroIcon = HeroIconByBattleHero(hero);
 					if (heroIcon != null)
 					{
-						Transform transform2 = UIHelper.FindRootCanvas(heroIcon).transform;
-						BuffIcon buffIcon2 = Instantiate(buffIconPrefab);
-						buffIcon2.transform.SetParent(transform2, false);
-						buffIcon2.transform.position = heroIcon.transform.position;
-						buffIcon2.Set(type, flag ? null : effectIcon.Animator, effectIcon.transform, false);
-						flag = true;
+						Transform canvasTransform = UIHelper.FindRootCanvas(heroIcon).transform;
+						BuffIcon buffIcon = Instantiate(buffIconPrefab);
+						buffIcon.transform.SetParent(canvasTransform, false);
+						buffIcon.transform.position = heroIcon.transform.position;
+						buffIcon.Set(type, animatorGiven ? null : effectIcon.Animator, effectIcon.transform, false);
+						animatorGiven = true;
 					}
 				}
 				return;
 			}
-			foreach (Hero item2 in (IEnumerable<Hero>)player.Squad)
+			foreach (Hero hero in player.Squad)
 			{
-				bool flag2 = false;
-				foreach (KeyValuePair<Local.ItemProgress, Effect[]> itemsEffect in item2.ItemsEffects)
+				bool heroHasEffect = false;
+				foreach (KeyValuePair<Local.ItemProgress, Effect[]> itemsEffect in hero.ItemsEffects)
 				{
 					Effect[] value = itemsEffect.Value;
 					foreach (Effect effect in value)
 					{
 						if (IsEqualsIconEffectVisualType(effect.GetEffectType(), type))
 						{
-							flag2 = true;
+							heroHasEffect = true;
 							break;
 						}
 					}
-					if (flag2)
+					if (heroHasEffect)
 					{
 						break;
 					}
 				}
-				if (!flag2)
+				if (!heroHasEffect)
 				{
-					foreach (Effect squadEffect in item2.SquadEffects)
+					foreach (Effect squadEffect in hero.SquadEffects)
 					{
 						if (IsEqualsIconEffectVisualType(squadEffect.GetEffectType(), type))
 						{
-							flag2 = true;
+							heroHasEffect = true;
 							break;
 						}
 					}
 				}
-				if (!flag2 && ((type == HeroesIconsManager.IconEffectVisualType.BerserkVulnerable && item2.Class.Contains(HeroClass.Berserk)) || (type == HeroesIconsManager.IconEffectVisualType.RangerVulnerable && item2.Class.Contains(HeroClass.Ranger)) || (type == HeroesIconsManager.IconEffectVisualType.ThiefVulnerable && item2.Class.Contains(HeroClass.Thief)) || (type == HeroesIconsManager.IconEffectVisualType.WizardVulnerable && item2.Class.Contains(HeroClass.Wizard)) || (type == HeroesIconsManager.IconEffectVisualType.WarriorVulnerable && item2.Class.Contains(HeroClass.Warrior)) || (type == HeroesIconsManager.IconEffectVisualType.DamagePositive && item2.IsVulnerableForBigBoss)))
+				if (!heroHasEffect && ((type == HeroesIconsManager.IconEffectVisualType.BerserkVulnerable && hero.Class.Contains(HeroClass.Berserk)) || (type == HeroesIconsManager.IconEffectVisualType.RangerVulnerable && hero.Class.Contains(HeroClass.Ranger)) || (type == HeroesIconsManager.IconEffectVisualType.ThiefVulnerable && hero.Class.Contains(HeroClass.Thief)) || (type == HeroesIconsManager.IconEffectVisualType.WizardVulnerable && hero.Class.Contains(HeroClass.Wizard)) || (type == HeroesIconsManager.IconEffectVisualType.WarriorVulnerable && hero.Class.Contains(HeroClass.Warrior)) || (type == HeroesIconsManager.IconEffectVisualType.DamagePositive && hero.IsVulnerableForBigBoss)))
 				{
-					flag2 = true;
+					heroHasEffect = true;
 				}
 
-                if (flag2)
+                if (heroHasEffect)
                 {
-					HeroIcon heroIcon2 = HeroIconByBattleHero(item2);
-					if (heroIcon2 != null)
+					HeroIcon heroIcon = HeroIconByBattleHero(hero);
+					if (heroIcon != null)
                     {
-						Transform transform3 = UIHelper.FindRootCanvas(heroIcon2).transform;
-						BuffIcon buffIcon3 = Instantiate(buffIconPrefab);
-						buffIcon3.transform.SetParent(transform3, false);
-						buffIcon3.transform.position = heroIcon2.transform.position;
-						buffIcon3.Set(type, flag ? null : effectIcon.Animator, effectIcon.transform, false);
-						flag = true;
+						Transform canvasTransform = UIHelper.FindRootCanvas(heroIcon).transform;
+						BuffIcon buffIcon = Instantiate(buffIconPrefab);
+						buffIcon.transform.SetParent(canvasTransform, false);
+						buffIcon.transform.position = heroIcon.transform.position;
+						buffIcon.Set(type, animatorGiven ? null : effectIcon.Animator, effectIcon.transform, false);
+						animatorGiven = true;
 					}
 				}
 			}
@@ -429,49 +429,49 @@ namespace Game.Battle.Visual
 				default:
 					return 0;
 			}
-			int num = 0;
-			foreach (ICancellable allCancelable in player.AllCancelable)
+			int count = 0;
+			foreach (ICancellable cancellable in player.AllCancelable)
 			{
-				if (allCancelable.GetEffectType() == effectType)
+				if (cancellable.GetEffectType() == effectType)
 				{
 					switch (type)
 					{
 						case HeroesIconsManager.IconEffectVisualType.Bleeding:
 						case HeroesIconsManager.IconEffectVisualType.Poison:
-							if (allCancelable is BleedingInjuryMechanics)
+							if (cancellable is BleedingInjuryMechanics)
 							{
-								num++;
+								count++;
 							}
 							break;
 						default:
-							num++;
+							count++;
 							break;
 					}
 				}
 			}
-			foreach (Hero item in (IEnumerable<Hero>)player.Squad)
+			foreach (Hero hero in player.Squad)
 			{
-				foreach (ICancellable allCancelable2 in item.AllCancelable)
+				foreach (ICancellable cancellable in hero.AllCancelable)
 				{
-					if (allCancelable2.GetEffectType() == effectType)
+					if (cancellable.GetEffectType() == effectType)
 					{
 						switch (type)
 						{
 							case HeroesIconsManager.IconEffectVisualType.Bleeding:
 							case HeroesIconsManager.IconEffectVisualType.Poison:
-								if (allCancelable2 is BleedingInjuryMechanics)
+								if (cancellable is BleedingInjuryMechanics)
 								{
-									num++;
+									count++;
 								}
 								break;
 							default:
-								num++;
+								count++;
 								break;
 						}
 					}
 				}
 			}
-			return num;
+			return count;
 		}
 
 		private int GetTurns(HeroesIconsManager.IconEffectVisualType type)
@@ -514,67 +514,67 @@ namespace Game.Battle.Visual
 					Debug.LogWarningF("EffectsIcons.GetTurns({0}) - type not supported", type);
 					return 0;
 			}
-			int num = 0;
-			foreach (ICancellable allCancelable in player.AllCancelable)
+			int turns = 0;
+			foreach (ICancellable cancellable in player.AllCancelable)
 			{
-				if (allCancelable.GetEffectType() == effectType)
+				if (cancellable.GetEffectType() == effectType)
 				{
 					switch (type)
 					{
 						case HeroesIconsManager.IconEffectVisualType.Bleeding:
 							{
-								BleedingInjuryMechanics bleedingInjuryMechanics3;
-								if ((bleedingInjuryMechanics3 = (allCancelable as BleedingInjuryMechanics)) != null && GetBleedingEffectType(bleedingInjuryMechanics3.Ability.Effects.First()) == HeroesIconsManager.IconEffectVisualType.Bleeding)
+								BleedingInjuryMechanics bleeding;
+								if ((bleeding = (cancellable as BleedingInjuryMechanics)) != null && GetBleedingEffectType(bleeding.Ability.Effects.First()) == HeroesIconsManager.IconEffectVisualType.Bleeding)
 								{
-									num = Mathf.Max(num, (allCancelable as BleedingInjuryMechanics).Turns);
+									turns = Mathf.Max(turns, bleeding.Turns);
 								}
 								continue;
 							}
 						case HeroesIconsManager.IconEffectVisualType.Poison:
 							{
-								BleedingInjuryMechanics bleedingInjuryMechanics2;
-								if ((bleedingInjuryMechanics2 = (allCancelable as BleedingInjuryMechanics)) != null && GetBleedingEffectType(bleedingInjuryMechanics2.Ability.Effects.First()) == HeroesIconsManager.IconEffectVisualType.Poison)
+								BleedingInjuryMechanics bleeding;
+								if ((bleeding = (cancellable as BleedingInjuryMechanics)) != null && GetBleedingEffectType(bleeding.Ability.Effects.First()) == HeroesIconsManager.IconEffectVisualType.Poison)
 								{
-									num = Mathf.Max(num, (allCancelable as BleedingInjuryMechanics).Turns);
+									turns = Mathf.Max(turns, bleeding.Turns);
 								}
 								continue;
 							}
 					}
-					num = Mathf.Max(num, allCancelable.GetTurnsCount());
+					turns = Mathf.Max(turns, cancellable.GetTurnsCount());
 				}
 			}
-			foreach (Hero item in (IEnumerable<Hero>)player.Squad)
+			foreach (Hero hero in player.Squad)
 			{
-				foreach (ICancellable allCancelable2 in item.AllCancelable)
+				foreach (ICancellable cancellable in hero.AllCancelable)
 				{
-					if (allCancelable2.GetEffectType() == effectType)
+					if (cancellable.GetEffectType() == effectType)
 					{
 						switch (type)
 						{
 							case HeroesIconsManager.IconEffectVisualType.Bleeding:
 								{
-									BleedingInjuryMechanics bleedingInjuryMechanics3;
-									if ((bleedingInjuryMechanics3 = (allCancelable2 as BleedingInjuryMechanics)) != null && GetBleedingEffectType(bleedingInjuryMechanics3.Ability.Effects.First()) == HeroesIconsManager.IconEffectVisualType.Bleeding)
+									BleedingInjuryMechanics bleeding;
+									if ((bleeding = (cancellable as BleedingInjuryMechanics)) != null && GetBleedingEffectType(bleeding.Ability.Effects.First()) == HeroesIconsManager.IconEffectVisualType.Bleeding)
 									{
-										num = Mathf.Max(num, (allCancelable2 as BleedingInjuryMechanics).Turns);
+										turns = Mathf.Max(turns, bleeding.Turns);
 									}
 									continue;
 								}
 							case HeroesIconsManager.IconEffectVisualType.Poison:
 								{
-									BleedingInjuryMechanics bleedingInjuryMechanics2;
-									if ((bleedingInjuryMechanics2 = (allCancelable2 as BleedingInjuryMechanics)) != null && GetBleedingEffectType(bleedingInjuryMechanics2.Ability.Effects.First()) == HeroesIconsManager.IconEffectVisualType.Poison)
+									BleedingInjuryMechanics bleeding;
+									if ((bleeding = (cancellable as BleedingInjuryMechanics)) != null && GetBleedingEffectType(bleeding.Ability.Effects.First()) == HeroesIconsManager.IconEffectVisualType.Poison)
 									{
-										num = Mathf.Max(num, (allCancelable2 as BleedingInjuryMechanics).Turns);
+										turns = Mathf.Max(turns, bleeding.Turns);
 									}
 									continue;
 								}
 						}
-						num = Mathf.Max(num, allCancelable2.GetTurnsCount());
+						turns = Mathf.Max(turns, cancellable.GetTurnsCount());
 					}
 				}
 			}
-			return num;
+			return turns;
 		}
 
 		private IEnumerator UpdateIconsCoroutine()
