@@ -44,7 +44,7 @@ namespace Elsarex.Framework
 					(character != newLineChar) &&
 					(character != '\r'))
                 {
-                   stringBuilder.Append((char)c);
+                   stringBuilder.Append(character);
                 }
             }
 

@@ -98,7 +98,7 @@ namespace Elsarex.Framework
 		{
 			get
 			{
-				return (Vector2)this.selfTransform.localScale;
+				return this.selfTransform.localScale;
 			}
 			set
 			{

@@ -31,8 +31,7 @@ namespace Elsarex.Framework {
 				return;
 			}
 
-			T prefab = Prefab;
-			prefab.PrefabStaticEvent(PrefabStaticEventType.Init);
+			Prefab.PrefabStaticEvent(PrefabStaticEventType.Init);
 		}
 	}
 }

@@ -250,9 +250,7 @@ namespace Elsarex.Framework
 
         private static AudioSource BuildAudioSource()
         {
-            AudioSource audioSource = soundSourceStorage.AddComponent<AudioSource>();
-
-            return audioSource;
+            return soundSourceStorage.AddComponent<AudioSource>();
         }
 
 

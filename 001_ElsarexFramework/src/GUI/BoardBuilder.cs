@@ -372,7 +372,7 @@ namespace Elsarex.Framework.GUI
         {
             if (meshMod == null)
             {
-                meshMod = (Mesh)GameObject.Instantiate(mesh);
+                meshMod = GameObject.Instantiate(mesh);
                 meshMod.MarkDynamic();
             }
         }
