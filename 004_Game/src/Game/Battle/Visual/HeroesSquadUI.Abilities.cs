@@ -123,7 +123,7 @@ namespace Game.Battle.Visual
 			protected override ExecuteResult Execute()
 			{
 				HeroesSquadUI heroesSquadUI = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
-				float t3 = 0f, t4 = 0f;
+				float delayBeforePlayDamageAnimation = 0f, totalAnimationDuration = 0f;
 				for (int i = 0; i < heroesSquadUI.icons.Count; i++)
 				{
 					AbilityActiveFreezingVisual shot = CreateAbilityVisualByPrefabName<AbilityActiveFreezingVisual>(PREFAB_NAME);
@@ -137,10 +137,10 @@ namespace Game.Battle.Visual
 					shot.StartPoint = PositionOfSelfHero();
 					shot.EndPoint = position;
 					shot.Execute(IsSelfEnemy);
-					t3 = shot.DelayBeforePlayDamageAnimation;
-					t4 = shot.TotalAnimationDuration;
+					delayBeforePlayDamageAnimation = shot.DelayBeforePlayDamageAnimation;
+					totalAnimationDuration = shot.TotalAnimationDuration;
 				}
-				return new ExecuteResult(t3, t4);
+				return new ExecuteResult(delayBeforePlayDamageAnimation, totalAnimationDuration);
 			}
 
 			private void shot_OnDeactivateEvent(AbilityVisual ability)
@@ -232,15 +232,15 @@ namespace Game.Battle.Visual
 
 			protected override ExecuteResult Execute()
 			{
-				float t3 = 0f, t4 = 0f;
+				float delayBeforePlayDamageAnimation = 0f, totalAnimationDuration = 0f;
 				GameObject heroIcon = HeroesSquadUI.HeroIconByBattleHeroOfAllPlayers(this.abilityMechanics.Ability.HeroOwner).gameObject;
 				Canvas canvas = UIHelper.FindParent<Canvas>(heroIcon);
 				AbilityActiveHolyStrikeVisual shot = CreateAbilityVisualByPrefabName<AbilityActiveHolyStrikeVisual>(PREFAB_NAME);
 				shot.IsPlayerAttack = !this.IsSelfEnemy;
-				t3 = shot.DelayBeforePlayDamageAnimation;
-				t4 = shot.TotalAnimationDuration;
+				delayBeforePlayDamageAnimation = shot.DelayBeforePlayDamageAnimation;
+				totalAnimationDuration = shot.TotalAnimationDuration;
 				this.StartShot(shot);
-				return new ExecuteResult(t3, t4);
+				return new ExecuteResult(delayBeforePlayDamageAnimation, totalAnimationDuration);
 
 			}
 
@@ -356,7 +356,7 @@ namespace Game.Battle.Visual
 			protected override ExecuteResult Execute()
 			{
 				HeroesSquadUI heroesSquadUI = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
-				float t3 = 0f, t4 = 0f;
+				float delayBeforePlayDamageAnimation = 0f, totalAnimationDuration = 0f;
 				for (int i = 0; i < heroesSquadUI.icons.Count; i++)
 				{
 					AbilityActiveIceDaemon shot = GetAbilityVisual();
@@ -366,10 +366,10 @@ namespace Game.Battle.Visual
 					shot.StartPoint = PositionOfSelfHero();
 					shot.EndPoint = position;
 					shot.Execute(IsSelfEnemy);
-					t3 = shot.DelayBeforePlayDamageAnimation;
-					t4 = shot.TotalAnimationDuration;
+					delayBeforePlayDamageAnimation = shot.DelayBeforePlayDamageAnimation;
+					totalAnimationDuration = shot.TotalAnimationDuration;
 				}
-				return new ExecuteResult(t3, t4);
+				return new ExecuteResult(delayBeforePlayDamageAnimation, totalAnimationDuration);
 			}
 
 			protected virtual void shot_OnDeactivateEvent(AbilityVisual ability)
@@ -559,7 +559,7 @@ namespace Game.Battle.Visual
 			{
 
 				HeroesSquadUI heroesSquadUI = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
-				float t3 = 0f, t4 = 0f;
+				float delayBeforePlayDamageAnimation = 0f, totalAnimationDuration = 0f;
 				List<Transform> iconPrefabList = new List<Transform>();
 				List<Transform> iconList = new List<Transform>();
 				for (int i = 0; i < heroesSquadUI.icons.Count; i++)
@@ -580,10 +580,10 @@ namespace Game.Battle.Visual
 					shot.EndPoint = position;
 					shot.OnFlyStart += () => { TryPlaySoundAtIndex(1); };
 					shot.Execute(IsSelfEnemy);
-					t3 = shot.DelayBeforePlayDamageAnimation;
-					t4 = shot.TotalAnimationDuration;
+					delayBeforePlayDamageAnimation = shot.DelayBeforePlayDamageAnimation;
+					totalAnimationDuration = shot.TotalAnimationDuration;
 				}
-				return new ExecuteResult(t3, t4);
+				return new ExecuteResult(delayBeforePlayDamageAnimation, totalAnimationDuration);
 			}
 
 			protected virtual void shot_OnDeactivateEvent(AbilityVisual ability)
@@ -615,18 +615,18 @@ namespace Game.Battle.Visual
 				effect.Execute(IsSelfEnemy);
 
 				float effectDelay = effect.Delay;
-				float t3 = 0f, t4 = 0f;
+				float delayBeforePlayDamageAnimation = 0f, totalAnimationDuration = 0f;
 				Canvas canvas = UIHelper.FindParent<Canvas>(effect.CasterIcon.gameObject);
 				for (int i = 0; i < heroesSquadUI.HeroesCount; i++)
 				{
 					AbilityActiveMultiShotVisual shot = CreateAbilityVisualByPrefabName<AbilityActiveMultiShotVisual>(PREFAB_NAME);
 					shot.selfTransform.SetParent(canvas.transform, false);
-					t3 = shot.DelayBeforePlayDamageAnimation;
-					t4 = shot.TotalAnimationDuration;
+					delayBeforePlayDamageAnimation = shot.DelayBeforePlayDamageAnimation;
+					totalAnimationDuration = shot.TotalAnimationDuration;
 					Vector3 position = heroesSquadUI.icons[i].transform.position;
 					PlayerSquad.StartCoroutine(ShotWithDelay(shot, effectDelay + i * shot.ShotDelay, position));
 				}
-				return new ExecuteResult(t3, t4);
+				return new ExecuteResult(delayBeforePlayDamageAnimation, totalAnimationDuration);
 			}
 
 			private IEnumerator ShotWithDelay(AbilityActiveMultiShotVisual shot, float delay, Vector3 target)

@@ -272,8 +272,8 @@ namespace Game.Battle.Visual
                 float totalDuration = .0f;
 
             
-            	    Player player_ = IsSelfEnemy ? SingletonBehaviour<Session>.Instance.Player : SingletonBehaviour<Session>.Instance.Enemy;
-            		Local.HeroProgress[] squadHeroesData = player_.Info.Squad.Heroes;
+            	    Player enemyPlayer = IsSelfEnemy ? SingletonBehaviour<Session>.Instance.Player : SingletonBehaviour<Session>.Instance.Enemy;
+            		Local.HeroProgress[] squadHeroesData = enemyPlayer.Info.Squad.Heroes;
 
             		bool is_first = true;
 

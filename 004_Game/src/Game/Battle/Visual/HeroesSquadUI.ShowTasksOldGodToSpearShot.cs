@@ -258,7 +258,7 @@ namespace Game.Battle.Visual
 				var delayBeforeShot = 0f;
 				var attackTime = 0f;
 				var squadCanvas = UIHelper.FindParent<Canvas>(PowerfulBiteEffectPrefab.CasterIcon.gameObject);
-				int k = visualCenter.HeroesCount == SquadSettings.Instance.MaxSquadSize ? 2 : 1;
+				int shotsPerFlyDirection = visualCenter.HeroesCount == SquadSettings.Instance.MaxSquadSize ? 2 : 1;
 				int heroIndexInSquad = HeroesSquadUI.GetHeroIndexInSquad(enemyCaster.SelfHero);
 				bool isInnerHero = heroIndexInSquad != 0 && heroIndexInSquad < SquadSettings.Instance.MaxSquadSize - 1;
 
@@ -273,7 +273,7 @@ namespace Game.Battle.Visual
 
 					PlayerSquad.StartCoroutine(ShotWithDelay(shot, delayBeforeShots + i * shot.ShotDelay, target, l == SquadSettings.Instance.MaxSquadSize, i, currShellFlyDir, isInnerHero));
 
-					if ((i + 1) % k == 0)
+					if ((i + 1) % shotsPerFlyDirection == 0)
 						currShellFlyDir *= -1;
 				}
 

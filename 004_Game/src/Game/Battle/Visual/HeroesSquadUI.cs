@@ -650,7 +650,7 @@ namespace Game.Battle.Visual
 
                 if (i < battleHeroes.Length)
                 {
-                    bool fl = true;
+                    bool slotEmpty = true;
                     if (battleHeroes[i] != null)
                     {
                         HeroIcon icon = HeroesIconsManager.Instance.BuildIconForHero(battleHeroes[i], !isLocalPlayer);
@@ -659,16 +659,16 @@ namespace Game.Battle.Visual
                             iconTransform = icon.transform;
                             this.icons.Add(icon);
 
-                            fl = false;
+                            slotEmpty = false;
 
                             Texture2D tex = icon.IconSprite != null ? icon.IconSprite.texture : null;
 
                             if (tex != null)
                             {
-                                int i1 = atlasHeroesIconsCounter / ATLAS_HEROES_SIZE;
-                                int j1 = atlasHeroesIconsCounter - 4 * i1;
+                                int atlasRow = atlasHeroesIconsCounter / ATLAS_HEROES_SIZE;
+                                int atlasColumn = atlasHeroesIconsCounter - ATLAS_HEROES_SIZE * atlasRow;
 
-                                Rect pixelSprite = new Rect(j1 * (ATLAS_HERO_ICON_SIZE), i1 * (ATLAS_HERO_ICON_SIZE), ATLAS_HERO_ICON_SIZE, ATLAS_HERO_ICON_SIZE);
+                                Rect pixelSprite = new Rect(atlasColumn * (ATLAS_HERO_ICON_SIZE), atlasRow * (ATLAS_HERO_ICON_SIZE), ATLAS_HERO_ICON_SIZE, ATLAS_HERO_ICON_SIZE);
 
                                 var pixelUv = icon.IconSprite.textureRect;
 
@@ -679,16 +679,16 @@ namespace Game.Battle.Visual
                                 Graphics.DrawTexture(pixelSprite, tex, uv, 0, 0, 0, 0);
 
                                 Sprite result = Sprite.Create(atlasHeroesIcons,
-                                    new Rect(j1 * (ATLAS_HERO_ICON_SIZE), (ATLAS_HEROES_SIZE - i1 - 1) * (ATLAS_HERO_ICON_SIZE), ATLAS_HERO_ICON_SIZE, ATLAS_HERO_ICON_SIZE),
+                                    new Rect(atlasColumn * (ATLAS_HERO_ICON_SIZE), (ATLAS_HEROES_SIZE - atlasRow - 1) * (ATLAS_HERO_ICON_SIZE), ATLAS_HERO_ICON_SIZE, ATLAS_HERO_ICON_SIZE),
                                     new Vector2(0.5f, 0.5f),
-                                    icon.IconSprite.pixelsPerUnit * (128f / texWidth) * 1.2f);
+                                    icon.IconSprite.pixelsPerUnit * (ATLAS_HERO_ICON_SIZE / texWidth) * 1.2f);
 
                                 icon.IconSprite = result;
                                 atlasHeroesIconsCounter++;
                             }
                         }
                     }
-                    if (fl == true)
+                    if (slotEmpty == true)
                     {
                         iconTransform = HeroesIconsManager.Instance.BuildEmptySlot(false, !isLocalPlayer);
                     }
