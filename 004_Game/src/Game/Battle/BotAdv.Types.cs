@@ -317,10 +317,10 @@ namespace Game.Battle
 
 					baseEffect = h.hero.AbilityActive.Mechanics.Effects[0].BaseEffect;
 					valueFormula = baseEffect.ValueFormula;
-					var	d = (int)baseEffect.ModifyValue(valueFormula != null ? FormulaManager.GetFormula(valueFormula, h.hero.Info).ValueInt : 0);
+					var	otherDamage = (int)baseEffect.ModifyValue(valueFormula != null ? FormulaManager.GetFormula(valueFormula, h.hero.Info).ValueInt : 0);
 					if (h.ability == HeroAbility.Damage)
-						d += h.hero.Attack;
-					if (d > damage)
+						otherDamage += h.hero.Attack;
+					if (otherDamage > damage)
 						index++;
 				}
 
@@ -408,14 +408,14 @@ namespace Game.Battle
 						hasPositive = true;
 
 					if (!hasNegative || !hasPositive)
-						foreach (var h2 in p.Squad)
+						foreach (var otherHero in p.Squad)
 						{
-							if (h2 == hero.hero)
+							if (otherHero == hero.hero)
 								continue;
 
-							if (h2.ModifierAbilityDamage < 0 || h2.ModifierAbilityDamagePersent < 0 || h2.ModifierDamage < 0 || h2.ModifierDamagePersent < 0 || h2.ModifierPeriodicDamage < 0 || h2.ModifierPeriodicDamagePersent < 0)
+							if (otherHero.ModifierAbilityDamage < 0 || otherHero.ModifierAbilityDamagePersent < 0 || otherHero.ModifierDamage < 0 || otherHero.ModifierDamagePersent < 0 || otherHero.ModifierPeriodicDamage < 0 || otherHero.ModifierPeriodicDamagePersent < 0)
 								hasNegative = true;
-							if (h2.ModifierAbilityDamage > 0 || h2.ModifierAbilityDamagePersent > 0 || h2.ModifierDamage > 0 || h2.ModifierDamagePersent > 0 || h2.ModifierPeriodicDamage > 0 || h2.ModifierPeriodicDamagePersent > 0)
+							if (otherHero.ModifierAbilityDamage > 0 || otherHero.ModifierAbilityDamagePersent > 0 || otherHero.ModifierDamage > 0 || otherHero.ModifierDamagePersent > 0 || otherHero.ModifierPeriodicDamage > 0 || otherHero.ModifierPeriodicDamagePersent > 0)
 								hasPositive = true;
 
 							if (hasPositive && hasNegative)
@@ -644,12 +644,12 @@ namespace Game.Battle
 								continue;
 							}
 
-							var	m = item.Value * PlayerSettings.Instance.ManaPerRune;
+							var	heroMana = item.Value * PlayerSettings.Instance.ManaPerRune;
 
-							m = heroesList.Count < 2 ? m : Mathf.CeilToInt((float)m / (float)heroesList.Count);
+							heroMana = heroesList.Count < 2 ? heroMana : Mathf.CeilToInt((float)heroMana / (float)heroesList.Count);
 
 							foreach (var hero in heroesList)
-								mana[hero] += (int)m;
+								mana[hero] += heroMana;
 
 						}
 					}
@@ -664,9 +664,9 @@ namespace Game.Battle
 
 						if (heroesList.Count > 0)
 						{
-							var	m = heroesList.Count < 2 ? colorless : Mathf.CeilToInt((float)colorless / (float)heroesList.Count);
+							var	heroMana = heroesList.Count < 2 ? colorless : Mathf.CeilToInt((float)colorless / (float)heroesList.Count);
 							foreach (var hero in heroesList)
-								mana[hero] += (int)m;
+								mana[hero] += heroMana;
 						}
 					}
 				}
@@ -726,11 +726,11 @@ namespace Game.Battle
 					var	runes = new List<Rune>();
 					for (int i = 0, c = field.Width; i < c; i++)
 					{
-						var C = field.GetCell(i, cell.Y);
-						if (C != null && !C.IsEmpty && !destroyed.Contains(C))
+						var lineCell = field.GetCell(i, cell.Y);
+						if (lineCell != null && !lineCell.IsEmpty && !destroyed.Contains(lineCell))
 						{
-							runes.Add(C.Rune);
-							destroyed.Add(C);
+							runes.Add(lineCell.Rune);
+							destroyed.Add(lineCell);
 						}
 					}
 					AddMana(runes);
@@ -741,11 +741,11 @@ namespace Game.Battle
 					var	runes = new List<Rune>();
 					for (int i = 0, c = field.Height; i < c; i++)
 					{
-						var C = field.GetCell(cell.X, i);
-						if (C != null && !C.IsEmpty && !destroyed.Contains(C))
+						var lineCell = field.GetCell(cell.X, i);
+						if (lineCell != null && !lineCell.IsEmpty && !destroyed.Contains(lineCell))
 						{
-							runes.Add(C.Rune);
-							destroyed.Add(C);
+							runes.Add(lineCell.Rune);
+							destroyed.Add(lineCell);
 						}
 					}
 					AddMana(runes);
@@ -770,16 +770,16 @@ namespace Game.Battle
 				{
 					if (@class == HeroClass.All)
 					{
-						var	dictionary = new SortedList<int, HeroClass>();
+						var	classesByRuneCount = new SortedList<int, HeroClass>();
 						foreach (HeroClass c in Enum.GetValues(typeof(HeroClass)))
 							if (c != HeroClass.All && c != HeroClass.None)
 							{
 								int	key = field.RunesCount(c);
-								while (dictionary.ContainsKey(key))
+								while (classesByRuneCount.ContainsKey(key))
 									key++;
-								dictionary.Add(key, c);
+								classesByRuneCount.Add(key, c);
 							}
-						@class = dictionary[dictionary.Keys[dictionary.Count / 2]];
+						@class = classesByRuneCount[classesByRuneCount.Keys[classesByRuneCount.Count / 2]];
 					}
 					var	runes = new List<Rune>();
 					field.ForEachRune<RuneColored>( (rune) =>
@@ -875,10 +875,10 @@ namespace Game.Battle
 					{
 						var	value = 0.0f;
 						var	power = 1.0f;
-						foreach (var m in move.Mana)
+						foreach (var stepMana in move.Mana)
 						{
-							if (m.ContainsKey(hero))
-								value += m[hero] * power;
+							if (stepMana.ContainsKey(hero))
+								value += stepMana[hero] * power;
 							power *= avalanceVisibility;
 						}
 

@@ -529,10 +529,10 @@ namespace Game.Battle
 					field.ForEachRune<RuneColored>(rune => { CalculateDestructionForBomb(field, rune.Cell, destroyed, ignoreMana); }, to.Class);
 				else
 				{
-					var num = 0;
+					var runeNumber = 0;
 					field.ForEachRune<RuneColored>(rune =>
 					{
-						if (((num = num + 1) % 2) == 0)
+						if (((runeNumber = runeNumber + 1) % 2) == 0)
 							CalculateDestructionForHorizontal(field, rune.Cell, destroyed, ignoreMana);
 						else
 							CalculateDestructionForVertical(field, rune.Cell, destroyed, ignoreMana);
