@@ -845,7 +845,7 @@ namespace Match3.Field
 
         Rune newRune = null;
         var runeType = (Protocol.PvP.GameState.FieldState.Rune)((ushort)rune & 0b_0000_0000_0001_1111);
-        HeroClass runeClass = runeType == Protocol.PvP.GameState.FieldState.Rune.ClassAll ? (HeroClass)(-1) : (HeroClass)runeType;
+        HeroClass runeClass = runeType == Protocol.PvP.GameState.FieldState.Rune.ClassAll ? HeroClass.All : (HeroClass)runeType;
         if (((ushort)rune & 0b_0000_0000_1000_0000) == 0b_0000_0000_1000_0000) // супер
           if (((ushort)rune & 0b_0001_0000_1000_0000) == 0b_0001_0000_1000_0000) // чиститель
             newRune = new RuneSuperCleanUp(this);
