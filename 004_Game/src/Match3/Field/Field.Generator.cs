@@ -233,10 +233,10 @@ namespace Match3.Field
           int linear_generation_n = linear_generation > 3 ? 0 : linear_generation, linear_generation_p = 1;
           dx = Math.Abs(dx);
           dy = Math.Abs(dy);
-          bool flag_p = true, flag_n = true;
+          bool scanning_p = true, scanning_n = true;
           for (int k = 1; k < 4; k++)
           {
-            if (flag_p)
+            if (scanning_p)
             {
               int temp_x = swap_x + dy * k;
 
@@ -248,15 +248,15 @@ namespace Match3.Field
                   if (cells[temp_x + temp_y * w].Intersects(cells[index_b]))
                     linear_generation_p++;
                   else
-                    flag_p = false;
+                    scanning_p = false;
                 else
-                  flag_p = false;
+                  scanning_p = false;
               }
               else
-                flag_p = false;
+                scanning_p = false;
             }
 
-            if (flag_n)
+            if (scanning_n)
             {
               int temp_x = swap_x - dy * k;
 
@@ -268,15 +268,15 @@ namespace Match3.Field
                   if (cells[temp_x + temp_y * w].Intersects(cells[index_b]))
                     linear_generation_p++;
                   else
-                    flag_n = false;
+                    scanning_n = false;
                 else
-                  flag_n = false;
+                  scanning_n = false;
               }
               else
-                flag_n = false;
+                scanning_n = false;
             }
 
-            if (!flag_p && !flag_n)
+            if (!scanning_p && !scanning_n)
               break;
           }
 
