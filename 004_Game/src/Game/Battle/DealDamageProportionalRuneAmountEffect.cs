@@ -29,9 +29,9 @@ namespace Game.Battle
 
 		protected override bool OnApply(AbilityMechanicsArgs args)
 		{
-			var deaRunesl = (Settings.DealDamageProportionalRuneAmountEffect)this.effect;
+			var runeAmountEffect = (Settings.DealDamageProportionalRuneAmountEffect)this.effect;
 
-			bool destroyRunes = deaRunesl.DestroyRunes && !(heroOwner.Info.CurrentLevel > deaRunesl.MaxHeroLevelForRuneDestruction);
+			bool destroyRunes = runeAmountEffect.DestroyRunes && !(heroOwner.Info.CurrentLevel > runeAmountEffect.MaxHeroLevelForRuneDestruction);
 
 			var cells = destroyRunes ? 
 				new List<Cell>(SingletonBehaviour<Session>.Instance.Field.Width * SingletonBehaviour<Session>.Instance.Field.Height) :
@@ -61,7 +61,7 @@ namespace Game.Battle
 
 			if (count > 0)
 			{
-				int dmg = Mathf.RoundToInt(GetFormula(deaRunesl.DamagePerRune).Value * count);
+				int dmg = Mathf.RoundToInt(GetFormula(runeAmountEffect.DamagePerRune).Value * count);
 
 				if (destroyRunes)
 				{

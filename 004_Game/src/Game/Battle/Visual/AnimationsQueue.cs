@@ -789,7 +789,7 @@ namespace Game.Battle.Visual
 
                             RuneVisual rv0 = null;
                             RuneVisual rv1 = null;
-                            RuneMixtureVisual bgm = Center as RuneMixtureVisual;
+                            RuneMixtureVisual mixtureVisual = Center as RuneMixtureVisual;
 
                             if (RunesAll[0] is RuneSuperVisual)
                             {
@@ -815,8 +815,8 @@ namespace Game.Battle.Visual
                             {
                                 rv0.transform.SetParent(Center.transform);
                                 rv1.transform.SetParent(rv1 is RuneSuperVisual ? rv0.transform : Center.transform);
-                                if (bgm != null)
-                                    bgm.InitializeChildRunes();
+                                if (mixtureVisual != null)
+                                    mixtureVisual.InitializeChildRunes();
                                 rv1.transform.SetParent(Center.transform);
                                 RuneSuperVisual rsv0 = rv0 as RuneSuperVisual;
                                 if (rv0 != RunesAll[0])
@@ -839,8 +839,8 @@ namespace Game.Battle.Visual
                                 {
                                     RunesAll[i].transform.parent = Center.transform;
                                 }
-                                if (bgm != null)
-                                    bgm.InitializeChildRunes();
+                                if (mixtureVisual != null)
+                                    mixtureVisual.InitializeChildRunes();
 
                                 RuneAnimation.Position(RunesAll[0].transform, Vector3.zero, RuneAnimationSettings.Instance.Move);
 
