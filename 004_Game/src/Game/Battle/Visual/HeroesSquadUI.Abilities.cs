@@ -36,10 +36,10 @@ namespace Game.Battle.Visual
 
 			protected override ExecuteResult Execute()
 			{
-				HeroesSquadUI heroesSquadUI = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
+				HeroesSquadUI targetSquad = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
 				float delayBeforePlayDamageAnimation = 0f;
 				float totalAnimationDuration = 0f;
-				for (int i = 0; i < heroesSquadUI.icons.Count; i++)
+				for (int i = 0; i < targetSquad.icons.Count; i++)
 				{
 					AbilityActiveFearReskin visual = CreateAbilityVisualByPrefabName<AbilityActiveFearReskin>(Prefab);
 					if (i == 0)
@@ -50,7 +50,7 @@ namespace Game.Battle.Visual
 					totalAnimationDuration = visual.TotalAnimationDuration;
 					visual.OnDeactivateEvent += OnDeactivateEvent;
 					visual.StartPoint = PositionOfSelfHero();
-					visual.EndPoint = heroesSquadUI.icons[i].transform.position;
+					visual.EndPoint = targetSquad.icons[i].transform.position;
 					visual.Execute(IsSelfEnemy);
 				}
 				return new ExecuteResult(delayBeforePlayDamageAnimation, totalAnimationDuration);
@@ -101,7 +101,6 @@ namespace Game.Battle.Visual
 			protected override ExecuteResult Execute()
 			{
 				AbilityActiveFireballVisualReskin7 fireball = CreateAbilityVisualByPrefabName<AbilityActiveFireballVisualReskin7>(Prefab);
-                HeroesSquadUI heroesSquadUI = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
 				fireball.IsPlayerAttack = !IsSelfEnemy;
 				fireball.OnDeactivateEvent += fireball_OnDeactivateEvent;
 				fireball.StartPoint = PositionOfSelfHero();
@@ -122,12 +121,12 @@ namespace Game.Battle.Visual
 
 			protected override ExecuteResult Execute()
 			{
-				HeroesSquadUI heroesSquadUI = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
+				HeroesSquadUI targetSquad = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
 				float delayBeforePlayDamageAnimation = 0f, totalAnimationDuration = 0f;
-				for (int i = 0; i < heroesSquadUI.icons.Count; i++)
+				for (int i = 0; i < targetSquad.icons.Count; i++)
 				{
 					AbilityActiveFreezingVisual shot = CreateAbilityVisualByPrefabName<AbilityActiveFreezingVisual>(PREFAB_NAME);
-					Vector3 position = heroesSquadUI.icons[i].Position;
+					Vector3 position = targetSquad.icons[i].Position;
 					if (i == 0)
 					{
 						shot.IsMainEffect = true;
@@ -355,12 +354,12 @@ namespace Game.Battle.Visual
 
 			protected override ExecuteResult Execute()
 			{
-				HeroesSquadUI heroesSquadUI = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
+				HeroesSquadUI targetSquad = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
 				float delayBeforePlayDamageAnimation = 0f, totalAnimationDuration = 0f;
-				for (int i = 0; i < heroesSquadUI.icons.Count; i++)
+				for (int i = 0; i < targetSquad.icons.Count; i++)
 				{
 					AbilityActiveIceDaemon shot = GetAbilityVisual();
-					Vector3 position = heroesSquadUI.icons[i].Position;
+					Vector3 position = targetSquad.icons[i].Position;
 					shot.OnDeactivateEvent += shot_OnDeactivateEvent;
 					shot.ShotIndex = i;
 					shot.StartPoint = PositionOfSelfHero();
@@ -558,17 +557,17 @@ namespace Game.Battle.Visual
 			protected override ExecuteResult Execute()
 			{
 
-				HeroesSquadUI heroesSquadUI = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
+				HeroesSquadUI targetSquad = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
 				float delayBeforePlayDamageAnimation = 0f, totalAnimationDuration = 0f;
 				List<Transform> iconPrefabList = new List<Transform>();
 				List<Transform> iconList = new List<Transform>();
-				for (int i = 0; i < heroesSquadUI.icons.Count; i++)
+				for (int i = 0; i < targetSquad.icons.Count; i++)
 				{
 					AbilityActiveLegolas shot = GetAbilityVisual();
-					shot.AimsCount = heroesSquadUI.icons.Count;
+					shot.AimsCount = targetSquad.icons.Count;
 					shot.iconPrefabList = iconPrefabList;
 					shot.iconList = iconList;
-					Vector3 position = heroesSquadUI.icons[i].Position;
+					Vector3 position = targetSquad.icons[i].Position;
 					if (i == 0)
 					{
 						shot.IsMainEffect = true;
@@ -605,7 +604,7 @@ namespace Game.Battle.Visual
 
 			protected override ExecuteResult Execute()
 			{		
-				HeroesSquadUI heroesSquadUI = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
+				HeroesSquadUI targetSquad = (IsSelfEnemy ? PlayerSquad : HeroesSquadUI.EnemySquad);
 
 				AbilityActiveMultiShotEffectVisual effect = CreateAbilityVisualByPrefabName<AbilityActiveMultiShotEffectVisual>(PREFAB_NAME_EFFECT);
 				effect.CasterIcon = HeroIconByBattleHeroOfAllPlayers(abilityMechanics.Ability.HeroOwner);
@@ -617,13 +616,13 @@ namespace Game.Battle.Visual
 				float effectDelay = effect.Delay;
 				float delayBeforePlayDamageAnimation = 0f, totalAnimationDuration = 0f;
 				Canvas canvas = UIHelper.FindParent<Canvas>(effect.CasterIcon.gameObject);
-				for (int i = 0; i < heroesSquadUI.HeroesCount; i++)
+				for (int i = 0; i < targetSquad.HeroesCount; i++)
 				{
 					AbilityActiveMultiShotVisual shot = CreateAbilityVisualByPrefabName<AbilityActiveMultiShotVisual>(PREFAB_NAME);
 					shot.selfTransform.SetParent(canvas.transform, false);
 					delayBeforePlayDamageAnimation = shot.DelayBeforePlayDamageAnimation;
 					totalAnimationDuration = shot.TotalAnimationDuration;
-					Vector3 position = heroesSquadUI.icons[i].transform.position;
+					Vector3 position = targetSquad.icons[i].transform.position;
 					PlayerSquad.StartCoroutine(ShotWithDelay(shot, effectDelay + i * shot.ShotDelay, position));
 				}
 				return new ExecuteResult(delayBeforePlayDamageAnimation, totalAnimationDuration);

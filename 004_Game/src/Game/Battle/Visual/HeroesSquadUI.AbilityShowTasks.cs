@@ -558,7 +558,7 @@ namespace Game.Battle.Visual
 			protected override ShowTaskAbility.ExecuteResult Execute()
 			{
 				bool isSelfEnemy = true;
-				HeroesSquadUI heroesSquadUI = !isSelfEnemy ? PlayerSquad : EnemySquad;
+				HeroesSquadUI selfSquad = !isSelfEnemy ? PlayerSquad : EnemySquad;
 				HeroesSquadUI enemySquadUI = isSelfEnemy ? PlayerSquad : EnemySquad;
 				float delayBeforeShow = 0;
 				float totalAnimationDuration = 0;
@@ -580,8 +580,8 @@ namespace Game.Battle.Visual
 					shot.OnDeactivateEvent += shot_OnDeactivateEvent;
 					shot.ShotIndex = i;
 					shot.EnemiesCount = enemiesCount;
-					shot.StartPoint = heroesSquadUI.icons[0].Position;
-					shot.EndPoint = heroesSquadUI.icons[0].Position;
+					shot.StartPoint = selfSquad.icons[0].Position;
+					shot.EndPoint = selfSquad.icons[0].Position;
 					shot.Execute(isSelfEnemy);
 					
 					delayBeforeShow = shot.DelayBeforePlayDamageAnimation;
@@ -619,7 +619,7 @@ namespace Game.Battle.Visual
 			
 			protected override ShowTaskAbility.ExecuteResult Execute()
 			{
-				HeroesSquadUI heroesSquadUI = IsSelfEnemy ? PlayerSquad : EnemySquad;
+				HeroesSquadUI targetSquad = IsSelfEnemy ? PlayerSquad : EnemySquad;
 				HeroesSquadUI enemySquadUI = !IsSelfEnemy ? PlayerSquad : EnemySquad;
 				float delayBeforeShow = 0;
 				float totalAnimationDuration = 0;
@@ -629,7 +629,7 @@ namespace Game.Battle.Visual
 				shot.IsMainEffect = true;
 				shot.IsPlayerAttack = !IsSelfEnemy;
 				shot.OnDeactivateEvent += shot_OnDeactivateEvent;
-				shot.Target = heroesSquadUI.icons[0].Position;
+				shot.Target = targetSquad.icons[0].Position;
 				shot.HeroIcons = enemySquadUI.icons;
 				shot.Execute(IsSelfEnemy);
 				
@@ -722,7 +722,7 @@ namespace Game.Battle.Visual
 			
 			protected override ShowTaskAbility.ExecuteResult Execute()
 			{
-				HeroesSquadUI heroesSquadUI = IsSelfEnemy ? PlayerSquad : EnemySquad;
+				HeroesSquadUI targetSquad = IsSelfEnemy ? PlayerSquad : EnemySquad;
 				HeroesSquadUI enemySquadUI = !IsSelfEnemy ? PlayerSquad : EnemySquad;
 				float delayBeforeShow = 0;
 				float totalAnimationDuration = 0;
@@ -732,7 +732,7 @@ namespace Game.Battle.Visual
 				shot.IsMainEffect = true;
 				shot.IsPlayerAttack = !IsSelfEnemy;
 				shot.OnDeactivateEvent += shot_OnDeactivateEvent;
-				shot.Target = heroesSquadUI.icons[0].Position;
+				shot.Target = targetSquad.icons[0].Position;
 				shot.HeroIcons = enemySquadUI.icons;
 				shot.Execute(IsSelfEnemy);
 				
