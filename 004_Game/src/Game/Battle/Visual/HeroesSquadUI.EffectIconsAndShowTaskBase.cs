@@ -168,8 +168,7 @@ namespace Game.Battle.Visual
 					{
 						foreach (KeyValuePair<Local.ItemProgress, Effect[]> itemsEffect in hero.ItemsEffects)
 						{
-							Effect[] value = itemsEffect.Value;
-							foreach (Effect effect in value)
+							foreach (Effect effect in itemsEffect.Value)
 							{
 								if (IsEqualsIconEffectVisualType(effect.GetEffectType(), type))
 								{
@@ -316,8 +315,7 @@ namespace Game.Battle.Visual
 				bool heroHasEffect = false;
 				foreach (KeyValuePair<Local.ItemProgress, Effect[]> itemsEffect in hero.ItemsEffects)
 				{
-					Effect[] value = itemsEffect.Value;
-					foreach (Effect effect in value)
+					foreach (Effect effect in itemsEffect.Value)
 					{
 						if (IsEqualsIconEffectVisualType(effect.GetEffectType(), type))
 						{
