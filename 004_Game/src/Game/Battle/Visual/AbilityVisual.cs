@@ -168,7 +168,7 @@ namespace Game.Battle.Visual
         {
             Transform container = new GameObject("container").transform;
             Transform tr = UnityEngine.Object.Instantiate(prefab, position, rotation);
-            BuildContainerBased2(position, placeToNonUI, container, tr);
+            PlaceInContainer(position, placeToNonUI, container, tr);
 
             return container;
         }
@@ -178,12 +178,12 @@ namespace Game.Battle.Visual
         {
             Transform container = new GameObject("container").transform;
             tr.gameObject.SetActive(false);
-            BuildContainerBased2(position, placeToNonUI, container, tr);
+            PlaceInContainer(position, placeToNonUI, container, tr);
 
             return container;
         }
 
-        private void BuildContainerBased2(Vector3 position, bool placeToNonUI, Transform container, Transform tr)
+        private void PlaceInContainer(Vector3 position, bool placeToNonUI, Transform container, Transform tr)
         {
             tr.gameObject.SetActive(false);
             containers.Add(container);
