@@ -15,7 +15,7 @@ namespace Game.Battle.Visual
 
 	public partial class HeroesSquadUI : MonoCached, IPointerClickHandler
 	{
-		private static Dictionary<string, Type> varEffectType2ShowTaskTypeMap = null;
+		private static Dictionary<string, Type> effectType2ShowTaskTypeMap = null;
 		private static LinkedList<AbilityVisual> cachedVisuals = new LinkedList<AbilityVisual>();
 
 		private void HeroesSquadUI_OnBlockChange(bool block)

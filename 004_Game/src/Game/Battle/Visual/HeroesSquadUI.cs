@@ -93,9 +93,9 @@ namespace Game.Battle.Visual
         {
             get
             {
-                if (varEffectType2ShowTaskTypeMap == null)
+                if (effectType2ShowTaskTypeMap == null)
                 {
-                    varEffectType2ShowTaskTypeMap = new Dictionary<string, Type>();
+                    effectType2ShowTaskTypeMap = new Dictionary<string, Type>();
 
                     Type baseShowTask = typeof(ShowTaskAbility);
                     Type baseShowTaskParametrized = typeof(ShowTaskAbilityParametrized);
@@ -108,12 +108,12 @@ namespace Game.Battle.Visual
                         {
                             if (type.IsClass == true && type != baseShowTaskParametrized && type.IsSubclassOf(baseShowTask))
                             {
-                                varEffectType2ShowTaskTypeMap[type.Name] = type;
+                                effectType2ShowTaskTypeMap[type.Name] = type;
                             }
                         }
                     }
                 }
-                return varEffectType2ShowTaskTypeMap;
+                return effectType2ShowTaskTypeMap;
             }
         }
 
