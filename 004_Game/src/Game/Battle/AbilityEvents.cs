@@ -36,29 +36,29 @@ namespace Game.Battle
 			Actions.OnManaSpend -= Actions_OnManaChange;
 		}
 
-		public void OnCombination(Match3.Mechanics.Combination obj, int mana, List<Hero> manaReceiver)
+		public void OnCombination(Match3.Mechanics.Combination combination, int mana, List<Hero> manaReceiver)
 		{
 			Send(new CombinationCollectedEvent(
-				obj.Class,
+				combination.Class,
 				Session.Instance.ActivePlayer,
 				mana,
-				obj.Length,
+				combination.Length,
 				Session.Instance.GetEnemyOf(Session.Instance.ActivePlayer).Squad,
-				obj.Handmade,
+				combination.Handmade,
 				manaReceiver));
 
 			Send(new RunesDestroyedEvent(
 				Session.Instance.ActivePlayer,
-				obj.Class,
-				obj.Length));
+				combination.Class,
+				combination.Length));
 		}
 
-		public void OnActiveAbility(Hero obj, bool isActiveAbility, Hero target = null)
+		public void OnActiveAbility(Hero hero, bool isActiveAbility, Hero target = null)
 		{
 			Send(new ActivateAbilityEvent(
-				obj.Owner,
-				obj,
-				obj.AbilityActive,
+				hero.Owner,
+				hero,
+				hero.AbilityActive,
 				isActiveAbility,
 				target));
 		}
@@ -109,9 +109,9 @@ namespace Game.Battle
 			Send(new FightBegunEvent(global::Game.Settings.AbilityMechanics.EventType.BATTLE_START));
 		}
 
-		private void Game_Instance_OnTurnStart(Session.PlayerType obj)
+		private void Game_Instance_OnTurnStart(Session.PlayerType playerType)
 		{
-			switch (obj)
+			switch (playerType)
 			{
 				case Session.PlayerType.Local:
 					Player_OnTurnStart();
@@ -155,18 +155,18 @@ namespace Game.Battle
 			}
 		}
 
-		private void Actions_OnManaChange(Actions.ManaEvent arg1, Actions.ManaEventInitiator arg2, Hero arg3, int arg4)
+		private void Actions_OnManaChange(Actions.ManaEvent @event, Actions.ManaEventInitiator initiator, Hero hero, int mana)
 		{
-		    Send(new ManaChangedEvent(arg3));
+		    Send(new ManaChangedEvent(hero));
 		}
 
-		private void Actions_OnActionRune(Match3.Events.Rune obj)
+		private void Actions_OnActionRune(Match3.Events.Rune runeAction)
 		{
-			if (obj.ActionType == global::Match3.Events.Rune.Type.CreateInstance && obj.Cell != null && obj.Cell.Rune != null)
+			if (runeAction.ActionType == global::Match3.Events.Rune.Type.CreateInstance && runeAction.Cell != null && runeAction.Cell.Rune != null)
 			{
-				if (obj.Cell.IsBonus || obj.Cell.IsSuper)
+				if (runeAction.Cell.IsBonus || runeAction.Cell.IsSuper)
 				{
-					Send(new RuneCreatedEvent(obj.Cell.Rune));
+					Send(new RuneCreatedEvent(runeAction.Cell.Rune));
 				}
 			}
 		}
@@ -181,12 +181,12 @@ namespace Game.Battle
 			Send(new StartTurnEvent(Session.Instance.Player));
 		}
 
-		private void Actions_OnDestroy(Match3.Events.Destroy obj)
+		private void Actions_OnDestroy(Match3.Events.Destroy destroy)
 		{
 			foreach (HeroClass color in global::System.Enum.GetValues(typeof(HeroClass)))
 			{
 				int colorCount = 0;
-				foreach (var rune in obj.Runes)
+				foreach (var rune in destroy.Runes)
 				{
 					if (rune.Class == color)
 						++colorCount;
@@ -207,13 +207,13 @@ namespace Game.Battle
 			Send(new FinishTurnEvent(Session.Instance.Player));
 		}
 
-		private void Actions_OnDamage(HealthManager.DamageInfo obj)
+		private void Actions_OnDamage(HealthManager.DamageInfo damageInfo)
 		{
-			var playerAggressor = Session.Instance.GetPlayer(obj.InitiatorPlayer);
-			var playerVictim = Session.Instance.GetPlayer(obj.TargetPlayer);
+			var playerAggressor = Session.Instance.GetPlayer(damageInfo.InitiatorPlayer);
+			var playerVictim = Session.Instance.GetPlayer(damageInfo.TargetPlayer);
 			global::Game.Settings.OnDamageMechanics.DamageCause dealType;
 
-			switch (obj.Action)
+			switch (damageInfo.Action)
 			{
 				case HealthManager.DamageType.BaseDamage:
 					dealType = global::Game.Settings.OnDamageMechanics.DamageCause.COMBINATION;
@@ -233,17 +233,17 @@ namespace Game.Battle
 			Send(new DamageDealtEvent(
 				playerAggressor,
 				playerVictim,
-				obj.Value,
+				damageInfo.Value,
 				playerAggressor.Squad,
 				playerVictim.Squad,
 				dealType,
-				obj.Heroes.Count > 0 ? obj.Heroes[0].Class : Match3.Common.HeroClass.None));
+				damageInfo.Heroes.Count > 0 ? damageInfo.Heroes[0].Class : Match3.Common.HeroClass.None));
 		}
 
 		private void ExecuteItemsEffects()
 		{
-			ExecuteItemsEffects((Player)Session.Instance.Player);
-			ExecuteItemsEffects((Player)Session.Instance.Enemy);
+			ExecuteItemsEffects(Session.Instance.Player);
+			ExecuteItemsEffects(Session.Instance.Enemy);
 
 			ApplySetOfHeroesEffects(Session.Instance.Player);
 			ApplySetOfHeroesEffects(Session.Instance.Enemy);
