@@ -62,9 +62,9 @@ namespace Game.Battle
       OnActivateInstantAbilityMechanics.OnActivate += OnActivateInstantAbilityMechanics_OnActivate;
     }
 
-    void OnActivateInstantAbilityMechanics_OnActivate(AbilityMechanics obj)
+    void OnActivateInstantAbilityMechanics_OnActivate(AbilityMechanics mechanics)
     {
-      var pause = obj.Ability.AnimationDuration - pauseTime;
+      var pause = mechanics.Ability.AnimationDuration - pauseTime;
       if (pause > 0f) Pause(pause);
     }
 
