@@ -193,7 +193,7 @@ namespace Game.Battle.Visual
 
                 if (scaler != null)
                 {
-                    float aspectRatio = Mathf.Abs((float) scaler.referenceResolution.x / (float) scaler.referenceResolution.y);
+                    float aspectRatio = Mathf.Abs(scaler.referenceResolution.x / scaler.referenceResolution.y);
 
                     battleScreenWorldSize.y = Camera.main.orthographicSize;
                     battleScreenWorldSize.x = (battleScreenWorldSize.y * aspectRatio);
