@@ -181,9 +181,9 @@ namespace Game.Battle.Visual
 
         private float CalculateAngle(Vector2 vectorFrom, Vector2 vectorTo)
         {
-            float val2 = Mathf.Acos ( (vectorFrom.x * vectorTo.x + vectorFrom.y * vectorTo.y) / (vectorFrom.magnitude * vectorTo.magnitude) );
+            float radians = Mathf.Acos ( (vectorFrom.x * vectorTo.x + vectorFrom.y * vectorTo.y) / (vectorFrom.magnitude * vectorTo.magnitude) );
     
-            float angle= val2 * 180 / Mathf.PI;
+            float angle= radians * 180 / Mathf.PI;
 
             if ((vectorTo - Vector2.down).x > 0)
                 return  angle;
