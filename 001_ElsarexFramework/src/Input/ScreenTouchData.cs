@@ -11,11 +11,11 @@ namespace Elsarex.Framework.Input
 
 		public int TouchCount { get; private set; }
 
-		public ScreenTouch this [int value]
+		public ScreenTouch this [int index]
 		{
 			get
 			{
-				return touches[activeFingerIndex[value]];
+				return touches[activeFingerIndex[index]];
 			}
 		}
 
@@ -40,9 +40,9 @@ namespace Elsarex.Framework.Input
 			}
 		}
 
-		public ScreenTouch GetByFingerId(int index)
+		public ScreenTouch GetByFingerId(int fingerId)
 		{
-			return this.touches[index];
+			return this.touches[fingerId];
 		}
 	}
 
