@@ -26,7 +26,7 @@ private static global::Elsarex.Net.Protocol.ClientPlatformInfo Read(global::Elsa
 	// Declared once outside the loop and reused by every field-1 entry. The default branch below
 	// does not assign it, because ThrowEnumException raises an exception for any value outside 0
 	// to 4.
-	global::Elsarex.Net.Protocol.ClientPlatformType val = default(global::Elsarex.Net.Protocol.ClientPlatformType);
+	global::Elsarex.Net.Protocol.ClientPlatformType platform = default(global::Elsarex.Net.Protocol.ClientPlatformType);
 	int fieldNumber;
 	while ((fieldNumber = source.ReadFieldHeader()) > 0)
 	{
@@ -38,10 +38,9 @@ private static global::Elsarex.Net.Protocol.ClientPlatformInfo Read(global::Elsa
 			// NoteObject registers the new object with the reader before its fields are filled in.
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.ClientPlatformInfo clientPlatformInfo = (instance = new global::Elsarex.Net.Protocol.ClientPlatformInfo());
-				global::ProtoBuf.ProtoReader.NoteObject(clientPlatformInfo, source);
+				instance = new global::Elsarex.Net.Protocol.ClientPlatformInfo();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
-			global::Elsarex.Net.Protocol.ClientPlatformInfo clientPlatformInfo2 = instance;
 			// The wire integer is mapped case by case rather than cast. A value of 3 becomes
 			// Windows and 4 becomes WindowsPlayer. A value of 7 reaches the default branch and
 			// throws, so an unlisted number never ends up in the platform field.
@@ -49,40 +48,39 @@ private static global::Elsarex.Net.Protocol.ClientPlatformInfo Read(global::Elsa
 			switch (platformValue)
 			{
 			case 0:
-				val = global::Elsarex.Net.Protocol.ClientPlatformType.UNKNOWN;
+				platform = global::Elsarex.Net.Protocol.ClientPlatformType.UNKNOWN;
 				break;
 			case 1:
-				val = global::Elsarex.Net.Protocol.ClientPlatformType.IOS;
+				platform = global::Elsarex.Net.Protocol.ClientPlatformType.IOS;
 				break;
 			case 2:
-				val = global::Elsarex.Net.Protocol.ClientPlatformType.ANDROID;
+				platform = global::Elsarex.Net.Protocol.ClientPlatformType.ANDROID;
 				break;
 			case 3:
-				val = global::Elsarex.Net.Protocol.ClientPlatformType.STANDALONE;
+				platform = global::Elsarex.Net.Protocol.ClientPlatformType.STANDALONE;
 				break;
 			case 4:
-				val = global::Elsarex.Net.Protocol.ClientPlatformType.WEB;
+				platform = global::Elsarex.Net.Protocol.ClientPlatformType.WEB;
 				break;
 			default:
 				source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.ClientPlatformType), platformValue);
 				break;
 			}
-			clientPlatformInfo2.platform = val;
+			instance.platform = platform;
 			break;
 		}
 		case 2:
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.ClientPlatformInfo clientPlatformInfo3 = (instance = new global::Elsarex.Net.Protocol.ClientPlatformInfo());
-				global::ProtoBuf.ProtoReader.NoteObject(clientPlatformInfo3, source);
+				instance = new global::Elsarex.Net.Protocol.ClientPlatformInfo();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
-			global::Elsarex.Net.Protocol.ClientPlatformInfo clientPlatformInfo4 = instance;
 			string text = source.ReadString();
 			// A null string leaves whatever appVersion a passed-in instance already holds.
 			if (text != null)
 			{
-				clientPlatformInfo4.appVersion = text;
+				instance.appVersion = text;
 			}
 			break;
 		}
@@ -90,8 +88,8 @@ private static global::Elsarex.Net.Protocol.ClientPlatformInfo Read(global::Elsa
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.ClientPlatformInfo clientPlatformInfo5 = (instance = new global::Elsarex.Net.Protocol.ClientPlatformInfo());
-				global::ProtoBuf.ProtoReader.NoteObject(clientPlatformInfo5, source);
+				instance = new global::Elsarex.Net.Protocol.ClientPlatformInfo();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.devBuild = source.ReadBoolean();
 			break;
@@ -100,8 +98,8 @@ private static global::Elsarex.Net.Protocol.ClientPlatformInfo Read(global::Elsa
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.ClientPlatformInfo clientPlatformInfo6 = (instance = new global::Elsarex.Net.Protocol.ClientPlatformInfo());
-				global::ProtoBuf.ProtoReader.NoteObject(clientPlatformInfo6, source);
+				instance = new global::Elsarex.Net.Protocol.ClientPlatformInfo();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			// Any field number other than 1, 2 or 3 is kept as raw extension data on the instance
 			// instead of being skipped, so unknown content from the sender is not lost.
@@ -114,8 +112,8 @@ private static global::Elsarex.Net.Protocol.ClientPlatformInfo Read(global::Elsa
 	// returns null.
 	if (instance == null)
 	{
-		global::Elsarex.Net.Protocol.ClientPlatformInfo clientPlatformInfo7 = (instance = new global::Elsarex.Net.Protocol.ClientPlatformInfo());
-		global::ProtoBuf.ProtoReader.NoteObject(clientPlatformInfo7, source);
+		instance = new global::Elsarex.Net.Protocol.ClientPlatformInfo();
+		global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 	}
 	return instance;
 }
@@ -209,8 +207,7 @@ private static void Write(global::Elsarex.Net.Protocol.CMove instance, global::P
 		// recorded as its prefix. The two calls must stay paired around that nested call, or the
 		// output is malformed.
 		token = global::ProtoBuf.ProtoWriter.StartSubItem(move, dest);
-		global::Elsarex.Net.Protocol.RuneMovement source = move;
-		Write(source, dest);
+		Write(move, dest);
 		global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 	}
 	global::Elsarex.Net.Protocol.GameState gameState = instance.gameState;
@@ -218,8 +215,7 @@ private static void Write(global::Elsarex.Net.Protocol.CMove instance, global::P
 	{
 		global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, dest);
 		token = global::ProtoBuf.ProtoWriter.StartSubItem(gameState, dest);
-		global::Elsarex.Net.Protocol.GameState source2 = gameState;
-		Write(source2, dest);
+		Write(gameState, dest);
 		global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 	}
 	// Booleans always go out as varint 0 or 1, with no presence flag. A reader therefore cannot
@@ -250,10 +246,9 @@ private static global::Elsarex.Net.Protocol.CMove Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CMove cMove = (instance = new global::Elsarex.Net.Protocol.CMove());
-				global::ProtoBuf.ProtoReader.NoteObject(cMove, source);
+				instance = new global::Elsarex.Net.Protocol.CMove();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
-			global::Elsarex.Net.Protocol.CMove cMove2 = instance;
 			// The existing move is handed to the nested Read, and whatever it returns replaces the
 			// field only when it is non-null.
 			global::Elsarex.Net.Protocol.RuneMovement value = instance.move;
@@ -265,7 +260,7 @@ private static global::Elsarex.Net.Protocol.CMove Read(global::Elsarex.Net.Proto
 			global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 			if (runeMovement != null)
 			{
-				cMove2.move = runeMovement;
+				instance.move = runeMovement;
 			}
 			break;
 		}
@@ -273,19 +268,18 @@ private static global::Elsarex.Net.Protocol.CMove Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CMove cMove3 = (instance = new global::Elsarex.Net.Protocol.CMove());
-				global::ProtoBuf.ProtoReader.NoteObject(cMove3, source);
+				instance = new global::Elsarex.Net.Protocol.CMove();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
-			global::Elsarex.Net.Protocol.CMove cMove4 = instance;
 			// Same pattern as field 1: the current game state goes into the nested Read, and a
 			// null result leaves the field unchanged.
-			global::Elsarex.Net.Protocol.GameState value2 = instance.gameState;
-			global::ProtoBuf.SubItemToken token2 = global::ProtoBuf.ProtoReader.StartSubItem(source);
-			global::Elsarex.Net.Protocol.GameState gameState = Read(value2, source);
-			global::ProtoBuf.ProtoReader.EndSubItem(token2, source);
+			global::Elsarex.Net.Protocol.GameState value = instance.gameState;
+			global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
+			global::Elsarex.Net.Protocol.GameState gameState = Read(value, source);
+			global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 			if (gameState != null)
 			{
-				cMove4.gameState = gameState;
+				instance.gameState = gameState;
 			}
 			break;
 		}
@@ -293,8 +287,8 @@ private static global::Elsarex.Net.Protocol.CMove Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CMove cMove5 = (instance = new global::Elsarex.Net.Protocol.CMove());
-				global::ProtoBuf.ProtoReader.NoteObject(cMove5, source);
+				instance = new global::Elsarex.Net.Protocol.CMove();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.yourTurnNext = source.ReadBoolean();
 			break;
@@ -303,8 +297,8 @@ private static global::Elsarex.Net.Protocol.CMove Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CMove cMove6 = (instance = new global::Elsarex.Net.Protocol.CMove());
-				global::ProtoBuf.ProtoReader.NoteObject(cMove6, source);
+				instance = new global::Elsarex.Net.Protocol.CMove();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.yourTurnLast = source.ReadBoolean();
 			break;
@@ -313,8 +307,8 @@ private static global::Elsarex.Net.Protocol.CMove Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CMove cMove7 = (instance = new global::Elsarex.Net.Protocol.CMove());
-				global::ProtoBuf.ProtoReader.NoteObject(cMove7, source);
+				instance = new global::Elsarex.Net.Protocol.CMove();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			// Unrecognised field numbers are stored on the message instead of aborting the read.
 			source.AppendExtensionData(instance);
@@ -324,8 +318,8 @@ private static global::Elsarex.Net.Protocol.CMove Read(global::Elsarex.Net.Proto
 	}
 	if (instance == null)
 	{
-		global::Elsarex.Net.Protocol.CMove cMove8 = (instance = new global::Elsarex.Net.Protocol.CMove());
-		global::ProtoBuf.ProtoReader.NoteObject(cMove8, source);
+		instance = new global::Elsarex.Net.Protocol.CMove();
+		global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 	}
 	return instance;
 }
@@ -358,18 +352,16 @@ private static void Write(global::Elsarex.Net.Protocol.CNewPlayer instance, glob
 	{
 		global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, dest);
 		global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(playerInfo, dest);
-		global::Elsarex.Net.Protocol.PlayerInfo source = playerInfo;
-		Write(source, dest);
+		Write(playerInfo, dest);
 		global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 	}
 	global::Elsarex.Net.Protocol.Init init = instance.init;
 	if (init != null)
 	{
 		global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, dest);
-		global::ProtoBuf.SubItemToken token2 = global::ProtoBuf.ProtoWriter.StartSubItem(init, dest);
-		global::Elsarex.Net.Protocol.Init source2 = init;
-		Write(source2, dest);
-		global::ProtoBuf.ProtoWriter.EndSubItem(token2, dest);
+		global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(init, dest);
+		Write(init, dest);
+		global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 	}
 	global::ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
 }
@@ -389,8 +381,8 @@ private static global::Elsarex.Net.Protocol.CNewPlayer Read(global::Elsarex.Net.
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CNewPlayer cNewPlayer = (instance = new global::Elsarex.Net.Protocol.CNewPlayer());
-				global::ProtoBuf.ProtoReader.NoteObject(cNewPlayer, source);
+				instance = new global::Elsarex.Net.Protocol.CNewPlayer();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.sessionKey = source.ReadUInt64();
 			break;
@@ -399,14 +391,13 @@ private static global::Elsarex.Net.Protocol.CNewPlayer Read(global::Elsarex.Net.
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CNewPlayer cNewPlayer2 = (instance = new global::Elsarex.Net.Protocol.CNewPlayer());
-				global::ProtoBuf.ProtoReader.NoteObject(cNewPlayer2, source);
+				instance = new global::Elsarex.Net.Protocol.CNewPlayer();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
-			global::Elsarex.Net.Protocol.CNewPlayer cNewPlayer3 = instance;
 			string text = source.ReadString();
 			if (text != null)
 			{
-				cNewPlayer3.secureId = text;
+				instance.secureId = text;
 			}
 			break;
 		}
@@ -414,10 +405,9 @@ private static global::Elsarex.Net.Protocol.CNewPlayer Read(global::Elsarex.Net.
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CNewPlayer cNewPlayer4 = (instance = new global::Elsarex.Net.Protocol.CNewPlayer());
-				global::ProtoBuf.ProtoReader.NoteObject(cNewPlayer4, source);
+				instance = new global::Elsarex.Net.Protocol.CNewPlayer();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
-			global::Elsarex.Net.Protocol.CNewPlayer cNewPlayer5 = instance;
 			// The existing player info is passed to the nested Read, and a non-null result
 			// replaces it.
 			global::Elsarex.Net.Protocol.PlayerInfo value = instance.playerInfo;
@@ -426,7 +416,7 @@ private static global::Elsarex.Net.Protocol.CNewPlayer Read(global::Elsarex.Net.
 			global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 			if (playerInfo != null)
 			{
-				cNewPlayer5.playerInfo = playerInfo;
+				instance.playerInfo = playerInfo;
 			}
 			break;
 		}
@@ -434,19 +424,18 @@ private static global::Elsarex.Net.Protocol.CNewPlayer Read(global::Elsarex.Net.
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CNewPlayer cNewPlayer6 = (instance = new global::Elsarex.Net.Protocol.CNewPlayer());
-				global::ProtoBuf.ProtoReader.NoteObject(cNewPlayer6, source);
+				instance = new global::Elsarex.Net.Protocol.CNewPlayer();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
-			global::Elsarex.Net.Protocol.CNewPlayer cNewPlayer7 = instance;
 			// The same pattern applies to init: the current value goes into the nested Read
 			// between StartSubItem and EndSubItem.
-			global::Elsarex.Net.Protocol.Init value2 = instance.init;
-			global::ProtoBuf.SubItemToken token2 = global::ProtoBuf.ProtoReader.StartSubItem(source);
-			global::Elsarex.Net.Protocol.Init init = Read(value2, source);
-			global::ProtoBuf.ProtoReader.EndSubItem(token2, source);
+			global::Elsarex.Net.Protocol.Init value = instance.init;
+			global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
+			global::Elsarex.Net.Protocol.Init init = Read(value, source);
+			global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 			if (init != null)
 			{
-				cNewPlayer7.init = init;
+				instance.init = init;
 			}
 			break;
 		}
@@ -454,8 +443,8 @@ private static global::Elsarex.Net.Protocol.CNewPlayer Read(global::Elsarex.Net.
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CNewPlayer cNewPlayer8 = (instance = new global::Elsarex.Net.Protocol.CNewPlayer());
-				global::ProtoBuf.ProtoReader.NoteObject(cNewPlayer8, source);
+				instance = new global::Elsarex.Net.Protocol.CNewPlayer();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			// Field numbers beyond 4 are kept as extension data on the instance.
 			source.AppendExtensionData(instance);
@@ -465,8 +454,8 @@ private static global::Elsarex.Net.Protocol.CNewPlayer Read(global::Elsarex.Net.
 	}
 	if (instance == null)
 	{
-		global::Elsarex.Net.Protocol.CNewPlayer cNewPlayer9 = (instance = new global::Elsarex.Net.Protocol.CNewPlayer());
-		global::ProtoBuf.ProtoReader.NoteObject(cNewPlayer9, source);
+		instance = new global::Elsarex.Net.Protocol.CNewPlayer();
+		global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 	}
 	return instance;
 }
@@ -506,8 +495,8 @@ private static global::Elsarex.Net.Protocol.CNextTurn Read(global::Elsarex.Net.P
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CNextTurn cNextTurn = (instance = new global::Elsarex.Net.Protocol.CNextTurn());
-				global::ProtoBuf.ProtoReader.NoteObject(cNextTurn, source);
+				instance = new global::Elsarex.Net.Protocol.CNextTurn();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.yourTurn = source.ReadBoolean();
 			break;
@@ -516,8 +505,8 @@ private static global::Elsarex.Net.Protocol.CNextTurn Read(global::Elsarex.Net.P
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CNextTurn cNextTurn2 = (instance = new global::Elsarex.Net.Protocol.CNextTurn());
-				global::ProtoBuf.ProtoReader.NoteObject(cNextTurn2, source);
+				instance = new global::Elsarex.Net.Protocol.CNextTurn();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.timerInterrupted = source.ReadBoolean();
 			break;
@@ -526,8 +515,8 @@ private static global::Elsarex.Net.Protocol.CNextTurn Read(global::Elsarex.Net.P
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CNextTurn cNextTurn3 = (instance = new global::Elsarex.Net.Protocol.CNextTurn());
-				global::ProtoBuf.ProtoReader.NoteObject(cNextTurn3, source);
+				instance = new global::Elsarex.Net.Protocol.CNextTurn();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			source.AppendExtensionData(instance);
 			break;
@@ -536,8 +525,8 @@ private static global::Elsarex.Net.Protocol.CNextTurn Read(global::Elsarex.Net.P
 	}
 	if (instance == null)
 	{
-		global::Elsarex.Net.Protocol.CNextTurn cNextTurn4 = (instance = new global::Elsarex.Net.Protocol.CNextTurn());
-		global::ProtoBuf.ProtoReader.NoteObject(cNextTurn4, source);
+		instance = new global::Elsarex.Net.Protocol.CNextTurn();
+		global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 	}
 	return instance;
 }
@@ -572,8 +561,8 @@ private static global::Elsarex.Net.Protocol.CNoUpdate Read(global::Elsarex.Net.P
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CNoUpdate cNoUpdate = (instance = new global::Elsarex.Net.Protocol.CNoUpdate());
-				global::ProtoBuf.ProtoReader.NoteObject(cNoUpdate, source);
+				instance = new global::Elsarex.Net.Protocol.CNoUpdate();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.ok = source.ReadBoolean();
 			break;
@@ -582,8 +571,8 @@ private static global::Elsarex.Net.Protocol.CNoUpdate Read(global::Elsarex.Net.P
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CNoUpdate cNoUpdate2 = (instance = new global::Elsarex.Net.Protocol.CNoUpdate());
-				global::ProtoBuf.ProtoReader.NoteObject(cNoUpdate2, source);
+				instance = new global::Elsarex.Net.Protocol.CNoUpdate();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			source.AppendExtensionData(instance);
 			break;
@@ -592,8 +581,8 @@ private static global::Elsarex.Net.Protocol.CNoUpdate Read(global::Elsarex.Net.P
 	}
 	if (instance == null)
 	{
-		global::Elsarex.Net.Protocol.CNoUpdate cNoUpdate3 = (instance = new global::Elsarex.Net.Protocol.CNoUpdate());
-		global::ProtoBuf.ProtoReader.NoteObject(cNoUpdate3, source);
+		instance = new global::Elsarex.Net.Protocol.CNoUpdate();
+		global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 	}
 	return instance;
 }
@@ -659,14 +648,13 @@ private static global::Elsarex.Net.Protocol.CPing Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CPing cPing = (instance = new global::Elsarex.Net.Protocol.CPing());
-				global::ProtoBuf.ProtoReader.NoteObject(cPing, source);
+				instance = new global::Elsarex.Net.Protocol.CPing();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
-			global::Elsarex.Net.Protocol.CPing cPing2 = instance;
 			string text = source.ReadString();
 			if (text != null)
 			{
-				cPing2.serverBuild = text;
+				instance.serverBuild = text;
 			}
 			break;
 		}
@@ -674,8 +662,8 @@ private static global::Elsarex.Net.Protocol.CPing Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CPing cPing3 = (instance = new global::Elsarex.Net.Protocol.CPing());
-				global::ProtoBuf.ProtoReader.NoteObject(cPing3, source);
+				instance = new global::Elsarex.Net.Protocol.CPing();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.users = source.ReadInt32();
 			// Setting the flag here is what lets a received 0 be told apart from a field that
@@ -687,8 +675,8 @@ private static global::Elsarex.Net.Protocol.CPing Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CPing cPing4 = (instance = new global::Elsarex.Net.Protocol.CPing());
-				global::ProtoBuf.ProtoReader.NoteObject(cPing4, source);
+				instance = new global::Elsarex.Net.Protocol.CPing();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.cpuUsage = source.ReadSingle();
 			instance.cpuUsageSpecified = true;
@@ -698,8 +686,8 @@ private static global::Elsarex.Net.Protocol.CPing Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CPing cPing5 = (instance = new global::Elsarex.Net.Protocol.CPing());
-				global::ProtoBuf.ProtoReader.NoteObject(cPing5, source);
+				instance = new global::Elsarex.Net.Protocol.CPing();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.memoryUsage = source.ReadSingle();
 			instance.memoryUsageSpecified = true;
@@ -709,8 +697,8 @@ private static global::Elsarex.Net.Protocol.CPing Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CPing cPing6 = (instance = new global::Elsarex.Net.Protocol.CPing());
-				global::ProtoBuf.ProtoReader.NoteObject(cPing6, source);
+				instance = new global::Elsarex.Net.Protocol.CPing();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.memoryTotal = source.ReadSingle();
 			instance.memoryTotalSpecified = true;
@@ -720,8 +708,8 @@ private static global::Elsarex.Net.Protocol.CPing Read(global::Elsarex.Net.Proto
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CPing cPing7 = (instance = new global::Elsarex.Net.Protocol.CPing());
-				global::ProtoBuf.ProtoReader.NoteObject(cPing7, source);
+				instance = new global::Elsarex.Net.Protocol.CPing();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			source.AppendExtensionData(instance);
 			break;
@@ -730,8 +718,8 @@ private static global::Elsarex.Net.Protocol.CPing Read(global::Elsarex.Net.Proto
 	}
 	if (instance == null)
 	{
-		global::Elsarex.Net.Protocol.CPing cPing8 = (instance = new global::Elsarex.Net.Protocol.CPing());
-		global::ProtoBuf.ProtoReader.NoteObject(cPing8, source);
+		instance = new global::Elsarex.Net.Protocol.CPing();
+		global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 	}
 	return instance;
 }
@@ -766,8 +754,7 @@ private static void Write(global::Elsarex.Net.Protocol.CReadyToFight instance, g
 	// wire. Each element is its own field-4 entry rather than part of one packed block.
 	if (list != null)
 	{
-		System.Collections.Generic.List<global::Elsarex.Net.Protocol.SquadMemberData> list2 = list;
-		foreach (global::Elsarex.Net.Protocol.SquadMemberData item in list2)
+		foreach (global::Elsarex.Net.Protocol.SquadMemberData item in list)
 		{
 			global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, dest);
 			global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
@@ -802,8 +789,8 @@ private static global::Elsarex.Net.Protocol.CReadyToFight Read(global::Elsarex.N
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CReadyToFight cReadyToFight = (instance = new global::Elsarex.Net.Protocol.CReadyToFight());
-				global::ProtoBuf.ProtoReader.NoteObject(cReadyToFight, source);
+				instance = new global::Elsarex.Net.Protocol.CReadyToFight();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.areYouReady = source.ReadBoolean();
 			break;
@@ -812,8 +799,8 @@ private static global::Elsarex.Net.Protocol.CReadyToFight Read(global::Elsarex.N
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CReadyToFight cReadyToFight2 = (instance = new global::Elsarex.Net.Protocol.CReadyToFight());
-				global::ProtoBuf.ProtoReader.NoteObject(cReadyToFight2, source);
+				instance = new global::Elsarex.Net.Protocol.CReadyToFight();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.enemyId = source.ReadInt32();
 			break;
@@ -822,14 +809,13 @@ private static global::Elsarex.Net.Protocol.CReadyToFight Read(global::Elsarex.N
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CReadyToFight cReadyToFight3 = (instance = new global::Elsarex.Net.Protocol.CReadyToFight());
-				global::ProtoBuf.ProtoReader.NoteObject(cReadyToFight3, source);
+				instance = new global::Elsarex.Net.Protocol.CReadyToFight();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
-			global::Elsarex.Net.Protocol.CReadyToFight cReadyToFight4 = instance;
 			string text = source.ReadString();
 			if (text != null)
 			{
-				cReadyToFight4.enemyName = text;
+				instance.enemyName = text;
 			}
 			break;
 		}
@@ -837,8 +823,8 @@ private static global::Elsarex.Net.Protocol.CReadyToFight Read(global::Elsarex.N
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CReadyToFight cReadyToFight5 = (instance = new global::Elsarex.Net.Protocol.CReadyToFight());
-				global::ProtoBuf.ProtoReader.NoteObject(cReadyToFight5, source);
+				instance = new global::Elsarex.Net.Protocol.CReadyToFight();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			// The loop needs a list to append to. An existing enemyHeroes list is used when
 			// present, so entries from a repeated run are added after the ones it already holds.
@@ -849,28 +835,27 @@ private static global::Elsarex.Net.Protocol.CReadyToFight Read(global::Elsarex.N
 			}
 			// Records the current field number, so the loop below knows which header to look for
 			// next.
-			int fieldNumber2 = source.FieldNumber;
+			int repeatedFieldNumber = source.FieldNumber;
 			// TryReadFieldHeader consumes the next header only when it carries that same field
 			// number and otherwise leaves it for the outer loop. Example: headers 4, 4, 4, 5 read
 			// three heroes here, and then field 5 is handled by the outer switch.
 			do
 			{
-				System.Collections.Generic.List<global::Elsarex.Net.Protocol.SquadMemberData> list2 = list;
 				global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 				// Passing null makes each hero a fresh object, so list entries never share state.
 				global::Elsarex.Net.Protocol.SquadMemberData item = Read((global::Elsarex.Net.Protocol.SquadMemberData)null, source);
 				global::ProtoBuf.ProtoReader.EndSubItem(token, source);
-				list2.Add(item);
+				list.Add(item);
 			}
-			while (source.TryReadFieldHeader(fieldNumber2));
+			while (source.TryReadFieldHeader(repeatedFieldNumber));
 			break;
 		}
 		case 5:
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CReadyToFight cReadyToFight6 = (instance = new global::Elsarex.Net.Protocol.CReadyToFight());
-				global::ProtoBuf.ProtoReader.NoteObject(cReadyToFight6, source);
+				instance = new global::Elsarex.Net.Protocol.CReadyToFight();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.enemyWinstrick = source.ReadInt32();
 			break;
@@ -879,8 +864,8 @@ private static global::Elsarex.Net.Protocol.CReadyToFight Read(global::Elsarex.N
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CReadyToFight cReadyToFight7 = (instance = new global::Elsarex.Net.Protocol.CReadyToFight());
-				global::ProtoBuf.ProtoReader.NoteObject(cReadyToFight7, source);
+				instance = new global::Elsarex.Net.Protocol.CReadyToFight();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.enemyRank = source.ReadInt32();
 			break;
@@ -889,8 +874,8 @@ private static global::Elsarex.Net.Protocol.CReadyToFight Read(global::Elsarex.N
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CReadyToFight cReadyToFight8 = (instance = new global::Elsarex.Net.Protocol.CReadyToFight());
-				global::ProtoBuf.ProtoReader.NoteObject(cReadyToFight8, source);
+				instance = new global::Elsarex.Net.Protocol.CReadyToFight();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			instance.enemyGrade = source.ReadInt32();
 			break;
@@ -899,8 +884,8 @@ private static global::Elsarex.Net.Protocol.CReadyToFight Read(global::Elsarex.N
 		{
 			if (instance == null)
 			{
-				global::Elsarex.Net.Protocol.CReadyToFight cReadyToFight9 = (instance = new global::Elsarex.Net.Protocol.CReadyToFight());
-				global::ProtoBuf.ProtoReader.NoteObject(cReadyToFight9, source);
+				instance = new global::Elsarex.Net.Protocol.CReadyToFight();
+				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			// Any field number from 8 upward is stored as extension data.
 			source.AppendExtensionData(instance);
@@ -910,8 +895,8 @@ private static global::Elsarex.Net.Protocol.CReadyToFight Read(global::Elsarex.N
 	}
 	if (instance == null)
 	{
-		global::Elsarex.Net.Protocol.CReadyToFight cReadyToFight10 = (instance = new global::Elsarex.Net.Protocol.CReadyToFight());
-		global::ProtoBuf.ProtoReader.NoteObject(cReadyToFight10, source);
+		instance = new global::Elsarex.Net.Protocol.CReadyToFight();
+		global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 	}
 	return instance;
 }
@@ -942,8 +927,7 @@ private static void Write(global::Elsarex.Net.Protocol.CReforgeItem instance, gl
 	{
 		global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, dest);
 		global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
-		global::Elsarex.Net.Protocol.Item source = item;
-		Write(source, dest);
+		Write(item, dest);
 		global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 	}
 	// Extension data goes after the item, keeping the known fields in ascending order 1, 2, 3.
