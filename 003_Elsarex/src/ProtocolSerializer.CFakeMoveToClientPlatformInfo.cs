@@ -55,9 +55,9 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static Elsarex.Net.Protocol.CFakeMove Read(Elsarex.Net.Protocol.CFakeMove obj, ProtoBuf.ProtoReader reader)
     {
-        int fieldnum;
-        while ((fieldnum = reader.ReadFieldHeader()) > 0)
-            switch (fieldnum)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     // The instance is created on whichever field arrives first and registered with
@@ -67,19 +67,18 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                         obj = new Elsarex.Net.Protocol.CFakeMove();
                         ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
                     }
-                    Elsarex.Net.Protocol.CFakeMove local1 = obj;
                     // The current move, if any, is handed to the nested Read as its starting
                     // instance instead of always starting from null.
-                    Elsarex.Net.Protocol.RuneMovement local2 = obj.move;
+                    Elsarex.Net.Protocol.RuneMovement current = obj.move;
                     // StartSubItem reads the length prefix and limits the nested Read to those
                     // bytes. EndSubItem returns the reader to the enclosing message, so the pair
                     // must wrap exactly one nested Read.
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    Elsarex.Net.Protocol.RuneMovement prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.RuneMovement)local2, reader);
+                    Elsarex.Net.Protocol.RuneMovement prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.RuneMovement)current, reader);
                     ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
                     // The null check keeps the existing move whenever the nested Read yields
                     // nothing.
-                    if(prop != null) local1.move = prop;
+                    if(prop != null) obj.move = prop;
                     continue;
                 case 2:
                     if (obj == null) {
@@ -193,9 +192,9 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static Elsarex.Net.Protocol.CFakeStartPvP Read(Elsarex.Net.Protocol.CFakeStartPvP obj, ProtoBuf.ProtoReader reader)
     {
-        int fieldnum;
-        while ((fieldnum = reader.ReadFieldHeader()) > 0)
-            switch (fieldnum)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                 {
@@ -203,11 +202,10 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
                         ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
                     }
-                    Elsarex.Net.Protocol.CFakeStartPvP local1 = obj;
                     string prop = reader.ReadString();;
                     // ReadString always consumes the length-prefixed bytes; the name is only
                     // assigned when a string comes back.
-                    if(prop != null) local1.enemyName = prop;
+                    if(prop != null) obj.enemyName = prop;
                     continue;
                 }
                 case 2:
@@ -216,26 +214,25 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
                         ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
                     }
-                    List<Elsarex.Net.Protocol.SquadMemberData> local2 = obj.enemyHeroes;
-                    if (local2 == null) {
-                        local2 = new System.Collections.Generic.List<Elsarex.Net.Protocol.SquadMemberData>();
+                    List<Elsarex.Net.Protocol.SquadMemberData> enemyHeroes = obj.enemyHeroes;
+                    if (enemyHeroes == null) {
+                        enemyHeroes = new System.Collections.Generic.List<Elsarex.Net.Protocol.SquadMemberData>();
                     }
                     // Remembers the field number so the do-while keeps consuming back-to-back
                     // field-2 entries. TryReadFieldHeader only moves on when the next header has
                     // that same number, and otherwise leaves it for the outer loop. Field-2
                     // entries separated by other fields come back into this case and are added
                     // after the earlier ones.
-                    int num = reader.FieldNumber;
+                    int repeatedFieldNumber = reader.FieldNumber;
                     do {
-                        List<Elsarex.Net.Protocol.SquadMemberData> localNext = local2;
                         ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
                         // Each element starts its nested Read from null. The single nested field 3
                         // below instead passes in its current value.
-                        Elsarex.Net.Protocol.SquadMemberData localVal = ProtocolSerializer.Read((Elsarex.Net.Protocol.SquadMemberData)null, reader);
+                        Elsarex.Net.Protocol.SquadMemberData item = ProtocolSerializer.Read((Elsarex.Net.Protocol.SquadMemberData)null, reader);
                         ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
-                        localNext.Add(localVal);
+                        enemyHeroes.Add(item);
                     }
-                    while (reader.TryReadFieldHeader(num));
+                    while (reader.TryReadFieldHeader(repeatedFieldNumber));
                     continue;
                 }
                 case 3:
@@ -244,14 +241,13 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
                         ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
                     }
-                    Elsarex.Net.Protocol.CFakeStartPvP local3 = obj;
-                    Elsarex.Net.Protocol.GameField local4 = obj.field;
+                    Elsarex.Net.Protocol.GameField current = obj.field;
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // The nested field message follows the same pattern as the move: the current
                     // value is handed in, and it is replaced only by a non-null result.
-                    Elsarex.Net.Protocol.GameField prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.GameField)local4, reader);
+                    Elsarex.Net.Protocol.GameField prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.GameField)current, reader);
                     ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
-                    if(prop != null) local3.field = prop;
+                    if(prop != null) obj.field = prop;
                     continue;
                 }
                 case 4:
@@ -260,21 +256,20 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
                         ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
                     }
-                    List<Elsarex.Net.Protocol.RuneWeight> local5 = obj.runeWeights;
-                    if (local5 == null) {
-                        local5 = new System.Collections.Generic.List<Elsarex.Net.Protocol.RuneWeight>();
+                    List<Elsarex.Net.Protocol.RuneWeight> runeWeights = obj.runeWeights;
+                    if (runeWeights == null) {
+                        runeWeights = new System.Collections.Generic.List<Elsarex.Net.Protocol.RuneWeight>();
                     }
                     // This is the same consecutive-run loop as field 2, gathering field-4 rune
                     // weights until a header with another number turns up.
-                    int num = reader.FieldNumber;
+                    int repeatedFieldNumber = reader.FieldNumber;
                     do {
-                        List<Elsarex.Net.Protocol.RuneWeight> localNext = local5;
                         ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
-                        Elsarex.Net.Protocol.RuneWeight localVal = ProtocolSerializer.Read((Elsarex.Net.Protocol.RuneWeight)null, reader);
+                        Elsarex.Net.Protocol.RuneWeight item = ProtocolSerializer.Read((Elsarex.Net.Protocol.RuneWeight)null, reader);
                         ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
-                        localNext.Add(localVal);
+                        runeWeights.Add(item);
                     }
-                    while (reader.TryReadFieldHeader(num));
+                    while (reader.TryReadFieldHeader(repeatedFieldNumber));
                     continue;
                 }
                 case 5:
@@ -362,9 +357,9 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
     /// </summary>
     private static Elsarex.Net.Protocol.CFakeSync Read(Elsarex.Net.Protocol.CFakeSync obj, ProtoBuf.ProtoReader reader)
     {
-        int fieldnum;
-        while ((fieldnum = reader.ReadFieldHeader()) > 0)
-            switch (fieldnum)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (obj == null) {
@@ -427,23 +422,22 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
 
     private static Elsarex.Net.Protocol.CGameState Read(Elsarex.Net.Protocol.CGameState obj, ProtoBuf.ProtoReader reader)
     {
-        int fieldnum;
-        while ((fieldnum = reader.ReadFieldHeader()) > 0)
-            switch (fieldnum)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CGameState();
                         ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
                     }
-                    Elsarex.Net.Protocol.CGameState local1 = obj;
-                    Elsarex.Net.Protocol.GameState local2 = obj.gameState;
+                    Elsarex.Net.Protocol.GameState current = obj.gameState;
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // The existing nested game state is passed in and kept if the nested Read
                     // returns null, matching the move handling.
-                    Elsarex.Net.Protocol.GameState prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.GameState)local2, reader);
+                    Elsarex.Net.Protocol.GameState prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.GameState)current, reader);
                     ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
-                    if(prop != null) local1.gameState = prop;
+                    if(prop != null) obj.gameState = prop;
                     continue;
                 case 2:
                     if (obj == null) {
@@ -508,18 +502,18 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
 
     private static Elsarex.Net.Protocol.Chest Read(Elsarex.Net.Protocol.Chest obj, ProtoBuf.ProtoReader reader)
     {
-        int fieldnum;
-        while ((fieldnum = reader.ReadFieldHeader()) > 0)
-            switch (fieldnum)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.Chest();
                         ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
                     }
-                    List<int> local1 = obj.heroPrototypeId;
-                    if (local1 == null) {
-                        local1 = new System.Collections.Generic.List<int>();
+                    List<int> heroPrototypeIds = obj.heroPrototypeId;
+                    if (heroPrototypeIds == null) {
+                        heroPrototypeIds = new System.Collections.Generic.List<int>();
                     }
                     // Accepts both encodings of repeated ints. Unpacked entries arrive as varints
                     // and are read one per header. A packed block arrives as a single
@@ -527,13 +521,13 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                     // until HasSubValue reports that the block is used up. Packed input is
                     // therefore accepted even though Write only produces the unpacked form.
                     if (reader.WireType != ProtoBuf.WireType.String) {
-                        int num = reader.FieldNumber;
-                        do local1.Add(reader.ReadInt32());
-                        while (reader.TryReadFieldHeader(num));
+                        int repeatedFieldNumber = reader.FieldNumber;
+                        do heroPrototypeIds.Add(reader.ReadInt32());
+                        while (reader.TryReadFieldHeader(repeatedFieldNumber));
                     } else {
                         ProtoBuf.SubItemToken readPacked = ProtoBuf.ProtoReader.StartSubItem(reader);
                         while (ProtoBuf.ProtoReader.HasSubValue(ProtoBuf.WireType.Variant, reader))
-                            local1.Add(reader.ReadInt32());
+                            heroPrototypeIds.Add(reader.ReadInt32());
                         ProtoBuf.ProtoReader.EndSubItem(readPacked, reader);
                     }
                     continue;
@@ -543,21 +537,20 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                         obj = new Elsarex.Net.Protocol.Chest();
                         ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
                     }
-                    List<Elsarex.Net.Protocol.Item> local2 = obj.items;
-                    if (local2 == null) {
-                        local2 = new System.Collections.Generic.List<Elsarex.Net.Protocol.Item>();
+                    List<Elsarex.Net.Protocol.Item> items = obj.items;
+                    if (items == null) {
+                        items = new System.Collections.Generic.List<Elsarex.Net.Protocol.Item>();
                     }
-                    int num = reader.FieldNumber;
+                    int repeatedFieldNumber = reader.FieldNumber;
                     do {
-                        List<Elsarex.Net.Protocol.Item> localNext = local2;
                         ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
                         // Items start from null, like the squad entries, and each one read is
                         // appended in the order it appears on the wire.
-                        Elsarex.Net.Protocol.Item localVal = ProtocolSerializer.Read((Elsarex.Net.Protocol.Item)null, reader);
+                        Elsarex.Net.Protocol.Item item = ProtocolSerializer.Read((Elsarex.Net.Protocol.Item)null, reader);
                         ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
-                        localNext.Add(localVal);
+                        items.Add(item);
                     }
-                    while (reader.TryReadFieldHeader(num));
+                    while (reader.TryReadFieldHeader(repeatedFieldNumber));
                     continue;
                 }
                 default:
@@ -592,9 +585,9 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
 
     private static Elsarex.Net.Protocol.CInternalError Read(Elsarex.Net.Protocol.CInternalError obj, ProtoBuf.ProtoReader reader)
     {
-        int fieldnum;
-        while ((fieldnum = reader.ReadFieldHeader()) > 0)
-            switch (fieldnum)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (obj == null) {
@@ -657,9 +650,9 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
 
     private static Elsarex.Net.Protocol.CKnownPlayer Read(Elsarex.Net.Protocol.CKnownPlayer obj, ProtoBuf.ProtoReader reader)
     {
-        int fieldnum;
-        while ((fieldnum = reader.ReadFieldHeader()) > 0)
-            switch (fieldnum)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (obj == null) {
@@ -680,14 +673,13 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                         obj = new Elsarex.Net.Protocol.CKnownPlayer();
                         ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
                     }
-                    Elsarex.Net.Protocol.CKnownPlayer local1 = obj;
-                    Elsarex.Net.Protocol.PlayerInfo local2 = obj.playerInfo;
+                    Elsarex.Net.Protocol.PlayerInfo current = obj.playerInfo;
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // playerInfo and init below both pass their current value in and keep it when
                     // the nested Read returns null.
-                    Elsarex.Net.Protocol.PlayerInfo prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.PlayerInfo)local2, reader);
+                    Elsarex.Net.Protocol.PlayerInfo prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.PlayerInfo)current, reader);
                     ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
-                    if(prop != null) local1.playerInfo = prop;
+                    if(prop != null) obj.playerInfo = prop;
                     continue;
                 }
                 case 3:
@@ -696,12 +688,11 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                         obj = new Elsarex.Net.Protocol.CKnownPlayer();
                         ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
                     }
-                    Elsarex.Net.Protocol.CKnownPlayer local3 = obj;
-                    Elsarex.Net.Protocol.Init local4 = obj.init;
+                    Elsarex.Net.Protocol.Init current = obj.init;
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    Elsarex.Net.Protocol.Init prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.Init)local4, reader);
+                    Elsarex.Net.Protocol.Init prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.Init)current, reader);
                     ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
-                    if(prop != null) local3.init = prop;
+                    if(prop != null) obj.init = prop;
                     continue;
                 }
                 default:
