@@ -23,9 +23,9 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static global::Elsarex.Net.Protocol.CReforgeItem Read(global::Elsarex.Net.Protocol.CReforgeItem instance, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
-            switch (num)
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     // Creation is deferred to the first field, and NoteObject registers the new
@@ -49,16 +49,16 @@ public sealed partial class ProtocolSerializer : TypeModel
                     // The token bounds the nested read to the length-prefixed sub-message, and
                     // EndSubItem must be called with that same token before reading resumes, or
                     // the reader's position would be wrong for the next field.
-                    var subItemToken1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+                    var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
                     // Passing the current item lets a repeated field 3 merge into the object
                     // already read instead of replacing it.
-                    global::Elsarex.Net.Protocol.Item obj1 = Read(instance.item, source);
-                    global::ProtoBuf.ProtoReader.EndSubItem(subItemToken1, source);
+                    global::Elsarex.Net.Protocol.Item item = Read(instance.item, source);
+                    global::ProtoBuf.ProtoReader.EndSubItem(token, source);
                     // A null result leaves any existing item untouched; both branches simply move
                     // on to the next field.
-                    if (obj1 != null)
+                    if (item != null)
                     {
-                        instance.item = obj1;
+                        instance.item = item;
                         continue;
                     }
                     continue;
@@ -105,9 +105,9 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static global::Elsarex.Net.Protocol.CReturnPvpQueue Read(global::Elsarex.Net.Protocol.CReturnPvpQueue instance, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
-            switch (num)
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (instance == null)
@@ -144,9 +144,9 @@ public sealed partial class ProtocolSerializer : TypeModel
             global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, dest);
             // StartSubItem opens a length-prefixed region for the nested message, and EndSubItem
             // closes it with the same token once the nested Write has finished.
-            var subItemToken2 = global::ProtoBuf.ProtoWriter.StartSubItem((object)playerInfo, dest);
+            var token = global::ProtoBuf.ProtoWriter.StartSubItem((object)playerInfo, dest);
             Write(playerInfo, dest);
-            global::ProtoBuf.ProtoWriter.EndSubItem(subItemToken2, dest);
+            global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
 
         // Both conditions must hold: with the flag set but a null string, no header or value is
@@ -169,21 +169,21 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static global::Elsarex.Net.Protocol.CSelectProfile Read(global::Elsarex.Net.Protocol.CSelectProfile instance, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
-            switch (num)
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CSelectProfile(), source);
-                    var subItemToken1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+                    var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
                     // The current playerInfo is passed down, so its fields not present on the wire
                     // keep their old values.
-                    global::Elsarex.Net.Protocol.PlayerInfo obj1 = Read(instance.playerInfo, source);
-                    global::ProtoBuf.ProtoReader.EndSubItem(subItemToken1, source);
-                    if (obj1 != null)
+                    global::Elsarex.Net.Protocol.PlayerInfo playerInfo = Read(instance.playerInfo, source);
+                    global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+                    if (playerInfo != null)
                     {
-                        instance.playerInfo = obj1;
+                        instance.playerInfo = playerInfo;
                         continue;
                     }
                     continue;
@@ -191,10 +191,10 @@ public sealed partial class ProtocolSerializer : TypeModel
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CSelectProfile(), source);
                     // The string is assigned only when non-null.
-                    string string1 = source.ReadString();
-                    if (string1 != null)
+                    string text = source.ReadString();
+                    if (text != null)
                     {
-                        instance.facebookUserCode = string1;
+                        instance.facebookUserCode = text;
                     }
                     // The presence flag is set whether or not the null check above assigned the
                     // string.
@@ -272,9 +272,9 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static global::Elsarex.Net.Protocol.CSellItem Read(global::Elsarex.Net.Protocol.CSellItem instance, global::ProtoBuf.ProtoReader source)
     {
-        int num1;
-        while ((num1 = source.ReadFieldHeader()) > 0)
-            switch (num1)
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (instance == null)
@@ -286,12 +286,11 @@ public sealed partial class ProtocolSerializer : TypeModel
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CSellItem(), source);
                     // The instance is held in a local so the decoded status can be stored after
                     // the switch.
-                    global::Elsarex.Net.Protocol.CSellItem csellItem = instance;
-                    int num2 = source.ReadInt32();
+                    int enumValue = source.ReadInt32();
                     global::Elsarex.Net.Protocol.PurchaseStatus purchaseStatus = default(global::Elsarex.Net.Protocol.PurchaseStatus);
                     // This is the reverse of the table in Write: wire 1 to 6 map back to the same
                     // six members, for example 2 becomes InsufficentBalance.
-                    switch (num2)
+                    switch (enumValue)
                     {
                         case 1:
                             purchaseStatus = global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_OK;
@@ -314,11 +313,11 @@ public sealed partial class ProtocolSerializer : TypeModel
                         default:
                             // A wire number outside 1 to 6, such as 7, goes to ThrowEnumException
                             // instead of being stored as an undefined enum value.
-                            source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.PurchaseStatus), num2);
+                            source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.PurchaseStatus), enumValue);
                             break;
                     }
 
-                    csellItem.status = purchaseStatus;
+                    instance.status = purchaseStatus;
                     continue;
                 case 3:
                     if (instance == null)
@@ -359,9 +358,9 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static global::Elsarex.Net.Protocol.CSessionInvalid Read(global::Elsarex.Net.Protocol.CSessionInvalid instance, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
-            switch (num)
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (instance == null)
@@ -408,11 +407,11 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 while (enumerator.MoveNext())
                 {
-                    global::Elsarex.Net.Protocol.SquadMemberData instance1 = enumerator.Current;
+                    global::Elsarex.Net.Protocol.SquadMemberData item = enumerator.Current;
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, dest);
-                    var subItemToken2 = global::ProtoBuf.ProtoWriter.StartSubItem((object)instance1, dest);
-                    Write(instance1, dest);
-                    global::ProtoBuf.ProtoWriter.EndSubItem(subItemToken2, dest);
+                    var token = global::ProtoBuf.ProtoWriter.StartSubItem((object)item, dest);
+                    Write(item, dest);
+                    global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
                 }
             }
         }
@@ -422,9 +421,9 @@ public sealed partial class ProtocolSerializer : TypeModel
         if (field != null)
         {
             global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, dest);
-            var subItemToken2 = global::ProtoBuf.ProtoWriter.StartSubItem((object)field, dest);
+            var token = global::ProtoBuf.ProtoWriter.StartSubItem((object)field, dest);
             Write(field, dest);
-            global::ProtoBuf.ProtoWriter.EndSubItem(subItemToken2, dest);
+            global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
 
         // runeChances follow the same one-entry-per-element pattern under field number 5.
@@ -435,11 +434,11 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 while (enumerator.MoveNext())
                 {
-                    global::Elsarex.Net.Protocol.RuneChance instance1 = enumerator.Current;
+                    global::Elsarex.Net.Protocol.RuneChance item = enumerator.Current;
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, dest);
-                    var subItemToken2 = global::ProtoBuf.ProtoWriter.StartSubItem((object)instance1, dest);
-                    Write(instance1, dest);
-                    global::ProtoBuf.ProtoWriter.EndSubItem(subItemToken2, dest);
+                    var token = global::ProtoBuf.ProtoWriter.StartSubItem((object)item, dest);
+                    Write(item, dest);
+                    global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
                 }
             }
         }
@@ -457,11 +456,11 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 while (enumerator.MoveNext())
                 {
-                    global::Elsarex.Net.Protocol.RuneWeight instance1 = enumerator.Current;
+                    global::Elsarex.Net.Protocol.RuneWeight item = enumerator.Current;
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.String, dest);
-                    var subItemToken2 = global::ProtoBuf.ProtoWriter.StartSubItem((object)instance1, dest);
-                    Write(instance1, dest);
-                    global::ProtoBuf.ProtoWriter.EndSubItem(subItemToken2, dest);
+                    var token = global::ProtoBuf.ProtoWriter.StartSubItem((object)item, dest);
+                    Write(item, dest);
+                    global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
                 }
             }
         }
@@ -486,9 +485,9 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static global::Elsarex.Net.Protocol.CStartPvP Read(global::Elsarex.Net.Protocol.CStartPvP instance, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
-            switch (num)
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (instance == null)
@@ -498,68 +497,66 @@ public sealed partial class ProtocolSerializer : TypeModel
                 case 2:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CStartPvP(), source);
-                    string string1 = source.ReadString();
-                    if (string1 != null)
+                    string text = source.ReadString();
+                    if (text != null)
                     {
-                        instance.enemyName = string1;
+                        instance.enemyName = text;
                         continue;
                     }
                     continue;
                 case 3:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CStartPvP(), source);
-                    List<SquadMemberData> enemyHeroes1 = instance.enemyHeroes;
-                    if (enemyHeroes1 == null)
-                        enemyHeroes1 = new List<SquadMemberData>();
+                    List<SquadMemberData> enemyHeroes = instance.enemyHeroes;
+                    if (enemyHeroes == null)
+                        enemyHeroes = new List<SquadMemberData>();
                     // The current field number is captured so that TryReadFieldHeader keeps
                     // consuming only consecutive entries with that same number. For example,
                     // headers 3,3,3,4 read three heroes here, and then 4 goes back to the outer
                     // switch; a field 3 appearing later re-enters this case.
-                    int fieldNumber1 = source.FieldNumber;
+                    int enemyHeroesFieldNumber = source.FieldNumber;
                     do
                     {
-                        var enemyHeroes2 = enemyHeroes1;
-                        var subItemToken1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+                        var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
                         // null is passed so each hero is a new object rather than merged into the
                         // previous one.
-                        global::Elsarex.Net.Protocol.SquadMemberData obj = Read((global::Elsarex.Net.Protocol.SquadMemberData)null, source);
-                        global::ProtoBuf.ProtoReader.EndSubItem(subItemToken1, source);
-                        enemyHeroes2.Add(obj);
-                    } while (source.TryReadFieldHeader(fieldNumber1));
+                        global::Elsarex.Net.Protocol.SquadMemberData item = Read((global::Elsarex.Net.Protocol.SquadMemberData)null, source);
+                        global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+                        enemyHeroes.Add(item);
+                    } while (source.TryReadFieldHeader(enemyHeroesFieldNumber));
                     continue;
                 case 4:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CStartPvP(), source);
-                    var subItemToken3 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+                    var fieldToken = global::ProtoBuf.ProtoReader.StartSubItem(source);
                     // Unlike the list elements, the single field message is merged into the
                     // existing one when present.
-                    global::Elsarex.Net.Protocol.GameField obj1 = Read(instance.field, source);
-                    global::ProtoBuf.ProtoReader.EndSubItem(subItemToken3, source);
-                    if (obj1 != null)
+                    global::Elsarex.Net.Protocol.GameField field = Read(instance.field, source);
+                    global::ProtoBuf.ProtoReader.EndSubItem(fieldToken, source);
+                    if (field != null)
                     {
-                        instance.field = obj1;
+                        instance.field = field;
                         continue;
                     }
                     continue;
                 case 5:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CStartPvP(), source);
-                    List<RuneChance> runeChances1 = instance.runeChances;
-                    if (runeChances1 == null)
-                        runeChances1 = new List<RuneChance>();
+                    List<RuneChance> runeChances = instance.runeChances;
+                    if (runeChances == null)
+                        runeChances = new List<RuneChance>();
 
                     // Same consecutive-entry loop as for field 3, here for rune chances under
                     // field 5.
-                    int fieldNumber2 = source.FieldNumber;
+                    int runeChancesFieldNumber = source.FieldNumber;
                     do
                     {
-                        var runeChances2 = runeChances1;
-                        var subItemToken1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+                        var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
                         // Each rune chance is read fresh from null, one object per wire entry.
-                        global::Elsarex.Net.Protocol.RuneChance obj = Read((global::Elsarex.Net.Protocol.RuneChance)null, source);
-                        global::ProtoBuf.ProtoReader.EndSubItem(subItemToken1, source);
-                        runeChances2.Add(obj);
-                    } while (source.TryReadFieldHeader(fieldNumber2));
+                        global::Elsarex.Net.Protocol.RuneChance item = Read((global::Elsarex.Net.Protocol.RuneChance)null, source);
+                        global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+                        runeChances.Add(item);
+                    } while (source.TryReadFieldHeader(runeChancesFieldNumber));
                     continue;
                 case 6:
                     if (instance == null)
@@ -571,20 +568,19 @@ public sealed partial class ProtocolSerializer : TypeModel
                 case 7:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CStartPvP(), source);
-                    List<RuneWeight> runeWeights1 = instance.runeWeights;
-                    if (runeWeights1 == null)
-                        runeWeights1 = new List<RuneWeight>();
+                    List<RuneWeight> runeWeights = instance.runeWeights;
+                    if (runeWeights == null)
+                        runeWeights = new List<RuneWeight>();
 
                     // The same grouping loop again, for field 7 rune weights.
-                    int fieldNumber3 = source.FieldNumber;
+                    int runeWeightsFieldNumber = source.FieldNumber;
                     do
                     {
-                        var runeWeights2 = runeWeights1;
-                        var subItemToken1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
-                        global::Elsarex.Net.Protocol.RuneWeight obj = Read((global::Elsarex.Net.Protocol.RuneWeight)null, source);
-                        global::ProtoBuf.ProtoReader.EndSubItem(subItemToken1, source);
-                        runeWeights2.Add(obj);
-                    } while (source.TryReadFieldHeader(fieldNumber3));
+                        var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
+                        global::Elsarex.Net.Protocol.RuneWeight item = Read((global::Elsarex.Net.Protocol.RuneWeight)null, source);
+                        global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+                        runeWeights.Add(item);
+                    } while (source.TryReadFieldHeader(runeWeightsFieldNumber));
                     continue;
                 case 8:
                     if (instance == null)
@@ -634,9 +630,9 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static global::Elsarex.Net.Protocol.CTimeIsOver Read(global::Elsarex.Net.Protocol.CTimeIsOver instance, global::ProtoBuf.ProtoReader source)
     {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0)
-            switch (num)
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0)
+            switch (fieldNumber)
             {
                 case 1:
                     if (instance == null)
@@ -658,10 +654,10 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// An enum has no subtypes, so there is no exact-type check; the field-1 header is written,
     /// then Gold, Crystal and Coins become 1, 2 and 3.
     /// </summary>
-    private static void Write(global::Elsarex.Net.Protocol.CurrencyTag instance, global::ProtoBuf.ProtoWriter dest)
+    private static void Write(global::Elsarex.Net.Protocol.CurrencyTag value, global::ProtoBuf.ProtoWriter dest)
     {
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
-        switch (instance)
+        switch (value)
         {
             case global::Elsarex.Net.Protocol.CurrencyTag.SALE:
                 global::ProtoBuf.ProtoWriter.WriteInt32(1, dest);
@@ -675,7 +671,7 @@ public sealed partial class ProtocolSerializer : TypeModel
             default:
                 // Any other value, including an undefined cast integer, ends the write through
                 // ThrowEnumException.
-                global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, (object)instance);
+                global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, (object)value);
                 break;
         }
     }
@@ -684,10 +680,10 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// Unlike the message readers, this reads one int32 directly with no header loop, so the reader
     /// must already be positioned on the value; the instance argument is ignored.
     /// </summary>
-    private static global::Elsarex.Net.Protocol.CurrencyTag Read(global::Elsarex.Net.Protocol.CurrencyTag instance, global::ProtoBuf.ProtoReader source)
+    private static global::Elsarex.Net.Protocol.CurrencyTag Read(global::Elsarex.Net.Protocol.CurrencyTag value, global::ProtoBuf.ProtoReader source)
     {
-        int num = source.ReadInt32();
-        switch (num)
+        int enumValue = source.ReadInt32();
+        switch (enumValue)
         {
             case 1:
                 return global::Elsarex.Net.Protocol.CurrencyTag.SALE;
@@ -698,7 +694,7 @@ public sealed partial class ProtocolSerializer : TypeModel
             default:
                 // Wire values other than 1 to 3, for example 4, go to ThrowEnumException; the
                 // default return after it only satisfies the compiler.
-                source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.CurrencyTag), num);
+                source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.CurrencyTag), enumValue);
                 return default(global::Elsarex.Net.Protocol.CurrencyTag);
         }
     }
