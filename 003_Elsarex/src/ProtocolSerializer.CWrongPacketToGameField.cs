@@ -52,8 +52,8 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     /// asks for a new object, and a non-null value is filled in place.
     /// </summary>
     private static CWrongPacket Read(CWrongPacket value, global::ProtoBuf.ProtoReader source) {
-        int num;
-        while((num = source.ReadFieldHeader()) > 0) switch(num) {
+        int fieldNumber;
+        while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
             // NoteObject registers the newly created instance with the reader before its fields
             // are assigned.
             case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CWrongPacket(), source); }
@@ -105,8 +105,8 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     /// wins.
     /// </summary>
     private static CYouLose Read(CYouLose value, global::ProtoBuf.ProtoReader source) {
-        int num;
-        while((num = source.ReadFieldHeader()) > 0) switch(num) {
+        int fieldNumber;
+        while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
             case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouLose(), source); }
             value.exp = source.ReadInt32(); break;
             case 2: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouLose(), source); }
@@ -145,8 +145,8 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     /// with exp 0 and isSurrend false.
     /// </summary>
     private static CYouWin Read(CYouWin value, global::ProtoBuf.ProtoReader source) {
-        int num;
-        while((num = source.ReadFieldHeader()) > 0) switch(num) {
+        int fieldNumber;
+        while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
             case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
             value.exp = source.ReadInt32(); break;
             case 2: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
@@ -154,11 +154,11 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
             case 3: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
             // StartSubItem limits the reader to the reward's length, so the nested Read stops at
             // the end of the reward and does not consume the outer message.
-            global::ProtoBuf.SubItemToken token3 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+            global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
             // The reward already held is passed as the starting object, and only a non-null result
             // replaces value.reward.
             Chest reward = Read(value.reward, source);
-            global::ProtoBuf.ProtoReader.EndSubItem(token3, source);
+            global::ProtoBuf.ProtoReader.EndSubItem(token, source);
             if(reward != null) { value.reward = reward; }
             break;
             default: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
@@ -187,15 +187,15 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     /// loop, so the caller must already have consumed the field header.
     /// </summary>
     private static ExitPvPReason Read(ExitPvPReason value, global::ProtoBuf.ProtoReader source) {
-        int num = source.ReadInt32();
-        switch (num) {
+        int enumValue = source.ReadInt32();
+        switch (enumValue) {
             case 1: return ExitPvPReason.OPPONENT_NOT_FOUND;
             case 2: return ExitPvPReason.INVALID_PROFILE;
             case 3: return ExitPvPReason.CLIENT_EXIT_REQUEST;
             case 4: return ExitPvPReason.OPPONENT_REFUSED;
             case 5: return ExitPvPReason.CLIENT_REFUSE_REQUEST;
             // Any number outside 1 to 5, including 0, goes to ThrowEnumException.
-            default: source.ThrowEnumException(typeof(ExitPvPReason), num); return default(ExitPvPReason);
+            default: source.ThrowEnumException(typeof(ExitPvPReason), enumValue); return default(ExitPvPReason);
         }
     }
     /// <summary>
@@ -228,16 +228,16 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     /// only coordinates leaves after untouched, which is null for a new object.
     /// </summary>
     private static FieldMove Read(FieldMove value, global::ProtoBuf.ProtoReader source) {
-        int num;
-        while((num = source.ReadFieldHeader()) > 0) switch(num) {
+        int fieldNumber;
+        while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
             case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
             value.dstRow = source.ReadInt32(); break;
             case 2: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
-            global::ProtoBuf.SubItemToken token3 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+            global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
             // The board is read between the sub-item tokens, and only a non-null result replaces
             // value.after.
             GameField after = Read(value.after, source);
-            global::ProtoBuf.ProtoReader.EndSubItem(token3, source);
+            global::ProtoBuf.ProtoReader.EndSubItem(token, source);
             if(after != null) { value.after = after; }
             break;
             case 3: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
@@ -273,21 +273,21 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     /// Each entry is read starting from null, so every element becomes a new FieldTestCase.
     /// </summary>
     private static FieldTest Read(FieldTest value, global::ProtoBuf.ProtoReader source) {
-        int num;
-        while((num = source.ReadFieldHeader()) > 0) switch(num) {
+        int fieldNumber;
+        while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
             case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTest(), source); }
             // Starts from the object's existing list, or from a new one when the object has none.
             global::System.Collections.Generic.List<FieldTestCase> tests = value.tests;
             if(tests == null) { tests = new global::System.Collections.Generic.List<FieldTestCase>(); }
             // Keeps the current field number so the loop below consumes consecutive entries of
             // that same field.
-            int field3 = source.FieldNumber;
-            do { global::ProtoBuf.SubItemToken token3 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+            int repeatedFieldNumber = source.FieldNumber;
+            do { global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
             FieldTestCase item = Read((FieldTestCase)null, source);
-            global::ProtoBuf.ProtoReader.EndSubItem(token3, source);
-            // TryReadFieldHeader advances only when the next header matches field3. Any other
-            // header is left for the outer loop to read.
-            tests.Add(item); } while(source.TryReadFieldHeader(field3));
+            global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+            // TryReadFieldHeader advances only when the next header matches repeatedFieldNumber.
+            // Any other header is left for the outer loop to read.
+            tests.Add(item); } while(source.TryReadFieldHeader(repeatedFieldNumber));
             break;
             default: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTest(), source); }
             source.AppendExtensionData(value); break;
@@ -332,20 +332,20 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     /// moves as a repeated field.
     /// </summary>
     private static FieldTestCase Read(FieldTestCase value, global::ProtoBuf.ProtoReader source) {
-        int num;
-        while((num = source.ReadFieldHeader()) > 0) switch(num) {
+        int fieldNumber;
+        while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
             // The start board is read between its own tokens, and only a non-null result replaces
             // value.start, the same way as for after.
             case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
-            global::ProtoBuf.SubItemToken token3 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+            global::ProtoBuf.SubItemToken startToken = global::ProtoBuf.ProtoReader.StartSubItem(source);
             GameField start = Read(value.start, source);
-            global::ProtoBuf.ProtoReader.EndSubItem(token3, source);
+            global::ProtoBuf.ProtoReader.EndSubItem(startToken, source);
             if(start != null) { value.start = start; }
             break;
             case 2: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
-            global::ProtoBuf.SubItemToken token4 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+            global::ProtoBuf.SubItemToken afterToken = global::ProtoBuf.ProtoReader.StartSubItem(source);
             GameField after = Read(value.after, source);
-            global::ProtoBuf.ProtoReader.EndSubItem(token4, source);
+            global::ProtoBuf.ProtoReader.EndSubItem(afterToken, source);
             if(after != null) { value.after = after; }
             break;
             case 3: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
@@ -355,11 +355,11 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
             // starts from a null FieldMove, so every entry is a new object.
             global::System.Collections.Generic.List<FieldMove> moves = value.moves;
             if(moves == null) { moves = new global::System.Collections.Generic.List<FieldMove>(); }
-            int field3 = source.FieldNumber;
-            do { global::ProtoBuf.SubItemToken token5 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+            int repeatedFieldNumber = source.FieldNumber;
+            do { global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
             FieldMove item = Read((FieldMove)null, source);
-            global::ProtoBuf.ProtoReader.EndSubItem(token5, source);
-            moves.Add(item); } while(source.TryReadFieldHeader(field3));
+            global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+            moves.Add(item); } while(source.TryReadFieldHeader(repeatedFieldNumber));
             break;
             default: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
             source.AppendExtensionData(value); break;
