@@ -23,18 +23,18 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					}
 					// A runes list that already exists is extended rather than cleared, so merging
 					// a second message adds its runes after the ones already present.
-					var tmp2 = instance.runes ?? new global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Rune>();
+					var runes = instance.runes ?? new global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Rune>();
 					// The field number is saved because each Rune arrives under its own repeated
 					// tag 1, and the loop below must stop at the first header with any other
 					// number.
-					int fieldNumber3 = source.FieldNumber;
+					int repeatedFieldNumber = source.FieldNumber;
 					do {
 						// The first Rune's header has already been consumed by the switch, so the
 						// do-while reads one item before it checks for more. With three runes
 						// followed by field 2, it adds three items, and TryReadFieldHeader then
 						// leaves the field-2 header for the outer loop. Each Rune is read with a
 						// null instance, so every entry is a new object.
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source); tmp2.Add(Read((global::Elsarex.Net.Protocol.Rune)null, source)); global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);} while (source.TryReadFieldHeader(fieldNumber3));
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source); runes.Add(Read((global::Elsarex.Net.Protocol.Rune)null, source)); global::ProtoBuf.ProtoReader.EndSubItem(token, source);} while (source.TryReadFieldHeader(repeatedFieldNumber));
 					break;
 				case 2:
 					if (instance == null) {
@@ -86,30 +86,30 @@ public sealed partial class ProtocolSerializer : TypeModel {
 			// A null child is omitted entirely rather than written as an empty message, so on
 			// reading it stays absent and the reader keeps whatever value it had.
 			if(instance.playerState != null) { 
-				var tmp = instance.playerState;
+				var playerState = instance.playerState;
 				// WireType.String marks a length-delimited payload; for field 1 the tag byte is
 				// (1<<3)|2 = 10.
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, dest);
 				// StartSubItem returns a token that EndSubItem must receive in the same nesting
 				// order. Between the two calls the nested Write's bytes are framed with their
 				// length prefix.
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(playerState, dest);
+				Write(playerState, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.enemyState != null) { 
-				var tmp = instance.enemyState;
+				var enemyState = instance.enemyState;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(enemyState, dest);
+				Write(enemyState, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.fieldState != null) { 
-				var tmp = instance.fieldState;
+				var fieldState = instance.fieldState;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(fieldState, dest);
+				Write(fieldState, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		// Writing the stored unknown fields last lets a message pass through this code without
 		// losing data that newer senders added.
@@ -124,7 +124,7 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.GameState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						// The current child value is passed in, so, as with the Read methods shown
 						// here, the nested reader updates that same object when one exists and
 						// creates one only when it is null.
@@ -132,7 +132,7 @@ public sealed partial class ProtocolSerializer : TypeModel {
 						// EndSubItem must be called after the nested Read returns, so that the
 						// outer reader resumes at the byte just past the child's length-prefixed
 						// block.
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						// The field is assigned only for a non-null result, so an existing child
 						// object is never cleared by this step.
 						if (value != null) instance.playerState = value;
@@ -142,9 +142,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.GameState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.enemyState, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.enemyState = value;
 					}
 					break;
@@ -152,9 +152,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.GameState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.fieldState, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.fieldState = value;
 					}
 					break;
@@ -180,18 +180,18 @@ public sealed partial class ProtocolSerializer : TypeModel {
 		if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.Hero)) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Hero), ((object)instance).GetType());
 
 			if(instance.heroData != null) { 
-				var tmp = instance.heroData;
+				var heroData = instance.heroData;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(heroData, dest);
+				Write(heroData, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		// currentMana is written even when it is zero, unlike the nested field, which is skipped
 		// when null. A negative value encodes as a 10-byte varint, because int32 varints are
 		// sign-extended to 64 bits.
-		var tmp1 = instance.currentMana;
+		var currentMana = instance.currentMana;
 		global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
-		global::ProtoBuf.ProtoWriter.WriteInt32(tmp1, dest);
+		global::ProtoBuf.ProtoWriter.WriteInt32(currentMana, dest);
 		global::ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
 	}
 		/// <summary>
@@ -203,9 +203,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.Hero(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.heroData, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.heroData = value;
 					}
 					break;
@@ -276,32 +276,32 @@ public sealed partial class ProtocolSerializer : TypeModel {
 		if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.HeroData)) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.HeroData), ((object)instance).GetType());
 
 			// id is emitted even at 0, so the reader always receives field 1 from this writer.
-			var tmp =  instance.id;
+			var id =  instance.id;
 			global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
-			global::ProtoBuf.ProtoWriter.WriteInt32(tmp, dest);
-		var tmp1 = instance.level;
+			global::ProtoBuf.ProtoWriter.WriteInt32(id, dest);
+		var level = instance.level;
 		global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
-		global::ProtoBuf.ProtoWriter.WriteInt32(tmp1, dest);
-		var tmp2 = instance.exp;
+		global::ProtoBuf.ProtoWriter.WriteInt32(level, dest);
+		var exp = instance.exp;
 		global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.Variant, dest);
-		global::ProtoBuf.ProtoWriter.WriteInt32(tmp2, dest);
+		global::ProtoBuf.ProtoWriter.WriteInt32(exp, dest);
 			// A null slots collection writes nothing, and so does an empty one; on reading, both
 			// cases look the same, with no field 4.
 			if (instance.slots != null) {
-				var tmp3 = instance.slots;
-				var enumerator0 = tmp3.GetEnumerator();
+				var slots = instance.slots;
+				var enumerator = slots.GetEnumerator();
 				// The enumerator is disposed only if it implements IDisposable; the as-cast yields
 				// null otherwise, and a using block accepts null.
-				using (enumerator0 as global::System.IDisposable) while (enumerator0.MoveNext()) { 
-				var element = enumerator0.Current;
+				using (enumerator as global::System.IDisposable) while (enumerator.MoveNext()) { 
+				var element = enumerator.Current;
 				// Each slot gets its own header, tag byte (4<<3)|2 = 34, so three slots write
 				// three separate tagged sub-messages rather than one packed block.
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(element, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(element, dest);
 				// A null element inside slots reaches the Slot writer as it is; the rest of this
 				// loop adds no null check of its own.
 				Write(element, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 				}
 			}
 		global::ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
@@ -335,13 +335,13 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					}
 					// Existing slots are kept and new ones are added after them, which mirrors the
 					// runes handling in the GameField reader.
-					var tmp2 = instance.slots ?? new global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot>();
-					int fieldNumber3 = source.FieldNumber;
+					var slots = instance.slots ?? new global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot>();
+					int repeatedFieldNumber = source.FieldNumber;
 					do {
 						// Same repeated-field loop as for runes: it keeps reading Slot sub-items
 						// while the next header is still field 4, and each Slot starts from a null
 						// instance.
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source); tmp2.Add(Read((global::Elsarex.Net.Protocol.Slot)null, source)); global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);} while (source.TryReadFieldHeader(fieldNumber3));
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source); slots.Add(Read((global::Elsarex.Net.Protocol.Slot)null, source)); global::ProtoBuf.ProtoReader.EndSubItem(token, source);} while (source.TryReadFieldHeader(repeatedFieldNumber));
 					break;
 				default:
 					if (instance == null) {
@@ -369,80 +369,80 @@ public sealed partial class ProtocolSerializer : TypeModel {
 			// Each modifier is independent; any combination may be null and is then simply left
 			// out of the output.
 			if(instance.modifierManaGetting != null) { 
-				var tmp = instance.modifierManaGetting;
+				var modifier = instance.modifierManaGetting;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(modifier, dest);
+				Write(modifier, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.modifierManaGettingPersent != null) { 
-				var tmp = instance.modifierManaGettingPersent;
+				var modifier = instance.modifierManaGettingPersent;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(modifier, dest);
+				Write(modifier, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.modifierManaDeprive != null) { 
-				var tmp = instance.modifierManaDeprive;
+				var modifier = instance.modifierManaDeprive;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(modifier, dest);
+				Write(modifier, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.modifierManaDeprivePersent != null) { 
-				var tmp = instance.modifierManaDeprivePersent;
+				var modifier = instance.modifierManaDeprivePersent;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(modifier, dest);
+				Write(modifier, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.modifierManaGettingForRunes != null) { 
-				var tmp = instance.modifierManaGettingForRunes;
+				var modifier = instance.modifierManaGettingForRunes;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(modifier, dest);
+				Write(modifier, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.modifierManaGettingForRunesPersent != null) { 
-				var tmp = instance.modifierManaGettingForRunesPersent;
+				var modifier = instance.modifierManaGettingForRunesPersent;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(6, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(modifier, dest);
+				Write(modifier, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.modifierDamage != null) { 
-				var tmp = instance.modifierDamage;
+				var modifier = instance.modifierDamage;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(modifier, dest);
+				Write(modifier, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.modifierDamagePersent != null) { 
-				var tmp = instance.modifierDamagePersent;
+				var modifier = instance.modifierDamagePersent;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(8, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(modifier, dest);
+				Write(modifier, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.modifierAbilityDamage != null) { 
-				var tmp = instance.modifierAbilityDamage;
+				var modifier = instance.modifierAbilityDamage;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(9, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(modifier, dest);
+				Write(modifier, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		if(instance.modifierAbilityDamagePersent != null) { 
-				var tmp = instance.modifierAbilityDamagePersent;
+				var modifier = instance.modifierAbilityDamagePersent;
 				global::ProtoBuf.ProtoWriter.WriteFieldHeader(10, global::ProtoBuf.WireType.String, dest);
-				var tok0 = global::ProtoBuf.ProtoWriter.StartSubItem(tmp, dest);
-				Write(tmp, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(tok0, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(modifier, dest);
+				Write(modifier, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		// mana is always written; its tag is (11<<3)|0 = 88, still a single byte, because field
 		// numbers up to 15 fit into one tag byte.
-		var tmp1 = instance.mana;
+		var mana = instance.mana;
 		global::ProtoBuf.ProtoWriter.WriteFieldHeader(11, global::ProtoBuf.WireType.Variant, dest);
-		global::ProtoBuf.ProtoWriter.WriteInt32(tmp1, dest);
+		global::ProtoBuf.ProtoWriter.WriteInt32(mana, dest);
 		// Unknown fields are appended after field 11, so on the wire they can come after every
 		// known field.
 		global::ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
@@ -456,12 +456,12 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.HeroState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						// When a modifier already exists, the nested reader updates it in place,
 						// so modifier fields absent from the incoming message keep their old
 						// values.
 						var value = Read(instance.modifierManaGetting, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						// A null result leaves the existing modifier untouched instead of clearing
 						// it.
 						if (value != null) instance.modifierManaGetting = value;
@@ -471,9 +471,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.HeroState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.modifierManaGettingPersent, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.modifierManaGettingPersent = value;
 					}
 					break;
@@ -481,9 +481,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.HeroState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.modifierManaDeprive, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.modifierManaDeprive = value;
 					}
 					break;
@@ -491,9 +491,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.HeroState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.modifierManaDeprivePersent, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.modifierManaDeprivePersent = value;
 					}
 					break;
@@ -501,9 +501,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.HeroState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.modifierManaGettingForRunes, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.modifierManaGettingForRunes = value;
 					}
 					break;
@@ -511,9 +511,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.HeroState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.modifierManaGettingForRunesPersent, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.modifierManaGettingForRunesPersent = value;
 					}
 					break;
@@ -521,9 +521,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.HeroState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.modifierDamage, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.modifierDamage = value;
 					}
 					break;
@@ -531,9 +531,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.HeroState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.modifierDamagePersent, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.modifierDamagePersent = value;
 					}
 					break;
@@ -541,9 +541,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.HeroState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.modifierAbilityDamage, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.modifierAbilityDamage = value;
 					}
 					break;
@@ -551,9 +551,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
 					if (instance == null) {
 						global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.HeroState(), source);
 					} {
-						var tok0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+						var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 						var value = Read(instance.modifierAbilityDamagePersent, source);
-						global::ProtoBuf.ProtoReader.EndSubItem(tok0, source);
+						global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 						if (value != null) instance.modifierAbilityDamagePersent = value;
 					}
 					break;
