@@ -8,63 +8,63 @@
   ///</summary>
   public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel {
     
-    private static void Write(global::Elsarex.Net.Protocol.PlayerData objectType, ProtoBuf.ProtoWriter writer) {
+    private static void Write(global::Elsarex.Net.Protocol.PlayerData instance, ProtoBuf.ProtoWriter writer) {
       // Only the exact PlayerData type is accepted. A subclass would have its own fields silently
       // dropped, so it is rejected with an exception instead.
-      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.PlayerData)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.PlayerData), objectType.GetType());
-      int num = objectType.grade;
+      if ((object)instance.GetType() != typeof(global::Elsarex.Net.Protocol.PlayerData)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.PlayerData), instance.GetType());
+      int grade = instance.grade;
       ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
       // Int32 values go out as plain varints, not zigzag. For example, 300 takes two bytes, but
       // any negative value such as -1 takes ten.
-      ProtoBuf.ProtoWriter.WriteInt32(num, writer);
-      int num2 = objectType.rank;
+      ProtoBuf.ProtoWriter.WriteInt32(grade, writer);
+      int rank = instance.rank;
       ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num2, writer);
-      int num3 = objectType.honor;
+      ProtoBuf.ProtoWriter.WriteInt32(rank, writer);
+      int honor = instance.honor;
       ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num3, writer);
-      int num4 = objectType.softMoney;
+      ProtoBuf.ProtoWriter.WriteInt32(honor, writer);
+      int softMoney = instance.softMoney;
       ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num4, writer);
-      int num5 = objectType.hardMoney;
+      ProtoBuf.ProtoWriter.WriteInt32(softMoney, writer);
+      int hardMoney = instance.hardMoney;
       ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num5, writer);
-      int num6 = objectType.lifes;
+      ProtoBuf.ProtoWriter.WriteInt32(hardMoney, writer);
+      int lifes = instance.lifes;
       ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num6, writer);
-      global::System.Int64 num7 = objectType.lifesTimer;
+      ProtoBuf.ProtoWriter.WriteInt32(lifes, writer);
+      global::System.Int64 lifesTimer = instance.lifesTimer;
       ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.Variant, writer);
       // Timer values are 64-bit varints, so large tick or millisecond counts cost up to ten bytes.
       // Negative values always cost the full ten.
-      ProtoBuf.ProtoWriter.WriteInt64(num7, writer);
-      global::System.String str = objectType.name;
+      ProtoBuf.ProtoWriter.WriteInt64(lifesTimer, writer);
+      global::System.String name = instance.name;
       // A null name omits field 8 entirely. On reading, the name then keeps whatever the
       // constructor gave it.
-      if (str != null) {
+      if (name != null) {
         ProtoBuf.ProtoWriter.WriteFieldHeader(8, ProtoBuf.WireType.String, writer);
-        ProtoBuf.ProtoWriter.WriteString(str, writer);
+        ProtoBuf.ProtoWriter.WriteString(name, writer);
       }
-      global::System.Int64 num8 = objectType.winstrickTimer;
+      global::System.Int64 winstrickTimer = instance.winstrickTimer;
       // Field numbers are the wire contract. Renumbering any field breaks messages exchanged with
       // peers still using the old numbers.
       ProtoBuf.ProtoWriter.WriteFieldHeader(9, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt64(num8, writer);
-      int num9 = objectType.winstrickLen;
+      ProtoBuf.ProtoWriter.WriteInt64(winstrickTimer, writer);
+      int winstrickLen = instance.winstrickLen;
       ProtoBuf.ProtoWriter.WriteFieldHeader(10, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num9, writer);
-      int num10 = objectType.winCount;
+      ProtoBuf.ProtoWriter.WriteInt32(winstrickLen, writer);
+      int winCount = instance.winCount;
       ProtoBuf.ProtoWriter.WriteFieldHeader(11, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num10, writer);
-      int num11 = objectType.pvpCount;
+      ProtoBuf.ProtoWriter.WriteInt32(winCount, writer);
+      int pvpCount = instance.pvpCount;
       ProtoBuf.ProtoWriter.WriteFieldHeader(12, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num11, writer);
-      int num12 = objectType.maxWinStreak;
+      ProtoBuf.ProtoWriter.WriteInt32(pvpCount, writer);
+      int maxWinStreak = instance.maxWinStreak;
       ProtoBuf.ProtoWriter.WriteFieldHeader(13, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num12, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(maxWinStreak, writer);
       // Unknown fields that were captured while reading are written back here, after the known
       // fields. A message from a newer peer therefore keeps fields this model does not define when
       // it is re-sent.
-      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+      ProtoBuf.ProtoWriter.AppendExtensionData(instance, writer);
     }
     
     /// <summary>
@@ -85,71 +85,66 @@
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> configs = instance.configs;
             if (configs == null) configs = new global::System.Collections.Generic.List<ZippedString>();
-            int num = reader.FieldNumber;
+            int configsFieldNumber = reader.FieldNumber;
             // A repeated field arrives as consecutive entries that share one field number.
             // TryReadFieldHeader consumes the next header only if it has that same number.
             // Otherwise it leaves the header for the outer switch.
             do {
-              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> list = configs;
               // StartSubItem bounds the reader to this entry's length prefix. EndSubItem then
               // checks that the nested read stopped exactly at that boundary.
-              ProtoBuf.SubItemToken subItemToken = ProtoBuf.ProtoReader.StartSubItem(reader);
+              ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
               global::Elsarex.Net.Protocol.ZippedString item = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
-              ProtoBuf.ProtoReader.EndSubItem(subItemToken, reader);
-              list.Add(item);
-            } while (reader.TryReadFieldHeader(num));
+              ProtoBuf.ProtoReader.EndSubItem(token, reader);
+              configs.Add(item);
+            } while (reader.TryReadFieldHeader(configsFieldNumber));
             continue;
           case 3:
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> instances = instance.instances;
             if (instances == null) instances = new global::System.Collections.Generic.List<ZippedString>();
-            int num2 = reader.FieldNumber;
+            int instancesFieldNumber = reader.FieldNumber;
             do {
-              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> list2 = instances;
-              ProtoBuf.SubItemToken subItemToken2 = ProtoBuf.ProtoReader.StartSubItem(reader);
-              global::Elsarex.Net.Protocol.ZippedString item2 = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
-              ProtoBuf.ProtoReader.EndSubItem(subItemToken2, reader);
-              list2.Add(item2);
-            } while (reader.TryReadFieldHeader(num2));
+              ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.ZippedString item = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(token, reader);
+              instances.Add(item);
+            } while (reader.TryReadFieldHeader(instancesFieldNumber));
             continue;
           case 4:
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> area = instance.area;
             if (area == null) area = new global::System.Collections.Generic.List<ZippedString>();
-            int num3 = reader.FieldNumber;
+            int areaFieldNumber = reader.FieldNumber;
             do {
-              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> list3 = area;
-              ProtoBuf.SubItemToken subItemToken3 = ProtoBuf.ProtoReader.StartSubItem(reader);
-              global::Elsarex.Net.Protocol.ZippedString item3 = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
-              ProtoBuf.ProtoReader.EndSubItem(subItemToken3, reader);
-              list3.Add(item3);
-            } while (reader.TryReadFieldHeader(num3));
+              ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.ZippedString item = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(token, reader);
+              area.Add(item);
+            } while (reader.TryReadFieldHeader(areaFieldNumber));
             continue;
           case 5:
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> languages = instance.languages;
             if (languages == null) languages = new global::System.Collections.Generic.List<ZippedString>();
-            int num4 = reader.FieldNumber;
+            int languagesFieldNumber = reader.FieldNumber;
             do {
-              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> list4 = languages;
-              ProtoBuf.SubItemToken subItemToken4 = ProtoBuf.ProtoReader.StartSubItem(reader);
-              global::Elsarex.Net.Protocol.ZippedString item4 = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
-              ProtoBuf.ProtoReader.EndSubItem(subItemToken4, reader);
-              list4.Add(item4);
-            } while (reader.TryReadFieldHeader(num4));
+              ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.ZippedString item = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(token, reader);
+              languages.Add(item);
+            } while (reader.TryReadFieldHeader(languagesFieldNumber));
             continue;
           case 6:
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> localizations = instance.localizations;
             if (localizations == null) localizations = new global::System.Collections.Generic.List<ZippedString>();
-            int num5 = reader.FieldNumber;
+            int localizationsFieldNumber = reader.FieldNumber;
             do {
-              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> list5 = localizations;
-              ProtoBuf.SubItemToken subItemToken5 = ProtoBuf.ProtoReader.StartSubItem(reader);
-              global::Elsarex.Net.Protocol.ZippedString item5 = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
-              ProtoBuf.ProtoReader.EndSubItem(subItemToken5, reader);
-              list5.Add(item5);
-            } while (reader.TryReadFieldHeader(num5));
+              ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
+              global::Elsarex.Net.Protocol.ZippedString item = Read((global::Elsarex.Net.Protocol.ZippedString)null, reader);
+              ProtoBuf.ProtoReader.EndSubItem(token, reader);
+              localizations.Add(item);
+            } while (reader.TryReadFieldHeader(localizationsFieldNumber));
             continue;
           // Fields with unknown numbers are kept as extension data rather than discarded, so they
           // survive a later Write.
@@ -164,16 +159,16 @@
       return instance;
     }
     
-    private static void Write(global::Elsarex.Net.Protocol.Init objectType, ProtoBuf.ProtoWriter writer) {
-      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.Init)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Init), objectType.GetType());
-      bool flag = objectType.pvp;
+    private static void Write(global::Elsarex.Net.Protocol.Init instance, ProtoBuf.ProtoWriter writer) {
+      if ((object)instance.GetType() != typeof(global::Elsarex.Net.Protocol.Init)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Init), instance.GetType());
+      bool pvp = instance.pvp;
       // The pvp flag is always written, including when false. A reader therefore always sees field
       // 1 from this writer.
       ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteBoolean(flag, writer);
+      ProtoBuf.ProtoWriter.WriteBoolean(pvp, writer);
       // A null list writes nothing. An empty list also writes nothing, so the two cannot be told
       // apart on the wire.
-      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> configs = objectType.configs;
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> configs = instance.configs;
       if (configs != null) {
         global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator;
         using (enumerator = configs.GetEnumerator()) {
@@ -190,110 +185,110 @@
           }
         }
       }
-      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> instances = objectType.instances;
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> instances = instance.instances;
       if (instances != null) {
-        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator2;
-        using (enumerator2 = instances.GetEnumerator()) {
-          while (enumerator2.MoveNext()) {
-            global::Elsarex.Net.Protocol.ZippedString item2 = enumerator2.Current;
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator;
+        using (enumerator = instances.GetEnumerator()) {
+          while (enumerator.MoveNext()) {
+            global::Elsarex.Net.Protocol.ZippedString item = enumerator.Current;
             ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, writer);
-            ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoWriter.StartSubItem(item2, writer);
-            Write(item2, writer);
-            ProtoBuf.ProtoWriter.EndSubItem(token2, writer);
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+            Write(item, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token, writer);
           }
         }
       }
-      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> area = objectType.area;
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> area = instance.area;
       if (area != null) {
-        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator3;
-        using (enumerator3 = area.GetEnumerator()) {
-          while (enumerator3.MoveNext()) {
-            global::Elsarex.Net.Protocol.ZippedString item3 = enumerator3.Current;
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator;
+        using (enumerator = area.GetEnumerator()) {
+          while (enumerator.MoveNext()) {
+            global::Elsarex.Net.Protocol.ZippedString item = enumerator.Current;
             ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.String, writer);
-            ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoWriter.StartSubItem(item3, writer);
-            Write(item3, writer);
-            ProtoBuf.ProtoWriter.EndSubItem(token3, writer);
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+            Write(item, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token, writer);
           }
         }
       }
-      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> languages = objectType.languages;
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> languages = instance.languages;
       if (languages != null) {
-        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator4;
-        using (enumerator4 = languages.GetEnumerator()) {
-          while (enumerator4.MoveNext()) {
-            global::Elsarex.Net.Protocol.ZippedString item4 = enumerator4.Current;
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator;
+        using (enumerator = languages.GetEnumerator()) {
+          while (enumerator.MoveNext()) {
+            global::Elsarex.Net.Protocol.ZippedString item = enumerator.Current;
             ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.String, writer);
-            ProtoBuf.SubItemToken token4 = ProtoBuf.ProtoWriter.StartSubItem(item4, writer);
-            Write(item4, writer);
-            ProtoBuf.ProtoWriter.EndSubItem(token4, writer);
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+            Write(item, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token, writer);
           }
         }
       }
-      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> localizations = objectType.localizations;
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> localizations = instance.localizations;
       if (localizations != null) {
-        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator5;
-        using (enumerator5 = localizations.GetEnumerator()) {
-          while (enumerator5.MoveNext()) {
-            global::Elsarex.Net.Protocol.ZippedString item5 = enumerator5.Current;
+        global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString>.Enumerator enumerator;
+        using (enumerator = localizations.GetEnumerator()) {
+          while (enumerator.MoveNext()) {
+            global::Elsarex.Net.Protocol.ZippedString item = enumerator.Current;
             ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.String, writer);
-            ProtoBuf.SubItemToken token5 = ProtoBuf.ProtoWriter.StartSubItem(item5, writer);
-            Write(item5, writer);
-            ProtoBuf.ProtoWriter.EndSubItem(token5, writer);
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(item, writer);
+            Write(item, writer);
+            ProtoBuf.ProtoWriter.EndSubItem(token, writer);
           }
         }
       }
-      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+      ProtoBuf.ProtoWriter.AppendExtensionData(instance, writer);
     }
     
     /// <summary>
     /// Directions are mapped explicitly to wire values 1 to 4, independent of the C# enum's
     /// underlying numbers. Reordering the enum therefore does not change the protocol.
     /// </summary>
-    private static void Write(global::Elsarex.Net.Protocol.MoveDirection enumValue, ProtoBuf.ProtoWriter writer) {
+    private static void Write(global::Elsarex.Net.Protocol.MoveDirection value, ProtoBuf.ProtoWriter writer) {
       ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
-      if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.TOP) {
+      if (value == global::Elsarex.Net.Protocol.MoveDirection.TOP) {
         ProtoBuf.ProtoWriter.WriteInt32(1, writer);
       }
-      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.RIGHT) {
+      else if (value == global::Elsarex.Net.Protocol.MoveDirection.RIGHT) {
         ProtoBuf.ProtoWriter.WriteInt32(2, writer);
       }
-      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.BOTTOM) {
+      else if (value == global::Elsarex.Net.Protocol.MoveDirection.BOTTOM) {
         ProtoBuf.ProtoWriter.WriteInt32(3, writer);
       }
-      else if (enumValue == global::Elsarex.Net.Protocol.MoveDirection.LEFT) {
+      else if (value == global::Elsarex.Net.Protocol.MoveDirection.LEFT) {
         ProtoBuf.ProtoWriter.WriteInt32(4, writer);
       }
-      else ProtoBuf.ProtoWriter.ThrowEnumException(writer, enumValue);
+      else ProtoBuf.ProtoWriter.ThrowEnumException(writer, value);
     }
     
-    private static global::Elsarex.Net.Protocol.MoveDirection Read(global::Elsarex.Net.Protocol.MoveDirection instance, ProtoBuf.ProtoReader reader) {
+    private static global::Elsarex.Net.Protocol.MoveDirection Read(global::Elsarex.Net.Protocol.MoveDirection value, ProtoBuf.ProtoReader reader) {
       global::Elsarex.Net.Protocol.MoveDirection result = default(global::Elsarex.Net.Protocol.MoveDirection);
       // The read side mirrors the write table. Wire value 0, and anything outside 1 to 4, raises
       // an enum exception instead of producing a default direction.
-      int num = reader.ReadInt32();
-      if (num == 1) {
+      int enumValue = reader.ReadInt32();
+      if (enumValue == 1) {
         result = global::Elsarex.Net.Protocol.MoveDirection.TOP;
       }
-      else if (num == 2) {
+      else if (enumValue == 2) {
         result = global::Elsarex.Net.Protocol.MoveDirection.RIGHT;
       }
-      else if (num == 3) {
+      else if (enumValue == 3) {
         result = global::Elsarex.Net.Protocol.MoveDirection.BOTTOM;
       }
-      else if (num == 4) {
+      else if (enumValue == 4) {
         result = global::Elsarex.Net.Protocol.MoveDirection.LEFT;
       }
-      else reader.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.MoveDirection), num);
+      else reader.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.MoveDirection), enumValue);
       return result;
     }
     
-    private static void Write(global::Elsarex.Net.Protocol.Inventory objectType, ProtoBuf.ProtoWriter writer) {
-      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.Inventory)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Inventory), objectType.GetType());
-      int num = objectType.capacity;
+    private static void Write(global::Elsarex.Net.Protocol.Inventory instance, ProtoBuf.ProtoWriter writer) {
+      if ((object)instance.GetType() != typeof(global::Elsarex.Net.Protocol.Inventory)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Inventory), instance.GetType());
+      int capacity = instance.capacity;
       // Capacity is always written, even when it is zero.
       ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num, writer);
-      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot> slots = objectType.slots;
+      ProtoBuf.ProtoWriter.WriteInt32(capacity, writer);
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot> slots = instance.slots;
       if (slots != null) {
         global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot>.Enumerator enumerator;
         using (enumerator = slots.GetEnumerator()) {
@@ -308,7 +303,7 @@
           }
         }
       }
-      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+      ProtoBuf.ProtoWriter.AppendExtensionData(instance, writer);
     }
     
     private static global::Elsarex.Net.Protocol.Inventory Read(global::Elsarex.Net.Protocol.Inventory instance, ProtoBuf.ProtoReader reader) {
@@ -324,14 +319,13 @@
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot> slots = instance.slots;
             if (slots == null) slots = new global::System.Collections.Generic.List<Slot>();
-            int num = reader.FieldNumber;
+            int repeatedFieldNumber = reader.FieldNumber;
             do {
-              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot> list = slots;
-              ProtoBuf.SubItemToken subItemToken = ProtoBuf.ProtoReader.StartSubItem(reader);
+              ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
               global::Elsarex.Net.Protocol.Slot item = Read((global::Elsarex.Net.Protocol.Slot)null, reader);
-              ProtoBuf.ProtoReader.EndSubItem(subItemToken, reader);
-              list.Add(item);
-            } while (reader.TryReadFieldHeader(num));
+              ProtoBuf.ProtoReader.EndSubItem(token, reader);
+              slots.Add(item);
+            } while (reader.TryReadFieldHeader(repeatedFieldNumber));
             continue;
           default:
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
@@ -342,29 +336,29 @@
       return instance;
     }
     
-    private static void Write(global::Elsarex.Net.Protocol.Item objectType, ProtoBuf.ProtoWriter writer) {
-      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.Item)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Item), objectType.GetType());
-      int num = objectType.prototypeId;
+    private static void Write(global::Elsarex.Net.Protocol.Item instance, ProtoBuf.ProtoWriter writer) {
+      if ((object)instance.GetType() != typeof(global::Elsarex.Net.Protocol.Item)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Item), instance.GetType());
+      int prototypeId = instance.prototypeId;
       ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num, writer);
-      global::System.Int64 num2 = objectType.itemId;
+      ProtoBuf.ProtoWriter.WriteInt32(prototypeId, writer);
+      global::System.Int64 itemId = instance.itemId;
       ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
       // The item id is a 64-bit varint. Prototype id and item id are both written unconditionally.
-      ProtoBuf.ProtoWriter.WriteInt64(num2, writer);
+      ProtoBuf.ProtoWriter.WriteInt64(itemId, writer);
       // Optional fields are written only when their Specified flag is set. This lets an explicit 0
       // be told apart from an absent value, since 0 is sent when the flag is true.
-      if (objectType.owningHeroIdSpecified) {
-        int num3 = objectType.owningHeroId;
+      if (instance.owningHeroIdSpecified) {
+        int owningHeroId = instance.owningHeroId;
         ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, writer);
-        ProtoBuf.ProtoWriter.WriteInt32(num3, writer);
+        ProtoBuf.ProtoWriter.WriteInt32(owningHeroId, writer);
       }
       // itemValue follows the same rule: a false flag omits field 4 whatever itemValue holds.
-      if (objectType.itemValueSpecified) {
-        int num4 = objectType.itemValue;
+      if (instance.itemValueSpecified) {
+        int itemValue = instance.itemValue;
         ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Variant, writer);
-        ProtoBuf.ProtoWriter.WriteInt32(num4, writer);
+        ProtoBuf.ProtoWriter.WriteInt32(itemValue, writer);
       }
-      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument> args = objectType.args;
+      global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument> args = instance.args;
       if (args != null) {
         global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument>.Enumerator enumerator;
         using (enumerator = args.GetEnumerator()) {
@@ -378,7 +372,7 @@
           }
         }
       }
-      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+      ProtoBuf.ProtoWriter.AppendExtensionData(instance, writer);
     }
     
     private static global::Elsarex.Net.Protocol.Item Read(global::Elsarex.Net.Protocol.Item instance, ProtoBuf.ProtoReader reader) {
@@ -411,14 +405,13 @@
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument> args = instance.args;
             if (args == null) args = new global::System.Collections.Generic.List<ItemFormulaArgument>();
-            int num = reader.FieldNumber;
+            int repeatedFieldNumber = reader.FieldNumber;
             do {
-              global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument> list = args;
-              ProtoBuf.SubItemToken subItemToken = ProtoBuf.ProtoReader.StartSubItem(reader);
+              ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
               global::Elsarex.Net.Protocol.ItemFormulaArgument item = Read((global::Elsarex.Net.Protocol.ItemFormulaArgument)null, reader);
-              ProtoBuf.ProtoReader.EndSubItem(subItemToken, reader);
-              list.Add(item);
-            } while (reader.TryReadFieldHeader(num));
+              ProtoBuf.ProtoReader.EndSubItem(token, reader);
+              args.Add(item);
+            } while (reader.TryReadFieldHeader(repeatedFieldNumber));
             continue;
           default:
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
@@ -429,18 +422,18 @@
       return instance;
     }
     
-    private static void Write(global::Elsarex.Net.Protocol.ItemFormulaArgument objectType, ProtoBuf.ProtoWriter writer) {
-      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.ItemFormulaArgument)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.ItemFormulaArgument), objectType.GetType());
-      global::System.String str = objectType.key;
-      if (str != null) {
+    private static void Write(global::Elsarex.Net.Protocol.ItemFormulaArgument instance, ProtoBuf.ProtoWriter writer) {
+      if ((object)instance.GetType() != typeof(global::Elsarex.Net.Protocol.ItemFormulaArgument)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.ItemFormulaArgument), instance.GetType());
+      global::System.String key = instance.key;
+      if (key != null) {
         // A null key omits field 1. argumentValue is always sent.
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, writer);
-        ProtoBuf.ProtoWriter.WriteString(str, writer);
+        ProtoBuf.ProtoWriter.WriteString(key, writer);
       }
-      int num = objectType.argumentValue;
+      int argumentValue = instance.argumentValue;
       ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num, writer);
-      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(argumentValue, writer);
+      ProtoBuf.ProtoWriter.AppendExtensionData(instance, writer);
     }
     
     private static global::Elsarex.Net.Protocol.ItemFormulaArgument Read(global::Elsarex.Net.Protocol.ItemFormulaArgument instance, ProtoBuf.ProtoReader reader) {
@@ -449,10 +442,9 @@
         switch (field) {
           case 1:
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
-            global::Elsarex.Net.Protocol.ItemFormulaArgument argument = instance;
-            global::System.String str = reader.ReadString();
+            global::System.String key = reader.ReadString();
             // A null from ReadString leaves the existing key in place instead of clearing it.
-            if (str != null) argument.key = str;
+            if (key != null) instance.key = key;
             continue;
           case 2:
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
@@ -467,25 +459,25 @@
       return instance;
     }
     
-    private static void Write(global::Elsarex.Net.Protocol.LocaleInfo objectType, ProtoBuf.ProtoWriter writer) {
-      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.LocaleInfo)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.LocaleInfo), objectType.GetType());
+    private static void Write(global::Elsarex.Net.Protocol.LocaleInfo instance, ProtoBuf.ProtoWriter writer) {
+      if ((object)instance.GetType() != typeof(global::Elsarex.Net.Protocol.LocaleInfo)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.LocaleInfo), instance.GetType());
       // Language is written only when it is both flagged as specified and non-null. A specified
       // but null language is therefore sent as absent.
-      if (objectType.languageSpecified) {
-        global::System.String str = objectType.language;
-        if (str != null) {
+      if (instance.languageSpecified) {
+        global::System.String language = instance.language;
+        if (language != null) {
           ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, writer);
-          ProtoBuf.ProtoWriter.WriteString(str, writer);
+          ProtoBuf.ProtoWriter.WriteString(language, writer);
         }
       }
       // Time zone is sent only when flagged as specified, so a zone offset of 0 can still be
       // distinguished from "not given".
-      if (objectType.timeZoneSpecified) {
-        int num = objectType.timeZone;
+      if (instance.timeZoneSpecified) {
+        int timeZone = instance.timeZone;
         ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
-        ProtoBuf.ProtoWriter.WriteInt32(num, writer);
+        ProtoBuf.ProtoWriter.WriteInt32(timeZone, writer);
       }
-      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+      ProtoBuf.ProtoWriter.AppendExtensionData(instance, writer);
     }
     
     private static global::Elsarex.Net.Protocol.LocaleInfo Read(global::Elsarex.Net.Protocol.LocaleInfo instance, ProtoBuf.ProtoReader reader) {
@@ -494,11 +486,10 @@
         switch (field) {
           case 1:
             if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
-            global::Elsarex.Net.Protocol.LocaleInfo localeInfo = instance;
-            global::System.String str = reader.ReadString();
+            global::System.String language = reader.ReadString();
             // A null string keeps the previous language value. The Specified flag is still raised,
             // because the field was present on the wire.
-            if (str != null) localeInfo.language = str;
+            if (language != null) instance.language = language;
             instance.languageSpecified = true;
             continue;
           case 2:
@@ -517,17 +508,17 @@
       return instance;
     }
     
-    private static void Write(global::Elsarex.Net.Protocol.Modifier objectType, ProtoBuf.ProtoWriter writer) {
-      if ((object)objectType.GetType() != typeof(global::Elsarex.Net.Protocol.Modifier)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Modifier), objectType.GetType());
+    private static void Write(global::Elsarex.Net.Protocol.Modifier instance, ProtoBuf.ProtoWriter writer) {
+      if ((object)instance.GetType() != typeof(global::Elsarex.Net.Protocol.Modifier)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Modifier), instance.GetType());
       // Both counts are always written, zeros included. With no Specified flags, absence and 0 are
       // the same after a read.
-      int num = objectType.positive;
+      int positive = instance.positive;
       ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num, writer);
-      int num2 = objectType.negative;
+      ProtoBuf.ProtoWriter.WriteInt32(positive, writer);
+      int negative = instance.negative;
       ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
-      ProtoBuf.ProtoWriter.WriteInt32(num2, writer);
-      ProtoBuf.ProtoWriter.AppendExtensionData(objectType, writer);
+      ProtoBuf.ProtoWriter.WriteInt32(negative, writer);
+      ProtoBuf.ProtoWriter.AppendExtensionData(instance, writer);
     }
     
     private static global::Elsarex.Net.Protocol.Modifier Read(global::Elsarex.Net.Protocol.Modifier instance, ProtoBuf.ProtoReader reader) {
