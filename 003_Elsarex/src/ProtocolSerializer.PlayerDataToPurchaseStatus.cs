@@ -21,13 +21,13 @@ using Elsarex.Net.Protocol;
     /// </summary>
     private static global::Elsarex.Net.Protocol.PlayerData Read(global::Elsarex.Net.Protocol.PlayerData instance, global::ProtoBuf.ProtoReader source)
     {
-      int num;
+      int fieldNumber;
       // ReadFieldHeader returns 0 at the end of the message or of the enclosing sub-item, which
       // ends the loop. Wire order does not matter, and if a field number repeats, the last value
       // read wins.
-      while((num = source.ReadFieldHeader()) > 0)
+      while((fieldNumber = source.ReadFieldHeader()) > 0)
       {
-        switch(num)
+        switch(fieldNumber)
         {
           case 1:
             // The object is created only when the first field arrives, and NoteObject registers it
@@ -163,9 +163,9 @@ using Elsarex.Net.Protocol;
         {
           var item = list[i];
           global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, dest);
-          global::ProtoBuf.SubItemToken token2 = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
+          global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
           Write(item, dest);
-          global::ProtoBuf.ProtoWriter.EndSubItem(token2, dest);
+          global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
       }
       // Opened heroes follow the same pattern as field 5 records with tag 0x2A, in list order.
@@ -176,9 +176,9 @@ using Elsarex.Net.Protocol;
         {
           var item = list[i];
           global::ProtoBuf.ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, dest);
-          global::ProtoBuf.SubItemToken token2 = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
+          global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
           Write(item, dest);
-          global::ProtoBuf.ProtoWriter.EndSubItem(token2, dest);
+          global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
       }
       // The timestamp is written only when its flag is set, so an explicit 0 can be told apart
@@ -198,42 +198,40 @@ using Elsarex.Net.Protocol;
     /// </summary>
     private static global::Elsarex.Net.Protocol.PlayerInfo Read(global::Elsarex.Net.Protocol.PlayerInfo instance, global::ProtoBuf.ProtoReader source)
     {
-      int num;
-      while((num = source.ReadFieldHeader()) > 0)
+      int fieldNumber;
+      while((fieldNumber = source.ReadFieldHeader()) > 0)
       {
-        switch(num)
+        switch(fieldNumber)
         {
           case 1:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerInfo(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance;
-              var subItem1 = instance.playerData;
+              var current = instance.playerData;
               // StartSubItem reads the length prefix and limits the reader to that many bytes. The
               // inner ReadFieldHeader loop therefore stops at the sub-item's end, and EndSubItem
               // returns reading to the enclosing message.
-              var token1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+              var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
               // The current playerData is passed in, so its fields are merged rather than
               // replaced. If it is null, the nested Read creates a new one.
-              var value6 = Read(subItem1, source);
-              global::ProtoBuf.ProtoReader.EndSubItem(token1, source);
-              if (value6 != null)
+              var value = Read(current, source);
+              global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+              if (value != null)
               {
-                  object1.playerData = value6;
+                  instance.playerData = value;
               }
             }
             break;
           case 2:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerInfo(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance;
-              var subItem1 = instance.inventory;
-              var token1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+              var current = instance.inventory;
+              var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
               // Same merge as field 1, applied to the inventory the instance already holds.
-              var value6 = Read(subItem1, source);
-              global::ProtoBuf.ProtoReader.EndSubItem(token1, source);
-              if (value6 != null)
+              var value = Read(current, source);
+              global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+              if (value != null)
               {
-                  object1.inventory = value6;
+                  instance.inventory = value;
               }
             }
             break;
@@ -246,56 +244,54 @@ using Elsarex.Net.Protocol;
           case 4:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerInfo(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance.squadMembers;
-              if (object1 == null)
+              var squadMembers = instance.squadMembers;
+              if (squadMembers == null)
               {
-                  object1 = new global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.SquadMemberData>();
+                  squadMembers = new global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.SquadMemberData>();
               }
               {
                   // Remembers the current field number (4) so the loop below can collect the
                   // records that follow it directly.
-                  var mynum = source.FieldNumber;
+                  var repeatedFieldNumber = source.FieldNumber;
                   // The first record was reached through the switch; each further record with the
                   // same number is consumed by TryReadFieldHeader. With three members in a row,
                   // two come through the loop, and the false result leaves the next, different
                   // header for the outer loop.
                   do
                   {
-                      var object2 = object1;
-                      var token3 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+                      var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
                       // Casting null selects the SquadMemberData overload and asks for a new
                       // object per element, so no element is merged into another.
-                      var value6 = Read((global::Elsarex.Net.Protocol.SquadMemberData)null, source);
-                      global::ProtoBuf.ProtoReader.EndSubItem(token3, source);
-                      // Decoded members are added after whatever object1 already holds, with no
+                      var item = Read((global::Elsarex.Net.Protocol.SquadMemberData)null, source);
+                      global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+                      // Decoded members are added after whatever squadMembers already holds, with no
                       // de-duplication. Reading the same record twice into one instance doubles
                       // the entries.
-                      object2.Add(value6);
-                  } while (source.TryReadFieldHeader(mynum));
+                      squadMembers.Add(item);
+                  } while (source.TryReadFieldHeader(repeatedFieldNumber));
               }
             }
             break;
           case 5:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerInfo(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance.otherOpenedHeroes;
-              if (object1 == null)
+              var otherOpenedHeroes = instance.otherOpenedHeroes;
+              if (otherOpenedHeroes == null)
               {
-                  object1 = new global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.HeroData>();
+                  otherOpenedHeroes = new global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.HeroData>();
               }
               {
                   // Collects consecutive field 5 records in the same way as field 4.
-                  var mynum = source.FieldNumber;
+                  var repeatedFieldNumber = source.FieldNumber;
                   do
                   {
-                      var object2 = object1;
-                      var token3 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+                      var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
                       // Each hero is decoded into a new HeroData and added after any entries
-                      // object1 already holds.
-                      var value6 = Read((global::Elsarex.Net.Protocol.HeroData)null, source);
-                      global::ProtoBuf.ProtoReader.EndSubItem(token3, source);
-                      object2.Add(value6);
-                  } while (source.TryReadFieldHeader(mynum));
+                      // otherOpenedHeroes already holds.
+                      var item = Read((global::Elsarex.Net.Protocol.HeroData)null, source);
+                      global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+                      otherOpenedHeroes.Add(item);
+                  } while (source.TryReadFieldHeader(repeatedFieldNumber));
               }
             }
             break;
@@ -403,9 +399,9 @@ using Elsarex.Net.Protocol;
         {
           var item = list[i];
           global::ProtoBuf.ProtoWriter.WriteFieldHeader(9, global::ProtoBuf.WireType.String, dest);
-          global::ProtoBuf.SubItemToken token2 = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
+          global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
           Write(item, dest);
-          global::ProtoBuf.ProtoWriter.EndSubItem(token2, dest);
+          global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
       }
       // Extension data kept from an earlier read is written after all known fields.
@@ -417,99 +413,93 @@ using Elsarex.Net.Protocol;
     /// </summary>
     private static global::Elsarex.Net.Protocol.PlayerState Read(global::Elsarex.Net.Protocol.PlayerState instance, global::ProtoBuf.ProtoReader source)
     {
-      int num;
-      while((num = source.ReadFieldHeader()) > 0)
+      int fieldNumber;
+      while((fieldNumber = source.ReadFieldHeader()) > 0)
       {
-        switch(num)
+        switch(fieldNumber)
         {
           case 1:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerState(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance;
-              var subItem1 = instance.modifierAttack;
-              var token1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+              var current = instance.modifierAttack;
+              var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
               // The current modifierAttack is passed in, so a partial record updates only the
               // fields it carries.
-              var value6 = Read(subItem1, source);
-              global::ProtoBuf.ProtoReader.EndSubItem(token1, source);
-              if (value6 != null)
+              var value = Read(current, source);
+              global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+              if (value != null)
               {
-                  object1.modifierAttack = value6;
+                  instance.modifierAttack = value;
               }
             }
             break;
           case 2:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerState(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance;
-              var subItem1 = instance.modifierAttackPersent;
-              var token1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+              var current = instance.modifierAttackPersent;
+              var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
               // Same merge for the attack percentage modifier (field 2).
-              var value6 = Read(subItem1, source);
-              global::ProtoBuf.ProtoReader.EndSubItem(token1, source);
-              if (value6 != null)
+              var value = Read(current, source);
+              global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+              if (value != null)
               {
-                  object1.modifierAttackPersent = value6;
+                  instance.modifierAttackPersent = value;
               }
             }
             break;
           case 3:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerState(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance;
-              var subItem1 = instance.modifierDefence;
-              var token1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+              var current = instance.modifierDefence;
+              var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
               // Same merge for the defence modifier (field 3).
-              var value6 = Read(subItem1, source);
-              global::ProtoBuf.ProtoReader.EndSubItem(token1, source);
-              if (value6 != null)
+              var value = Read(current, source);
+              global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+              if (value != null)
               {
-                  object1.modifierDefence = value6;
+                  instance.modifierDefence = value;
               }
             }
             break;
           case 4:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerState(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance;
-              var subItem1 = instance.modifierDefencePersent;
-              var token1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+              var current = instance.modifierDefencePersent;
+              var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
               // Same merge for the defence percentage modifier (field 4).
-              var value6 = Read(subItem1, source);
-              global::ProtoBuf.ProtoReader.EndSubItem(token1, source);
-              if (value6 != null)
+              var value = Read(current, source);
+              global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+              if (value != null)
               {
-                  object1.modifierDefencePersent = value6;
+                  instance.modifierDefencePersent = value;
               }
             }
             break;
           case 5:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerState(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance;
-              var subItem1 = instance.modifierExperience;
-              var token1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+              var current = instance.modifierExperience;
+              var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
               // Same merge for the experience modifier (field 5).
-              var value6 = Read(subItem1, source);
-              global::ProtoBuf.ProtoReader.EndSubItem(token1, source);
-              if (value6 != null)
+              var value = Read(current, source);
+              global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+              if (value != null)
               {
-                  object1.modifierExperience = value6;
+                  instance.modifierExperience = value;
               }
             }
             break;
           case 6:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerState(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance;
-              var subItem1 = instance.modifierExperiencePersent;
-              var token1 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+              var current = instance.modifierExperiencePersent;
+              var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
               // Same merge for the experience percentage modifier (field 6).
-              var value6 = Read(subItem1, source);
-              global::ProtoBuf.ProtoReader.EndSubItem(token1, source);
-              if (value6 != null)
+              var value = Read(current, source);
+              global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+              if (value != null)
               {
-                  object1.modifierExperiencePersent = value6;
+                  instance.modifierExperiencePersent = value;
               }
             }
             break;
@@ -526,24 +516,23 @@ using Elsarex.Net.Protocol;
           case 9:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.PlayerState(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
             {
-              var object1 = instance.heroesState;
-              if (object1 == null)
+              var heroesState = instance.heroesState;
+              if (heroesState == null)
               {
-                  object1 = new global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.HeroState>();
+                  heroesState = new global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.HeroState>();
               }
               {
                   // Collects consecutive field 9 records, one HeroState per record.
-                  var mynum = source.FieldNumber;
+                  var repeatedFieldNumber = source.FieldNumber;
                   do
                   {
-                      var object2 = object1;
-                      var token3 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+                      var token = global::ProtoBuf.ProtoReader.StartSubItem(source);
                       // Each record is decoded into a new HeroState, and the result is added after
-                      // any entries object1 already holds.
-                      var value6 = Read((global::Elsarex.Net.Protocol.HeroState)null, source);
-                      global::ProtoBuf.ProtoReader.EndSubItem(token3, source);
-                      object2.Add(value6);
-                  } while (source.TryReadFieldHeader(mynum));
+                      // any entries heroesState already holds.
+                      var item = Read((global::Elsarex.Net.Protocol.HeroState)null, source);
+                      global::ProtoBuf.ProtoReader.EndSubItem(token, source);
+                      heroesState.Add(item);
+                  } while (source.TryReadFieldHeader(repeatedFieldNumber));
               }
             }
             break;
@@ -594,10 +583,10 @@ using Elsarex.Net.Protocol;
     /// </summary>
     private static global::Elsarex.Net.Protocol.Position Read(global::Elsarex.Net.Protocol.Position instance, global::ProtoBuf.ProtoReader source)
     {
-      int num;
-      while((num = source.ReadFieldHeader()) > 0)
+      int fieldNumber;
+      while((fieldNumber = source.ReadFieldHeader()) > 0)
       {
-        switch(num)
+        switch(fieldNumber)
         {
           case 1:
             if(object.ReferenceEquals(instance, null)) { instance = new global::Elsarex.Net.Protocol.Position(); global::ProtoBuf.ProtoReader.NoteObject(instance, source); }
@@ -656,8 +645,8 @@ using Elsarex.Net.Protocol;
         global::Elsarex.Net.Protocol.PurchaseStatus val = default(global::Elsarex.Net.Protocol.PurchaseStatus);
         // The integer is read once and every case returns at once, so the switch decides the
         // result alone.
-        int num = source.ReadInt32();
-        switch (num)
+        int enumValue = source.ReadInt32();
+        switch (enumValue)
         {
             case 1: return global::Elsarex.Net.Protocol.PurchaseStatus.PURCHASE_OK;
             case 2: return global::Elsarex.Net.Protocol.PurchaseStatus.MALFORMED_RECEIPT;
@@ -667,7 +656,7 @@ using Elsarex.Net.Protocol;
             case 6: return global::Elsarex.Net.Protocol.PurchaseStatus.ITEM_NOT_FOUND;
             // Any other number, such as 0 or 7, goes to ThrowEnumException. The trailing return of
             // the default value only satisfies C#'s rule that every path returns a value.
-            default: source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.PurchaseStatus), num); return val;
+            default: source.ThrowEnumException(typeof(global::Elsarex.Net.Protocol.PurchaseStatus), enumValue); return val;
         }
     }
 
