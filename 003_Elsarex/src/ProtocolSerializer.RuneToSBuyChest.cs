@@ -94,11 +94,11 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 	/// may repeat, and for a repeated field the last value wins because each case simply assigns.
 	/// </summary>
 	private static global::Elsarex.Net.Protocol.Rune Read(global::Elsarex.Net.Protocol.Rune obj, global::ProtoBuf.ProtoReader source) {
-		int num;
+		int fieldNumber;
 		// ReadFieldHeader returns 0 at the end of the current message or sub-item, which ends the
 		// loop; a positive result is the field number, not the raw tag byte.
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch(num) {
+		while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 				{
 					// Every branch repeats this lazy creation so that whichever field comes first
@@ -244,9 +244,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			// 0xAC 0x02: the low seven bits of 300 are 0x2C, which becomes 0xAC with the
 			// continuation bit set, and 300 >> 7 = 2 gives 0x02. A negative weight is
 			// sign-extended and takes ten bytes as an int32 varint.
-			int num = obj.weight;
+			int weight = obj.weight;
 			global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
-			global::ProtoBuf.ProtoWriter.WriteInt32(num, dest);
+			global::ProtoBuf.ProtoWriter.WriteInt32(weight, dest);
 		}
 		global::ProtoBuf.ProtoWriter.AppendExtensionData(obj, dest);
 	}
@@ -256,9 +256,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 	/// the Rune reader.
 	/// </summary>
 	private static global::Elsarex.Net.Protocol.RuneChance Read(global::Elsarex.Net.Protocol.RuneChance obj, global::ProtoBuf.ProtoReader source) {
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 				{
 					if((object)(obj) == null)
@@ -343,9 +343,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				// The paired tokens bracket the nested Position so it goes out with its byte
 				// length in front; the tag for field 1 with wire type String is (1 << 3) | 2 =
 				// 0x0A. Tokens must be closed in the order they were opened.
-				var token0 = global::ProtoBuf.ProtoWriter.StartSubItem(val, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(val, dest);
 				Write(val, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(token0, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		}
 		{
@@ -381,9 +381,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 	/// extension data.
 	/// </summary>
 	private static global::Elsarex.Net.Protocol.RuneMovement Read(global::Elsarex.Net.Protocol.RuneMovement obj, global::ProtoBuf.ProtoReader source) {
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 				{
 					if((object)(obj) == null)
@@ -391,19 +391,18 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 						obj = new global::Elsarex.Net.Protocol.RuneMovement();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
 					}
-					global::Elsarex.Net.Protocol.RuneMovement target = obj;
 					// The current position is handed to the Position reader as the merge target,
 					// so incoming bytes are read against the existing instance, or against null
 					// when none is set.
 					global::Elsarex.Net.Protocol.Position val = obj.position;
-					global::ProtoBuf.SubItemToken token0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+					global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 					val = Read(val, source);
 					// EndSubItem returns the reader to the outer message's bounds before the loop
 					// reads the next header.
-					global::ProtoBuf.ProtoReader.EndSubItem(token0, source);
+					global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 					// Only a non-null result is stored, so a nested read never clears an existing
 					// position.
-					if(val != null) target.position = val;
+					if(val != null) obj.position = val;
 					break;
 				}
 				case 3:
@@ -558,9 +557,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			}
 		}
 		{
-			int num = obj.weight;
+			int weight = obj.weight;
 			global::ProtoBuf.ProtoWriter.WriteFieldHeader(2, global::ProtoBuf.WireType.Variant, dest);
-			global::ProtoBuf.ProtoWriter.WriteInt32(num, dest);
+			global::ProtoBuf.ProtoWriter.WriteInt32(weight, dest);
 		}
 		global::ProtoBuf.ProtoWriter.AppendExtensionData(obj, dest);
 	}
@@ -570,9 +569,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 	/// yields a new instance rather than null.
 	/// </summary>
 	private static global::Elsarex.Net.Protocol.RuneWeight Read(global::Elsarex.Net.Protocol.RuneWeight obj, global::ProtoBuf.ProtoReader source) {
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 				{
 					if((object)(obj) == null)
@@ -662,9 +661,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 	/// nothing keeps its constructed value.
 	/// </summary>
 	private static global::Elsarex.Net.Protocol.SAnimationsOver Read(global::Elsarex.Net.Protocol.SAnimationsOver obj, global::ProtoBuf.ProtoReader source) {
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 				{
 					if((object)(obj) == null)
@@ -727,9 +726,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 	/// result back through Write emits field 2 again.
 	/// </summary>
 	private static global::Elsarex.Net.Protocol.SBindFacebook Read(global::Elsarex.Net.Protocol.SBindFacebook obj, global::ProtoBuf.ProtoReader source) {
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 				{
 					if((object)(obj) == null)
@@ -737,10 +736,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 						obj = new global::Elsarex.Net.Protocol.SBindFacebook();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
 					}
-					global::Elsarex.Net.Protocol.SBindFacebook target = obj;
 					string val = source.ReadString();
 					// The null check keeps any existing userAccessToken if the read gives null.
-					if(val != null) target.userAccessToken = val;
+					if(val != null) obj.userAccessToken = val;
 					break;
 				}
 				case 2:
@@ -750,9 +748,8 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 						obj = new global::Elsarex.Net.Protocol.SBindFacebook();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
 					}
-					global::Elsarex.Net.Protocol.SBindFacebook target = obj;
 					string val = source.ReadString();
-					if(val != null) target.appId = val;
+					if(val != null) obj.appId = val;
 					// The flag is set whenever field 2 appears on the wire, whatever the string's
 					// contents, which is what lets Write send appId again for this instance.
 					obj.appIdSpecified = true;
@@ -787,9 +784,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 		{
 			// An amount of 0 still costs two bytes, 0x08 0x00, and a negative amount takes ten
 			// bytes as a sign-extended int32 varint.
-			int num = obj.amount;
+			int amount = obj.amount;
 			global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
-			global::ProtoBuf.ProtoWriter.WriteInt32(num, dest);
+			global::ProtoBuf.ProtoWriter.WriteInt32(amount, dest);
 		}
 		{
 			global::Elsarex.Net.Protocol.PlayerInfo val = obj.playerInfo;
@@ -798,9 +795,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				// The nested PlayerInfo is framed by the paired StartSubItem and EndSubItem
 				// tokens, with the PlayerInfo overload of Write producing its body; the tag byte
 				// is (2 << 3) | 2 = 0x12.
-				var token0 = global::ProtoBuf.ProtoWriter.StartSubItem(val, dest);
+				var token = global::ProtoBuf.ProtoWriter.StartSubItem(val, dest);
 				Write(val, dest);
-				global::ProtoBuf.ProtoWriter.EndSubItem(token0, dest);
+				global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
 			}
 		}
 		global::ProtoBuf.ProtoWriter.AppendExtensionData(obj, dest);
@@ -811,9 +808,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 	/// other readers.
 	/// </summary>
 	private static global::Elsarex.Net.Protocol.SBuyChest Read(global::Elsarex.Net.Protocol.SBuyChest obj, global::ProtoBuf.ProtoReader source) {
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 				{
 					if((object)(obj) == null)
@@ -831,16 +828,15 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 						obj = new global::Elsarex.Net.Protocol.SBuyChest();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
 					}
-					global::Elsarex.Net.Protocol.SBuyChest target = obj;
 					// The current playerInfo is passed in as the merge target, so a repeated field
 					// 2 is decoded against the instance from the first occurrence rather than
 					// against null.
 					global::Elsarex.Net.Protocol.PlayerInfo val = obj.playerInfo;
-					global::ProtoBuf.SubItemToken token0 = global::ProtoBuf.ProtoReader.StartSubItem(source);
+					global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
 					val = Read(val, source);
-					global::ProtoBuf.ProtoReader.EndSubItem(token0, source);
+					global::ProtoBuf.ProtoReader.EndSubItem(token, source);
 					// A null result leaves the existing playerInfo in place.
-					if(val != null) target.playerInfo = val;
+					if(val != null) obj.playerInfo = val;
 					break;
 				}
 				default:
