@@ -21,25 +21,25 @@ public sealed partial class ProtocolSerializer : TypeModel {
         // Only the exact type is accepted; a derived instance is rejected before anything is
         // written, because this method knows only the base type's fields.
         if (instance.GetType() != typeof(Elsarex.Net.Protocol.SSelectProfile)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.SSelectProfile), instance.GetType());
-        string tmpVal;
-        tmpVal = instance.userAccessToken;
-        if (tmpVal is null) { } else {
+        string text;
+        text = instance.userAccessToken;
+        if (text is null) { } else {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-        ProtoBuf.ProtoWriter.WriteString(tmpVal, dest);
+        ProtoBuf.ProtoWriter.WriteString(text, dest);
     }
         // appId is gated twice: appIdSpecified must be true and the value must be non-null.
         // Otherwise field 2 is omitted and Read leaves both appId and its flag untouched.
-        if (instance.appIdSpecified) { tmpVal = instance.appId;
-        if (tmpVal is null) { } else {
+        if (instance.appIdSpecified) { text = instance.appId;
+        if (text is null) { } else {
         ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
-        ProtoBuf.ProtoWriter.WriteString(tmpVal, dest);
+        ProtoBuf.ProtoWriter.WriteString(text, dest);
     } }
-        Elsarex.Net.Protocol.AccountChoice tmpVal2;
-        tmpVal2 = instance.choice;
+        Elsarex.Net.Protocol.AccountChoice choice;
+        choice = instance.choice;
         // The enum is a value type, so field 3 is always written, even at its default value. The
         // key byte is (3 << 3) | 0 = 24, and the enum's integer follows as a varint.
         ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, dest);
-        switch (tmpVal2) {
+        switch (choice) {
             case Elsarex.Net.Protocol.AccountChoice.USE_CURRENT_ACCOUNT:
                 ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.AccountChoice.USE_CURRENT_ACCOUNT, dest);
                 break;
@@ -49,7 +49,7 @@ public sealed partial class ProtocolSerializer : TypeModel {
             // Any value outside the two named members throws after the field key has already gone
             // to dest. The output is then left partial, and the caller must discard it.
             default:
-                ProtoBuf.ProtoWriter.ThrowEnumException(dest, tmpVal2);
+                ProtoBuf.ProtoWriter.ThrowEnumException(dest, choice);
                 break;
         } ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
@@ -60,28 +60,26 @@ public sealed partial class ProtocolSerializer : TypeModel {
     private static Elsarex.Net.Protocol.SSelectProfile Read(Elsarex.Net.Protocol.SSelectProfile instance, ProtoBuf.ProtoReader source) {
         // Declared outside the loop, so a repeated field 3 reuses it. Only a recognised value
         // reaches the assignment, because an unknown one throws first.
-        Elsarex.Net.Protocol.AccountChoice tmpValDefault = default;
-        int num;
+        Elsarex.Net.Protocol.AccountChoice choice = default;
+        int fieldNumber;
         // ReadFieldHeader returns 0 at the end of the message or sub-item, which ends the loop.
         // Each case continues straight to the next header.
-        while ((num = source.ReadFieldHeader()) > 0) {
-            switch (num) {
+        while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+            switch (fieldNumber) {
             case 1:
                 { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSelectProfile(), source);
-                Elsarex.Net.Protocol.SSelectProfile tmpIns = instance;
-                string tmpVal2;
-                tmpVal2 = source.ReadString();
+                string text;
+                text = source.ReadString();
                 // A null from the reader leaves any existing token in place instead of clearing
                 // it.
-                if (tmpVal2 is not null) tmpIns.userAccessToken = tmpVal2;
+                if (text is not null) instance.userAccessToken = text;
                 else { } 
                 continue; }
             case 2:
                 { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSelectProfile(), source);
-                Elsarex.Net.Protocol.SSelectProfile tmpIns = instance;
-                string tmpVal2;
-                tmpVal2 = source.ReadString();
-                if (tmpVal2 is not null) tmpIns.appId = tmpVal2;
+                string text;
+                text = source.ReadString();
+                if (text is not null) instance.appId = text;
                 else { }
                 // The flag is raised whenever field 2 appears on the wire, so a message that
                 // carried appId will carry it again when written back.
@@ -89,23 +87,22 @@ public sealed partial class ProtocolSerializer : TypeModel {
                 continue; }
             case 3:
                 { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSelectProfile(), source);
-                Elsarex.Net.Protocol.SSelectProfile tmpIns = instance;
                 // The raw integer is checked against the named members. The enum value 24 from the
                 // Write example decodes back only if it equals one of them.
-                int enumVal = source.ReadInt32();
-                switch (enumVal) {
+                int enumValue = source.ReadInt32();
+                switch (enumValue) {
                     case (int) Elsarex.Net.Protocol.AccountChoice.USE_CURRENT_ACCOUNT:
-                        tmpValDefault = Elsarex.Net.Protocol.AccountChoice.USE_CURRENT_ACCOUNT;
+                        choice = Elsarex.Net.Protocol.AccountChoice.USE_CURRENT_ACCOUNT;
                         break;
                     case (int) Elsarex.Net.Protocol.AccountChoice.USE_OLD_ACCOUNT:
-                        tmpValDefault = Elsarex.Net.Protocol.AccountChoice.USE_OLD_ACCOUNT;
+                        choice = Elsarex.Net.Protocol.AccountChoice.USE_OLD_ACCOUNT;
                         break;
                     default:
-                        source.ThrowEnumException(typeof(Elsarex.Net.Protocol.AccountChoice), enumVal);
+                        source.ThrowEnumException(typeof(Elsarex.Net.Protocol.AccountChoice), enumValue);
                         break;
                 }
                 // With several field-3 entries on the wire, the last valid one wins.
-                tmpIns.choice = tmpValDefault; 
+                instance.choice = choice; 
                 continue; }
             }
             // Reached only for field numbers with no case above. The object is created first so
@@ -123,18 +120,18 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// </summary>
     private static void Write(Elsarex.Net.Protocol.SSellItem instance, ProtoBuf.ProtoWriter dest) {
         if (instance.GetType() != typeof(Elsarex.Net.Protocol.SSellItem)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.SSellItem), instance.GetType());
-        long tmpVal;
-        tmpVal = instance.itemId;
+        long itemId;
+        itemId = instance.itemId;
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
-        ProtoBuf.ProtoWriter.WriteInt64(tmpVal, dest);
-        Elsarex.Net.Protocol.PlayerInfo tmpVal2; tmpVal2 = instance.playerInfo;
-        if (tmpVal2 is null) { } else {
+        ProtoBuf.ProtoWriter.WriteInt64(itemId, dest);
+        Elsarex.Net.Protocol.PlayerInfo playerInfo; playerInfo = instance.playerInfo;
+        if (playerInfo is null) { } else {
         ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, dest);
         // StartSubItem and EndSubItem bracket the nested PlayerInfo so its length prefix can be
         // emitted. The returned token must be passed to the matching EndSubItem.
-        var tokenVal = ProtoBuf.ProtoWriter.StartSubItem(tmpVal2, dest);
-        Write(tmpVal2, dest);
-        ProtoBuf.ProtoWriter.EndSubItem(tokenVal, dest);
+        var token = ProtoBuf.ProtoWriter.StartSubItem(playerInfo, dest);
+        Write(playerInfo, dest);
+        ProtoBuf.ProtoWriter.EndSubItem(token, dest);
     }
         ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
@@ -143,24 +140,23 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// handed to the nested Read so that repeated occurrences merge into one object.
     /// </summary>
     private static Elsarex.Net.Protocol.SSellItem Read(Elsarex.Net.Protocol.SSellItem instance, ProtoBuf.ProtoReader source) {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0) {
-            switch (num) {
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+            switch (fieldNumber) {
                 case 1:
                     if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSellItem(), source);
                     instance.itemId = source.ReadInt64(); continue;
                 case 2:
                     { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SSellItem(), source);
-                    Elsarex.Net.Protocol.SSellItem tmpIns = instance;
-                    var tmpValue2 = instance.playerInfo;
-                    var tmpToken2 = ProtoBuf.ProtoReader.StartSubItem(source);
-                    var tmp2 = Read(tmpValue2, source);
+                    var current = instance.playerInfo;
+                    var token = ProtoBuf.ProtoReader.StartSubItem(source);
+                    var value = Read(current, source);
                     // EndSubItem must follow the nested Read so that the reader resumes at the
                     // byte after the sub-message's length.
-                    ProtoBuf.ProtoReader.EndSubItem(tmpToken2, source);
+                    ProtoBuf.ProtoReader.EndSubItem(token, source);
                     // Only a non-null result replaces playerInfo. The nested Read shown here
                     // always returns an object, so in practice the member is assigned.
-                    if (tmp2 is not null) tmpIns.playerInfo = tmp2;
+                    if (value is not null) instance.playerInfo = value;
                     else { } 
                     continue; }
             }
@@ -176,12 +172,12 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// </summary>
     private static void Write(Elsarex.Net.Protocol.SStartPvP instance, ProtoBuf.ProtoWriter dest) {
         if (instance.GetType() != typeof(Elsarex.Net.Protocol.SStartPvP)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.SStartPvP), instance.GetType());
-        Elsarex.Net.Protocol.PlayerInfo tmpVal; tmpVal = instance.info;
-        if (tmpVal is null) { } else {
+        Elsarex.Net.Protocol.PlayerInfo info; info = instance.info;
+        if (info is null) { } else {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-        var tokenVal = ProtoBuf.ProtoWriter.StartSubItem(tmpVal, dest);
-        Write(tmpVal, dest);
-        ProtoBuf.ProtoWriter.EndSubItem(tokenVal, dest);
+        var token = ProtoBuf.ProtoWriter.StartSubItem(info, dest);
+        Write(info, dest);
+        ProtoBuf.ProtoWriter.EndSubItem(token, dest);
     }
         ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
@@ -190,17 +186,16 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// nested Read fills or creates it.
     /// </summary>
     private static Elsarex.Net.Protocol.SStartPvP Read(Elsarex.Net.Protocol.SStartPvP instance, ProtoBuf.ProtoReader source) {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0) {
-            switch (num) {
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+            switch (fieldNumber) {
                 case 1:
                     { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SStartPvP(), source);
-                    Elsarex.Net.Protocol.SStartPvP tmpIns = instance;
-                    var tmpValue2 = instance.info;
-                    var tmpToken2 = ProtoBuf.ProtoReader.StartSubItem(source);
-                    var tmp2 = Read(tmpValue2, source);
-                    ProtoBuf.ProtoReader.EndSubItem(tmpToken2, source);
-                    if (tmp2 is not null) tmpIns.info = tmp2;
+                    var current = instance.info;
+                    var token = ProtoBuf.ProtoReader.StartSubItem(source);
+                    var value = Read(current, source);
+                    ProtoBuf.ProtoReader.EndSubItem(token, source);
+                    if (value is not null) instance.info = value;
                     else { } 
                     continue; }
             }
@@ -217,18 +212,18 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// </summary>
     private static void Write(Elsarex.Net.Protocol.SStatisticsSession instance, ProtoBuf.ProtoWriter dest) {
         if (instance.GetType() != typeof(Elsarex.Net.Protocol.SStatisticsSession)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.SStatisticsSession), instance.GetType());
-        System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo> tmpVal; tmpVal = instance.sessions;
-        if (tmpVal is null) { } else {
+        System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo> sessions; sessions = instance.sessions;
+        if (sessions is null) { } else {
         // The list's struct enumerator is used directly. Changing the list while writing would
         // make MoveNext throw.
-        System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo>.Enumerator en2 = tmpVal.GetEnumerator();
-        while (en2.MoveNext()) {
+        System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo>.Enumerator enumerator = sessions.GetEnumerator();
+        while (enumerator.MoveNext()) {
             Elsarex.Net.Protocol.StatisticsSessionInfo item;
-            item = en2.Current;
+            item = enumerator.Current;
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-            var tokenVal = ProtoBuf.ProtoWriter.StartSubItem(item, dest);
+            var token = ProtoBuf.ProtoWriter.StartSubItem(item, dest);
             Write(item, dest);
-            ProtoBuf.ProtoWriter.EndSubItem(tokenVal, dest);
+            ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
     }
         ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
@@ -238,31 +233,30 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// by the StatisticsSessionInfo overload.
     /// </summary>
     private static Elsarex.Net.Protocol.SStatisticsSession Read(Elsarex.Net.Protocol.SStatisticsSession instance, ProtoBuf.ProtoReader source) {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0) {
-            switch (num) {
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+            switch (fieldNumber) {
                 case 1: {
                     if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SStatisticsSession(), source);
-                    System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo> tmpVal2;
-                    tmpVal2 = instance.sessions;
+                    System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo> sessions;
+                    sessions = instance.sessions;
                     // A fresh list stands in when sessions is null, so the loop below always has a
                     // target to add to.
-                    if (tmpVal2 is null) tmpVal2 = new System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo>();
-                    int subNum;
+                    if (sessions is null) sessions = new System.Collections.Generic.List<Elsarex.Net.Protocol.StatisticsSessionInfo>();
+                    int repeatedFieldNumber;
                     // The current field number is remembered so the do/while can consume
                     // back-to-back entries with that same number without returning to the outer
                     // switch.
-                    subNum = source.FieldNumber;
+                    repeatedFieldNumber = source.FieldNumber;
                     do {
-                        var tmpIns = tmpVal2;
-                        var tmpToken = ProtoBuf.ProtoReader.StartSubItem(source);
+                        var token = ProtoBuf.ProtoReader.StartSubItem(source);
                         // Each element starts from default (null), so every wire entry becomes a
                         // new object and is never merged into an existing element.
-                        var tmp = Read(default(Elsarex.Net.Protocol.StatisticsSessionInfo), source);
-                        ProtoBuf.ProtoReader.EndSubItem(tmpToken, source);
-                        // TryReadFieldHeader advances only when the next key carries subNum. Any
-                        // other key is left for the outer loop to handle.
-                        tmpIns.Add(tmp); } while (source.TryReadFieldHeader(subNum));
+                        var item = Read(default(Elsarex.Net.Protocol.StatisticsSessionInfo), source);
+                        ProtoBuf.ProtoReader.EndSubItem(token, source);
+                        // TryReadFieldHeader advances only when the next key carries
+                        // repeatedFieldNumber. Any other key is left for the outer loop to handle.
+                        sessions.Add(item); } while (source.TryReadFieldHeader(repeatedFieldNumber));
                     continue; }
             }
             if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SStatisticsSession(), source);
@@ -277,20 +271,20 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// </summary>
     private static void Write(Elsarex.Net.Protocol.StatisticsSessionInfo instance, ProtoBuf.ProtoWriter dest) {
         if (instance.GetType() != typeof(Elsarex.Net.Protocol.StatisticsSessionInfo)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.StatisticsSessionInfo), instance.GetType());
-        long tmpVal;
-        tmpVal = instance.sessionStartTime;
+        long sessionStartTime;
+        sessionStartTime = instance.sessionStartTime;
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
-        ProtoBuf.ProtoWriter.WriteInt64(tmpVal, dest);
-        long tmpVal2;
-        tmpVal2 = instance.sessionEndTime;
+        ProtoBuf.ProtoWriter.WriteInt64(sessionStartTime, dest);
+        long sessionEndTime;
+        sessionEndTime = instance.sessionEndTime;
         ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, dest);
-        ProtoBuf.ProtoWriter.WriteInt64(tmpVal2, dest);
-        Elsarex.Net.Protocol.ClientPlatformInfo tmpVal3; tmpVal3 = instance.clientInfo;
-        if (tmpVal3 is null) { } else {
+        ProtoBuf.ProtoWriter.WriteInt64(sessionEndTime, dest);
+        Elsarex.Net.Protocol.ClientPlatformInfo clientInfo; clientInfo = instance.clientInfo;
+        if (clientInfo is null) { } else {
         ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, dest);
-        var tokenVal = ProtoBuf.ProtoWriter.StartSubItem(tmpVal3, dest);
-        Write(tmpVal3, dest);
-        ProtoBuf.ProtoWriter.EndSubItem(tokenVal, dest);
+        var token = ProtoBuf.ProtoWriter.StartSubItem(clientInfo, dest);
+        Write(clientInfo, dest);
+        ProtoBuf.ProtoWriter.EndSubItem(token, dest);
     }
         ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
@@ -299,9 +293,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// through its own Read overload.
     /// </summary>
     private static Elsarex.Net.Protocol.StatisticsSessionInfo Read(Elsarex.Net.Protocol.StatisticsSessionInfo instance, ProtoBuf.ProtoReader source) {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0) {
-            switch (num) {
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+            switch (fieldNumber) {
                 case 1:
                     if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.StatisticsSessionInfo(), source);
                     instance.sessionStartTime = source.ReadInt64(); continue;
@@ -310,14 +304,13 @@ public sealed partial class ProtocolSerializer : TypeModel {
                     instance.sessionEndTime = source.ReadInt64(); continue;
                 case 3:
                     { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.StatisticsSessionInfo(), source);
-                    Elsarex.Net.Protocol.StatisticsSessionInfo tmpIns = instance;
                     // Passing the current clientInfo lets a repeated field 3 add to the same
                     // object instead of replacing it.
-                    var tmpValue2 = instance.clientInfo;
-                    var tmpToken2 = ProtoBuf.ProtoReader.StartSubItem(source);
-                    var tmp2 = Read(tmpValue2, source);
-                    ProtoBuf.ProtoReader.EndSubItem(tmpToken2, source);
-                    if (tmp2 is not null) tmpIns.clientInfo = tmp2;
+                    var current = instance.clientInfo;
+                    var token = ProtoBuf.ProtoReader.StartSubItem(source);
+                    var value = Read(current, source);
+                    ProtoBuf.ProtoReader.EndSubItem(token, source);
+                    if (value is not null) instance.clientInfo = value;
                     else { } 
                     continue; }
             }
@@ -333,19 +326,19 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// </summary>
     private static void Write(Elsarex.Net.Protocol.SUpdate instance, ProtoBuf.ProtoWriter dest) {
         if (instance.GetType() != typeof(Elsarex.Net.Protocol.SUpdate)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.SUpdate), instance.GetType());
-        bool tmpVal;
-        tmpVal = instance.upd;
+        bool upd;
+        upd = instance.upd;
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
-        ProtoBuf.ProtoWriter.WriteBoolean(tmpVal, dest);
+        ProtoBuf.ProtoWriter.WriteBoolean(upd, dest);
         ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
     /// <summary>
     /// A missing field 1 leaves upd at its prior value, or at false for a newly created object.
     /// </summary>
     private static Elsarex.Net.Protocol.SUpdate Read(Elsarex.Net.Protocol.SUpdate instance, ProtoBuf.ProtoReader source) {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0) {
-            switch (num) {
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+            switch (fieldNumber) {
                 case 1:
                     if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.SUpdate(), source);
                     instance.upd = source.ReadBoolean(); continue;
@@ -360,9 +353,9 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// No subtype check and no extension data apply here, because the enum value itself is the
     /// payload. Field header 1 with key 8 is written, followed by the enum's integer.
     /// </summary>
-    private static void Write(Elsarex.Net.Protocol.WrongPacket instance, ProtoBuf.ProtoWriter dest) {
+    private static void Write(Elsarex.Net.Protocol.WrongPacket value, ProtoBuf.ProtoWriter dest) {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
-        switch (instance) {
+        switch (value) {
             case Elsarex.Net.Protocol.WrongPacket.ALREADY_AUTHORIZED:
                 ProtoBuf.ProtoWriter.WriteInt32((int) Elsarex.Net.Protocol.WrongPacket.ALREADY_AUTHORIZED, dest);
                 break;
@@ -405,7 +398,7 @@ public sealed partial class ProtocolSerializer : TypeModel {
             // Values outside the thirteen named members throw after the field key has been
             // written.
             default:
-                ProtoBuf.ProtoWriter.ThrowEnumException(dest, instance);
+                ProtoBuf.ProtoWriter.ThrowEnumException(dest, value);
                 break;
         }
     }
@@ -413,12 +406,12 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// Reads a single integer with no field-header loop and ignores the incoming instance entirely.
     /// Any integer outside the named members throws rather than mapping to a default.
     /// </summary>
-    private static Elsarex.Net.Protocol.WrongPacket Read(Elsarex.Net.Protocol.WrongPacket instance, ProtoBuf.ProtoReader source) {
+    private static Elsarex.Net.Protocol.WrongPacket Read(Elsarex.Net.Protocol.WrongPacket value, ProtoBuf.ProtoReader source) {
         // Starts at the enum's default, but every path that returns has assigned a named member,
         // because the default case throws.
         Elsarex.Net.Protocol.WrongPacket result = default;
-        int value = source.ReadInt32();
-        switch (value) {
+        int enumValue = source.ReadInt32();
+        switch (enumValue) {
             case (int) Elsarex.Net.Protocol.WrongPacket.ALREADY_AUTHORIZED:
                 result = Elsarex.Net.Protocol.WrongPacket.ALREADY_AUTHORIZED;
                 break;
@@ -459,7 +452,7 @@ public sealed partial class ProtocolSerializer : TypeModel {
                 result = Elsarex.Net.Protocol.WrongPacket.NOT_IN_GAME;
                 break;
             default:
-                source.ThrowEnumException(typeof(Elsarex.Net.Protocol.WrongPacket), value);
+                source.ThrowEnumException(typeof(Elsarex.Net.Protocol.WrongPacket), enumValue);
                 break;
         }
         return result;
@@ -470,11 +463,11 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// </summary>
     private static void Write(Elsarex.Net.Protocol.ZippedString instance, ProtoBuf.ProtoWriter dest) {
         if (instance.GetType() != typeof(Elsarex.Net.Protocol.ZippedString)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.ZippedString), instance.GetType());
-        byte[] tmpVal;
-        tmpVal = instance.data;
-        if (tmpVal is null) { } else {
+        byte[] data;
+        data = instance.data;
+        if (data is null) { } else {
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, dest);
-        ProtoBuf.ProtoWriter.WriteBytes(tmpVal, dest);
+        ProtoBuf.ProtoWriter.WriteBytes(data, dest);
     }
         ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
@@ -482,17 +475,16 @@ public sealed partial class ProtocolSerializer : TypeModel {
     /// The decoded bytes are kept exactly as received; no decompression happens here.
     /// </summary>
     private static Elsarex.Net.Protocol.ZippedString Read(Elsarex.Net.Protocol.ZippedString instance, ProtoBuf.ProtoReader source) {
-        int num;
-        while ((num = source.ReadFieldHeader()) > 0) {
-            switch (num) {
+        int fieldNumber;
+        while ((fieldNumber = source.ReadFieldHeader()) > 0) {
+            switch (fieldNumber) {
                 case 1:
                     { if (instance == null) ProtoBuf.ProtoReader.NoteObject(instance = new Elsarex.Net.Protocol.ZippedString(), source);
-                    Elsarex.Net.Protocol.ZippedString tmpIns = instance;
-                    byte[] tmpVal2;
+                    byte[] data;
                     // AppendBytes joins the new bytes onto any existing data array. Two field-1
                     // entries of 3 and 4 bytes therefore leave a 7-byte array.
-                    tmpVal2 = ProtoBuf.ProtoReader.AppendBytes(instance.data, source);
-                    if (tmpVal2 is not null) tmpIns.data = tmpVal2;
+                    data = ProtoBuf.ProtoReader.AppendBytes(instance.data, source);
+                    if (data is not null) instance.data = data;
                     else { } 
                     continue; }
             }
