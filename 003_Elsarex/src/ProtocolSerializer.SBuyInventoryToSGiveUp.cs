@@ -44,14 +44,14 @@ using Elsarex.Net.Protocol;
                 // The instance is created only when a field is actually seen. A caller-supplied
                 // obj is therefore filled in place, and a null obj gets a new one that NoteObject
                 // registers with the reader before its data is stored.
-                if (obj == null) { SBuyInventory tmp = new SBuyInventory(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                if (obj == null) { obj = new SBuyInventory(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                 // Appending consumes the field's payload, which keeps the reader aligned on the
                 // next header.
                 reader.AppendExtensionData(obj);
             }
             // Handles an empty message: when no field arrived and no obj was passed in, an empty
             // instance is still created and registered, so callers never receive null.
-            if (obj == null) { SBuyInventory tmp = new SBuyInventory(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SBuyInventory(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -63,12 +63,12 @@ using Elsarex.Net.Protocol;
         private static void Write(SBuySku obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SBuySku)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SBuySku), ((object)obj).GetType());
-            { string tmp = obj.productId; if (tmp != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(tmp, (writer)); } }
-            { string tmp = obj.receipt; if (tmp != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); ProtoWriter.WriteString(tmp, (writer)); } }
-            { string tmp = obj.price; if (tmp != null) { ProtoWriter.WriteFieldHeader(3, WireType.String, writer); ProtoWriter.WriteString(tmp, (writer)); } }
-            { string tmp = obj.currency; if (tmp != null) { ProtoWriter.WriteFieldHeader(4, WireType.String, writer); ProtoWriter.WriteString(tmp, (writer)); } }
-            { long tmp = obj.date; ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer); ProtoWriter.WriteInt64(tmp, (writer)); }
-            { ClientPlatformInfo tmp = obj.clientInfo; if (tmp != null) { ProtoWriter.WriteFieldHeader(6, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+            { string productId = obj.productId; if (productId != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(productId, (writer)); } }
+            { string receipt = obj.receipt; if (receipt != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); ProtoWriter.WriteString(receipt, (writer)); } }
+            { string price = obj.price; if (price != null) { ProtoWriter.WriteFieldHeader(3, WireType.String, writer); ProtoWriter.WriteString(price, (writer)); } }
+            { string currency = obj.currency; if (currency != null) { ProtoWriter.WriteFieldHeader(4, WireType.String, writer); ProtoWriter.WriteString(currency, (writer)); } }
+            { long date = obj.date; ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer); ProtoWriter.WriteInt64(date, (writer)); }
+            { ClientPlatformInfo clientInfo = obj.clientInfo; if (clientInfo != null) { ProtoWriter.WriteFieldHeader(6, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(clientInfo, (writer)); Write(clientInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         /// <summary>
@@ -89,33 +89,33 @@ using Elsarex.Net.Protocol;
                         {
                             // The creation guard is repeated in every case because any field may
                             // be the first one to arrive.
-                            if (obj == null) { SBuySku tmp = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
-                            { string tmp__ = reader.ReadString(); if (tmp__ != null) { obj.productId = tmp__; } }
+                            if (obj == null) { obj = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
+                            { string productId = reader.ReadString(); if (productId != null) { obj.productId = productId; } }
                             // The continue statement returns to the header loop; the switch has no
                             // break paths.
                             continue;
                         }
                     case 2:
                         {
-                            if (obj == null) { SBuySku tmp = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
-                            { string tmp__ = reader.ReadString(); if (tmp__ != null) { obj.receipt = tmp__; } }
+                            if (obj == null) { obj = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
+                            { string receipt = reader.ReadString(); if (receipt != null) { obj.receipt = receipt; } }
                             continue;
                         }
                     case 3:
                         {
-                            if (obj == null) { SBuySku tmp = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
-                            { string tmp__ = reader.ReadString(); if (tmp__ != null) { obj.price = tmp__; } }
+                            if (obj == null) { obj = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
+                            { string price = reader.ReadString(); if (price != null) { obj.price = price; } }
                             continue;
                         }
                     case 4:
                         {
-                            if (obj == null) { SBuySku tmp = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
-                            { string tmp__ = reader.ReadString(); if (tmp__ != null) { obj.currency = tmp__; } }
+                            if (obj == null) { obj = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
+                            { string currency = reader.ReadString(); if (currency != null) { obj.currency = currency; } }
                             continue;
                         }
                     case 5:
                         {
-                            if (obj == null) { SBuySku tmp = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             // Read as a signed 64-bit varint, mirroring WriteInt64; a negative
                             // date takes ten bytes on the wire.
                             obj.date = reader.ReadInt64();
@@ -123,33 +123,33 @@ using Elsarex.Net.Protocol;
                         }
                     case 6:
                         {
-                            if (obj == null) { SBuySku tmp = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             {
                                 // The current clientInfo is passed in, so a second field 6 in the
                                 // same stream merges into the existing object rather than
                                 // replacing it.
-                                var tmp__ = obj.clientInfo;
+                                var clientInfo = obj.clientInfo;
                                 // StartSubItem reads the length prefix and bounds the reader, so
                                 // the nested header loop stops at the end of the embedded message
                                 // rather than the outer one.
                                 SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                                tmp__ = Read(tmp__, reader);
+                                clientInfo = Read(clientInfo, reader);
                                 // EndSubItem restores the outer message's bounds and must run
                                 // before the next outer header is read.
                                 global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
                                 // The member is assigned only when a value came back from the
                                 // nested read.
-                                if (tmp__ != null) { obj.clientInfo = tmp__; }
+                                if (clientInfo != null) { obj.clientInfo = clientInfo; }
                             }
                             continue;
                         }
                     // Unknown field numbers land here and are kept on the object; Write(SBuySku)
                     // re-emits them after fields 1 to 6.
-                    default: { if (obj == null) { SBuySku tmp = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
             // For an empty message the result carries null strings, a date of 0 and no clientInfo.
-            if (obj == null) { SBuySku tmp = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SBuySku(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -160,7 +160,7 @@ using Elsarex.Net.Protocol;
         private static void Write(SCheatReceiveItem obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SCheatReceiveItem)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SCheatReceiveItem), ((object)obj).GetType());
-            { int tmp = obj.prototypeId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(tmp, (writer)); }
+            { int prototypeId = obj.prototypeId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(prototypeId, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         private static SCheatReceiveItem Read(SCheatReceiveItem obj, global::ProtoBuf.ProtoReader reader)
@@ -172,16 +172,16 @@ using Elsarex.Net.Protocol;
                 {
                     case 1:
                         {
-                            if (obj == null) { SCheatReceiveItem tmp = new SCheatReceiveItem(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SCheatReceiveItem(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             // Read with ReadInt32 to mirror the int32 encoding used by Write.
                             obj.prototypeId = reader.ReadInt32();
                             continue;
                         }
                     // Any field other than 1 is preserved as extension data.
-                    default: { if (obj == null) { SCheatReceiveItem tmp = new SCheatReceiveItem(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SCheatReceiveItem(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
-            if (obj == null) { SCheatReceiveItem tmp = new SCheatReceiveItem(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SCheatReceiveItem(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -191,7 +191,7 @@ using Elsarex.Net.Protocol;
         private static void Write(SExitPvP obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SExitPvP)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SExitPvP), ((object)obj).GetType());
-            { bool tmp = obj.dontWaitForOpponent; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(tmp, (writer)); }
+            { bool dontWaitForOpponent = obj.dontWaitForOpponent; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(dontWaitForOpponent, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         private static SExitPvP Read(SExitPvP obj, global::ProtoBuf.ProtoReader reader)
@@ -203,16 +203,16 @@ using Elsarex.Net.Protocol;
                 {
                     case 1:
                         {
-                            if (obj == null) { SExitPvP tmp = new SExitPvP(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SExitPvP(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             // Setting the member directly means a repeated field 1 leaves the last
                             // value read.
                             obj.dontWaitForOpponent = reader.ReadBoolean();
                             continue;
                         }
-                    default: { if (obj == null) { SExitPvP tmp = new SExitPvP(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SExitPvP(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
-            if (obj == null) { SExitPvP tmp = new SExitPvP(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SExitPvP(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -222,12 +222,12 @@ using Elsarex.Net.Protocol;
         private static void Write(SFacebookPlayer obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SFacebookPlayer)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFacebookPlayer), ((object)obj).GetType());
-            { string tmp = obj.userAccessToken; if (tmp != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(tmp, (writer)); } }
+            { string userAccessToken = obj.userAccessToken; if (userAccessToken != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(userAccessToken, (writer)); } }
             // Presence of field 2 is governed by the flag, not only by the value: with
             // appIdSpecified false, even a non-null appId is left out.
             if (obj.appIdSpecified)
-            { string tmp = obj.appId; if (tmp != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); ProtoWriter.WriteString(tmp, (writer)); } }
-            { LocaleInfo tmp = obj.localeInfo; if (tmp != null) { ProtoWriter.WriteFieldHeader(3, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+            { string appId = obj.appId; if (appId != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); ProtoWriter.WriteString(appId, (writer)); } }
+            { LocaleInfo localeInfo = obj.localeInfo; if (localeInfo != null) { ProtoWriter.WriteFieldHeader(3, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(localeInfo, (writer)); Write(localeInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         private static SFacebookPlayer Read(SFacebookPlayer obj, global::ProtoBuf.ProtoReader reader)
@@ -239,14 +239,14 @@ using Elsarex.Net.Protocol;
                 {
                     case 1:
                         {
-                            if (obj == null) { SFacebookPlayer tmp = new SFacebookPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
-                            { string tmp__ = reader.ReadString(); if (tmp__ != null) { obj.userAccessToken = tmp__; } }
+                            if (obj == null) { obj = new SFacebookPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
+                            { string userAccessToken = reader.ReadString(); if (userAccessToken != null) { obj.userAccessToken = userAccessToken; } }
                             continue;
                         }
                     case 2:
                         {
-                            if (obj == null) { SFacebookPlayer tmp = new SFacebookPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
-                            { string tmp__ = reader.ReadString(); if (tmp__ != null) { obj.appId = tmp__; } }
+                            if (obj == null) { obj = new SFacebookPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
+                            { string appId = reader.ReadString(); if (appId != null) { obj.appId = appId; } }
                             // The flag is raised whenever field 2 is read, so a decoded message
                             // re-encodes appId. A message without field 2 leaves the flag as it
                             // was on obj.
@@ -255,26 +255,26 @@ using Elsarex.Net.Protocol;
                         }
                     case 3:
                         {
-                            if (obj == null) { SFacebookPlayer tmp = new SFacebookPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SFacebookPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             {
                                 // The same merge-into-existing pattern as the other nested fields
                                 // applies: the current localeInfo is handed to the LocaleInfo
                                 // overload of Read.
-                                var tmp__ = obj.localeInfo;
+                                var localeInfo = obj.localeInfo;
                                 // The sub-item bounds keep the nested reader inside field 3's
                                 // length prefix.
                                 SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                                tmp__ = Read(tmp__, reader);
+                                localeInfo = Read(localeInfo, reader);
                                 global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
                                 // localeInfo is replaced only with a non-null result.
-                                if (tmp__ != null) { obj.localeInfo = tmp__; }
+                                if (localeInfo != null) { obj.localeInfo = localeInfo; }
                             }
                             continue;
                         }
-                    default: { if (obj == null) { SFacebookPlayer tmp = new SFacebookPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SFacebookPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
-            if (obj == null) { SFacebookPlayer tmp = new SFacebookPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SFacebookPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -284,8 +284,8 @@ using Elsarex.Net.Protocol;
         private static void Write(SFakeEndPvP obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SFakeEndPvP)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeEndPvP), ((object)obj).GetType());
-            { bool tmp = obj.win; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(tmp, (writer)); }
-            { bool tmp = obj.surrend; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(tmp, (writer)); }
+            { bool win = obj.win; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(win, (writer)); }
+            { bool surrend = obj.surrend; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(surrend, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         private static SFakeEndPvP Read(SFakeEndPvP obj, global::ProtoBuf.ProtoReader reader)
@@ -297,7 +297,7 @@ using Elsarex.Net.Protocol;
                 {
                     case 1:
                         {
-                            if (obj == null) { SFakeEndPvP tmp = new SFakeEndPvP(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SFakeEndPvP(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             // Field 1 maps to win and field 2 to surrend; swapping the numbers
                             // here without changing Write would invert the two flags on decode.
                             obj.win = reader.ReadBoolean();
@@ -305,14 +305,14 @@ using Elsarex.Net.Protocol;
                         }
                     case 2:
                         {
-                            if (obj == null) { SFakeEndPvP tmp = new SFakeEndPvP(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SFakeEndPvP(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             obj.surrend = reader.ReadBoolean();
                             continue;
                         }
-                    default: { if (obj == null) { SFakeEndPvP tmp = new SFakeEndPvP(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SFakeEndPvP(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
-            if (obj == null) { SFakeEndPvP tmp = new SFakeEndPvP(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SFakeEndPvP(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -322,7 +322,7 @@ using Elsarex.Net.Protocol;
         private static void Write(SFakeMove obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SFakeMove)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeMove), ((object)obj).GetType());
-            { RuneMovement tmp = obj.move; if (tmp != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+            { RuneMovement move = obj.move; if (move != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(move, (writer)); Write(move, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         private static SFakeMove Read(SFakeMove obj, global::ProtoBuf.ProtoReader reader)
@@ -334,26 +334,26 @@ using Elsarex.Net.Protocol;
                 {
                     case 1:
                         {
-                            if (obj == null) { SFakeMove tmp = new SFakeMove(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SFakeMove(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             {
                                 // The existing move, possibly null, is passed down, so repeated
                                 // field 1 entries merge into one RuneMovement.
-                                var tmp__ = obj.move;
+                                var move = obj.move;
                                 // The length prefix read here bounds the nested RuneMovement read.
                                 SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                                tmp__ = Read(tmp__, reader);
+                                move = Read(move, reader);
                                 // EndSubItem returns the reader to this message's bounds before
                                 // the loop reads the next header.
                                 global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                                if (tmp__ != null) { obj.move = tmp__; }
+                                if (move != null) { obj.move = move; }
                             }
                             continue;
                         }
                     // Unknown fields are kept alongside move and written back after it.
-                    default: { if (obj == null) { SFakeMove tmp = new SFakeMove(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SFakeMove(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
-            if (obj == null) { SFakeMove tmp = new SFakeMove(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SFakeMove(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -362,7 +362,7 @@ using Elsarex.Net.Protocol;
         private static void Write(SFakePvPRestore obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SFakePvPRestore)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakePvPRestore), ((object)obj).GetType());
-            { bool tmp = obj.restore; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(tmp, (writer)); }
+            { bool restore = obj.restore; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(restore, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         private static SFakePvPRestore Read(SFakePvPRestore obj, global::ProtoBuf.ProtoReader reader)
@@ -374,15 +374,15 @@ using Elsarex.Net.Protocol;
                 {
                     case 1:
                         {
-                            if (obj == null) { SFakePvPRestore tmp = new SFakePvPRestore(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SFakePvPRestore(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             // The value is read as a varint boolean; the last occurrence wins.
                             obj.restore = reader.ReadBoolean();
                             continue;
                         }
-                    default: { if (obj == null) { SFakePvPRestore tmp = new SFakePvPRestore(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SFakePvPRestore(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
-            if (obj == null) { SFakePvPRestore tmp = new SFakePvPRestore(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SFakePvPRestore(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -392,7 +392,7 @@ using Elsarex.Net.Protocol;
         private static void Write(SFakeSync obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SFakeSync)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeSync), ((object)obj).GetType());
-            { bool tmp = obj.sync; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(tmp, (writer)); }
+            { bool sync = obj.sync; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(sync, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         private static SFakeSync Read(SFakeSync obj, global::ProtoBuf.ProtoReader reader)
@@ -404,16 +404,16 @@ using Elsarex.Net.Protocol;
                 {
                     case 1:
                         {
-                            if (obj == null) { SFakeSync tmp = new SFakeSync(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SFakeSync(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             // The value is assigned directly; there is no Specified flag, so
                             // absence and false decode the same way.
                             obj.sync = reader.ReadBoolean();
                             continue;
                         }
-                    default: { if (obj == null) { SFakeSync tmp = new SFakeSync(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SFakeSync(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
-            if (obj == null) { SFakeSync tmp = new SFakeSync(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SFakeSync(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -423,7 +423,7 @@ using Elsarex.Net.Protocol;
         private static void Write(SGameLoaded obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SGameLoaded)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGameLoaded), ((object)obj).GetType());
-            { bool tmp = obj.loaded; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(tmp, (writer)); }
+            { bool loaded = obj.loaded; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(loaded, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         private static SGameLoaded Read(SGameLoaded obj, global::ProtoBuf.ProtoReader reader)
@@ -435,16 +435,16 @@ using Elsarex.Net.Protocol;
                 {
                     case 1:
                         {
-                            if (obj == null) { SGameLoaded tmp = new SGameLoaded(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SGameLoaded(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             // When field 1 is missing from the input, loaded keeps whatever value
                             // obj already had, or the type default for a fresh instance.
                             obj.loaded = reader.ReadBoolean();
                             continue;
                         }
-                    default: { if (obj == null) { SGameLoaded tmp = new SGameLoaded(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SGameLoaded(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
-            if (obj == null) { SGameLoaded tmp = new SGameLoaded(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SGameLoaded(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -455,8 +455,8 @@ using Elsarex.Net.Protocol;
         private static void Write(SGameState obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SGameState)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGameState), ((object)obj).GetType());
-            { long tmp = obj.pvpStartedMs; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt64(tmp, (writer)); }
-            { long tmp = obj.sendedMs; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteInt64(tmp, (writer)); }
+            { long pvpStartedMs = obj.pvpStartedMs; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt64(pvpStartedMs, (writer)); }
+            { long sendedMs = obj.sendedMs; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteInt64(sendedMs, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         private static SGameState Read(SGameState obj, global::ProtoBuf.ProtoReader reader)
@@ -468,7 +468,7 @@ using Elsarex.Net.Protocol;
                 {
                     case 1:
                         {
-                            if (obj == null) { SGameState tmp = new SGameState(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SGameState(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             // Field 1 is pvpStartedMs and field 2 is sendedMs; both use ReadInt64
                             // to match the signed 64-bit encoding.
                             obj.pvpStartedMs = reader.ReadInt64();
@@ -476,16 +476,16 @@ using Elsarex.Net.Protocol;
                         }
                     case 2:
                         {
-                            if (obj == null) { SGameState tmp = new SGameState(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SGameState(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             // Since both values are signed, a negative value round-trips but takes
                             // ten bytes on the wire.
                             obj.sendedMs = reader.ReadInt64();
                             continue;
                         }
-                    default: { if (obj == null) { SGameState tmp = new SGameState(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SGameState(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
-            if (obj == null) { SGameState tmp = new SGameState(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SGameState(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
         /// <summary>
@@ -495,7 +495,7 @@ using Elsarex.Net.Protocol;
         private static void Write(SGiveUp obj, global::ProtoBuf.ProtoWriter writer)
         {
             if (object.ReferenceEquals(((object)obj).GetType(), typeof(SGiveUp)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGiveUp), ((object)obj).GetType());
-            { bool tmp = obj.giveUp; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(tmp, (writer)); }
+            { bool giveUp = obj.giveUp; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(giveUp, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
         private static SGiveUp Read(SGiveUp obj, global::ProtoBuf.ProtoReader reader)
@@ -510,16 +510,16 @@ using Elsarex.Net.Protocol;
                     // Write(SGiveUp).
                     case 2:
                         {
-                            if (obj == null) { SGiveUp tmp = new SGiveUp(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                            if (obj == null) { obj = new SGiveUp(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                             // The last occurrence of field 2 determines giveUp.
                             obj.giveUp = reader.ReadBoolean();
                             continue;
                         }
-                    default: { if (obj == null) { SGiveUp tmp = new SGiveUp(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                    default: { if (obj == null) { obj = new SGiveUp(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
                 }
             }
             // An empty message still yields a registered instance with giveUp at its default.
-            if (obj == null) { SGiveUp tmp = new SGiveUp(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+            if (obj == null) { obj = new SGiveUp(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
             return obj;
         }
 

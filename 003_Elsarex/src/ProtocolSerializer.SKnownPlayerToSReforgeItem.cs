@@ -19,11 +19,11 @@ public sealed partial class ProtocolSerializer : TypeModel
     private static void Write(SKnownPlayer obj, global::ProtoBuf.ProtoWriter writer)
     {
         if (object.ReferenceEquals(((object)obj).GetType(), typeof(SKnownPlayer)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SKnownPlayer), ((object)obj).GetType());
-        { string tmp = obj.secureId; if (tmp != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(tmp, (writer)); } }
-        { LocaleInfo tmp = obj.localeInfo; if (tmp != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        { ClientPlatformInfo tmp = obj.clientInfo; if (tmp != null) { ProtoWriter.WriteFieldHeader(3, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        { PlayerInfo tmp = obj.playerInfo; if (tmp != null) { ProtoWriter.WriteFieldHeader(4, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        { var list = obj.configs; if (list != null) { foreach (string tmp in list) { ProtoWriter.WriteFieldHeader(5, WireType.String, writer); ProtoWriter.WriteString(tmp, (writer)); } } }
+        { string secureId = obj.secureId; if (secureId != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(secureId, (writer)); } }
+        { LocaleInfo localeInfo = obj.localeInfo; if (localeInfo != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(localeInfo, (writer)); Write(localeInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { ClientPlatformInfo clientInfo = obj.clientInfo; if (clientInfo != null) { ProtoWriter.WriteFieldHeader(3, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(clientInfo, (writer)); Write(clientInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { PlayerInfo playerInfo = obj.playerInfo; if (playerInfo != null) { ProtoWriter.WriteFieldHeader(4, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(playerInfo, (writer)); Write(playerInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { var list = obj.configs; if (list != null) { foreach (string config in list) { ProtoWriter.WriteFieldHeader(5, WireType.String, writer); ProtoWriter.WriteString(config, (writer)); } } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
     private static SKnownPlayer Read(SKnownPlayer obj, global::ProtoBuf.ProtoReader reader)
@@ -35,57 +35,57 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 case 1:
                     {
-                        if (obj == null) { SKnownPlayer tmp = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
-                        { string tmp__ = reader.ReadString(); if (tmp__ != null) { obj.secureId = tmp__; } }
+                        if (obj == null) { obj = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
+                        { string secureId = reader.ReadString(); if (secureId != null) { obj.secureId = secureId; } }
                         continue;
                     }
                 case 2:
                     {
-                        if (obj == null) { SKnownPlayer tmp = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.localeInfo;
+                            var localeInfo = obj.localeInfo;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            localeInfo = Read(localeInfo, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.localeInfo = tmp__; }
+                            if (localeInfo != null) { obj.localeInfo = localeInfo; }
                         }
                         continue;
                     }
                 case 3:
                     {
-                        if (obj == null) { SKnownPlayer tmp = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.clientInfo;
+                            var clientInfo = obj.clientInfo;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            clientInfo = Read(clientInfo, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.clientInfo = tmp__; }
+                            if (clientInfo != null) { obj.clientInfo = clientInfo; }
                         }
                         continue;
                     }
                 case 4:
                     {
-                        if (obj == null) { SKnownPlayer tmp = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.playerInfo;
+                            var playerInfo = obj.playerInfo;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            playerInfo = Read(playerInfo, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.playerInfo = tmp__; }
+                            if (playerInfo != null) { obj.playerInfo = playerInfo; }
                         }
                         continue;
                     }
                 case 5:
                     {
-                        if (obj == null) { SKnownPlayer tmp = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         // configs has no setter, so entries are added to the list the object already holds.
                         obj.configs.Add(reader.ReadString());
                         continue;
                     }
-                default: { if (obj == null) { SKnownPlayer tmp = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                default: { if (obj == null) { obj = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
             }
         }
-        if (obj == null) { SKnownPlayer tmp = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+        if (obj == null) { obj = new SKnownPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
         return obj;
     }
     /// <summary>
@@ -94,8 +94,8 @@ public sealed partial class ProtocolSerializer : TypeModel
     private static void Write(Slot obj, global::ProtoBuf.ProtoWriter writer)
     {
         if (object.ReferenceEquals(((object)obj).GetType(), typeof(Slot)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(Slot), ((object)obj).GetType());
-        { int tmp = obj.slotId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(tmp, (writer)); }
-        { Item tmp = obj.item; if (tmp != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { int slotId = obj.slotId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(slotId, (writer)); }
+        { Item item = obj.item; if (item != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(item, (writer)); Write(item, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
     private static Slot Read(Slot obj, global::ProtoBuf.ProtoReader reader)
@@ -107,26 +107,26 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 case 1:
                     {
-                        if (obj == null) { Slot tmp = new Slot(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new Slot(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         obj.slotId = reader.ReadInt32();
                         continue;
                     }
                 case 2:
                     {
-                        if (obj == null) { Slot tmp = new Slot(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new Slot(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.item;
+                            var item = obj.item;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            item = Read(item, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.item = tmp__; }
+                            if (item != null) { obj.item = item; }
                         }
                         continue;
                     }
-                default: { if (obj == null) { Slot tmp = new Slot(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                default: { if (obj == null) { obj = new Slot(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
             }
         }
-        if (obj == null) { Slot tmp = new Slot(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+        if (obj == null) { obj = new Slot(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
         return obj;
     }
     /// <summary>
@@ -135,7 +135,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     private static void Write(SMove obj, global::ProtoBuf.ProtoWriter writer)
     {
         if (object.ReferenceEquals(((object)obj).GetType(), typeof(SMove)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SMove), ((object)obj).GetType());
-        { RuneMovement tmp = obj.move; if (tmp != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { RuneMovement move = obj.move; if (move != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(move, (writer)); Write(move, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
     private static SMove Read(SMove obj, global::ProtoBuf.ProtoReader reader)
@@ -147,20 +147,20 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 case 1:
                     {
-                        if (obj == null) { SMove tmp = new SMove(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SMove(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.move;
+                            var move = obj.move;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            move = Read(move, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.move = tmp__; }
+                            if (move != null) { obj.move = move; }
                         }
                         continue;
                     }
-                default: { if (obj == null) { SMove tmp = new SMove(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                default: { if (obj == null) { obj = new SMove(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
             }
         }
-        if (obj == null) { SMove tmp = new SMove(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+        if (obj == null) { obj = new SMove(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
         return obj;
     }
     /// <summary>
@@ -170,11 +170,11 @@ public sealed partial class ProtocolSerializer : TypeModel
     private static void Write(SNewPlayer obj, global::ProtoBuf.ProtoWriter writer)
     {
         if (object.ReferenceEquals(((object)obj).GetType(), typeof(SNewPlayer)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SNewPlayer), ((object)obj).GetType());
-        { LocaleInfo tmp = obj.localeInfo; if (tmp != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        { PlayerInfo tmp = obj.playerInfo; if (tmp != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        { long tmp = obj.firstDate; ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer); ProtoWriter.WriteInt64(tmp, (writer)); }
-        { ClientPlatformInfo tmp = obj.clientInfo; if (tmp != null) { ProtoWriter.WriteFieldHeader(4, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        { var list = obj.configs; if (list != null) { foreach (string tmp in list) { ProtoWriter.WriteFieldHeader(5, WireType.String, writer); ProtoWriter.WriteString(tmp, (writer)); } } }
+        { LocaleInfo localeInfo = obj.localeInfo; if (localeInfo != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(localeInfo, (writer)); Write(localeInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { PlayerInfo playerInfo = obj.playerInfo; if (playerInfo != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(playerInfo, (writer)); Write(playerInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { long firstDate = obj.firstDate; ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer); ProtoWriter.WriteInt64(firstDate, (writer)); }
+        { ClientPlatformInfo clientInfo = obj.clientInfo; if (clientInfo != null) { ProtoWriter.WriteFieldHeader(4, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(clientInfo, (writer)); Write(clientInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { var list = obj.configs; if (list != null) { foreach (string config in list) { ProtoWriter.WriteFieldHeader(5, WireType.String, writer); ProtoWriter.WriteString(config, (writer)); } } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
     private static SNewPlayer Read(SNewPlayer obj, global::ProtoBuf.ProtoReader reader)
@@ -186,57 +186,57 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 case 1:
                     {
-                        if (obj == null) { SNewPlayer tmp = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.localeInfo;
+                            var localeInfo = obj.localeInfo;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            localeInfo = Read(localeInfo, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.localeInfo = tmp__; }
+                            if (localeInfo != null) { obj.localeInfo = localeInfo; }
                         }
                         continue;
                     }
                 case 2:
                     {
-                        if (obj == null) { SNewPlayer tmp = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.playerInfo;
+                            var playerInfo = obj.playerInfo;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            playerInfo = Read(playerInfo, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.playerInfo = tmp__; }
+                            if (playerInfo != null) { obj.playerInfo = playerInfo; }
                         }
                         continue;
                     }
                 case 3:
                     {
-                        if (obj == null) { SNewPlayer tmp = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         obj.firstDate = reader.ReadInt64();
                         continue;
                     }
                 case 4:
                     {
-                        if (obj == null) { SNewPlayer tmp = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.clientInfo;
+                            var clientInfo = obj.clientInfo;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            clientInfo = Read(clientInfo, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.clientInfo = tmp__; }
+                            if (clientInfo != null) { obj.clientInfo = clientInfo; }
                         }
                         continue;
                     }
                 case 5:
                     {
-                        if (obj == null) { SNewPlayer tmp = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         // configs has no setter, so entries are added to the list the object already holds.
                         obj.configs.Add(reader.ReadString());
                         continue;
                     }
-                default: { if (obj == null) { SNewPlayer tmp = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                default: { if (obj == null) { obj = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
             }
         }
-        if (obj == null) { SNewPlayer tmp = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+        if (obj == null) { obj = new SNewPlayer(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
         return obj;
     }
     /// <summary>
@@ -246,8 +246,8 @@ public sealed partial class ProtocolSerializer : TypeModel
     private static void Write(SPing obj, global::ProtoBuf.ProtoWriter writer)
     {
         if (object.ReferenceEquals(((object)obj).GetType(), typeof(SPing)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SPing), ((object)obj).GetType());
-        { string tmp = obj.clientBuild; if (tmp != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(tmp, (writer)); } }
-        if (obj.serverStateSpecified) { bool tmp = obj.serverState; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(tmp, (writer)); }
+        { string clientBuild = obj.clientBuild; if (clientBuild != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(clientBuild, (writer)); } }
+        if (obj.serverStateSpecified) { bool serverState = obj.serverState; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(serverState, (writer)); }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
     private static SPing Read(SPing obj, global::ProtoBuf.ProtoReader reader)
@@ -259,21 +259,21 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 case 1:
                     {
-                        if (obj == null) { SPing tmp = new SPing(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
-                        { string tmp__ = reader.ReadString(); if (tmp__ != null) { obj.clientBuild = tmp__; } }
+                        if (obj == null) { obj = new SPing(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
+                        { string clientBuild = reader.ReadString(); if (clientBuild != null) { obj.clientBuild = clientBuild; } }
                         continue;
                     }
                 case 2:
                     {
-                        if (obj == null) { SPing tmp = new SPing(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SPing(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         obj.serverState = reader.ReadBoolean();
                         obj.serverStateSpecified = true;
                         continue;
                     }
-                default: { if (obj == null) { SPing tmp = new SPing(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                default: { if (obj == null) { obj = new SPing(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
             }
         }
-        if (obj == null) { SPing tmp = new SPing(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+        if (obj == null) { obj = new SPing(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
         return obj;
     }
     /// <summary>
@@ -282,7 +282,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     private static void Write(SPlayerInfo obj, global::ProtoBuf.ProtoWriter writer)
     {
         if (object.ReferenceEquals(((object)obj).GetType(), typeof(SPlayerInfo)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SPlayerInfo), ((object)obj).GetType());
-        { PlayerInfo tmp = obj.playerInfo; if (tmp != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { PlayerInfo playerInfo = obj.playerInfo; if (playerInfo != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(playerInfo, (writer)); Write(playerInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
     private static SPlayerInfo Read(SPlayerInfo obj, global::ProtoBuf.ProtoReader reader)
@@ -294,20 +294,20 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 case 1:
                     {
-                        if (obj == null) { SPlayerInfo tmp = new SPlayerInfo(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SPlayerInfo(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.playerInfo;
+                            var playerInfo = obj.playerInfo;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            playerInfo = Read(playerInfo, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.playerInfo = tmp__; }
+                            if (playerInfo != null) { obj.playerInfo = playerInfo; }
                         }
                         continue;
                     }
-                default: { if (obj == null) { SPlayerInfo tmp = new SPlayerInfo(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                default: { if (obj == null) { obj = new SPlayerInfo(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
             }
         }
-        if (obj == null) { SPlayerInfo tmp = new SPlayerInfo(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+        if (obj == null) { obj = new SPlayerInfo(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
         return obj;
     }
     /// <summary>
@@ -316,8 +316,8 @@ public sealed partial class ProtocolSerializer : TypeModel
     private static void Write(SquadMemberData obj, global::ProtoBuf.ProtoWriter writer)
     {
         if (object.ReferenceEquals(((object)obj).GetType(), typeof(SquadMemberData)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SquadMemberData), ((object)obj).GetType());
-        { int tmp = obj.positionInSquad; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(tmp, (writer)); }
-        { HeroData tmp = obj.heroData; if (tmp != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { int positionInSquad = obj.positionInSquad; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(positionInSquad, (writer)); }
+        { HeroData heroData = obj.heroData; if (heroData != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(heroData, (writer)); Write(heroData, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
     private static SquadMemberData Read(SquadMemberData obj, global::ProtoBuf.ProtoReader reader)
@@ -329,26 +329,26 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 case 1:
                     {
-                        if (obj == null) { SquadMemberData tmp = new SquadMemberData(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SquadMemberData(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         obj.positionInSquad = reader.ReadInt32();
                         continue;
                     }
                 case 2:
                     {
-                        if (obj == null) { SquadMemberData tmp = new SquadMemberData(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SquadMemberData(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.heroData;
+                            var heroData = obj.heroData;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            heroData = Read(heroData, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.heroData = tmp__; }
+                            if (heroData != null) { obj.heroData = heroData; }
                         }
                         continue;
                     }
-                default: { if (obj == null) { SquadMemberData tmp = new SquadMemberData(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                default: { if (obj == null) { obj = new SquadMemberData(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
             }
         }
-        if (obj == null) { SquadMemberData tmp = new SquadMemberData(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+        if (obj == null) { obj = new SquadMemberData(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
         return obj;
     }
     /// <summary>
@@ -357,7 +357,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     private static void Write(SReadyToFight obj, global::ProtoBuf.ProtoWriter writer)
     {
         if (object.ReferenceEquals(((object)obj).GetType(), typeof(SReadyToFight)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SReadyToFight), ((object)obj).GetType());
-        { bool tmp = obj.ready; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(tmp, (writer)); }
+        { bool ready = obj.ready; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(ready, (writer)); }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
     private static SReadyToFight Read(SReadyToFight obj, global::ProtoBuf.ProtoReader reader)
@@ -369,14 +369,14 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 case 1:
                     {
-                        if (obj == null) { SReadyToFight tmp = new SReadyToFight(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SReadyToFight(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         obj.ready = reader.ReadBoolean();
                         continue;
                     }
-                default: { if (obj == null) { SReadyToFight tmp = new SReadyToFight(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                default: { if (obj == null) { obj = new SReadyToFight(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
             }
         }
-        if (obj == null) { SReadyToFight tmp = new SReadyToFight(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+        if (obj == null) { obj = new SReadyToFight(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
         return obj;
     }
     /// <summary>
@@ -385,8 +385,8 @@ public sealed partial class ProtocolSerializer : TypeModel
     private static void Write(SReforgeItem obj, global::ProtoBuf.ProtoWriter writer)
     {
         if (object.ReferenceEquals(((object)obj).GetType(), typeof(SReforgeItem)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SReforgeItem), ((object)obj).GetType());
-        { long tmp = obj.itemId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt64(tmp, (writer)); }
-        { PlayerInfo tmp = obj.playerInfo; if (tmp != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(tmp, (writer)); Write(tmp, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
+        { long itemId = obj.itemId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt64(itemId, (writer)); }
+        { PlayerInfo playerInfo = obj.playerInfo; if (playerInfo != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(playerInfo, (writer)); Write(playerInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
     private static SReforgeItem Read(SReforgeItem obj, global::ProtoBuf.ProtoReader reader)
@@ -398,26 +398,26 @@ public sealed partial class ProtocolSerializer : TypeModel
             {
                 case 1:
                     {
-                        if (obj == null) { SReforgeItem tmp = new SReforgeItem(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SReforgeItem(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         obj.itemId = reader.ReadInt64();
                         continue;
                     }
                 case 2:
                     {
-                        if (obj == null) { SReforgeItem tmp = new SReforgeItem(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+                        if (obj == null) { obj = new SReforgeItem(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
                         {
-                            var tmp__ = obj.playerInfo;
+                            var playerInfo = obj.playerInfo;
                             SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
-                            tmp__ = Read(tmp__, reader);
+                            playerInfo = Read(playerInfo, reader);
                             global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                            if (tmp__ != null) { obj.playerInfo = tmp__; }
+                            if (playerInfo != null) { obj.playerInfo = playerInfo; }
                         }
                         continue;
                     }
-                default: { if (obj == null) { SReforgeItem tmp = new SReforgeItem(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; } reader.AppendExtensionData(obj);; continue; }
+                default: { if (obj == null) { obj = new SReforgeItem(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); } reader.AppendExtensionData(obj);; continue; }
             }
         }
-        if (obj == null) { SReforgeItem tmp = new SReforgeItem(); global::ProtoBuf.ProtoReader.NoteObject(tmp, reader); obj = tmp; }
+        if (obj == null) { obj = new SReforgeItem(); global::ProtoBuf.ProtoReader.NoteObject(obj, reader); }
         return obj;
     }
 }
