@@ -84,8 +84,8 @@ public sealed partial class ProtocolSerializer : TypeModel
     {
         // Only the exact type is accepted, because a subclass would be written without its extra
         // members; a derived instance throws instead.
-        if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.CReturnPvpQueue))
-            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CReturnPvpQueue), ((object)instance).GetType());
+        if (instance.GetType() != typeof(global::Elsarex.Net.Protocol.CReturnPvpQueue))
+            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CReturnPvpQueue), instance.GetType());
         // The flag, not the value, decides whether field 1 appears: nothing = false with the flag
         // set is still written, and with the flag clear nothing is emitted at all.
         if (instance.nothingSpecified)
@@ -134,8 +134,8 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(global::Elsarex.Net.Protocol.CSelectProfile instance, global::ProtoBuf.ProtoWriter dest)
     {
-        if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.CSelectProfile))
-            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CSelectProfile), ((object)instance).GetType());
+        if (instance.GetType() != typeof(global::Elsarex.Net.Protocol.CSelectProfile))
+            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CSelectProfile), instance.GetType());
         // A null playerInfo omits field 1 entirely; on reading, the absent field then leaves the
         // target's playerInfo as it was.
         global::Elsarex.Net.Protocol.PlayerInfo playerInfo = instance.playerInfo;
@@ -216,8 +216,8 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(global::Elsarex.Net.Protocol.CSellItem instance, global::ProtoBuf.ProtoWriter dest)
     {
-        if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.CSellItem))
-            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CSellItem), ((object)instance).GetType());
+        if (instance.GetType() != typeof(global::Elsarex.Net.Protocol.CSellItem))
+            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CSellItem), instance.GetType());
         // profileOk has no presence flag, so it is written even when false.
         bool profileOk = instance.profileOk;
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
@@ -344,8 +344,8 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(global::Elsarex.Net.Protocol.CSessionInvalid instance, global::ProtoBuf.ProtoWriter dest)
     {
-        if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.CSessionInvalid))
-            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CSessionInvalid), ((object)instance).GetType());
+        if (instance.GetType() != typeof(global::Elsarex.Net.Protocol.CSessionInvalid))
+            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CSessionInvalid), instance.GetType());
         bool needReauth = instance.needReauth;
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
         global::ProtoBuf.ProtoWriter.WriteBoolean(needReauth, dest);
@@ -384,8 +384,8 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(global::Elsarex.Net.Protocol.CStartPvP instance, global::ProtoBuf.ProtoWriter dest)
     {
-        if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.CStartPvP))
-            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CStartPvP), ((object)instance).GetType());
+        if (instance.GetType() != typeof(global::Elsarex.Net.Protocol.CStartPvP))
+            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CStartPvP), instance.GetType());
         // enemyId is written unconditionally, so 0 still takes space on the wire.
         int enemyId = instance.enemyId;
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
@@ -616,8 +616,8 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(global::Elsarex.Net.Protocol.CTimeIsOver instance, global::ProtoBuf.ProtoWriter dest)
     {
-        if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.CTimeIsOver))
-            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CTimeIsOver), ((object)instance).GetType());
+        if (instance.GetType() != typeof(global::Elsarex.Net.Protocol.CTimeIsOver))
+            global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.CTimeIsOver), instance.GetType());
         bool timeIsOver = instance.timeIsOver;
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
         global::ProtoBuf.ProtoWriter.WriteBoolean(timeIsOver, dest);

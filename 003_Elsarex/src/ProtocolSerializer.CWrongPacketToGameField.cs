@@ -56,7 +56,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
         while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
             // NoteObject registers the newly created instance with the reader before its fields
             // are assigned.
-            case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CWrongPacket(), source); }
+            case 1: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CWrongPacket(), source); }
             int enumValue = source.ReadInt32();
             // For example, wire 9 becomes WRONG_CANT_MOVE_RUNE, while 8, 0 or 15 fall to the
             // default case.
@@ -79,12 +79,12 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
                 default: source.ThrowEnumException(typeof(WrongPacket), enumValue); value.description = default(WrongPacket); break;
             }
             break;
-            default: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CWrongPacket(), source); }
+            default: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CWrongPacket(), source); }
             source.AppendExtensionData(value); break;
         }
         // An empty message has no fields, so the loop never runs. The object is created here so
         // the caller never gets null, and description keeps its default.
-        if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CWrongPacket(), source); }
+        if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CWrongPacket(), source); }
         return value;
     }
     /// <summary>
@@ -107,14 +107,14 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     private static CYouLose Read(CYouLose value, global::ProtoBuf.ProtoReader source) {
         int fieldNumber;
         while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
-            case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouLose(), source); }
+            case 1: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouLose(), source); }
             value.exp = source.ReadInt32(); break;
-            case 2: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouLose(), source); }
+            case 2: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouLose(), source); }
             value.isSurrend = source.ReadBoolean(); break;
-            default: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouLose(), source); }
+            default: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouLose(), source); }
             source.AppendExtensionData(value); break;
         }
-        if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouLose(), source); }
+        if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouLose(), source); }
         return value;
     }
     /// <summary>
@@ -147,11 +147,11 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     private static CYouWin Read(CYouWin value, global::ProtoBuf.ProtoReader source) {
         int fieldNumber;
         while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
-            case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
+            case 1: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
             value.exp = source.ReadInt32(); break;
-            case 2: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
+            case 2: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
             value.isSurrend = source.ReadBoolean(); break;
-            case 3: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
+            case 3: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
             // StartSubItem limits the reader to the reward's length, so the nested Read stops at
             // the end of the reward and does not consume the outer message.
             global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
@@ -161,10 +161,10 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
             global::ProtoBuf.ProtoReader.EndSubItem(token, source);
             if(reward != null) { value.reward = reward; }
             break;
-            default: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
+            default: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
             source.AppendExtensionData(value); break;
         }
-        if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
+        if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new CYouWin(), source); }
         return value;
     }
     /// <summary>
@@ -230,9 +230,9 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     private static FieldMove Read(FieldMove value, global::ProtoBuf.ProtoReader source) {
         int fieldNumber;
         while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
-            case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
+            case 1: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
             value.dstRow = source.ReadInt32(); break;
-            case 2: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
+            case 2: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
             global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(source);
             // The board is read between the sub-item tokens, and only a non-null result replaces
             // value.after.
@@ -240,16 +240,16 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
             global::ProtoBuf.ProtoReader.EndSubItem(token, source);
             if(after != null) { value.after = after; }
             break;
-            case 3: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
+            case 3: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
             value.srcRow = source.ReadInt32(); break;
-            case 4: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
+            case 4: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
             value.srcColumn = source.ReadInt32(); break;
-            case 5: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
+            case 5: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
             value.dstColumn = source.ReadInt32(); break;
-            default: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
+            default: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
             source.AppendExtensionData(value); break;
         }
-        if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
+        if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldMove(), source); }
         return value;
     }
     /// <summary>
@@ -275,7 +275,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
     private static FieldTest Read(FieldTest value, global::ProtoBuf.ProtoReader source) {
         int fieldNumber;
         while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
-            case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTest(), source); }
+            case 1: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTest(), source); }
             // Starts from the object's existing list, or from a new one when the object has none.
             global::System.Collections.Generic.List<FieldTestCase> tests = value.tests;
             if(tests == null) { tests = new global::System.Collections.Generic.List<FieldTestCase>(); }
@@ -289,10 +289,10 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
             // Any other header is left for the outer loop to read.
             tests.Add(item); } while(source.TryReadFieldHeader(repeatedFieldNumber));
             break;
-            default: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTest(), source); }
+            default: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTest(), source); }
             source.AppendExtensionData(value); break;
         }
-        if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTest(), source); }
+        if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTest(), source); }
         return value;
     }
     /// <summary>
@@ -336,21 +336,21 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
         while((fieldNumber = source.ReadFieldHeader()) > 0) switch(fieldNumber) {
             // The start board is read between its own tokens, and only a non-null result replaces
             // value.start, the same way as for after.
-            case 1: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
+            case 1: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
             global::ProtoBuf.SubItemToken startToken = global::ProtoBuf.ProtoReader.StartSubItem(source);
             GameField start = Read(value.start, source);
             global::ProtoBuf.ProtoReader.EndSubItem(startToken, source);
             if(start != null) { value.start = start; }
             break;
-            case 2: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
+            case 2: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
             global::ProtoBuf.SubItemToken afterToken = global::ProtoBuf.ProtoReader.StartSubItem(source);
             GameField after = Read(value.after, source);
             global::ProtoBuf.ProtoReader.EndSubItem(afterToken, source);
             if(after != null) { value.after = after; }
             break;
-            case 3: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
+            case 3: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
             value.gameNumber = source.ReadInt32(); break;
-            case 4: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
+            case 4: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
             // Uses the same repeated-field loop as the test collection reader, and each move
             // starts from a null FieldMove, so every entry is a new object.
             global::System.Collections.Generic.List<FieldMove> moves = value.moves;
@@ -361,10 +361,10 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
             global::ProtoBuf.ProtoReader.EndSubItem(token, source);
             moves.Add(item); } while(source.TryReadFieldHeader(repeatedFieldNumber));
             break;
-            default: if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
+            default: if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
             source.AppendExtensionData(value); break;
         }
-        if((object)value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
+        if(value == null) { global::ProtoBuf.ProtoReader.NoteObject(value = new FieldTestCase(), source); }
         return value;
     }
     /// <summary>

@@ -81,7 +81,7 @@ public sealed partial class ProtocolSerializer : TypeModel {
 	private static void Write(global::Elsarex.Net.Protocol.GameState instance, global::ProtoBuf.ProtoWriter dest) {
 		// Only the exact GameState type is accepted; a derived instance throws here, because this
 		// writer has no way to encode extra subtype members.
-		if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.GameState)) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.GameState), ((object)instance).GetType());
+		if (instance.GetType() != typeof(global::Elsarex.Net.Protocol.GameState)) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.GameState), instance.GetType());
 
 			// A null child is omitted entirely rather than written as an empty message, so on
 			// reading it stays absent and the reader keeps whatever value it had.
@@ -177,7 +177,7 @@ public sealed partial class ProtocolSerializer : TypeModel {
 	/// preserved unknown fields.
 	/// </summary>
 	private static void Write(global::Elsarex.Net.Protocol.Hero instance, global::ProtoBuf.ProtoWriter dest) {
-		if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.Hero)) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Hero), ((object)instance).GetType());
+		if (instance.GetType() != typeof(global::Elsarex.Net.Protocol.Hero)) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.Hero), instance.GetType());
 
 			if(instance.heroData != null) { 
 				var heroData = instance.heroData;
@@ -273,7 +273,7 @@ public sealed partial class ProtocolSerializer : TypeModel {
 	/// per slot, then preserved unknown fields.
 	/// </summary>
 	private static void Write(global::Elsarex.Net.Protocol.HeroData instance, global::ProtoBuf.ProtoWriter dest) {
-		if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.HeroData)) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.HeroData), ((object)instance).GetType());
+		if (instance.GetType() != typeof(global::Elsarex.Net.Protocol.HeroData)) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.HeroData), instance.GetType());
 
 			// id is emitted even at 0, so the reader always receives field 1 from this writer.
 			var id =  instance.id;
@@ -364,7 +364,7 @@ public sealed partial class ProtocolSerializer : TypeModel {
 	private static void Write(global::Elsarex.Net.Protocol.HeroState instance, global::ProtoBuf.ProtoWriter dest) {
 		// The exact-type check applies here as well; a subclass of HeroState throws before any
 		// bytes are written.
-		if (((object)instance).GetType() != typeof(global::Elsarex.Net.Protocol.HeroState)) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.HeroState), ((object)instance).GetType());
+		if (instance.GetType() != typeof(global::Elsarex.Net.Protocol.HeroState)) global::ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(global::Elsarex.Net.Protocol.HeroState), instance.GetType());
 
 			// Each modifier is independent; any combination may be null and is then simply left
 			// out of the output.

@@ -78,11 +78,11 @@
           case 1:
             // The instance is created lazily, on the first field seen. It is registered with the
             // reader before its contents are read, so reference tracking can resolve it.
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             instance.pvp = reader.ReadBoolean();
             continue;
           case 2:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> configs = instance.configs;
             if (configs == null) configs = new global::System.Collections.Generic.List<ZippedString>();
             int configsFieldNumber = reader.FieldNumber;
@@ -99,7 +99,7 @@
             } while (reader.TryReadFieldHeader(configsFieldNumber));
             continue;
           case 3:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> instances = instance.instances;
             if (instances == null) instances = new global::System.Collections.Generic.List<ZippedString>();
             int instancesFieldNumber = reader.FieldNumber;
@@ -111,7 +111,7 @@
             } while (reader.TryReadFieldHeader(instancesFieldNumber));
             continue;
           case 4:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> area = instance.area;
             if (area == null) area = new global::System.Collections.Generic.List<ZippedString>();
             int areaFieldNumber = reader.FieldNumber;
@@ -123,7 +123,7 @@
             } while (reader.TryReadFieldHeader(areaFieldNumber));
             continue;
           case 5:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> languages = instance.languages;
             if (languages == null) languages = new global::System.Collections.Generic.List<ZippedString>();
             int languagesFieldNumber = reader.FieldNumber;
@@ -135,7 +135,7 @@
             } while (reader.TryReadFieldHeader(languagesFieldNumber));
             continue;
           case 6:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ZippedString> localizations = instance.localizations;
             if (localizations == null) localizations = new global::System.Collections.Generic.List<ZippedString>();
             int localizationsFieldNumber = reader.FieldNumber;
@@ -149,13 +149,13 @@
           // Fields with unknown numbers are kept as extension data rather than discarded, so they
           // survive a later Write.
           default:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             reader.AppendExtensionData(instance);
             continue;
         }
       // An empty message, with no fields at all, still yields a new Init, so the caller never
       // receives null.
-      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      if (instance == null) { instance = new global::Elsarex.Net.Protocol.Init(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
       return instance;
     }
     
@@ -311,12 +311,12 @@
       while ((field = reader.ReadFieldHeader()) > 0)
         switch (field) {
           case 1:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             // If capacity appears more than once in a message, the last value read wins.
             instance.capacity = reader.ReadInt32();
             continue;
           case 2:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.Slot> slots = instance.slots;
             if (slots == null) slots = new global::System.Collections.Generic.List<Slot>();
             int repeatedFieldNumber = reader.FieldNumber;
@@ -328,11 +328,11 @@
             } while (reader.TryReadFieldHeader(repeatedFieldNumber));
             continue;
           default:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             reader.AppendExtensionData(instance);
             continue;
         }
-      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      if (instance == null) { instance = new global::Elsarex.Net.Protocol.Inventory(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
       return instance;
     }
     
@@ -380,29 +380,29 @@
       while ((field = reader.ReadFieldHeader()) > 0)
         switch (field) {
           case 1:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             instance.prototypeId = reader.ReadInt32();
             continue;
           case 2:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             instance.itemId = reader.ReadInt64();
             continue;
           case 3:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             // The Specified flag is set whenever the field is present. A received 0 therefore
             // still counts as specified and is echoed back by Write.
             instance.owningHeroId = reader.ReadInt32();
             instance.owningHeroIdSpecified = true;
             continue;
           case 4:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             instance.itemValue = reader.ReadInt32();
             // Setting the flag here keeps the presence of field 4 through a read followed by a
             // write.
             instance.itemValueSpecified = true;
             continue;
           case 5:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.Collections.Generic.List<global::Elsarex.Net.Protocol.ItemFormulaArgument> args = instance.args;
             if (args == null) args = new global::System.Collections.Generic.List<ItemFormulaArgument>();
             int repeatedFieldNumber = reader.FieldNumber;
@@ -414,11 +414,11 @@
             } while (reader.TryReadFieldHeader(repeatedFieldNumber));
             continue;
           default:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             reader.AppendExtensionData(instance);
             continue;
         }
-      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      if (instance == null) { instance = new global::Elsarex.Net.Protocol.Item(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
       return instance;
     }
     
@@ -441,21 +441,21 @@
       while ((field = reader.ReadFieldHeader()) > 0)
         switch (field) {
           case 1:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.String key = reader.ReadString();
             // A null from ReadString leaves the existing key in place instead of clearing it.
             if (key != null) instance.key = key;
             continue;
           case 2:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             instance.argumentValue = reader.ReadInt32();
             continue;
           default:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             reader.AppendExtensionData(instance);
             continue;
         }
-      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      if (instance == null) { instance = new global::Elsarex.Net.Protocol.ItemFormulaArgument(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
       return instance;
     }
     
@@ -485,7 +485,7 @@
       while ((field = reader.ReadFieldHeader()) > 0)
         switch (field) {
           case 1:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             global::System.String language = reader.ReadString();
             // A null string keeps the previous language value. The Specified flag is still raised,
             // because the field was present on the wire.
@@ -493,18 +493,18 @@
             instance.languageSpecified = true;
             continue;
           case 2:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             instance.timeZone = reader.ReadInt32();
             // The time zone is a plain Int32 varint, so negative offsets take ten bytes on the
             // wire.
             instance.timeZoneSpecified = true;
             continue;
           default:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             reader.AppendExtensionData(instance);
             continue;
         }
-      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      if (instance == null) { instance = new global::Elsarex.Net.Protocol.LocaleInfo(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
       return instance;
     }
     
@@ -526,20 +526,20 @@
       while ((field = reader.ReadFieldHeader()) > 0)
         switch (field) {
           case 1:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             // If the same field repeats, the later value overwrites the earlier one.
             instance.positive = reader.ReadInt32();
             continue;
           case 2:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             instance.negative = reader.ReadInt32();
             continue;
           default:
-            if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+            if (instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
             reader.AppendExtensionData(instance);
             continue;
         }
-      if ((object)instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
+      if (instance == null) { instance = new global::Elsarex.Net.Protocol.Modifier(); ProtoBuf.ProtoReader.NoteObject(instance, reader); }
       return instance;
     }
   }

@@ -104,7 +104,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 					// Every branch repeats this lazy creation so that whichever field comes first
 					// allocates the instance, and NoteObject registers it with the reader before
 					// any field is stored on it.
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.Rune();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -145,7 +145,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				case 2:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.Rune();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -181,7 +181,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				// which the matching Write re-emits through AppendExtensionData.
 				default:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.Rune();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -193,7 +193,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 		}
 		// An empty message reads no headers, so without this block a null obj would come back as
 		// null; here it becomes a new Rune from the parameterless constructor.
-		if((object)(obj) == null)
+		if(obj == null)
 		{
 			obj = new global::Elsarex.Net.Protocol.Rune();
 			global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -261,7 +261,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			switch(fieldNumber) {
 				case 1:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.RuneChance();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -298,7 +298,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				case 2:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.RuneChance();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -310,7 +310,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				default:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.RuneChance();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -320,7 +320,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 			}
 		}
-		if((object)(obj) == null)
+		if(obj == null)
 		{
 			obj = new global::Elsarex.Net.Protocol.RuneChance();
 			global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -386,7 +386,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			switch(fieldNumber) {
 				case 1:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.RuneMovement();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -407,7 +407,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				case 3:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.RuneMovement();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -436,7 +436,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				// Also receives field 2, since RuneMovement has no case for it.
 				default:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.RuneMovement();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -446,7 +446,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 			}
 		}
-		if((object)(obj) == null)
+		if(obj == null)
 		{
 			obj = new global::Elsarex.Net.Protocol.RuneMovement();
 			global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -574,7 +574,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			switch(fieldNumber) {
 				case 1:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.RuneWeight();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -611,7 +611,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				case 2:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.RuneWeight();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -623,7 +623,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				default:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.RuneWeight();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -633,7 +633,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 			}
 		}
-		if((object)(obj) == null)
+		if(obj == null)
 		{
 			obj = new global::Elsarex.Net.Protocol.RuneWeight();
 			global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -666,7 +666,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			switch(fieldNumber) {
 				case 1:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.SAnimationsOver();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -677,7 +677,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				default:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.SAnimationsOver();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -687,7 +687,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 			}
 		}
-		if((object)(obj) == null)
+		if(obj == null)
 		{
 			obj = new global::Elsarex.Net.Protocol.SAnimationsOver();
 			global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -731,7 +731,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			switch(fieldNumber) {
 				case 1:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.SBindFacebook();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -743,7 +743,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				case 2:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.SBindFacebook();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -757,7 +757,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				default:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.SBindFacebook();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -767,7 +767,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 			}
 		}
-		if((object)(obj) == null)
+		if(obj == null)
 		{
 			obj = new global::Elsarex.Net.Protocol.SBindFacebook();
 			global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -813,7 +813,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 			switch(fieldNumber) {
 				case 1:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.SBuyChest();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -823,7 +823,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				case 2:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.SBuyChest();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -841,7 +841,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 				}
 				default:
 				{
-					if((object)(obj) == null)
+					if(obj == null)
 					{
 						obj = new global::Elsarex.Net.Protocol.SBuyChest();
 						global::ProtoBuf.ProtoReader.NoteObject(obj, source);
@@ -853,7 +853,7 @@ public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
 		}
 		// A message with no fields still returns a new SBuyChest instead of null, so callers
 		// always receive an instance.
-		if((object)(obj) == null)
+		if(obj == null)
 		{
 			obj = new global::Elsarex.Net.Protocol.SBuyChest();
 			global::ProtoBuf.ProtoReader.NoteObject(obj, source);

@@ -25,7 +25,7 @@ using Elsarex.Net.Protocol;
             // The exact type comparison, rather than an "is" test, means a subclass instance is
             // rejected through ThrowUnexpectedSubtype instead of being silently written as the
             // base type without its extra members.
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SBuyInventory)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SBuyInventory), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SBuyInventory)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SBuyInventory), obj.GetType());
             // Extension data always follows the known fields; for this type it is the whole
             // payload.
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
@@ -62,7 +62,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SBuySku obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SBuySku)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SBuySku), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SBuySku)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SBuySku), obj.GetType());
             { string productId = obj.productId; if (productId != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(productId, (writer)); } }
             { string receipt = obj.receipt; if (receipt != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); ProtoWriter.WriteString(receipt, (writer)); } }
             { string price = obj.price; if (price != null) { ProtoWriter.WriteFieldHeader(3, WireType.String, writer); ProtoWriter.WriteString(price, (writer)); } }
@@ -159,7 +159,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SCheatReceiveItem obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SCheatReceiveItem)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SCheatReceiveItem), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SCheatReceiveItem)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SCheatReceiveItem), obj.GetType());
             { int prototypeId = obj.prototypeId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(prototypeId, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
@@ -190,7 +190,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SExitPvP obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SExitPvP)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SExitPvP), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SExitPvP)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SExitPvP), obj.GetType());
             { bool dontWaitForOpponent = obj.dontWaitForOpponent; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(dontWaitForOpponent, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
@@ -221,7 +221,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SFacebookPlayer obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SFacebookPlayer)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFacebookPlayer), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SFacebookPlayer)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFacebookPlayer), obj.GetType());
             { string userAccessToken = obj.userAccessToken; if (userAccessToken != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(userAccessToken, (writer)); } }
             // Presence of field 2 is governed by the flag, not only by the value: with
             // appIdSpecified false, even a non-null appId is left out.
@@ -283,7 +283,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SFakeEndPvP obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SFakeEndPvP)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeEndPvP), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SFakeEndPvP)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeEndPvP), obj.GetType());
             { bool win = obj.win; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(win, (writer)); }
             { bool surrend = obj.surrend; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(surrend, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
@@ -321,7 +321,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SFakeMove obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SFakeMove)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeMove), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SFakeMove)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeMove), obj.GetType());
             { RuneMovement move = obj.move; if (move != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(move, (writer)); Write(move, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
@@ -361,7 +361,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SFakePvPRestore obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SFakePvPRestore)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakePvPRestore), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SFakePvPRestore)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakePvPRestore), obj.GetType());
             { bool restore = obj.restore; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(restore, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
@@ -391,7 +391,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SFakeSync obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SFakeSync)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeSync), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SFakeSync)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeSync), obj.GetType());
             { bool sync = obj.sync; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(sync, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
@@ -422,7 +422,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SGameLoaded obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SGameLoaded)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGameLoaded), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SGameLoaded)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGameLoaded), obj.GetType());
             { bool loaded = obj.loaded; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(loaded, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }
@@ -454,7 +454,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SGameState obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SGameState)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGameState), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SGameState)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGameState), obj.GetType());
             { long pvpStartedMs = obj.pvpStartedMs; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt64(pvpStartedMs, (writer)); }
             { long sendedMs = obj.sendedMs; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteInt64(sendedMs, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
@@ -494,7 +494,7 @@ using Elsarex.Net.Protocol;
         /// </summary>
         private static void Write(SGiveUp obj, global::ProtoBuf.ProtoWriter writer)
         {
-            if (object.ReferenceEquals(((object)obj).GetType(), typeof(SGiveUp)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGiveUp), ((object)obj).GetType());
+            if (object.ReferenceEquals(obj.GetType(), typeof(SGiveUp)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGiveUp), obj.GetType());
             { bool giveUp = obj.giveUp; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(giveUp, (writer)); }
             ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
         }

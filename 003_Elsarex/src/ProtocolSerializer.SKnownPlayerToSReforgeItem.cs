@@ -18,7 +18,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(SKnownPlayer obj, global::ProtoBuf.ProtoWriter writer)
     {
-        if (object.ReferenceEquals(((object)obj).GetType(), typeof(SKnownPlayer)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SKnownPlayer), ((object)obj).GetType());
+        if (object.ReferenceEquals(obj.GetType(), typeof(SKnownPlayer)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SKnownPlayer), obj.GetType());
         { string secureId = obj.secureId; if (secureId != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(secureId, (writer)); } }
         { LocaleInfo localeInfo = obj.localeInfo; if (localeInfo != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(localeInfo, (writer)); Write(localeInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         { ClientPlatformInfo clientInfo = obj.clientInfo; if (clientInfo != null) { ProtoWriter.WriteFieldHeader(3, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(clientInfo, (writer)); Write(clientInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
@@ -93,7 +93,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(Slot obj, global::ProtoBuf.ProtoWriter writer)
     {
-        if (object.ReferenceEquals(((object)obj).GetType(), typeof(Slot)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(Slot), ((object)obj).GetType());
+        if (object.ReferenceEquals(obj.GetType(), typeof(Slot)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(Slot), obj.GetType());
         { int slotId = obj.slotId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(slotId, (writer)); }
         { Item item = obj.item; if (item != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(item, (writer)); Write(item, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
@@ -134,7 +134,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(SMove obj, global::ProtoBuf.ProtoWriter writer)
     {
-        if (object.ReferenceEquals(((object)obj).GetType(), typeof(SMove)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SMove), ((object)obj).GetType());
+        if (object.ReferenceEquals(obj.GetType(), typeof(SMove)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SMove), obj.GetType());
         { RuneMovement move = obj.move; if (move != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(move, (writer)); Write(move, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
@@ -169,7 +169,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(SNewPlayer obj, global::ProtoBuf.ProtoWriter writer)
     {
-        if (object.ReferenceEquals(((object)obj).GetType(), typeof(SNewPlayer)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SNewPlayer), ((object)obj).GetType());
+        if (object.ReferenceEquals(obj.GetType(), typeof(SNewPlayer)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SNewPlayer), obj.GetType());
         { LocaleInfo localeInfo = obj.localeInfo; if (localeInfo != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(localeInfo, (writer)); Write(localeInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         { PlayerInfo playerInfo = obj.playerInfo; if (playerInfo != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(playerInfo, (writer)); Write(playerInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         { long firstDate = obj.firstDate; ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer); ProtoWriter.WriteInt64(firstDate, (writer)); }
@@ -245,7 +245,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(SPing obj, global::ProtoBuf.ProtoWriter writer)
     {
-        if (object.ReferenceEquals(((object)obj).GetType(), typeof(SPing)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SPing), ((object)obj).GetType());
+        if (object.ReferenceEquals(obj.GetType(), typeof(SPing)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SPing), obj.GetType());
         { string clientBuild = obj.clientBuild; if (clientBuild != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(clientBuild, (writer)); } }
         if (obj.serverStateSpecified) { bool serverState = obj.serverState; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(serverState, (writer)); }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
@@ -281,7 +281,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(SPlayerInfo obj, global::ProtoBuf.ProtoWriter writer)
     {
-        if (object.ReferenceEquals(((object)obj).GetType(), typeof(SPlayerInfo)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SPlayerInfo), ((object)obj).GetType());
+        if (object.ReferenceEquals(obj.GetType(), typeof(SPlayerInfo)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SPlayerInfo), obj.GetType());
         { PlayerInfo playerInfo = obj.playerInfo; if (playerInfo != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(playerInfo, (writer)); Write(playerInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
@@ -315,7 +315,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(SquadMemberData obj, global::ProtoBuf.ProtoWriter writer)
     {
-        if (object.ReferenceEquals(((object)obj).GetType(), typeof(SquadMemberData)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SquadMemberData), ((object)obj).GetType());
+        if (object.ReferenceEquals(obj.GetType(), typeof(SquadMemberData)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SquadMemberData), obj.GetType());
         { int positionInSquad = obj.positionInSquad; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(positionInSquad, (writer)); }
         { HeroData heroData = obj.heroData; if (heroData != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(heroData, (writer)); Write(heroData, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
@@ -356,7 +356,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(SReadyToFight obj, global::ProtoBuf.ProtoWriter writer)
     {
-        if (object.ReferenceEquals(((object)obj).GetType(), typeof(SReadyToFight)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SReadyToFight), ((object)obj).GetType());
+        if (object.ReferenceEquals(obj.GetType(), typeof(SReadyToFight)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SReadyToFight), obj.GetType());
         { bool ready = obj.ready; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(ready, (writer)); }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
     }
@@ -384,7 +384,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     /// </summary>
     private static void Write(SReforgeItem obj, global::ProtoBuf.ProtoWriter writer)
     {
-        if (object.ReferenceEquals(((object)obj).GetType(), typeof(SReforgeItem)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SReforgeItem), ((object)obj).GetType());
+        if (object.ReferenceEquals(obj.GetType(), typeof(SReforgeItem)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SReforgeItem), obj.GetType());
         { long itemId = obj.itemId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt64(itemId, (writer)); }
         { PlayerInfo playerInfo = obj.playerInfo; if (playerInfo != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(playerInfo, (writer)); Write(playerInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
