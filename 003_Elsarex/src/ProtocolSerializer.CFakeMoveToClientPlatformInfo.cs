@@ -65,7 +65,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                     // not fix the order in which fields appear.
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeMove();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     // The current move, if any, is handed to the nested Read as its starting
                     // instance instead of always starting from null.
@@ -83,7 +83,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 2:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeMove();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     {
                         // serverTime
@@ -96,7 +96,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 default:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeMove();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     // Unknown field numbers are not skipped. Their bytes are kept on obj as
                     // extension data, which Write later appends after the known fields.
@@ -107,7 +107,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
         // The caller still gets a default instance rather than null.
         if(obj == null) {
             obj = new Elsarex.Net.Protocol.CFakeMove();
-            ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+            ProtoBuf.ProtoReader.NoteObject(obj, reader);
         }
         return obj;
     }
@@ -200,7 +200,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 {
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     string prop = reader.ReadString();;
                     // ReadString always consumes the length-prefixed bytes; the name is only
@@ -212,7 +212,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 {
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     List<Elsarex.Net.Protocol.SquadMemberData> enemyHeroes = obj.enemyHeroes;
                     if (enemyHeroes == null) {
@@ -239,7 +239,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 {
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     Elsarex.Net.Protocol.GameField current = obj.field;
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -254,7 +254,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 {
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     List<Elsarex.Net.Protocol.RuneWeight> runeWeights = obj.runeWeights;
                     if (runeWeights == null) {
@@ -275,7 +275,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 5:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     {
                         // enemyWinstrick
@@ -288,7 +288,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 6:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     {
                         // enemyRank
@@ -299,7 +299,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 7:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     {
                         // enemyGrade
@@ -310,7 +310,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 8:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     {
                         // serverTime
@@ -321,7 +321,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 default:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeStartPvP();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     // Fields outside 1 to 8 are kept as extension data rather than rejected, so
                     // this message tolerates extra fields from a peer.
@@ -330,7 +330,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
             }
         if(obj == null) {
             obj = new Elsarex.Net.Protocol.CFakeStartPvP();
-            ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+            ProtoBuf.ProtoReader.NoteObject(obj, reader);
         }
         return obj;
     }
@@ -364,7 +364,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 1:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeSync();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     {
                         // serverTime
@@ -375,14 +375,14 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 default:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CFakeSync();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     reader.AppendExtensionData(obj);
                     continue;
             }
         if(obj == null) {
             obj = new Elsarex.Net.Protocol.CFakeSync();
-            ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+            ProtoBuf.ProtoReader.NoteObject(obj, reader);
         }
         return obj;
     }
@@ -429,7 +429,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 1:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CGameState();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     Elsarex.Net.Protocol.GameState current = obj.gameState;
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -442,7 +442,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 2:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CGameState();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     {
                         // yourTurn
@@ -453,7 +453,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 3:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CGameState();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     {
                         // timerMs
@@ -464,14 +464,14 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 default:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CGameState();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     reader.AppendExtensionData(obj);
                     continue;
             }
         if(obj == null) {
             obj = new Elsarex.Net.Protocol.CGameState();
-            ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+            ProtoBuf.ProtoReader.NoteObject(obj, reader);
         }
         return obj;
     }
@@ -509,7 +509,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 1:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.Chest();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     List<int> heroPrototypeIds = obj.heroPrototypeId;
                     if (heroPrototypeIds == null) {
@@ -535,7 +535,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 {
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.Chest();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     List<Elsarex.Net.Protocol.Item> items = obj.items;
                     if (items == null) {
@@ -556,14 +556,14 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 default:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.Chest();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     reader.AppendExtensionData(obj);
                     continue;
             }
         if(obj == null) {
             obj = new Elsarex.Net.Protocol.Chest();
-            ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+            ProtoBuf.ProtoReader.NoteObject(obj, reader);
         }
         return obj;
     }
@@ -592,7 +592,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 1:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CInternalError();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     {
                         // tryLater
@@ -605,14 +605,14 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 default:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CInternalError();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     reader.AppendExtensionData(obj);
                     continue;
             }
         if(obj == null) {
             obj = new Elsarex.Net.Protocol.CInternalError();
-            ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+            ProtoBuf.ProtoReader.NoteObject(obj, reader);
         }
         return obj;
     }
@@ -657,7 +657,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 case 1:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CKnownPlayer();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     {
                         // sessionKey
@@ -671,7 +671,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 {
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CKnownPlayer();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     Elsarex.Net.Protocol.PlayerInfo current = obj.playerInfo;
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -686,7 +686,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 {
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CKnownPlayer();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     Elsarex.Net.Protocol.Init current = obj.init;
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -698,14 +698,14 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                 default:
                     if (obj == null) {
                         obj = new Elsarex.Net.Protocol.CKnownPlayer();
-                        ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+                        ProtoBuf.ProtoReader.NoteObject(obj, reader);
                     }
                     reader.AppendExtensionData(obj);
                     continue;
             }
         if(obj == null) {
             obj = new Elsarex.Net.Protocol.CKnownPlayer();
-            ProtoBuf.ProtoReader.NoteObject((object)obj, reader);
+            ProtoBuf.ProtoReader.NoteObject(obj, reader);
         }
         return obj;
     }

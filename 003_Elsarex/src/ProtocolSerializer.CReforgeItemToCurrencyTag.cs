@@ -67,7 +67,7 @@ public sealed partial class ProtocolSerializer : TypeModel
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CReforgeItem(), source);
                     // Any field number other than 1 to 3 is copied into the instance's extension
                     // data rather than skipped, so a later Write can emit it again.
-                    source.AppendExtensionData((global::ProtoBuf.IExtensible)instance);
+                    source.AppendExtensionData(instance);
                     continue;
             }
         // An empty message still yields a fresh object here, so this method returns a non-null
@@ -96,7 +96,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         }
         // Extension data always goes after the known fields, so preserved unknown fields follow
         // field 1 on the wire.
-        global::ProtoBuf.ProtoWriter.AppendExtensionData((global::ProtoBuf.IExtensible)instance, dest);
+        global::ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
 
     /// <summary>
@@ -120,7 +120,7 @@ public sealed partial class ProtocolSerializer : TypeModel
                 default:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CReturnPvpQueue(), source);
-                    source.AppendExtensionData((global::ProtoBuf.IExtensible)instance);
+                    source.AppendExtensionData(instance);
                     continue;
             }
         if (instance == null)
@@ -144,7 +144,7 @@ public sealed partial class ProtocolSerializer : TypeModel
             global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.String, dest);
             // StartSubItem opens a length-prefixed region for the nested message, and EndSubItem
             // closes it with the same token once the nested Write has finished.
-            var token = global::ProtoBuf.ProtoWriter.StartSubItem((object)playerInfo, dest);
+            var token = global::ProtoBuf.ProtoWriter.StartSubItem(playerInfo, dest);
             Write(playerInfo, dest);
             global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
@@ -161,7 +161,7 @@ public sealed partial class ProtocolSerializer : TypeModel
             }
         }
 
-        global::ProtoBuf.ProtoWriter.AppendExtensionData((global::ProtoBuf.IExtensible)instance, dest);
+        global::ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
 
     /// <summary>
@@ -203,7 +203,7 @@ public sealed partial class ProtocolSerializer : TypeModel
                 default:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CSelectProfile(), source);
-                    source.AppendExtensionData((global::ProtoBuf.IExtensible)instance);
+                    source.AppendExtensionData(instance);
                     continue;
             }
         if (instance == null)
@@ -250,7 +250,7 @@ public sealed partial class ProtocolSerializer : TypeModel
             default:
                 // Any value outside the six listed members ends the write through
                 // ThrowEnumException, after the field-2 header has already been emitted.
-                global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, (object)status);
+                global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, status);
                 break;
         }
 
@@ -263,7 +263,7 @@ public sealed partial class ProtocolSerializer : TypeModel
             global::ProtoBuf.ProtoWriter.WriteInt32(playerMoney, dest);
         }
 
-        global::ProtoBuf.ProtoWriter.AppendExtensionData((global::ProtoBuf.IExtensible)instance, dest);
+        global::ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
 
     /// <summary>
@@ -330,7 +330,7 @@ public sealed partial class ProtocolSerializer : TypeModel
                 default:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CSellItem(), source);
-                    source.AppendExtensionData((global::ProtoBuf.IExtensible)instance);
+                    source.AppendExtensionData(instance);
                     continue;
             }
         if (instance == null)
@@ -349,7 +349,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         bool needReauth = instance.needReauth;
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
         global::ProtoBuf.ProtoWriter.WriteBoolean(needReauth, dest);
-        global::ProtoBuf.ProtoWriter.AppendExtensionData((global::ProtoBuf.IExtensible)instance, dest);
+        global::ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
 
     /// <summary>
@@ -370,7 +370,7 @@ public sealed partial class ProtocolSerializer : TypeModel
                 default:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CSessionInvalid(), source);
-                    source.AppendExtensionData((global::ProtoBuf.IExtensible)instance);
+                    source.AppendExtensionData(instance);
                     continue;
             }
         if (instance == null)
@@ -409,7 +409,7 @@ public sealed partial class ProtocolSerializer : TypeModel
                 {
                     global::Elsarex.Net.Protocol.SquadMemberData item = enumerator.Current;
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(3, global::ProtoBuf.WireType.String, dest);
-                    var token = global::ProtoBuf.ProtoWriter.StartSubItem((object)item, dest);
+                    var token = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
                     Write(item, dest);
                     global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
                 }
@@ -421,7 +421,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         if (field != null)
         {
             global::ProtoBuf.ProtoWriter.WriteFieldHeader(4, global::ProtoBuf.WireType.String, dest);
-            var token = global::ProtoBuf.ProtoWriter.StartSubItem((object)field, dest);
+            var token = global::ProtoBuf.ProtoWriter.StartSubItem(field, dest);
             Write(field, dest);
             global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
         }
@@ -436,7 +436,7 @@ public sealed partial class ProtocolSerializer : TypeModel
                 {
                     global::Elsarex.Net.Protocol.RuneChance item = enumerator.Current;
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(5, global::ProtoBuf.WireType.String, dest);
-                    var token = global::ProtoBuf.ProtoWriter.StartSubItem((object)item, dest);
+                    var token = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
                     Write(item, dest);
                     global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
                 }
@@ -458,7 +458,7 @@ public sealed partial class ProtocolSerializer : TypeModel
                 {
                     global::Elsarex.Net.Protocol.RuneWeight item = enumerator.Current;
                     global::ProtoBuf.ProtoWriter.WriteFieldHeader(7, global::ProtoBuf.WireType.String, dest);
-                    var token = global::ProtoBuf.ProtoWriter.StartSubItem((object)item, dest);
+                    var token = global::ProtoBuf.ProtoWriter.StartSubItem(item, dest);
                     Write(item, dest);
                     global::ProtoBuf.ProtoWriter.EndSubItem(token, dest);
                 }
@@ -476,7 +476,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(10, global::ProtoBuf.WireType.Variant, dest);
         global::ProtoBuf.ProtoWriter.WriteInt32(enemyGrade, dest);
         // Preserved unknown fields are appended last, after field 10.
-        global::ProtoBuf.ProtoWriter.AppendExtensionData((global::ProtoBuf.IExtensible)instance, dest);
+        global::ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
 
     /// <summary>
@@ -602,7 +602,7 @@ public sealed partial class ProtocolSerializer : TypeModel
                 default:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CStartPvP(), source);
-                    source.AppendExtensionData((global::ProtoBuf.IExtensible)instance);
+                    source.AppendExtensionData(instance);
                     continue;
             }
         if (instance == null)
@@ -621,7 +621,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         bool timeIsOver = instance.timeIsOver;
         global::ProtoBuf.ProtoWriter.WriteFieldHeader(1, global::ProtoBuf.WireType.Variant, dest);
         global::ProtoBuf.ProtoWriter.WriteBoolean(timeIsOver, dest);
-        global::ProtoBuf.ProtoWriter.AppendExtensionData((global::ProtoBuf.IExtensible)instance, dest);
+        global::ProtoBuf.ProtoWriter.AppendExtensionData(instance, dest);
     }
 
     /// <summary>
@@ -642,7 +642,7 @@ public sealed partial class ProtocolSerializer : TypeModel
                 default:
                     if (instance == null)
                         global::ProtoBuf.ProtoReader.NoteObject(instance = new global::Elsarex.Net.Protocol.CTimeIsOver(), source);
-                    source.AppendExtensionData((global::ProtoBuf.IExtensible)instance);
+                    source.AppendExtensionData(instance);
                     continue;
             }
         if (instance == null)
@@ -671,7 +671,7 @@ public sealed partial class ProtocolSerializer : TypeModel
             default:
                 // Any other value, including an undefined cast integer, ends the write through
                 // ThrowEnumException.
-                global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, (object)value);
+                global::ProtoBuf.ProtoWriter.ThrowEnumException(dest, value);
                 break;
         }
     }

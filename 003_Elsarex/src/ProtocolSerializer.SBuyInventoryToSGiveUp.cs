@@ -28,7 +28,7 @@ using Elsarex.Net.Protocol;
             if (object.ReferenceEquals(obj.GetType(), typeof(SBuyInventory)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SBuyInventory), obj.GetType());
             // Extension data always follows the known fields; for this type it is the whole
             // payload.
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         /// <summary>
         /// There is no switch here, so every incoming field counts as unknown and is stored as
@@ -69,7 +69,7 @@ using Elsarex.Net.Protocol;
             { string currency = obj.currency; if (currency != null) { ProtoWriter.WriteFieldHeader(4, WireType.String, writer); ProtoWriter.WriteString(currency, (writer)); } }
             { long date = obj.date; ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer); ProtoWriter.WriteInt64(date, (writer)); }
             { ClientPlatformInfo clientInfo = obj.clientInfo; if (clientInfo != null) { ProtoWriter.WriteFieldHeader(6, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(clientInfo, (writer)); Write(clientInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         /// <summary>
         /// Each case assigns a single member. If the same scalar or string field number appears
@@ -161,7 +161,7 @@ using Elsarex.Net.Protocol;
         {
             if (object.ReferenceEquals(obj.GetType(), typeof(SCheatReceiveItem)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SCheatReceiveItem), obj.GetType());
             { int prototypeId = obj.prototypeId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(prototypeId, (writer)); }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         private static SCheatReceiveItem Read(SCheatReceiveItem obj, global::ProtoBuf.ProtoReader reader)
         {
@@ -192,7 +192,7 @@ using Elsarex.Net.Protocol;
         {
             if (object.ReferenceEquals(obj.GetType(), typeof(SExitPvP)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SExitPvP), obj.GetType());
             { bool dontWaitForOpponent = obj.dontWaitForOpponent; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(dontWaitForOpponent, (writer)); }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         private static SExitPvP Read(SExitPvP obj, global::ProtoBuf.ProtoReader reader)
         {
@@ -228,7 +228,7 @@ using Elsarex.Net.Protocol;
             if (obj.appIdSpecified)
             { string appId = obj.appId; if (appId != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); ProtoWriter.WriteString(appId, (writer)); } }
             { LocaleInfo localeInfo = obj.localeInfo; if (localeInfo != null) { ProtoWriter.WriteFieldHeader(3, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(localeInfo, (writer)); Write(localeInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         private static SFacebookPlayer Read(SFacebookPlayer obj, global::ProtoBuf.ProtoReader reader)
         {
@@ -286,7 +286,7 @@ using Elsarex.Net.Protocol;
             if (object.ReferenceEquals(obj.GetType(), typeof(SFakeEndPvP)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeEndPvP), obj.GetType());
             { bool win = obj.win; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(win, (writer)); }
             { bool surrend = obj.surrend; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(surrend, (writer)); }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         private static SFakeEndPvP Read(SFakeEndPvP obj, global::ProtoBuf.ProtoReader reader)
         {
@@ -323,7 +323,7 @@ using Elsarex.Net.Protocol;
         {
             if (object.ReferenceEquals(obj.GetType(), typeof(SFakeMove)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeMove), obj.GetType());
             { RuneMovement move = obj.move; if (move != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(move, (writer)); Write(move, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         private static SFakeMove Read(SFakeMove obj, global::ProtoBuf.ProtoReader reader)
         {
@@ -363,7 +363,7 @@ using Elsarex.Net.Protocol;
         {
             if (object.ReferenceEquals(obj.GetType(), typeof(SFakePvPRestore)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakePvPRestore), obj.GetType());
             { bool restore = obj.restore; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(restore, (writer)); }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         private static SFakePvPRestore Read(SFakePvPRestore obj, global::ProtoBuf.ProtoReader reader)
         {
@@ -393,7 +393,7 @@ using Elsarex.Net.Protocol;
         {
             if (object.ReferenceEquals(obj.GetType(), typeof(SFakeSync)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SFakeSync), obj.GetType());
             { bool sync = obj.sync; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(sync, (writer)); }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         private static SFakeSync Read(SFakeSync obj, global::ProtoBuf.ProtoReader reader)
         {
@@ -424,7 +424,7 @@ using Elsarex.Net.Protocol;
         {
             if (object.ReferenceEquals(obj.GetType(), typeof(SGameLoaded)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGameLoaded), obj.GetType());
             { bool loaded = obj.loaded; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(loaded, (writer)); }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         private static SGameLoaded Read(SGameLoaded obj, global::ProtoBuf.ProtoReader reader)
         {
@@ -457,7 +457,7 @@ using Elsarex.Net.Protocol;
             if (object.ReferenceEquals(obj.GetType(), typeof(SGameState)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGameState), obj.GetType());
             { long pvpStartedMs = obj.pvpStartedMs; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt64(pvpStartedMs, (writer)); }
             { long sendedMs = obj.sendedMs; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteInt64(sendedMs, (writer)); }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         private static SGameState Read(SGameState obj, global::ProtoBuf.ProtoReader reader)
         {
@@ -496,7 +496,7 @@ using Elsarex.Net.Protocol;
         {
             if (object.ReferenceEquals(obj.GetType(), typeof(SGiveUp)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SGiveUp), obj.GetType());
             { bool giveUp = obj.giveUp; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(giveUp, (writer)); }
-            ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+            ProtoWriter.AppendExtensionData(obj, (writer));
         }
         private static SGiveUp Read(SGiveUp obj, global::ProtoBuf.ProtoReader reader)
         {

@@ -24,7 +24,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         { ClientPlatformInfo clientInfo = obj.clientInfo; if (clientInfo != null) { ProtoWriter.WriteFieldHeader(3, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(clientInfo, (writer)); Write(clientInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         { PlayerInfo playerInfo = obj.playerInfo; if (playerInfo != null) { ProtoWriter.WriteFieldHeader(4, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(playerInfo, (writer)); Write(playerInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         { var list = obj.configs; if (list != null) { foreach (string config in list) { ProtoWriter.WriteFieldHeader(5, WireType.String, writer); ProtoWriter.WriteString(config, (writer)); } } }
-        ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+        ProtoWriter.AppendExtensionData(obj, (writer));
     }
     private static SKnownPlayer Read(SKnownPlayer obj, global::ProtoBuf.ProtoReader reader)
     {
@@ -96,7 +96,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         if (object.ReferenceEquals(obj.GetType(), typeof(Slot)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(Slot), obj.GetType());
         { int slotId = obj.slotId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(slotId, (writer)); }
         { Item item = obj.item; if (item != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(item, (writer)); Write(item, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+        ProtoWriter.AppendExtensionData(obj, (writer));
     }
     private static Slot Read(Slot obj, global::ProtoBuf.ProtoReader reader)
     {
@@ -136,7 +136,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     {
         if (object.ReferenceEquals(obj.GetType(), typeof(SMove)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SMove), obj.GetType());
         { RuneMovement move = obj.move; if (move != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(move, (writer)); Write(move, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+        ProtoWriter.AppendExtensionData(obj, (writer));
     }
     private static SMove Read(SMove obj, global::ProtoBuf.ProtoReader reader)
     {
@@ -175,7 +175,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         { long firstDate = obj.firstDate; ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer); ProtoWriter.WriteInt64(firstDate, (writer)); }
         { ClientPlatformInfo clientInfo = obj.clientInfo; if (clientInfo != null) { ProtoWriter.WriteFieldHeader(4, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(clientInfo, (writer)); Write(clientInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
         { var list = obj.configs; if (list != null) { foreach (string config in list) { ProtoWriter.WriteFieldHeader(5, WireType.String, writer); ProtoWriter.WriteString(config, (writer)); } } }
-        ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+        ProtoWriter.AppendExtensionData(obj, (writer));
     }
     private static SNewPlayer Read(SNewPlayer obj, global::ProtoBuf.ProtoReader reader)
     {
@@ -248,7 +248,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         if (object.ReferenceEquals(obj.GetType(), typeof(SPing)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SPing), obj.GetType());
         { string clientBuild = obj.clientBuild; if (clientBuild != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); ProtoWriter.WriteString(clientBuild, (writer)); } }
         if (obj.serverStateSpecified) { bool serverState = obj.serverState; ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer); ProtoWriter.WriteBoolean(serverState, (writer)); }
-        ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+        ProtoWriter.AppendExtensionData(obj, (writer));
     }
     private static SPing Read(SPing obj, global::ProtoBuf.ProtoReader reader)
     {
@@ -283,7 +283,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     {
         if (object.ReferenceEquals(obj.GetType(), typeof(SPlayerInfo)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SPlayerInfo), obj.GetType());
         { PlayerInfo playerInfo = obj.playerInfo; if (playerInfo != null) { ProtoWriter.WriteFieldHeader(1, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(playerInfo, (writer)); Write(playerInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+        ProtoWriter.AppendExtensionData(obj, (writer));
     }
     private static SPlayerInfo Read(SPlayerInfo obj, global::ProtoBuf.ProtoReader reader)
     {
@@ -318,7 +318,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         if (object.ReferenceEquals(obj.GetType(), typeof(SquadMemberData)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SquadMemberData), obj.GetType());
         { int positionInSquad = obj.positionInSquad; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt32(positionInSquad, (writer)); }
         { HeroData heroData = obj.heroData; if (heroData != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(heroData, (writer)); Write(heroData, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+        ProtoWriter.AppendExtensionData(obj, (writer));
     }
     private static SquadMemberData Read(SquadMemberData obj, global::ProtoBuf.ProtoReader reader)
     {
@@ -358,7 +358,7 @@ public sealed partial class ProtocolSerializer : TypeModel
     {
         if (object.ReferenceEquals(obj.GetType(), typeof(SReadyToFight)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SReadyToFight), obj.GetType());
         { bool ready = obj.ready; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteBoolean(ready, (writer)); }
-        ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+        ProtoWriter.AppendExtensionData(obj, (writer));
     }
     private static SReadyToFight Read(SReadyToFight obj, global::ProtoBuf.ProtoReader reader)
     {
@@ -387,7 +387,7 @@ public sealed partial class ProtocolSerializer : TypeModel
         if (object.ReferenceEquals(obj.GetType(), typeof(SReforgeItem)) == false) TypeModel.ThrowUnexpectedSubtype(typeof(SReforgeItem), obj.GetType());
         { long itemId = obj.itemId; ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer); ProtoWriter.WriteInt64(itemId, (writer)); }
         { PlayerInfo playerInfo = obj.playerInfo; if (playerInfo != null) { ProtoWriter.WriteFieldHeader(2, WireType.String, writer); SubItemToken token = ProtoWriter.StartSubItem(playerInfo, (writer)); Write(playerInfo, (writer)); ProtoWriter.EndSubItem(token, (writer)); } }
-        ProtoWriter.AppendExtensionData(((global::ProtoBuf.IExtensible)(obj)), (writer));
+        ProtoWriter.AppendExtensionData(obj, (writer));
     }
     private static SReforgeItem Read(SReforgeItem obj, global::ProtoBuf.ProtoReader reader)
     {
