@@ -38,7 +38,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
         {
             // Unlike the reference fields, the time is always written, even at zero. A value of 0
             // becomes header byte 0x10, which is (2 << 3) | 0, followed by a single 0x00.
-            long val = (long)obj.serverTime;
+            long val = obj.serverTime;
             ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteInt64(val, writer);
         }
@@ -74,7 +74,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                     // bytes. EndSubItem returns the reader to the enclosing message, so the pair
                     // must wrap exactly one nested Read.
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    Elsarex.Net.Protocol.RuneMovement prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.RuneMovement)current, reader);
+                    Elsarex.Net.Protocol.RuneMovement prop = ProtocolSerializer.Read(current, reader);
                     ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
                     // The null check keeps the existing move whenever the nested Read yields
                     // nothing.
@@ -179,7 +179,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
         {
             // The field-8 header is (8 << 3) | 0 = 64, the single byte 0x40, followed by the
             // varint of the time.
-            long val = (long)obj.serverTime;
+            long val = obj.serverTime;
             ProtoBuf.ProtoWriter.WriteFieldHeader(8, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteInt64(val, writer);
         }
@@ -245,7 +245,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // The nested field message follows the same pattern as the move: the current
                     // value is handed in, and it is replaced only by a non-null result.
-                    Elsarex.Net.Protocol.GameField prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.GameField)current, reader);
+                    Elsarex.Net.Protocol.GameField prop = ProtocolSerializer.Read(current, reader);
                     ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
                     if(prop != null) obj.field = prop;
                     continue;
@@ -344,7 +344,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
         if (obj.GetType() != typeof(Elsarex.Net.Protocol.CFakeSync)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.CFakeSync), obj.GetType());
         // serverTime
         {
-            long val = (long)obj.serverTime;
+            long val = obj.serverTime;
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteInt64(val, writer);
         }
@@ -411,9 +411,9 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
         }
         // timerMs
         {
-            // timerMs is cast to long before writing, so it goes out as a signed varint just like
+            // timerMs is a long written with WriteInt64, so it goes out as a signed varint just like
             // serverTime.
-            long val = (long)obj.timerMs;
+            long val = obj.timerMs;
             ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteInt64(val, writer);
         }
@@ -435,7 +435,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // The existing nested game state is passed in and kept if the nested Read
                     // returns null, matching the move handling.
-                    Elsarex.Net.Protocol.GameState prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.GameState)current, reader);
+                    Elsarex.Net.Protocol.GameState prop = ProtocolSerializer.Read(current, reader);
                     ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
                     if(prop != null) obj.gameState = prop;
                     continue;
@@ -627,7 +627,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
         if (obj.GetType() != typeof(Elsarex.Net.Protocol.CKnownPlayer)) TypeModel.ThrowUnexpectedSubtype(typeof(Elsarex.Net.Protocol.CKnownPlayer), obj.GetType());
         // sessionKey
         {
-            ulong val = (ulong)obj.sessionKey;
+            ulong val = obj.sessionKey;
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Fixed64, writer);
             ProtoBuf.ProtoWriter.WriteUInt64(val, writer);
         }
@@ -662,7 +662,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                     {
                         // sessionKey
                         ulong val = reader.ReadUInt64();
-                        // ReadUInt64 reads the value as unsigned 64 bits, matching the ulong cast
+                        // ReadUInt64 reads the value as unsigned 64 bits, matching the WriteUInt64
                         // on write.
                         obj.sessionKey = val;
                     }
@@ -677,7 +677,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // playerInfo and init below both pass their current value in and keep it when
                     // the nested Read returns null.
-                    Elsarex.Net.Protocol.PlayerInfo prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.PlayerInfo)current, reader);
+                    Elsarex.Net.Protocol.PlayerInfo prop = ProtocolSerializer.Read(current, reader);
                     ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
                     if(prop != null) obj.playerInfo = prop;
                     continue;
@@ -690,7 +690,7 @@ public sealed partial class ProtocolSerializer : ProtoBuf.Meta.TypeModel
                     }
                     Elsarex.Net.Protocol.Init current = obj.init;
                     ProtoBuf.SubItemToken readBegin = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    Elsarex.Net.Protocol.Init prop = ProtocolSerializer.Read((Elsarex.Net.Protocol.Init)current, reader);
+                    Elsarex.Net.Protocol.Init prop = ProtocolSerializer.Read(current, reader);
                     ProtoBuf.ProtoReader.EndSubItem(readBegin, reader);
                     if(prop != null) obj.init = prop;
                     continue;

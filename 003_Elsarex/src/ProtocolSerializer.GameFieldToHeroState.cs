@@ -238,13 +238,13 @@ public sealed partial class ProtocolSerializer : TypeModel {
 		ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, dest);
 		switch (value) {
 			// For example, a WARLOCK value emits tag byte 8 ((1<<3)|0) and then the varint 1.
-			case global::Elsarex.Net.Protocol.HeroClass.None: ProtoBuf.ProtoWriter.WriteInt32((int)0, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.Warrior: ProtoBuf.ProtoWriter.WriteInt32((int)1, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.Berserk: ProtoBuf.ProtoWriter.WriteInt32((int)2, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.Ranger: ProtoBuf.ProtoWriter.WriteInt32((int)3, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.Thief: ProtoBuf.ProtoWriter.WriteInt32((int)4, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.Wizard: ProtoBuf.ProtoWriter.WriteInt32((int)5, dest);break;
-			case global::Elsarex.Net.Protocol.HeroClass.All: ProtoBuf.ProtoWriter.WriteInt32((int)6, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.None: ProtoBuf.ProtoWriter.WriteInt32(0, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.Warrior: ProtoBuf.ProtoWriter.WriteInt32(1, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.Berserk: ProtoBuf.ProtoWriter.WriteInt32(2, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.Ranger: ProtoBuf.ProtoWriter.WriteInt32(3, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.Thief: ProtoBuf.ProtoWriter.WriteInt32(4, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.Wizard: ProtoBuf.ProtoWriter.WriteInt32(5, dest);break;
+			case global::Elsarex.Net.Protocol.HeroClass.All: ProtoBuf.ProtoWriter.WriteInt32(6, dest);break;
 			// A value outside the seven listed members is reported through ThrowEnumException, so
 			// undefined casts of the enum are never written.
 			default: ProtoBuf.ProtoWriter.ThrowEnumException(dest, value); break;
