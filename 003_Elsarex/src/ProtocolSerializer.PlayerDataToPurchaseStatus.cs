@@ -12,7 +12,7 @@
 #pragma warning disable 1591
 using Elsarex.Net.Protocol;
 
-  public sealed partial class @ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
+  public sealed partial class ProtocolSerializer : global::ProtoBuf.Meta.TypeModel
   {
     /// <summary>
     /// Reads fields 1 to 13 into a PlayerData. When an existing instance is passed, fields absent
