@@ -652,7 +652,7 @@ public sealed partial class ProtocolSerializer : TypeModel
 
     /// <summary>
     /// An enum has no subtypes, so there is no exact-type check; the field-1 header is written,
-    /// then Gold, Crystal and Coins become 1, 2 and 3.
+    /// then SALE, BEST_DEAL and DEFAULT become 1, 2 and 3.
     /// </summary>
     private static void Write(global::Elsarex.Net.Protocol.CurrencyTag value, global::ProtoBuf.ProtoWriter dest)
     {

@@ -42,7 +42,7 @@ private static global::Elsarex.Net.Protocol.ClientPlatformInfo Read(global::Elsa
 				global::ProtoBuf.ProtoReader.NoteObject(instance, source);
 			}
 			// The wire integer is mapped case by case rather than cast. A value of 3 becomes
-			// Windows and 4 becomes WindowsPlayer. A value of 7 reaches the default branch and
+			// STANDALONE and 4 becomes WEB. A value of 7 reaches the default branch and
 			// throws, so an unlisted number never ends up in the platform field.
 			int platformValue = source.ReadInt32();
 			switch (platformValue)
