@@ -176,13 +176,13 @@ namespace GameEvent
 			string text = "rating_group_" + group;
 		}
 
-		private void SetTitlePostponed(EventActualInfo obj)
+		private void SetTitlePostponed(EventActualInfo actualInfo)
 		{
 			if (this == null || titleText == null || baseEventInfo == null)
 			{
 				return;
 			}
-			string text = "rating_group_" + obj.Group;
+			string text = "rating_group_" + actualInfo.Group;
 		}
 
 		private void StartEventBattle()
@@ -216,13 +216,13 @@ namespace GameEvent
 
 		private void SetUpToTheBattleLabel(int price)
 		{
-			bool flag = price > 0;
-			if (flag)
+			bool hasPrice = price > 0;
+			if (hasPrice)
 			{
 				toTheBattlePriceLabel.text = string.Format("-{0}", price);
 			}
-			toTheBattlePriceIconGO.SetActive(flag);
-			toTheBattlePriceLabelGO.SetActive(flag);
+			toTheBattlePriceIconGO.SetActive(hasPrice);
+			toTheBattlePriceLabelGO.SetActive(hasPrice);
 		}
 
 		private void ShowRating()
@@ -254,8 +254,8 @@ namespace GameEvent
 
 		public override void BackButtonClicked()
 		{
-			bool flag = commonInfoBlock == null || commonInfoBlock.CanClose;
-			if (flag && backButton.interactable)
+			bool canClose = commonInfoBlock == null || commonInfoBlock.CanClose;
+			if (canClose && backButton.interactable)
 			{
 				GoToHub();
 			}

@@ -90,67 +90,66 @@ namespace Elsarex.Net
 				Match3.Debug.LogWarning("MessageToStringInternal: limit!");
 				return "\n";
 			}
-			string text = parentTab;
-			string text2 = string.Concat(new object[]
+			string tab = parentTab;
+			string result = string.Concat(new object[]
 			{
-				text,
+				tab,
 				"type: ",
 				message.GetType(),
 				"\n"
 			});
-			text += "    ";
+			tab += "    ";
 			PropertyInfo[] properties = message.GetType().GetProperties();
-			PropertyInfo[] array = properties;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < properties.Length; i++)
 			{
-				PropertyInfo propertyInfo = array[i];
-				text2 = text2 + text + propertyInfo.Name + " ";
+				PropertyInfo propertyInfo = properties[i];
+				result = result + tab + propertyInfo.Name + " ";
 				try
 				{
 					object value = propertyInfo.GetValue(message, null);
 					if (value == null)
 					{
-						text2 += "null\n";
+						result += "null\n";
 					}
 					else
 					{
 						Type type = value.GetType();
-						string str = " (" + type.ToString() + ") ";
+						string typeName = " (" + type.ToString() + ") ";
 						if (type.IsPrimitive || type.IsEnum || value is string)
 						{
-							text2 = text2 + "= " + value + str + "\n";
+							result = result + "= " + value + typeName + "\n";
 						}
 						else if (type.IsGenericType && value is IList)
 						{
-							text2 = string.Concat(new object[]
+							result = string.Concat(new object[]
 							{
-								text2,
+								result,
 								"= List",
-								str,
+								typeName,
 								" count:",
 								(value as IList).Count,
 								" items:\n"
 							});
 							// Items are printed eight spaces deeper than the parent, one level
 							// under the property line.
-							foreach (object current in (value as IList))
+							foreach (object item in (value as IList))
 							{
-								text2 += ProtobufUtils.MessageToStringInternal(current, text + "    ");
+								result += ProtobufUtils.MessageToStringInternal(item, tab + "    ");
 							}
 						}
 						else if (type.IsArray)
 						{
-							text2 = text2 + "= array " + str + "\n";
+							result = result + "= array " + typeName + "\n";
 							// Byte arrays are shown as base64; other arrays show only their type.
 							if (value is byte[])
 							{
-								text2 = text2 + text + "    base64: " + Convert.ToBase64String(value as byte[]) + "\n";
+								result = result + tab + "    base64: " + Convert.ToBase64String(value as byte[]) + "\n";
 							}
 						}
 						else if (type.IsClass)
 						{
-							text2 += "message ";
-							text2 += ProtobufUtils.MessageToStringInternal(value, text);
+							result += "message ";
+							result += ProtobufUtils.MessageToStringInternal(value, tab);
 						}
 					}
 				}
@@ -161,7 +160,7 @@ namespace Elsarex.Net
 					Match3.Debug.LogWarning("MessageToString exception: " + ex.Message);
 				}
 			}
-			return text2;
+			return result;
 		}
 	}
 }
