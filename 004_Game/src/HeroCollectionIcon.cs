@@ -25,7 +25,7 @@ public class HeroCollectionIcon : HeroCollectionIconBase
 	{
 		get
 		{
-			return checkImage == null || !((Component)checkImage).gameObject.activeSelf;
+			return checkImage == null || !checkImage.gameObject.activeSelf;
 		}
 	}
 
@@ -56,16 +56,16 @@ public class HeroCollectionIcon : HeroCollectionIconBase
 			return;
 		}
 		SetChecked(false);
-		((Component)avatarImage).gameObject.SetActive(true);
-		((Component)lockedImage).gameObject.SetActive(false);
+		avatarImage.gameObject.SetActive(true);
+		lockedImage.gameObject.SetActive(false);
 		if (emptyImage != null)
 		{
-			((Component)emptyImage).gameObject.SetActive(false);
+			emptyImage.gameObject.SetActive(false);
 		}
 		if (handleCheckedMark && SelfHeroLocal != null && Local.PlayerProgress.Instance != null && Local.PlayerProgress.Instance.Squad.Heroes.Where((Local.HeroProgress i) => i != null).Any((Local.HeroProgress i) => SelfHeroLocal == i))
 		{
 			SetChecked(true);
-			((Graphic)checkImage).color = Color.white;
+			checkImage.color = Color.white;
 		}
 		if (flag != null)
 		{
@@ -77,16 +77,15 @@ public class HeroCollectionIcon : HeroCollectionIconBase
 	{
 		base.BuildLocked();
 		SetChecked(false);
-		((Component)avatarImage).gameObject.SetActive(false);
-		((Component)lockedImage).gameObject.SetActive(true);
+		avatarImage.gameObject.SetActive(false);
+		lockedImage.gameObject.SetActive(true);
 		if (emptyImage != null)
 		{
-			((Component)emptyImage).gameObject.SetActive(false);
+			emptyImage.gameObject.SetActive(false);
 		}
-		Image[] array = rareFrames;
-		foreach (Image image in array)
+		foreach (Image image in rareFrames)
 		{
-			((Component)image).gameObject.SetActive(false);
+			image.gameObject.SetActive(false);
 		}
 		if (flag != null)
 		{
@@ -98,11 +97,11 @@ public class HeroCollectionIcon : HeroCollectionIconBase
 	{
 		base.BuildEmpty();
 		SetChecked(false);
-		((Component)avatarImage).gameObject.SetActive(false);
-		((Component)lockedImage).gameObject.SetActive(false);
+		avatarImage.gameObject.SetActive(false);
+		lockedImage.gameObject.SetActive(false);
 		if (emptyImage != null)
 		{
-			((Component)emptyImage).gameObject.SetActive(true);
+			emptyImage.gameObject.SetActive(true);
 		}
 		if (flag != null)
 		{
@@ -124,7 +123,7 @@ public class HeroCollectionIcon : HeroCollectionIconBase
 	{
 		if (checkImage != null)
 		{
-			((Component)checkImage).gameObject.SetActive(value);
+			checkImage.gameObject.SetActive(value);
 		}
 	}
 }

@@ -100,21 +100,20 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 		Sprite sprite = GameObjectsImagesUtils.LoadHeroImageByTypeAndLevel(baseHero, hero, GameObjectsImagesUtils.HeroImageType.Icon, false);
 		avatarImage.sprite = sprite;
 		SetLevelText(hero);
-		Image[] array = rareFrames;
-		foreach (Image image in array)
+		foreach (Image image in rareFrames)
 		{
-			((Component)image).gameObject.SetActive(false);
+			image.gameObject.SetActive(false);
 		}
 		UpdateUniqueState();
 		BankItem.UniqueSkuUpdated -= UpdateUniqueHeroIcon;
 		BankItem.UniqueSkuUpdated += UpdateUniqueHeroIcon;
 		Colorize((hero == null) ? 1f : 0f);
-		Animator component = ((Component)this).GetComponent<Animator>();
-		if (component != null)
+		Animator animator = GetComponent<Animator>();
+		if (animator != null)
 		{
-			component.ResetTrigger("lock");
-			component.ResetTrigger("unlock");
-			component.SetTrigger((hero == null) ? "lock" : "unlock");
+			animator.ResetTrigger("lock");
+			animator.ResetTrigger("unlock");
+			animator.SetTrigger((hero == null) ? "lock" : "unlock");
 		}
 		if (hero != null && evolutionPossibleIndicator != null)
 		{
@@ -136,7 +135,7 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 	protected bool UpdateUniqueState()
 	{
 		bool isUnique = SelfHeroLocal == null && !SelfHero.IsBuyable && uniqueHeroFrame != null && BankItem.IsThereLotForUniqueHero(SelfHero.Id) && Local.PlayerProgress.Instance.HeroesInSquadAndCollection.All((Local.HeroProgress her) => her.Settings.Id != SelfHero.Id);
-		((Component)levelText).gameObject.SetActive(!isUnique);
+		levelText.gameObject.SetActive(!isUnique);
 		if (uniqueHeroFrame != null)
 		{
 			uniqueHeroFrame.SetActive(isUnique);
@@ -145,7 +144,7 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 		{
 			return true;
 		}
-		int num = SelfHero.Rarity switch
+		int frameIndex = SelfHero.Rarity switch
 		{
 			Rarity.Common => 0, 
 			Rarity.Rare => 1, 
@@ -153,9 +152,9 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 			Rarity.Legendary => 3, 
 			_ => 0, 
 		};
-		if (rareFrames.Length > num)
+		if (rareFrames.Length > frameIndex)
 		{
-			((Component)rareFrames[num]).gameObject.SetActive(true);
+			rareFrames[frameIndex].gameObject.SetActive(true);
 		}
 		return false;
 	}
@@ -185,14 +184,14 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 
 	public void Colorize(float grayScale)
 	{
-		Image[] componentsInChildren = ((Component)this).gameObject.GetComponentsInChildren<Image>(true);
-		foreach (Image image in componentsInChildren)
+		Image[] images = gameObject.GetComponentsInChildren<Image>(true);
+		foreach (Image image in images)
 		{
-			if (((Graphic)image).material.shader == InactiveShader)
+			if (image.material.shader == InactiveShader)
 			{
-				Color color = ((Graphic)image).color;
+				Color color = image.color;
 				color.a = grayScale;
-				((Graphic)image).color = color;
+				image.color = color;
 			}
 		}
 	}
@@ -212,12 +211,11 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 
 	protected GameObject GetBackgroundGameObject(HeroClass heroClass)
 	{
-		ClassGameObject[] array = backgroundsPrefabs;
-		foreach (ClassGameObject classGameObject in array)
+		foreach (ClassGameObject classGameObject in backgroundsPrefabs)
 		{
 			if (classGameObject.Class == heroClass)
 			{
-				return Object.Instantiate(((Component)classGameObject).gameObject);
+				return Object.Instantiate(classGameObject.gameObject);
 			}
 		}
 		return null;
