@@ -40,11 +40,11 @@ public abstract class MoveTurnVisual : TurnVisualBase
         time += Time.deltaTime;
     }
 
-    protected override void PlayAnimation(Session.PlayerType obj)
+    protected override void PlayAnimation(Session.PlayerType playerType)
     {
         // A local turn slides from the enemy point to yours; any other player type slides the
         // reverse way.
-        if (obj == Session.PlayerType.Local)
+        if (playerType == Session.PlayerType.Local)
         {
             selfTransform.localPosition = startPosition = enemyPosition;
             toPosition = yourPosition;
@@ -55,6 +55,6 @@ public abstract class MoveTurnVisual : TurnVisualBase
             toPosition = enemyPosition;
         }
         time = 0;
-        base.PlayAnimation(obj);
+        base.PlayAnimation(playerType);
     }
 }

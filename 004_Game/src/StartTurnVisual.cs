@@ -38,9 +38,9 @@ public class StartTurnVisual : MoveTurnVisual
 		Session.Instance.OnTurnStart -= PlayAnimation;
 	}
 
-	protected override void PlayAnimation(Session.PlayerType obj)
+	protected override void PlayAnimation(Session.PlayerType playerType)
 	{
-		if (obj == Session.PlayerType.Local)
+		if (playerType == Session.PlayerType.Local)
 		{
 			ChangeText(YOUR_TURN);
 			// Clearing the opposite trigger stops a still-pending one from a quick earlier turn
@@ -55,6 +55,6 @@ public class StartTurnVisual : MoveTurnVisual
 			turnTimerAnimation.SetTrigger(TURN_TIMER_TRIGGER_ENEMY);
 		}
 		turnTimerClockAnimation.SetTrigger(TURN_TIMER_TRIGGER_CLOCK);
-		base.PlayAnimation(obj);
+		base.PlayAnimation(playerType);
 	}
 }

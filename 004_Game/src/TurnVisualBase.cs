@@ -38,7 +38,7 @@ public abstract class TurnVisualBase : Elsarex.Framework.MonoCached
 		}
 	}
 
-	protected virtual void PlayAnimation(Session.PlayerType obj)
+	protected virtual void PlayAnimation(Session.PlayerType playerType)
 	{
 		transform.SetAsLastSibling();
 		gameObject.SetActive(true);

@@ -162,11 +162,11 @@ namespace Local
 				}
 				var delta = value - this.exp;
 				var val = value;
-				var temp = this.exp;
+				var previousExp = this.exp;
 				if (this.IsCurrentMaxLevel)
 				{
 					this.exp = Mathf.Clamp (val, 0, this.TargetExp);
-					this.LastLevelUpInfo = new LevelUpInfo (this.exp - temp, temp, this.TargetExp, this.CurrentLevel, this.Defense, this.Attack, this.Mana, this.AbilityFirstEffectValue, this);
+					this.LastLevelUpInfo = new LevelUpInfo (this.exp - previousExp, previousExp, this.TargetExp, this.CurrentLevel, this.Defense, this.Attack, this.Mana, this.AbilityFirstEffectValue, this);
 				}
 				else if (val >= this.TargetExp && this.currentLevel < this.CurrentMaxLevel)
 				{
@@ -201,7 +201,7 @@ namespace Local
 				else
 				{
 					this.exp = Mathf.Clamp (val, 0, this.TargetExp);
-					this.LastLevelUpInfo = new LevelUpInfo (delta, temp, this.TargetExp, this.CurrentLevel, this.Defense, this.Attack, this.Mana, this.AbilityFirstEffectValue, this);
+					this.LastLevelUpInfo = new LevelUpInfo (delta, previousExp, this.TargetExp, this.CurrentLevel, this.Defense, this.Attack, this.Mana, this.AbilityFirstEffectValue, this);
 				}
 			}
 		}
@@ -271,9 +271,9 @@ namespace Local
 		{
 			if (item == null)
 				return false;
-			foreach (var item2 in this.items)
+			foreach (var equipped in this.items)
 			{
-				if (item2 != null && item2.Id == item.Id)
+				if (equipped != null && equipped.Id == item.Id)
 					return true;
 			}
 			return false;
@@ -312,8 +312,8 @@ namespace Local
 				return -1;
 			for (int i = 0, count = this.items.Length; i < count; i++)
 			{
-				var item2 = this.items[i];
-				if (item2 != null && item2.Id == item.Id)
+				var equipped = this.items[i];
+				if (equipped != null && equipped.Id == item.Id)
 					return i;
 			}
 			return -1;
