@@ -196,7 +196,7 @@ public static class Mathf
     {
         float num = vector.x * vector.x + vector.y * vector.y;
         if (num == 0) return vector;
-        num = (float)FastSqrt(num);
+        num = FastSqrt(num);
         num = 1 / num;
         vector.x *= num;
         vector.y *= num;
@@ -219,7 +219,7 @@ public static class Mathf
     {
         float num = vector.x * vector.x + vector.y * vector.y + vector.z * vector.z;
         if (num == 0) return vector;
-        num = (float)FastSqrt(num);
+        num = FastSqrt(num);
         num = 1 / num;
         vector.x *= num;
         vector.y *= num;
@@ -246,7 +246,7 @@ public static class Mathf
         to.x -= from.x;
         to.y -= from.y;
 
-        float dist = (float)FastSqrt(to.x * to.x + to.y * to.y);
+        float dist = FastSqrt(to.x * to.x + to.y * to.y);
         delta = delta < 0 ? -delta : delta;
         // Scales the offset down to delta only when the target is farther away. Since dist comes
         // from FastSqrt, the clamped step is only about delta long.
@@ -268,7 +268,7 @@ public static class Mathf
         to.y -= from.y;
         to.z -= from.z;
 
-        float dist = (float)FastSqrt(to.x * to.x + to.y * to.y + to.z * to.z);
+        float dist = FastSqrt(to.x * to.x + to.y * to.y + to.z * to.z);
         delta = delta < 0 ? -delta : delta;
         if (dist > delta)
         {

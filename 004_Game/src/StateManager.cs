@@ -413,8 +413,8 @@ public sealed class StateManager : Elsarex.Framework.MonoCached, Match3.Game.Int
             statesCache[state] = newStateGO;
         }
 
-        GameObject obj = UnityEngine.Object.Instantiate(newStateGO) as GameObject;
-        currentStateGO = obj.GetComponent<StateAbstract>();
+        GameObject stateObject = UnityEngine.Object.Instantiate(newStateGO);
+        currentStateGO = stateObject.GetComponent<StateAbstract>();
         currentStateGO.OnActivate();
     }
 
