@@ -43,7 +43,7 @@ public class ManaBar : MonoBehaviour
 
     private int activations;
 
-    private int trash;
+    private int manaRemainder;
 
     private float size;
 
@@ -108,7 +108,7 @@ public class ManaBar : MonoBehaviour
         manaMax = hero.ManaMax;
         manaCost = Mathf.Max(1, hero.AbilityActive.ManaCost);
         activations = manaMax / manaCost;
-        trash = manaMax - activations * manaCost;
+        manaRemainder = manaMax - activations * manaCost;
 
         var gradientColorFrom = (Color32)info.color;
         var gradientColorTo = (Color32)info.color;
@@ -122,7 +122,7 @@ public class ManaBar : MonoBehaviour
         if (activations > 0)
         {
             float width = (manaBar.transform as RectTransform).rect.width;
-            float manaWidth = (float) (manaMax - trash) / manaMax;
+            float manaWidth = (float) (manaMax - manaRemainder) / manaMax;
             float pos = -width * 0.5f;
 
             width *= manaWidth;

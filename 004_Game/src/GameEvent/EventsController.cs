@@ -442,14 +442,14 @@ namespace GameEvent
 
         private bool AlreadyShowedThisSession(int id)
         {
-            bool val = false;
+            bool shown = false;
 
             if (shownEvents != null && shownEvents.Contains(id))
             {
-                val = true;
+                shown = true;
             }
 
-            return val;
+            return shown;
         }
 
         #region Public methods

@@ -21,8 +21,8 @@ namespace Game.Settings
 		public static Dictionary<string, System.Type> GetEffectInherits(System.Type baseType)
 		{
 			var inherits = new Dictionary<string, System.Type>();
-			var asses = AppDomain.CurrentDomain.GetAssemblies();
-			foreach (System.Reflection.Assembly assembly in asses)
+			var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+			foreach (System.Reflection.Assembly assembly in assemblies)
 			{
 				foreach (System.Type type in assembly.GetTypes())
 				{
