@@ -52,7 +52,7 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 
 	public virtual bool CanDrag()
 	{
-		return SelfHeroLocal != null && (HeroCollectionScreen.TapOnHeroEnabled || SelfHeroLocal.Settings.Id == 507 || TutorialHeroes.IsShowed(TutorialHeroes.TutorialType.SecondHero));
+		return SelfHeroLocal != null && (HeroCollectionScreen.TapOnHeroEnabled || SelfHeroLocal.Settings.Id == TutorialHeroes.FirstHeroId || TutorialHeroes.IsShowed(TutorialHeroes.TutorialType.SecondHero));
 	}
 
 	public override void CopyValuesFromOriginal(ScrollRectSnapExtendedClonableObject original)

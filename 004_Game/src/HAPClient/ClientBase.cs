@@ -27,7 +27,7 @@ namespace HAPClient
             public uint packetHeaderPosition = 0;
             public uint packetPosition = 0;
             public uint packetLength = 0;
-            public readonly byte[] buffer = new byte[1024];
+            public readonly byte[] buffer = new byte[BUFFER_SIZE];
             public readonly byte[] packetHeader = new byte[PACKET_HEADER_SIZE];
             public byte[] packetBuffer = new byte[DEFAULT_PACKET_BUFFER_SIZE];
 
@@ -781,7 +781,7 @@ namespace HAPClient
                 {
                     if(state.packetHeaderPosition == 0)
                     {
-                        if((state.packetHeader[state.packetHeaderPosition++] = state.buffer[j++]) != 2)
+                        if((state.packetHeader[state.packetHeaderPosition++] = state.buffer[j++]) != Packet.VERSION)
                             throw new NotSupportedException(string.Format("Unsupported packet version = {0}", state.packetHeader[0]));
                         continue;
                     }
