@@ -150,14 +150,14 @@ public class ManaBar : MonoBehaviour
         }
     }
 
-    private void Owner_OnActiveAbility(Hero arg1, Hero arg2, Ability arg3)
+    private void Owner_OnActiveAbility(Hero caster, Hero target, Ability ability)
     {
-        if (arg1 == hero)
+        if (caster == hero)
         {
             StartAnimation(0);
             var anim = animation;
 
-            Coroutiner.InvokeAfterDelay(Mathf.Max(arg3.AnimationDuration - 0.5f, 1f), () =>
+            Coroutiner.InvokeAfterDelay(Mathf.Max(ability.AnimationDuration - 0.5f, 1f), () =>
             {
                 if (this == null) return;
 

@@ -173,6 +173,6 @@ public sealed class TutorialHighlight : SingletonMonoBehaviour<TutorialHighlight
     /// </summary>
     private float CalcTonerAlpha(float weight)
     {
-        return (1 - (float)Mathf.Cos((float)(Mathf.Clamp01(weight) * System.Math.PI))) * 0.5f * TONER_ALPHA;
+        return (1 - Mathf.Cos((float)(Mathf.Clamp01(weight) * System.Math.PI))) * 0.5f * TONER_ALPHA;
     }
 }
