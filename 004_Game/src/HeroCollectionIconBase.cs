@@ -57,11 +57,11 @@ public class HeroCollectionIconBase : ScrollRectSnapExtendedClonableObject
 
 	public override void CopyValuesFromOriginal(ScrollRectSnapExtendedClonableObject original)
 	{
-		HeroCollectionIconBase component = original.GetComponent<HeroCollectionIconBase>();
-		if (component != null)
+		HeroCollectionIconBase originalIcon = original.GetComponent<HeroCollectionIconBase>();
+		if (originalIcon != null)
 		{
-			SelfHero = component.SelfHero;
-			SelfHeroLocal = component.SelfHeroLocal;
+			SelfHero = originalIcon.SelfHero;
+			SelfHeroLocal = originalIcon.SelfHeroLocal;
 		}
 	}
 

@@ -42,10 +42,10 @@ public class StateLoadingEventPVP : StateAbstract
 		loaderScreen = Object.Instantiate(loaderScreenPrefab);
 		loaderScreen.transform.SetParent(base.transform, false);
 		loaderScreen.transform.localPosition = Vector3.zero;
-		Animator component = loaderScreen.GetComponent<Animator>();
-		component.Play(animationState);
-		component.Update(0f);
-		component.speed = 0f;
+		Animator animator = loaderScreen.GetComponent<Animator>();
+		animator.Play(animationState);
+		animator.Update(0f);
+		animator.speed = 0f;
 	}
 
 	public override void OnDeactivate()
@@ -84,10 +84,10 @@ public class StateLoadingEventPVP : StateAbstract
 		}
 		if (loaderScreen != null)
 		{
-			Animator component = loaderScreen.GetComponent<Animator>();
-			if (component != null)
+			Animator animator = loaderScreen.GetComponent<Animator>();
+			if (animator != null)
 			{
-				component.speed = 1f;
+				animator.speed = 1f;
 			}
 		}
 		BattleRewardScreen.IsLastBattleWin = StateManager.CurrentState == StateManager.State.WinEventPVP;

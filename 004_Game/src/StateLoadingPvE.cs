@@ -42,10 +42,10 @@ public sealed class StateLoadingPvE : StateAbstract
 		prefab = Object.Instantiate(prefab);
 		prefab.transform.SetParent(base.transform, false);
 		prefab.transform.localPosition = Vector3.zero;
-		Animator component = prefab.GetComponent<Animator>();
-		component.Play(animationState);
-		component.Update(0f);
-		component.speed = 0f;
+		Animator animator = prefab.GetComponent<Animator>();
+		animator.Play(animationState);
+		animator.Update(0f);
+		animator.speed = 0f;
 	}
 
 	public override void OnDeactivate()
