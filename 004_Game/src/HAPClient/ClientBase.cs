@@ -444,20 +444,20 @@ namespace HAPClient
                 {
                     var next = node.Next;
 
-                    KeyValuePair<Message, List<Message>> rr;
-                    if(responses.TryGetValue(node.Value.Key.Id, out rr) && rr.Value != null)
+                    KeyValuePair<Message, List<Message>> responsesForThisRequest;
+                    if(responses.TryGetValue(node.Value.Key.Id, out responsesForThisRequest) && responsesForThisRequest.Value != null)
                     {
-                        var r = rr.Value.ToArray();
+                        var requestResponses = responsesForThisRequest.Value.ToArray();
                         try
                         {
-                            rr.Key.Confirm(r);
+                            responsesForThisRequest.Key.Confirm(requestResponses);
                         }
                         catch(Exception e)
                         {
-                            Error("Exception in {0}.OnConfirm\njson: {1}\nresponces: {2}\nexception: {3}", rr.Key == null ? null : rr.Key.GetType().Name, rr.Key, Logger.MessageToJson(r), e);
+                            Error("Exception in {0}.OnConfirm\njson: {1}\nresponces: {2}\nexception: {3}", responsesForThisRequest.Key == null ? null : responsesForThisRequest.Key.GetType().Name, responsesForThisRequest.Key, Logger.MessageToJson(requestResponses), e);
                         }
                         
-                        responses.Remove(rr.Key.Id);
+                        responses.Remove(responsesForThisRequest.Key.Id);
                         requests.Remove(node);
                     }
                     

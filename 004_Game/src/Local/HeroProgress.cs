@@ -283,26 +283,26 @@ namespace Local
 		{
 			get
 			{
-				var k1 = 0;
-				var pr = this.Settings.AbilityActive.ActivationPriority;
-				if (pr >= 0 && pr < 300)
+				var priorityScore = 0;
+				var priority = this.Settings.AbilityActive.ActivationPriority;
+				if (priority >= 0 && priority < 300)
 				{
-					k1 = 1;
+					priorityScore = 1;
 				}
-				else if (pr >= 300 && pr < 600)
+				else if (priority >= 300 && priority < 600)
 				{
-					k1 = 2;
+					priorityScore = 2;
 				}
-				else if (pr >= 600 && pr < 900)
+				else if (priority >= 600 && priority < 900)
 				{
-					k1 = 4;
+					priorityScore = 4;
 				}
 				else
 				{
-					k1 = 3;
+					priorityScore = 3;
 				}
-				var k2 = (int)Math.Log ((int)this.Settings.Rarity, 2);
-				return k1 + k2 + this.currentLevel;
+				var rarityScore = (int)Math.Log ((int)this.Settings.Rarity, 2);
+				return priorityScore + rarityScore + this.currentLevel;
 			}
 		}
 		
