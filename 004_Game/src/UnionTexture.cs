@@ -113,15 +113,15 @@ public class UnionTexture
     {
         class Node
         {
-            public Node a, b;
+            public Node left, down;
             public Rect rect;
             public bool hasChildren;
-            public Node(Node a, Node b, Rect rect)
+            public Node(Node left, Node down, Rect rect)
             {
-                this.a = a;
-                this.b = b;
+                this.left = left;
+                this.down = down;
                 this.rect = rect;
-                hasChildren = a != null && b != null;
+                hasChildren = left != null && down != null;
             }
         }
 
@@ -169,8 +169,8 @@ public class UnionTexture
                     Node node = stack.Pop();
                     if (node.hasChildren)
                     {
-                        stack.Push(node.b);
-                        stack.Push(node.a);
+                        stack.Push(node.down);
+                        stack.Push(node.left);
                     }
                     else
                     {
@@ -190,8 +190,8 @@ public class UnionTexture
                                 nrect.width,
                                 nrect.height - trect.height);
 
-                            node.a = new Node(null, null, newRectLeft);
-                            node.b = new Node(null, null, newRectDown);
+                            node.left = new Node(null, null, newRectLeft);
+                            node.down = new Node(null, null, newRectDown);
                             node.hasChildren = true;
 
                             trect.x = nrect.x;
