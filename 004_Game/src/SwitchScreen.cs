@@ -186,14 +186,14 @@ public class SwitchScreen : SingletonMonoBehaviour<SwitchScreen>
         // Edge width scales with screen width, e.g. 34 at 1080 wide and about 68 at 2160.
         float edgeWidth = (EDGE_WIDTH * screenRect.width) / (TARGET_SCREEN_WIDTH);
         
-        float tint = 1 - progress;
-        float tint2 = progress;
+        float endTint = 1 - progress;
+        float startTint = progress;
         
         // Each tint runs 0 to 0.5, so the two draws sum to 0.5 throughout.
-        tint *= 0.5f;
-        tint2 *= 0.5f;
-        Color endTexTint = new Color(tint, tint, tint, tint); 
-        Color startTexTint = new Color(tint2, tint2, tint2, tint2);
+        endTint *= 0.5f;
+        startTint *= 0.5f;
+        Color endTexTint = new Color(endTint, endTint, endTint, endTint); 
+        Color startTexTint = new Color(startTint, startTint, startTint, startTint);
         
         Draw(screenRect, screenEnd, endTexTint);
         Draw(screenRect, screenStart, startTexTint);

@@ -503,9 +503,9 @@ namespace Local
 			}
 			else if (this.settings.Inventory != null && this.equipment.Length < this.settings.Inventory.Length)
 			{
-				var tempLength = this.equipment.Length;
+				var oldLength = this.equipment.Length;
 				Array.Resize (ref this.equipment, this.settings.Inventory.Length);
-				for (int i = tempLength, count = this.equipment.Length; i < count; i++)
+				for (int i = oldLength, count = this.equipment.Length; i < count; i++)
 					this.equipment[i] = -1;
 			}
 
@@ -543,9 +543,9 @@ namespace Local
 				}
 				if (this.items.Length < this.equipment.Length)
 				{
-					var tempLength = this.items.Length;
+					var oldLength = this.items.Length;
 					Array.Resize (ref this.items, this.equipment.Length);
-					for (int i = tempLength, count = this.items.Length; i < count; i++)
+					for (int i = oldLength, count = this.items.Length; i < count; i++)
 					{
 						if (this.equipment [i] < 0)
 							this.items [i] = null;

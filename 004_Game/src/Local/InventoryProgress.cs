@@ -146,8 +146,8 @@ namespace Local
 			while (count > 0)
 			{
 				var length = this.pages.Length;
-				var temp = this.AddLockedScreen ();
-				for (int i = length; i < temp && count > 0; i++)
+				var newLength = this.AddLockedScreen ();
+				for (int i = length; i < newLength && count > 0; i++)
 				{
 					this.pages [i].Unlock ();
 					--count;
