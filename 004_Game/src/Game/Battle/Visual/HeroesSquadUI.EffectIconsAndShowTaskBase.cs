@@ -103,7 +103,7 @@ namespace Game.Battle.Visual
             }
 		}
 
-		private void Player_OnActiveAbility(Hero hero, Hero target, Ability ability)
+		private void Player_OnActiveAbility(Hero caster, Hero target, Ability ability)
 		{
 			lockUpdate = true;
 			abilitiesUsed = true;
