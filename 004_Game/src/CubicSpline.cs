@@ -32,45 +32,43 @@ public class CubicSpline
     /// </summary>
     public void BuildSpline(float[] key, float[] value)
     {
-        int num1 = key.Length >= value.Length ? value.Length : key.Length;
-        int num2 = num1 - 1;
-        this.splines = new SplineTuple[num1];
-        float[] numArray1 = new float[num2];
-        float[] numArray2 = new float[num2];
-        for (int index = 0; index < num1; ++index)
+        int count = key.Length >= value.Length ? value.Length : key.Length;
+        int lastIndex = count - 1;
+        this.splines = new SplineTuple[count];
+        float[] alpha = new float[lastIndex];
+        float[] beta = new float[lastIndex];
+        for (int index = 0; index < count; ++index)
         {
             this.splines[index].x = key[index];
             this.splines[index].a = value[index];
         }
-        this.splines[0].c = this.splines[num2].c = 0.0f;
-        numArray1[0] = numArray2[0] = 0.0f;
-        // Forward sweep: numArray1 and numArray2 hold the elimination factors, and the next loop
+        this.splines[0].c = this.splines[lastIndex].c = 0.0f;
+        alpha[0] = beta[0] = 0.0f;
+        // Forward sweep: alpha and beta hold the elimination factors, and the next loop
         // fills c by back substitution.
-        for (int index = 1; index < num2; ++index)
+        for (int index = 1; index < lastIndex; ++index)
         {
-            float num3 = key[index] - key[index - 1];
-            float num4 = key[index + 1] - key[index];
-            float num5 = num3;
-            float num6 = (float)(2.0 * ((double)num3 + (double)num4));
-            float num7 = num4;
-            float num8 = (float)(6.0 * (((double)value[index + 1] - (double)value[index]) / (double)num4 - ((double)value[index] - (double)value[index - 1]) / (double)num3));
-            float num9 = (float)(1.0 / ((double)num5 * (double)numArray1[index - 1] + (double)num6));
-            numArray1[index] = -num7 * num9;
-            numArray2[index] = (float)(((double)num8 - (double)num5 * (double)numArray2[index - 1]) * ((double)num9));
+            float stepBefore = key[index] - key[index - 1];
+            float stepAfter = key[index + 1] - key[index];
+            float diagonal = (float)(2.0 * ((double)stepBefore + (double)stepAfter));
+            float rightSide = (float)(6.0 * (((double)value[index + 1] - (double)value[index]) / (double)stepAfter - ((double)value[index] - (double)value[index - 1]) / (double)stepBefore));
+            float inverse = (float)(1.0 / ((double)stepBefore * (double)alpha[index - 1] + (double)diagonal));
+            alpha[index] = -stepAfter * inverse;
+            beta[index] = (float)(((double)rightSide - (double)stepBefore * (double)beta[index - 1]) * ((double)inverse));
         }
-        for (int index = num1 - 2; index > 0; --index)
+        for (int index = count - 2; index > 0; --index)
         {
-            this.splines[index].c = numArray1[index] * this.splines[index + 1].c + numArray2[index];
+            this.splines[index].c = alpha[index] * this.splines[index + 1].c + beta[index];
         }
-        numArray2 = (float[])null;
-        numArray1 = (float[])null;
-        for (int index = num2; index > 0; --index)
+        beta = null;
+        alpha = null;
+        for (int index = lastIndex; index > 0; --index)
         {
-            float num3 = key[index] - key[index - 1];
-            this.splines[index].d = (this.splines[index].c - this.splines[index - 1].c) / num3;
-            this.splines[index].b = (float)((double)num3 * (2.0 * (double)this.splines[index].c + (double)this.splines[index - 1].c) / 6.0 + ((double)value[index] - (double)value[index - 1]) / (double)num3);
+            float stepBefore = key[index] - key[index - 1];
+            this.splines[index].d = (this.splines[index].c - this.splines[index - 1].c) / stepBefore;
+            this.splines[index].b = (float)((double)stepBefore * (2.0 * (double)this.splines[index].c + (double)this.splines[index - 1].c) / 6.0 + ((double)value[index] - (double)value[index - 1]) / (double)stepBefore);
         }
-        for (int index = 0; index < num1; ++index)
+        for (int index = 0; index < count; ++index)
         {
             // Until here c held the second derivative; halving it turns it into the dx²
             // coefficient that GetValue uses.
@@ -98,23 +96,23 @@ public class CubicSpline
         }
         else
         {
-            int index1 = 0;
-            int index2 = length - 1;
-            while (index1 + 1 < index2)
+            int low = 0;
+            int high = length - 1;
+            while (low + 1 < high)
             {
-                int index3 = index1 + (index2 - index1) / 2;
-                if ((double)key > (double)this.splines[index3].x)
-                    index1 = index3;
+                int middle = low + (high - low) / 2;
+                if (key > this.splines[middle].x)
+                    low = middle;
                 else
-                    index2 = index3;
+                    high = middle;
             }
-            splineTuple = this.splines[index2];
+            splineTuple = this.splines[high];
         }
-        float num = key - splineTuple.x;
+        float dx = key - splineTuple.x;
         // dx is negative inside a segment, because x is its right-hand key. Example: keys {0,1,2}
         // with values {0,1,0} give segment 1 the values a=1, b=0, c=-1.5, d=-3. For key 0.5,
         // dx=-0.5, and 1 + (0 + (-1.5 + 0.25)(-0.5))(-0.5) = 0.6875.
-        return splineTuple.a + (splineTuple.b + (splineTuple.c + splineTuple.d * num * DIV6) * num) * num;
+        return splineTuple.a + (splineTuple.b + (splineTuple.c + splineTuple.d * dx * DIV6) * dx) * dx;
     }
 
 }
