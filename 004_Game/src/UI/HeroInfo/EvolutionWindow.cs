@@ -119,32 +119,32 @@ namespace UI.HeroInfo
             bool p_enabled = TutorialHeroes.IsShowed(TutorialHeroes.TutorialType.SecondHero);
             DisableUI.SetEnabled(buyButton.gameObject, p_enabled);
             HeroSettings heroSettings = MultitonBehaviour<object, HeroSettings>.AllInstances.FirstOrDefault((HeroSettings h) => h.Id == hero.Settings.UpgradeTo);
-            HeroProgress hero2 = (heroSettings != null) ? new HeroProgress(heroSettings, hero.Expirience, hero.CurrentLevel, hero.Items, hero.CurrentSoulCount, PlayerProgress.Instance) : hero;
-            upgradedHeroIcon.BuildForHero(hero2, hero2.Settings);
+            HeroProgress upgradedHero = (heroSettings != null) ? new HeroProgress(heroSettings, hero.Expirience, hero.CurrentLevel, hero.Items, hero.CurrentSoulCount, PlayerProgress.Instance) : hero;
+            upgradedHeroIcon.BuildForHero(upgradedHero, upgradedHero.Settings);
             healths[0].text = hero.Defense.ToString();
-            healths[1].text = hero2.Defense.ToString();
+            healths[1].text = upgradedHero.Defense.ToString();
             int upgradeTarget = HeroProgress.GetUpgradeTarget(hero.Settings);
-            bool flag = hero.CurrentSoulCount >= upgradeTarget;
-            upgradePrice = GetUpgradePrice(hero2.Settings);
-            bool flag2 = PlayerProgress.Instance.Gold >= upgradePrice;
+            bool enoughSouls = hero.CurrentSoulCount >= upgradeTarget;
+            upgradePrice = GetUpgradePrice(upgradedHero.Settings);
+            bool enoughGold = PlayerProgress.Instance.Gold >= upgradePrice;
             evolutionPriceText.text = upgradePrice.ToString();
-            bool flag3 = !PlayerProgress.Instance.CanUpgradeRarity(hero.Settings);
-            bool flag4 = EvolutionWindow.IsEnoughLevelToUpgrade(hero);
-            bool flag5 = flag2 && flag && !flag3 && flag4;
-            bool flag6 = !flag4 || (flag && (!flag2 || flag3));
-            evolutionErrorRoot.SetActive(flag6);
-            evolutionErrorText.gameObject.SetActive(flag6);
-            ShowHeroFindPoints(!flag && !flag6);
-            DisableUI.SetEnabled(confirmButton.gameObject, flag && !flag3 && flag4);
-            if (!flag5)
+            bool rarityAtMax = !PlayerProgress.Instance.CanUpgradeRarity(hero.Settings);
+            bool enoughLevel = EvolutionWindow.IsEnoughLevelToUpgrade(hero);
+            bool canUpgrade = enoughGold && enoughSouls && !rarityAtMax && enoughLevel;
+            bool showError = !enoughLevel || (enoughSouls && (!enoughGold || rarityAtMax));
+            evolutionErrorRoot.SetActive(showError);
+            evolutionErrorText.gameObject.SetActive(showError);
+            ShowHeroFindPoints(!enoughSouls && !showError);
+            DisableUI.SetEnabled(confirmButton.gameObject, enoughSouls && !rarityAtMax && enoughLevel);
+            if (!canUpgrade)
             {
                 string key = string.Empty;
                 object[] args = new object[0];
-                if (flag3)
+                if (rarityAtMax)
                 {
                     key = "evolution_error_3";
                 }
-                else if (!flag4)
+                else if (!enoughLevel)
                 {
                     key = "evolution_error_2";
                     args = new object[]
@@ -152,19 +152,19 @@ namespace UI.HeroInfo
                         GetEnoughLevelToUpgrade(hero)
                     };
                 }
-                else if (!flag)
+                else if (!enoughSouls)
                 {
                     key = "hero_obtain_places";
                 }
-                else if (!flag2)
+                else if (!enoughGold)
                 {
                     key = "not enough soft desc";
                 }
                 Localizer.LocalizeAndShow(evolutionErrorText, key, args);
             }
-            EvolutionWindow.UpgradeType upgradeType = EvolutionWindow.GetUpgradeType(hero2.Settings.Rarity);
+            EvolutionWindow.UpgradeType upgradeType = EvolutionWindow.GetUpgradeType(upgradedHero.Settings.Rarity);
             upgradeInfoText.gameObject.SetActive(true);
-            if (flag3)
+            if (rarityAtMax)
             {
                 Localizer.LocalizeAndShow(upgradeInfoText, "evolution_upgrade_info_4", new object[0]);
             }
@@ -183,7 +183,7 @@ namespace UI.HeroInfo
                         break;
                 }
             }
-            if (!flag3)
+            if (!rarityAtMax)
             {
                 switch (upgradeType)
                 {
@@ -192,13 +192,13 @@ namespace UI.HeroInfo
                         abilityPanel.SetActive(false);
                         slotUpgradeRoot.SetActive(true);
                         skillUpgradeRoot.SetActive(false);
-                        PrepareSlotUpgradeVisual(hero.Settings.Inventory, hero2.Settings.Inventory);
+                        PrepareSlotUpgradeVisual(hero.Settings.Inventory, upgradedHero.Settings.Inventory);
                         break;
                     case EvolutionWindow.UpgradeType.Skill:
                     case EvolutionWindow.UpgradeType.Ability:
                         upgradePanel.SetActive(true);
                         abilityPanel.SetActive(true);
-                        PrepareSkillUpgradeVisual(hero, hero2);
+                        PrepareSkillUpgradeVisual(hero, upgradedHero);
                         break;
                 }
             }
@@ -217,10 +217,10 @@ namespace UI.HeroInfo
                 return;
             }
             int bossEventId = EventsController.Instance.GetActualBossEvent().TargetEventId;
-            List<Local.Reward> list = new List<Local.Reward>();
+            List<Local.Reward> bossRewards = new List<Local.Reward>();
             EventSettings eventSettings = MultitonBehaviour<object, EventSettings>.AllInstances.FirstOrDefault((EventSettings item) => item.EventId == bossEventId);
             int eventGroup = EventInfo.GetEventGroup(bossEventId);
-            bool flag = false;
+            bool foundInBoss = false;
             BossPoint.SetActive(false);
             PortalPoint.SetActive(false);
             PortalGemPoint.SetActive(false);
@@ -229,64 +229,64 @@ namespace UI.HeroInfo
             {
                 foreach (Game.Settings.Reward reward in eventSettings.Groups[eventGroup].Rewards)
                 {
-                    list.Add(new Local.Reward(reward.Gold, reward.Glory, reward.MaxTurns, reward.Diamond, reward.Items, reward.Heroes, reward.TreasureChests));
+                    bossRewards.Add(new Local.Reward(reward.Gold, reward.Glory, reward.MaxTurns, reward.Diamond, reward.Items, reward.Heroes, reward.TreasureChests));
                 }
             }
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < bossRewards.Count; i++)
             {
-                Local.Reward reward2 = list[i];
-                if (!(reward2 != null && !reward2.IsEmpty && reward2.Heroes == null || reward2.Heroes.Length == 0))
+                Local.Reward eventReward = bossRewards[i];
+                if (!(eventReward != null && !eventReward.IsEmpty && eventReward.Heroes == null || eventReward.Heroes.Length == 0))
                 {
-                    if (!flag)
+                    if (!foundInBoss)
                     {
-                        if (currentHero.Settings.Id.ToString() == reward2.HeroesConverted[0].Id.ToString())
+                        if (currentHero.Settings.Id.ToString() == eventReward.HeroesConverted[0].Id.ToString())
                         {
                             BossPoint.SetActive(true);
-                            flag = true;
+                            foundInBoss = true;
                             break;
                         }
                         BossPoint.SetActive(false);
                     }
                 }
             }
-            PortalPoolSettings[] array = (from o in MultitonBehaviour<object, PortalPoolSettings>.AllInstances
+            PortalPoolSettings[] goldPortalPools = (from o in MultitonBehaviour<object, PortalPoolSettings>.AllInstances
                                           where o.TypePortal == PortalType.Gold
                                           where o.Chance > 0
                                           select o).ToArray<PortalPoolSettings>();
-            foreach (PortalPoolSettings portalPoolSettings in array)
+            foreach (PortalPoolSettings portalPoolSettings in goldPortalPools)
             {
                 if (portalPoolSettings.Type == PortalPoolSettings.PoolType.Heroes)
                 {
-                    bool flag2 = portalPoolSettings.ContainsID(currentHero.Settings.Id.ToString(), portalPoolSettings);
-                    PortalPoint.SetActive(flag2);
-                    if (flag2)
+                    bool inGoldPortal = portalPoolSettings.ContainsID(currentHero.Settings.Id.ToString(), portalPoolSettings);
+                    PortalPoint.SetActive(inGoldPortal);
+                    if (inGoldPortal)
                     {
                         break;
                     }
                 }
             }
-            PortalPoolSettings[] array2 = (from o in MultitonBehaviour<object, PortalPoolSettings>.AllInstances
+            PortalPoolSettings[] gemPortalPools = (from o in MultitonBehaviour<object, PortalPoolSettings>.AllInstances
                                            where o.TypePortal == PortalType.Gem
                                            where o.Chance > 0
                                            select o).ToArray<PortalPoolSettings>();
-            foreach (PortalPoolSettings portalPoolSettings2 in array2)
+            foreach (PortalPoolSettings gemPoolSettings in gemPortalPools)
             {
-                if (portalPoolSettings2.Type == PortalPoolSettings.PoolType.Heroes)
+                if (gemPoolSettings.Type == PortalPoolSettings.PoolType.Heroes)
                 {
-                    bool flag3 = portalPoolSettings2.ContainsID(currentHero.Settings.Id.ToString(), portalPoolSettings2);
-                    PortalGemPoint.SetActive(flag3);
-                    if (flag3)
+                    bool inGemPortal = gemPoolSettings.ContainsID(currentHero.Settings.Id.ToString(), gemPoolSettings);
+                    PortalGemPoint.SetActive(inGemPortal);
+                    if (inGemPortal)
                     {
                         break;
                     }
                 }
             }
-            pvpPool[] array3 = MultitonBehaviour<object, pvpPool>.AllInstances.ToArray<pvpPool>();
-            foreach (pvpPool pvpPool in array3)
+            pvpPool[] pvpPools = MultitonBehaviour<object, pvpPool>.AllInstances.ToArray<pvpPool>();
+            foreach (pvpPool pvpPool in pvpPools)
             {
-                foreach (int num in pvpPool.Heroes)
+                foreach (int heroId in pvpPool.Heroes)
                 {
-                    if (currentHero.Settings.Id == num)
+                    if (currentHero.Settings.Id == heroId)
                     {
                         PvPPoint.SetActive(true);
                         return;
@@ -334,8 +334,8 @@ namespace UI.HeroInfo
             if (effect != null)
             {
                 FormulaSettings valueFormula = effect.ValueFormula;
-                int num = Mathf.Abs(effect.ModifyValue((valueFormula != null) ? FormulaManager.GetFormula(valueFormula, hero, null, null, null, null).ValueInt : 0));
-                abilityEffectValueText.text = string.Format(effect.Formatting, num);
+                int effectValue = Mathf.Abs(effect.ModifyValue((valueFormula != null) ? FormulaManager.GetFormula(valueFormula, hero, null, null, null, null).ValueInt : 0));
+                abilityEffectValueText.text = string.Format(effect.Formatting, effectValue);
             }
             else
             {
