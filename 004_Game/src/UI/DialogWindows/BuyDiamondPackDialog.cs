@@ -39,12 +39,12 @@ namespace UI.DialogWindows
       this.buyableProductId = this.FindBestPackage(actionPrice);
       this.buyableAction = action;
 
-      foreach (BankItemSettings multiton in MultitonBehaviour<object, BankItemSettings>.AllInstances)
+      foreach (BankItemSettings bankItem in MultitonBehaviour<object, BankItemSettings>.AllInstances)
       {
-        if (multiton.ProductId == this.buyableProductId)
+        if (bankItem.ProductId == this.buyableProductId)
         {
-          if (multiton.DiamondPacks != null && multiton.DiamondPacks.Count > 0)
-            this.buyableDiamondPackInfo = multiton.DiamondPacks[0];
+          if (bankItem.DiamondPacks != null && bankItem.DiamondPacks.Count > 0)
+            this.buyableDiamondPackInfo = bankItem.DiamondPacks[0];
           break;
         }
       }
@@ -94,18 +94,18 @@ namespace UI.DialogWindows
     private string FindBestPackage(int actionPrice)
     {
       string diamondsProductId = SingletonBehaviour<PlayerSettings>.Instance.NotEnoughDiamondsProductId;
-      int num1 = 0;
-      int num2 = -1;
+      int packAmount = 0;
+      int bestSurplus = -1;
       int diamond = PlayerProgress.Instance.Diamond;
-      foreach (BankItemSettings multiton in MultitonBehaviour<object, BankItemSettings>.AllInstances)
+      foreach (BankItemSettings bankItem in MultitonBehaviour<object, BankItemSettings>.AllInstances)
       {
-        if (multiton.DiamondPacks != null && multiton.DiamondPacks.Count > 0 && multiton.IsActual && multiton.TabType.ToString() == "Diamonds")
+        if (bankItem.DiamondPacks != null && bankItem.DiamondPacks.Count > 0 && bankItem.IsActual && bankItem.TabType.ToString() == "Diamonds")
         {
-          num1 = multiton.DiamondPacks[0].CurrentAmount;
-          if (diamond + num1 >= actionPrice && (num2 < 0 || diamond + num1 - actionPrice < num2))
+          packAmount = bankItem.DiamondPacks[0].CurrentAmount;
+          if (diamond + packAmount >= actionPrice && (bestSurplus < 0 || diamond + packAmount - actionPrice < bestSurplus))
           {
-            num2 = diamond + num1 - actionPrice;
-            diamondsProductId = multiton.ProductId;
+            bestSurplus = diamond + packAmount - actionPrice;
+            diamondsProductId = bankItem.ProductId;
           }
         }
       }

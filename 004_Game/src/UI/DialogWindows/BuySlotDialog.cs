@@ -17,9 +17,9 @@ namespace UI.DialogWindows
 
     public void SetupForHeroSlot(int index, int price)
     {
-      int num = PlayerProgress.Instance.Squad.Heroes.Length;
-      int slotIndex = index > 0 ? index : num;
-      bool isFree = num >= slotIndex;
+      int squadSize = PlayerProgress.Instance.Squad.Heroes.Length;
+      int slotIndex = index > 0 ? index : squadSize;
+      bool isFree = squadSize >= slotIndex;
       string slotSku = SingletonBehaviour<SquadSettings>.Instance.GetSlotSku(slotIndex);
       string titleId = "unlock squad slot title";
       string descriptionId = "unlock squad slot desc" + (object) (slotIndex + 1) + (isFree ? string.Empty : "_open");
