@@ -58,7 +58,7 @@ namespace UI.DialogWindows
       }
 
       this.GeneralSetup(this.buyableProductId, true, titleId, descriptionId);
-      this.LocalizeDescriptionWithParams(descriptionId, (object) actionPrice, (object) (this.buyableDiamondPackInfo != null ? this.buyableDiamondPackInfo.CurrentAmount : actionPrice));
+      this.LocalizeDescriptionWithParams(descriptionId, actionPrice, (this.buyableDiamondPackInfo != null ? this.buyableDiamondPackInfo.CurrentAmount : actionPrice));
       this.Confirm = (UnityEngine.Events.UnityAction) Delegate.Remove((Delegate) this.Confirm, (Delegate) new UnityEngine.Events.UnityAction(OnConfirmAction));
       this.Confirm = (UnityEngine.Events.UnityAction) Delegate.Combine((Delegate) this.Confirm, (Delegate) new UnityEngine.Events.UnityAction(OnConfirmAction));
       this.Cancel = (UnityEngine.Events.UnityAction) Delegate.Remove((Delegate) this.Cancel, (Delegate) new UnityEngine.Events.UnityAction(OnCancelAction));
@@ -117,10 +117,10 @@ namespace UI.DialogWindows
       while (this.skuDetails == null)
       {
         this.skuDetails = InApps.Store.GetSkuDetails(this.buyableProductId);
-        yield return (object) null;
+        yield return null;
       }
 
-      this.confirmButtonText.text = string.Format("{0} {1}", (object) this.skuDetails.PriceValue, (object) this.skuDetails.CurrencyCode);
+      this.confirmButtonText.text = string.Format("{0} {1}", this.skuDetails.PriceValue, this.skuDetails.CurrencyCode);
     }
 
     protected void Start()

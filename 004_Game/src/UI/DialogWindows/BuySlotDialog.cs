@@ -22,7 +22,7 @@ namespace UI.DialogWindows
       bool isFree = squadSize >= slotIndex;
       string slotSku = SingletonBehaviour<SquadSettings>.Instance.GetSlotSku(slotIndex);
       string titleId = "unlock squad slot title";
-      string descriptionId = "unlock squad slot desc" + (object) (slotIndex + 1) + (isFree ? string.Empty : "_open");
+      string descriptionId = "unlock squad slot desc" + (slotIndex + 1) + (isFree ? string.Empty : "_open");
       this.buttonSlotPrice.text = price.ToString();
       this.SetImageSprite(this.heroSlotSprite);
       this.GeneralSetup(slotSku, isFree, titleId, descriptionId);
@@ -36,7 +36,7 @@ namespace UI.DialogWindows
 
     private void SetImageSprite(Sprite sprite)
     {
-      if (!((Object) this.image != (Object) null))
+      if (!(this.image != null))
         return;
       this.image.sprite = sprite;
     }

@@ -22,7 +22,7 @@ namespace UI.DialogWindows
     {
       this.packIcon.sprite = GameObjectsImagesUtils.LoadCoinPackIcon(packInfo.ImageFileName);
       Localizer.LocalizeAndShow(this.titleText, "gold_purchase_confirm_title");
-      Localizer.LocalizeAndShow(this.description, "gold_purchase_confirm_description", (object) packInfo.CurrentAmount);
+      Localizer.LocalizeAndShow(this.description, "gold_purchase_confirm_description", packInfo.CurrentAmount);
       Localizer.LocalizeAndShow(this.okButtonLabel, packInfo.PackCost.ToString());
       this.packAmount.text = packInfo.CurrentAmount.ToString();
     }

@@ -149,7 +149,7 @@ namespace UI.HeroInfo
 
 			if (withExpPopup == true)
 			{
-				GameObject t = (GameObject) Instantiate(animatedExpAddingPrefab);
+				GameObject t = Instantiate(animatedExpAddingPrefab);
 				t.transform.SetParent(soulProgressBar.transform, true);
 				t.transform.localPosition = Vector2.zero;
 				t.transform.localScale = Vector2.zero;
@@ -200,7 +200,7 @@ namespace UI.HeroInfo
 
 			if (withExpPopup == true)
 			{
-				GameObject t = (GameObject)Instantiate(animatedExpAddingPrefab);
+				GameObject t = Instantiate(animatedExpAddingPrefab);
 				t.transform.SetParent(progressBar.transform, true);
 				t.transform.localPosition = Vector2.zero;
 				t.transform.localScale = Vector2.zero;

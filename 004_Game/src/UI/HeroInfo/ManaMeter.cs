@@ -31,7 +31,7 @@ namespace UI.HeroInfo
 				Vector3 localPosition = firstSeparator.position + (lastSeparator.position - firstSeparator.position) *
 					((float)i / (float)count);
 
-				RectTransform separator = (RectTransform) Instantiate(separatorPrefab);
+				RectTransform separator = Instantiate(separatorPrefab);
 
 				if (separator == null)
 				{
