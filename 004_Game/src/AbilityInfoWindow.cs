@@ -52,10 +52,10 @@ public class AbilityInfoWindow : UI.SimpleWindow
         }
         currentHeroIcon.BuildForHero(hero);
 
-        var nextHeroSettings3 = MultitonBehaviour<object, HeroSettings>.AllInstances.FirstOrDefault(h => h.Id == hero.Settings.UpgradeTo);
-        if (nextHeroSettings3 == null)
+        var upgradedSettings = MultitonBehaviour<object, HeroSettings>.AllInstances.FirstOrDefault(h => h.Id == hero.Settings.UpgradeTo);
+        if (upgradedSettings == null)
             throw new ArgumentException("Wrong hero");
-        var upgradedHero = new HeroProgress(nextHeroSettings3, hero.Expirience, hero.CurrentLevel, hero.Items, hero.CurrentSoulCount, PlayerProgress.Instance);
+        var upgradedHero = new HeroProgress(upgradedSettings, hero.Expirience, hero.CurrentLevel, hero.Items, hero.CurrentSoulCount, PlayerProgress.Instance);
 
 
         upgradedHeroIcon.BuildForHero(upgradedHero);

@@ -302,13 +302,13 @@ using UnityEngine;
             {
                 found = false;
                 heroesCount = 0;
-                foreach (var heroId2 in setInfo.Heroes)
+                foreach (var setHeroId in setInfo.Heroes)
                 {
-                    if (squadHeroIdSet.Contains(heroId2))
+                    if (squadHeroIdSet.Contains(setHeroId))
                     {
                         heroesCount++;
                     }
-                    if (heroId2 == heroId)
+                    if (setHeroId == heroId)
                     {
                         found = true;
                     }

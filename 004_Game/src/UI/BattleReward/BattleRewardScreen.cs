@@ -1005,9 +1005,9 @@ namespace UI.BattleReward
                 if (chestSettings == null)
                 {
                     StateAdventure.LastBattleInfo.ChestTaken = true;
-                    var win2 = Instantiate(WindowPrefabs.Instance.universalRewardWindow);
-                    win2.ShowTreasuryChest(chest.Id, "chest_title_get", chest.GetMessage, "chest_btn_get");
-                    while (win2 != null)
+                    var chestWindow = Instantiate(WindowPrefabs.Instance.universalRewardWindow);
+                    chestWindow.ShowTreasuryChest(chest.Id, "chest_title_get", chest.GetMessage, "chest_btn_get");
+                    while (chestWindow != null)
                     {
                         yield return null;
                     }

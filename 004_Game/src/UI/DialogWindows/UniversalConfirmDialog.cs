@@ -133,17 +133,17 @@ namespace UI.DialogWindows
         
         private GameObject MakeWindow(GameObject prefab)
         {
-            GameObject temp = UnityEngine.Object.Instantiate(prefab);
-            temp.transform.localScale = Vector3.one;
-            temp.transform.localPosition = Vector3.zero;
-            RectTransform rectTransform = temp.GetComponent<RectTransform>();
+            GameObject window = UnityEngine.Object.Instantiate(prefab);
+            window.transform.localScale = Vector3.one;
+            window.transform.localPosition = Vector3.zero;
+            RectTransform rectTransform = window.GetComponent<RectTransform>();
             if (rectTransform != null)
             {
                 rectTransform.position = Vector3.zero;
                 rectTransform.sizeDelta = TARGET_RESOLUTION;
             }
-            temp.transform.SetParent(root, false);
-            return temp;
+            window.transform.SetParent(root, false);
+            return window;
         }
 
         private void OnInventorySlotBuy()

@@ -202,8 +202,8 @@ namespace UI.DialogWindows
       {
         Closed += closed;
       }
-      var obj = MakeWindow(WindowPrefabs.Instance.rewardCoinPack.gameObject);
-      var script = obj.GetComponent<RewardCoinPack>();
+      var window = MakeWindow(WindowPrefabs.Instance.rewardCoinPack.gameObject);
+      var script = window.GetComponent<RewardCoinPack>();
       script.Show(coinPackSprite, rarity);
     }
 
@@ -213,8 +213,8 @@ namespace UI.DialogWindows
       {
         Closed += closed;
       }
-      var obj = MakeWindow(WindowPrefabs.Instance.rewardDiamondPack.gameObject);
-      var script = obj.GetComponent<RewardDiamondPack>();
+      var window = MakeWindow(WindowPrefabs.Instance.rewardDiamondPack.gameObject);
+      var script = window.GetComponent<RewardDiamondPack>();
       script.Show(diamondPackSprite, rarity);
     }
 
@@ -223,8 +223,8 @@ namespace UI.DialogWindows
       if (coins <= 0) return;
       if (confirm != null) { Confirm += confirm; }
       if (cancel != null) { Cancel += cancel; }
-      var obj = MakeWindow(WindowPrefabs.Instance.rewardCoins.gameObject);
-      var script = obj.GetComponent<RewardCoins>();
+      var window = MakeWindow(WindowPrefabs.Instance.rewardCoins.gameObject);
+      var script = window.GetComponent<RewardCoins>();
       var text = string.IsNullOrEmpty(tagText) ? GetRewardText(PlayerProgress.Instance.Grade) : tagText;
       script.Show(coins, text);
     }
@@ -234,8 +234,8 @@ namespace UI.DialogWindows
       if (coins <= 0) return;
       if (confirm != null) { Confirm += confirm; }
       if (cancel != null) { Cancel += cancel; }
-      var obj = MakeWindow(WindowPrefabs.Instance.rewardDiamonds.gameObject);
-      var script = obj.GetComponent<RewardDiamonds>();
+      var window = MakeWindow(WindowPrefabs.Instance.rewardDiamonds.gameObject);
+      var script = window.GetComponent<RewardDiamonds>();
       var text = string.IsNullOrEmpty(tagText) ? GetRewardText(PlayerProgress.Instance.Grade) : tagText;
       script.Show(coins, text);
     }
@@ -283,8 +283,8 @@ namespace UI.DialogWindows
       if (confirm != null) { Confirm += confirm; }
       if (cancel != null) { Cancel += cancel; }
 
-      var obj = MakeWindow(WindowPrefabs.Instance.rewardTreasuryChest.gameObject);
-      var script = obj.GetComponent<RewardTreasuryChest>();
+      var window = MakeWindow(WindowPrefabs.Instance.rewardTreasuryChest.gameObject);
+      var script = window.GetComponent<RewardTreasuryChest>();
       script.Show(chestId, messageLocKey, buttonLocKey);
 
       if (titleText != null)
@@ -312,8 +312,8 @@ namespace UI.DialogWindows
           reward = WindowPrefabs.Instance.rewardBattleMap.gameObject; break;
       }
 
-      var obj = MakeWindow(reward);
-      var script = obj.GetComponent<RewardBattle>();
+      var window = MakeWindow(reward);
+      var script = window.GetComponent<RewardBattle>();
       var text = string.IsNullOrEmpty(tagText) ? GetRewardText(PlayerProgress.Instance.Grade) : tagText;
       script.Show(special, text, tagButton);
     }

@@ -116,8 +116,8 @@ namespace UI.HeroInfo
             currentHero = hero;
             ButtonsToBlock.Add(confirmButton.gameObject);
             ButtonsToBlock.Add(buyButton.gameObject);
-            bool p_enabled = TutorialHeroes.IsShowed(TutorialHeroes.TutorialType.SecondHero);
-            DisableUI.SetEnabled(buyButton.gameObject, p_enabled);
+            bool secondHeroTutorialShown = TutorialHeroes.IsShowed(TutorialHeroes.TutorialType.SecondHero);
+            DisableUI.SetEnabled(buyButton.gameObject, secondHeroTutorialShown);
             HeroSettings heroSettings = MultitonBehaviour<object, HeroSettings>.AllInstances.FirstOrDefault((HeroSettings h) => h.Id == hero.Settings.UpgradeTo);
             HeroProgress upgradedHero = (heroSettings != null) ? new HeroProgress(heroSettings, hero.Expirience, hero.CurrentLevel, hero.Items, hero.CurrentSoulCount, PlayerProgress.Instance) : hero;
             upgradedHeroIcon.BuildForHero(upgradedHero, upgradedHero.Settings);
@@ -345,17 +345,17 @@ namespace UI.HeroInfo
 
         private void PrepareSlotUpgradeVisual(ItemSettings.ItemType[] invFrom, ItemSettings.ItemType[] invTo)
         {
-            foreach (GameObject gameObject in from slot in this.slotsLeft
+            foreach (GameObject slotObject in from slot in this.slotsLeft
                                               where slot != null
                                               select slot)
             {
-                gameObject.GetComponent<EvolutionSlot>().Build(invFrom);
+                slotObject.GetComponent<EvolutionSlot>().Build(invFrom);
             }
-            foreach (GameObject gameObject2 in from slot in this.slotsRight
+            foreach (GameObject slotObject in from slot in this.slotsRight
                                                where slot != null
                                                select slot)
             {
-                gameObject2.GetComponent<EvolutionSlot>().Build(invTo);
+                slotObject.GetComponent<EvolutionSlot>().Build(invTo);
             }
         }
 

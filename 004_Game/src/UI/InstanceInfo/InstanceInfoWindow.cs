@@ -114,20 +114,20 @@ namespace UI.InstanceInfo
 				// Counted before creation succeeds, so failed slots still reserve grid space.
 				count++;
 
-				BaseHeroSlot obj = UIHelper.CreateAligned(heroSlotPrefab, parent);
+				BaseHeroSlot heroSlot = UIHelper.CreateAligned(heroSlotPrefab, parent);
 
-				if (obj == null) {
+				if (heroSlot == null) {
 					Debug.LogWarning("ShowLoot failed : Could not create a gameobject with MonoCached component");
 					continue;
 				}
 
-				obj.Build(hero, null);
-				obj.SetUpSmallIcon(hero);
-				parent = obj.transform as RectTransform;
+				heroSlot.Build(hero, null);
+				heroSlot.SetUpSmallIcon(hero);
+				parent = heroSlot.transform as RectTransform;
 				parent.anchorMin = Vector2.zero;
 				parent.anchorMax = Vector2.one;
 				parent.anchoredPosition = Vector2.zero;
-				obj.SetUpBackground(hero.Class);
+				heroSlot.SetUpBackground(hero.Class);
 			}
 
 			// items
@@ -138,14 +138,14 @@ namespace UI.InstanceInfo
 				RectTransform parent = new GameObject("ItemInfo (" + r.Items[i].ItemName + ")").AddComponent<RectTransform>();
 				parent.SetParent(lootSlotsParent, false);
 				count++;
-				EquipmentSlotWithLevel obj = UIHelper.CreateAligned(itemSlotPrefab, parent);
+				EquipmentSlotWithLevel itemSlot = UIHelper.CreateAligned(itemSlotPrefab, parent);
 
-				if (obj == null) {
+				if (itemSlot == null) {
 					Debug.LogWarning("ShowLoot failed : Could not create a gameobject with MonoCached component");
 					continue;
 				}
 
-				obj.Build(r.Items[i], false, -1);
+				itemSlot.Build(r.Items[i], false, -1);
 			}
 
 			//changing the heigth of the loot panel
