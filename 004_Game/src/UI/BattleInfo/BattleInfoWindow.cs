@@ -135,11 +135,11 @@ namespace UI.BattleInfo
 
             for (int i = 0; i < r.Heroes.Length; ++i)
             {
-                var hi = r.Heroes[i];
-                if (hi == null) continue;
+                var heroSettings = r.Heroes[i];
+                if (heroSettings == null) continue;
 
-                var h = UIHelper.CreateAligned(heroSlotPrefab, lootSlotsTransforms[slot]);
-                if (h == null)
+                var heroSlot = UIHelper.CreateAligned(heroSlotPrefab, lootSlotsTransforms[slot]);
+                if (heroSlot == null)
                 {
                     Debug.LogWarning("ShowRewardsAndLoot failed : Could not create a gameobject with MonoCached component");
                     continue;
@@ -154,31 +154,31 @@ namespace UI.BattleInfo
                     if (member == null)
                         continue;
                     
-                    if (hi == member.Settings)
+                    if (heroSettings == member.Settings)
                     {
                         localHero = member;
                         break;
                     }
                 }
                 
-                h.Build(hi, localHero);
-                h.SetUpSmallIcon(hi);
-                h.SetUpBackground(hi.Class);
-                lootSlots[slot++] = h;
+                heroSlot.Build(heroSettings, localHero);
+                heroSlot.SetUpSmallIcon(heroSettings);
+                heroSlot.SetUpBackground(heroSettings.Class);
+                lootSlots[slot++] = heroSlot;
             }
 
             for (int i = 0; i < r.Items.Length; ++i)
             {
                 if (r.Items[i] == null) continue;
                 
-                var h = UIHelper.CreateAligned(itemSlotPrefab, lootSlotsTransforms[slot]);
-                if (h == null)
+                var itemSlot = UIHelper.CreateAligned(itemSlotPrefab, lootSlotsTransforms[slot]);
+                if (itemSlot == null)
                 {
                     Debug.LogWarning("ShowRewardsAndLoot failed : Could not create a gameobject with MonoCached component");
                     continue;
                 }
-                h.Build(r.Items[i], false, -1, false);
-                lootSlots[slot++] = h;
+                itemSlot.Build(r.Items[i], false, -1, false);
+                lootSlots[slot++] = itemSlot;
             }
         }
 

@@ -112,7 +112,7 @@ namespace UI.DialogWindows
       return diamondsProductId;
     }
 
-    private IEnumerator CheckSkuDetails2()
+    private IEnumerator CheckSkuDetails()
     {
       while (this.skuDetails == null)
       {
@@ -125,7 +125,7 @@ namespace UI.DialogWindows
 
     protected void Start()
     {
-        StartCoroutine(CheckSkuDetails2());
+        StartCoroutine(CheckSkuDetails());
     }
 
     public enum ShowType

@@ -229,15 +229,15 @@ namespace UI.DialogWindows
       script.Show(coins, text);
     }
 
-    public void ShowD(int coins, UnityAction confirm = null, UnityAction cancel = null, string tagText = null)
+    public void ShowD(int diamonds, UnityAction confirm = null, UnityAction cancel = null, string tagText = null)
     {
-      if (coins <= 0) return;
+      if (diamonds <= 0) return;
       if (confirm != null) { Confirm += confirm; }
       if (cancel != null) { Cancel += cancel; }
       var window = MakeWindow(WindowPrefabs.Instance.rewardDiamonds.gameObject);
       var script = window.GetComponent<RewardDiamonds>();
       var text = string.IsNullOrEmpty(tagText) ? GetRewardText(PlayerProgress.Instance.Grade) : tagText;
-      script.Show(coins, text);
+      script.Show(diamonds, text);
     }
 
     private const string TEXT_TAG_NEW_SLOT = "new slot";

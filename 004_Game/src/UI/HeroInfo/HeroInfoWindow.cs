@@ -171,9 +171,9 @@ namespace UI.HeroInfo
             foreach (var button in closeButtons)
                 DisableUI.SetEnabled(button.gameObject, false, false, false, false, true);
 
-            var raycader = GetComponent<BaseRaycaster>();
-            if (raycader != null)
-                Destroy(raycader);
+            var raycaster = GetComponent<BaseRaycaster>();
+            if (raycaster != null)
+                Destroy(raycaster);
         }
 
         public void BuildForPortal(HeroSettings baseHero, Local.HeroProgress localHero)
