@@ -118,19 +118,19 @@ public class AssetBundleLoader : MonoCached
         List<KeyValuePair<string, Loader>> loadersToDelete = new List<KeyValuePair<string, Loader>>();
         foreach(var loaderPair in loaders)
         {
-            var ss = loaderPair.Value.subscribers;
-            for(int i = 0; i < ss.Count; ++i)
+            var requests = loaderPair.Value.subscribers;
+            for(int i = 0; i < requests.Count; ++i)
             {
-                var s = ss[i];
-                if(s.callback == subscriber && s.prefabType == prefabType && s.prefabName == prefabName)
+                var request = requests[i];
+                if(request.callback == subscriber && request.prefabType == prefabType && request.prefabName == prefabName)
                 {
-                    ss.Remove(s);
+                    requests.Remove(request);
                     // Steps back so the element that slid into this index is checked too.
                     --i;
                 }
             }
 
-            if(ss.Count < 1)
+            if(requests.Count < 1)
             {
                 loadersToDelete.Add(loaderPair);
             }

@@ -85,11 +85,11 @@ namespace Utils.Visual
 
                 // Takes the n just-emitted particles to be the last n returned; the index check
                 // covers a buffer too small to hold them all.
-                int p = trail.GetParticles(this.particles[i]) - n;
+                int firstNew = trail.GetParticles(this.particles[i]) - n;
                 for (int k = 0; k < n; ++k)
                 {
                     ParticleSystem.Particle[] trailParticles = this.particles[i];
-                    int index = k + p;
+                    int index = k + firstNew;
                     if (0 <= index && index < trailParticles.Length)
                     {
                         // For n = 3 the particles sit at fractions 0, 1/3 and 2/3 of the segment.
@@ -97,7 +97,7 @@ namespace Utils.Visual
                         trailParticles[index].startSize *= currentScale * this.scale;
                     }
                 }
-                trail.SetParticles(this.particles[i], p + n);
+                trail.SetParticles(this.particles[i], firstNew + n);
                 this.lastPos[i] = currentPos;
             }
         }
