@@ -69,10 +69,10 @@ namespace UI.HeroInfo
             isBuying = true;
             lotInfo = null;
             timer = 0f;
-            Image component = button.GetComponent<Image>();
-            if (component != null && realBuySprite != null)
+            Image buttonImage = button.GetComponent<Image>();
+            if (buttonImage != null && realBuySprite != null)
             {
-                component.sprite = realBuySprite;
+                buttonImage.sprite = realBuySprite;
             }
             Localizer.LocalizeAndShow(buyRealPriceLabel, "connecting", new object[0]);
             DisableUI.SetEnabled(button.gameObject, false);
