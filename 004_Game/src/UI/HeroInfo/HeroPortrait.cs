@@ -149,22 +149,22 @@ namespace UI.HeroInfo
 
 			if (withExpPopup == true)
 			{
-				GameObject t = Instantiate(animatedExpAddingPrefab);
-				t.transform.SetParent(soulProgressBar.transform, true);
-				t.transform.localPosition = Vector2.zero;
-				t.transform.localScale = Vector2.zero;
+				GameObject expPopup = Instantiate(animatedExpAddingPrefab);
+				expPopup.transform.SetParent(soulProgressBar.transform, true);
+				expPopup.transform.localPosition = Vector2.zero;
+				expPopup.transform.localScale = Vector2.zero;
 
-				var textes = t.GetComponentsInChildren<Text>();
-				textes[0].text = string.Format("+{0}", newExp - oldExp);
-				textes[1].enabled = false;
+				var texts = expPopup.GetComponentsInChildren<Text>();
+				texts[0].text = string.Format("+{0}", newExp - oldExp);
+				texts[1].enabled = false;
 
-				Animator a = t.GetComponent<Animator>();
-				if (a != null)
+				Animator popupAnimator = expPopup.GetComponent<Animator>();
+				if (popupAnimator != null)
 				{
-					a.Play("uronInvert");
+					popupAnimator.Play("uronInvert");
 				}
 				
-				Destroy(t, 1);
+				Destroy(expPopup, 1);
                 
                 var soulsSlider = soulProgressBar.GetComponent<SoulsSlider>();
 				if(soulsSlider != null) 
@@ -200,15 +200,15 @@ namespace UI.HeroInfo
 
 			if (withExpPopup == true)
 			{
-				GameObject t = Instantiate(animatedExpAddingPrefab);
-				t.transform.SetParent(progressBar.transform, true);
-				t.transform.localPosition = Vector2.zero;
-				t.transform.localScale = Vector2.zero;
+				GameObject expPopup = Instantiate(animatedExpAddingPrefab);
+				expPopup.transform.SetParent(progressBar.transform, true);
+				expPopup.transform.localPosition = Vector2.zero;
+				expPopup.transform.localScale = Vector2.zero;
 
-				Text text = t.GetComponentInChildren<Text>();
+				Text text = expPopup.GetComponentInChildren<Text>();
 				text.text = string.Format("+{0}", newExp - oldExp);
 
-				Destroy(t, 5);
+				Destroy(expPopup, 5);
 			}			
 		}
 
