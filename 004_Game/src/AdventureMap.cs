@@ -40,7 +40,7 @@ public class AdventureMap : MonoBehaviour
         var moreTemplates = new List<AdventureMapPointsTemplate>(10);
         for (int i = 0; i < templatesCount; i++)
         {
-            var newTemplate = (AdventureMapPointsTemplate)Instantiate(pointsTemplate);
+            var newTemplate = Instantiate(pointsTemplate);
             newTemplate.transform.SetParent(pointsTemplate.transform.parent, false);
             newTemplate.transform.SetAsLastSibling();
             for (int j = 0; j < newTemplate.PointsCount; j++)

@@ -331,7 +331,7 @@ namespace UI
                 yield return new WaitForSeconds(this.heroAppearDelay);
             }
 
-            heroInfoWindow = (HeroInfoWindow)Instantiate(WindowPrefabs.Instance.heroInfoWindowNewPrefab);
+            heroInfoWindow = Instantiate(WindowPrefabs.Instance.heroInfoWindowNewPrefab);
             heroInfoWindow.Build(receivedObj.BaseHeroInfo, hero, false);
             heroInfoWindow.SetUpReceivingState(Localization.Localizer.Instance.Localize("ok"));
             heroInfoWindow.Closed += OnActiveButtonClicked;
@@ -374,7 +374,7 @@ namespace UI
 
 		private IEnumerator ItemReceieveAnimation(DailyBonus.DailyBonusObjectInfo receivedObj)
         {
-            this.itemInfoWindow = (InventoryItemInfoWindow)Instantiate(WindowPrefabs.Instance.inventoryItemInfoWindow);
+            this.itemInfoWindow = Instantiate(WindowPrefabs.Instance.inventoryItemInfoWindow);
             this.itemInfoWindow.Build(receivedObj.ItemInfo, new ItemProgress(receivedObj.ItemInfo), null);
             this.itemInfoWindow.Closed += PlayNextAnimation;
 
@@ -390,7 +390,7 @@ namespace UI
 
 		private IEnumerator TreasureReceieveAnimation(DailyBonus.DailyBonusObjectInfo receivedObj)
         {
-            var window = (UniversalRewardWindow)Instantiate(WindowPrefabs.Instance.universalRewardWindow);
+            var window = Instantiate(WindowPrefabs.Instance.universalRewardWindow);
             window.ShowTreasuryChest(receivedObj.ChestInfo.Id, "chest_title_get", "chest_title_get", "chest_btn_get");
             window.Closed += PlayNextAnimation;
 

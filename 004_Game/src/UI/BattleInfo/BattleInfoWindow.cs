@@ -189,7 +189,7 @@ namespace UI.BattleInfo
             // does not start.
             if (Local.PlayerProgress.Instance.Lifes < 1)
             {
-                var notEnoughLifeDialog = Instantiate(WindowPrefabs.Instance.notEnoughLifesDialogPrefab) as NotEnoughLifes;
+                var notEnoughLifeDialog = Instantiate(WindowPrefabs.Instance.notEnoughLifesDialogPrefab);
                 if (notEnoughLifeDialog != null)
                 {
                     notEnoughLifeDialog.Show();

@@ -78,7 +78,7 @@ namespace UI.DialogWindows
                 PlayerProgress.Instance.IsHeroSetFull(set)
                 )
             {
-                var window = (HeroesSetCollectedWindow)Instantiate(WindowPrefabs.Instance.heroesSetCollectedWindow);
+                var window = Instantiate(WindowPrefabs.Instance.heroesSetCollectedWindow);
                 window.Build(set, newHero.Id);
                 PlayerProgress.Instance.SetHeroSetCollectedWindowShown(set.settings.Id);
             }

@@ -30,7 +30,7 @@ namespace UI.HeroCollection
 
 			// The window is not parented or positioned here; after instantiating it only needs its
 			// hero.
-			HeroInfoWindow window = Instantiate(WindowPrefabs.Instance.heroInfoWindowNewPrefab) as HeroInfoWindow;
+			HeroInfoWindow window = Instantiate(WindowPrefabs.Instance.heroInfoWindowNewPrefab);
 
 			if (window == null)
 			{
