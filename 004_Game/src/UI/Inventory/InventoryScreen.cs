@@ -654,9 +654,9 @@ namespace UI.Inventory
 
                     for (int i = 0; i < page.SlotsCount; i++)
                     {
-                        int hash = uiPageIndex * page.SlotsCount + i;
+                        int childIndex = uiPageIndex * page.SlotsCount + i;
 
-                        var slot = screensRoots[pageNum].GetChild(hash).GetComponent<InventorySlot>();
+                        var slot = screensRoots[pageNum].GetChild(childIndex).GetComponent<InventorySlot>();
                         var item = page.Slots[i].Item;
                         slot.Build(this, item, total);
                         slot.SetTonerActive(page.Locked);
