@@ -329,8 +329,7 @@ namespace UI.HeroInfo
 
         public static void SetUpAbilityEffectValue(HeroProgress hero, Text abilityEffectValueText)
         {
-            HeroSettings settings = hero.Settings;
-            Effect effect = settings.AbilityActive.Effects.FirstOrDefault<Effect>();
+            Effect effect = hero.Settings.AbilityActive.Effects.FirstOrDefault<Effect>();
             if (effect != null)
             {
                 FormulaSettings valueFormula = effect.ValueFormula;
