@@ -736,7 +736,7 @@ namespace UI.BattleReward
                     else if (diamonds > 0)
                     {
                         var win = Instantiate(WindowPrefabs.Instance.universalRewardWindow);
-                        win.ShowD(diamonds, delegate { rewardShowed = true; }, delegate { rewardShowed = true; });
+                        win.ShowDiamonds(diamonds, delegate { rewardShowed = true; }, delegate { rewardShowed = true; });
                     }
                     else
                     {

@@ -229,7 +229,7 @@ namespace UI.DialogWindows
       script.Show(coins, text);
     }
 
-    public void ShowD(int diamonds, UnityAction confirm = null, UnityAction cancel = null, string tagText = null)
+    public void ShowDiamonds(int diamonds, UnityAction confirm = null, UnityAction cancel = null, string tagText = null)
     {
       if (diamonds <= 0) return;
       if (confirm != null) { Confirm += confirm; }
