@@ -116,6 +116,27 @@ namespace Tests.Progress
         }
 
         [Fact]
+        public void ASoulShownOnTheHerosPortraitLeavesItsHealthAndEffectAsTheyAre()
+        {
+            var player = NewPlayer();
+            // The hero window's portrait, as its prefab holds it: a frame per rarity.
+            var assets = new GameObject("Assets").transform;
+            var portrait = Tests.Battle.BlankBattlePrefab.Part<UI.HeroInfo.HeroPortrait>(assets, assets, part => Tests.Battle.BattleVisualTests.Set(part, "rarityIndicators",
+                Enum.GetValues(typeof(Game.Settings.Rarity)).Cast<Game.Settings.Rarity>().Select(rarity => new GameObject(rarity.ToString())).ToList()));
+
+            // The daily bonus gives a second knight, a soul: its dialog shows the knight and plays the soul on the portrait.
+            var knight = player.Squad.Heroes[0];
+            player.TakeReward(Heroes(1));
+            portrait.BuildActualHeroProgress(knight);
+            portrait.PlaySoulAddAnimation(false);
+            EngineLoop.Run(30);
+
+            var text = (Func<string, string>)(field => ((UnityEngine.UI.Text)Tests.Battle.BattleVisualTests.Get(portrait, field)).text);
+            Assert.Equal((knight.Defense + knight.ArmorDefense + knight.ThingDefense).ToString(), text("health"));
+            Assert.Equal(string.Format(knight.Settings.AbilityActive.Effects.First().Formatting, Mathf.Abs((float)knight.AbilityFirstEffectValue)), text("effect"));
+        }
+
+        [Fact]
         public void AnItemIsEquippedSoldAndReforgedAndAPageOfSlotsIsBought()
         {
             var player = NewPlayer();

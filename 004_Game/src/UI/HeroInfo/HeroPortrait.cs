@@ -142,6 +142,10 @@ namespace UI.HeroInfo
 			
             oldExp = hero.CurrentSoulCount - 1;
 			newExp = hero.CurrentSoulCount;
+			targetExp = HeroProgress.GetUpgradeTarget(hero.Settings);
+			// A soul leaves health and effect as they are.
+			oldHealth = newHealth = hero.Defense + hero.ArmorDefense + hero.ThingDefense;
+			oldEffect = newEffect = hero.AbilityFirstEffectValue;
 			
 			effectFormatting = hero.Settings.AbilityActive.Effects.FirstOrDefault().Formatting;
 
