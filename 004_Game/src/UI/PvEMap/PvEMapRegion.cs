@@ -101,12 +101,12 @@ namespace UI.PvEMap
 
         void OnUIUnblocked()
         {
-            areButtonsEnabled = false;
+            areButtonsEnabled = true;
         }
 
         void OnUIBlocked()
         {
-            areButtonsEnabled = true;
+            areButtonsEnabled = false;
         }
         
         private bool areButtonsEnabled = true;
