@@ -137,6 +137,33 @@ namespace Tests.Progress
         }
 
         [Fact]
+        public void ALockedCollectionSlotOfAnOwnedHeroOpensTheLockedHeroWindow()
+        {
+            var player = NewPlayer();
+            HandOverWindow<UI.HeroInfo.HeroInfoWindow>("loaderHeroInfo");
+            var prefab = WindowPrefabs.Instance.heroInfoWindowNewPrefab;
+            Tests.Battle.BattleVisualTests.Set(prefab.HeroPortrait, "rarityIndicators",
+                Enum.GetValues(typeof(Game.Settings.Rarity)).Cast<Game.Settings.Rarity>().Select(rarity => new GameObject(rarity.ToString())).ToList());
+            Tests.Battle.BattleVisualTests.Set(prefab, "equipmentSlots", Enumerable.Range(0, 3).Select(i => Tests.Battle.BlankBattlePrefab.Part<UI.HeroInfo.HeroItemSlot>(prefab.transform, prefab.transform)).ToList());
+            var assets = new GameObject("Assets").transform;
+            var screen = new GameObject("HeroCollectionScreen");
+            screen.SetActive(false);
+
+            // The slot's prefab holds a background per class.
+            var slot = Tests.Battle.BlankBattlePrefab.Part<UI.HeroCollection.CollectionSlotButton>(assets, assets, part => Tests.Battle.BattleVisualTests.Set(part, "backgrounds",
+                Enum.GetValues(typeof(Match3.Common.HeroClass)).Cast<Match3.Common.HeroClass>().Select(c => { var bg = new GameObject(c.ToString(), typeof(RectTransform)).AddComponent<ClassGameObject>(); Tests.Battle.BattleVisualTests.Set(bg, "class", c); return bg; }).ToArray()));
+
+            // The collection screen builds the knight's slot locked; the player taps it.
+            var knight = player.Squad.Heroes[0];
+            slot.BuildLocked(screen.AddComponent<HeroCollectionScreen>(), knight);
+            slot.OnPointerClick(null);
+
+            var window = Assert.IsType<UI.HeroInfo.HeroInfoWindow>(BaseWindow.TopWindow());
+            Assert.Same(knight.Settings, Tests.Battle.BattleVisualTests.Get(window, "baseHero"));
+            Assert.Null(Tests.Battle.BattleVisualTests.Get(window, "hero"));
+        }
+
+        [Fact]
         public void AnItemIsEquippedSoldAndReforgedAndAPageOfSlotsIsBought()
         {
             var player = NewPlayer();

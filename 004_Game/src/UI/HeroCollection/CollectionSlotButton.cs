@@ -258,8 +258,9 @@ namespace UI.HeroCollection
 		{
 			isLocked = true;
 			isEnabled = false;
-			// Build clears isLocked, so the lock panel is shown again after it.
+			// Build clears isLocked and hides the lock panel, so both are set again after it.
 			Build(screen, localHero, false, false);
+			isLocked = true;
 			if (lockPanel != null)
 			{
 				SetActive(lockPanel.gameObject, true);
