@@ -82,5 +82,16 @@ namespace Tests.Settings
             var error = Assert.Throws<KeyNotFoundException>(() => Loader.ReadDB(new[] { "{\"HeroSettings\": [{\"id\": 1, \"formulaLevel\": 999}]}" }));
             Assert.Contains("999", error.Message);
         }
+
+        [Fact]
+        public void ReferenceByIdDeclaredWithBaseTypeFindsSubclassInstance()
+        {
+            Loader.ReadDB(new[] { "{\"Effect\": [{\"id\": 2, \"type\": \"HEAL\"}], \"Ability\": [{\"id\": 3, \"effects\": [2]}]," +
+                " \"SetOfHeroesSettings\": [{\"id\": 4, \"heroes\": [], \"effect\": 2}]}" });
+
+            Assert.IsType<HealEffect>(Effect.GetInstance(2));
+            Assert.Same(Effect.GetInstance(2), Ability.GetInstance(3).Effects[0]);
+            Assert.Same(Effect.GetInstance(2), SetOfHeroesSettings.GetInstance(4).Effect);
+        }
     }
 }

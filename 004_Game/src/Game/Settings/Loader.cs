@@ -167,7 +167,7 @@ namespace Game.Settings
 					{
 						try
 						{
-							field.Key.SetValue(referencePair.Key, instances[field.Key.FieldType][field.Value]);
+							field.Key.SetValue(referencePair.Key, GetInstance(field.Key.FieldType, field.Value));
 						}
 						catch(KeyNotFoundException e)
 						{
@@ -182,10 +182,23 @@ namespace Game.Settings
 					{
                         foreach (var index in array.Value)
 						{
-							array.Key.SetValue(instances[referencePair.Key][index.Value], index.Key);
+							array.Key.SetValue(GetInstance(referencePair.Key, index.Value), index.Key);
 						}
 					}
 				}
+			}
+
+			// Instances are kept by their concrete type; a reference may be declared with a base type of it.
+			static object GetInstance(System.Type type, int id)
+			{
+				foreach (var pair in instances)
+				{
+					if (type.IsAssignableFrom(pair.Key) && pair.Value.ContainsKey(id))
+					{
+						return pair.Value[id];
+					}
+				}
+				throw new KeyNotFoundException();
 			}
 
 			static void LogError(string message)
