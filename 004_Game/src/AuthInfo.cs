@@ -100,7 +100,7 @@ public class AuthInfo
 
     public void InvalidateSession()
     {
-        this.HasSessionKey = false;
         this.SessionKey = Network.FIRST_PACKET_SESSION_KEY;
+        this.HasSessionKey = false;
     }
 }
