@@ -138,6 +138,26 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void ManaDamageBonusFromAnAbilityIsRemovedOnCancel()
+        {
+            var game = Start();
+            var knight = game.Player.Squad[0];
+            var effect = new Game.Battle.ChangeAbilityDamageMultiplierProportionalToManaEffect();
+            effect.Initialize(null, knight, null, game.Player, null);
+            knight.SetMana(knight.ManaMax / 2, Actions.ManaEventInitiator.Unknown);
+            int positive = knight.ModifierAbilityDamagePersent.Positive;
+
+            // Applied twice as a repeated activation does, then cancelled as the ability ends.
+            effect.Apply(new OnActivateAbilityArgs(false), false);
+            effect.Apply(new OnActivateAbilityArgs(false), false);
+            Assert.Single(knight.AllCancelable, c => c == effect);
+            effect.Cancel();
+
+            Assert.DoesNotContain(effect, knight.AllCancelable);
+            Assert.Equal(positive, knight.ModifierAbilityDamagePersent.Positive);
+        }
+
+        [Fact]
         public void ThirdTimeoutInARowTakesTheWholeHealth()
         {
             var game = Start();

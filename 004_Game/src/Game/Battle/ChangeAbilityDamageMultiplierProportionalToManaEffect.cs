@@ -70,12 +70,12 @@ namespace Game.Battle
 				if (inverse)
 				{
 					RemoveBuff(target, args.Type);
+					args = null;
 				}
 				else
 				{
 					AddBuff(target, args.Type);
 				}
-				args = null;
 			}
 		}
 	}
