@@ -84,14 +84,14 @@ namespace Battle
 				if (inverse)
 				{
 					RemoveBuff(target, args.Type);
+					// Cleared once removed; kept until then, so Cancel removes the buff entry
+					// that the apply added.
+					args = null;
 				}
 				else
 				{
 					AddBuff(target, args.Type);
 				}
-				// Cleared after one use, so the buff entry is added once and the later Cancel
-				// cannot remove it.
-				args = null;
 			}
 		}
 

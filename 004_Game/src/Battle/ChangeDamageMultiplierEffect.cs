@@ -136,8 +136,7 @@ namespace Battle
 				}
 			}
 			
-			// Unlike the mana effect, args stays set, so Cancel removes the buffs that OnApply
-			// added.
+			// args stays set, so Cancel removes the buffs that OnApply added.
 			if (args != null)
 			{
 				if (inverse)
