@@ -138,6 +138,19 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void ManaFromRunesStopsAtTheMaximum()
+        {
+            var game = Start();
+            var knight = game.Player.Squad[0];
+            knight.SetMana(knight.ManaMax - 1, Actions.ManaEventInitiator.Unknown);
+
+            knight.AddManaForRunesWithModifiers(3 * PlayerSettings.Instance.ManaPerRune, Actions.ManaEventInitiator.ComboMatch3);
+
+            Assert.Equal(knight.ManaMax, knight.Mana);
+            Assert.Equal(1f, knight.NormalizedMana);
+        }
+
+        [Fact]
         public void ManaDamageBonusFromAnAbilityIsRemovedOnCancel()
         {
             var game = Start();

@@ -252,7 +252,7 @@ namespace Game.Battle
                 return;
 
             int old = mana;
-            mana = Mathf.Max(mana + delta, 0);
+            mana = Mathf.Clamp(mana + delta, 0, ManaMax);
             delta = mana - old;
             if (delta != 0)
             {
