@@ -333,9 +333,8 @@ namespace Battle
                 return;
 
             int old = mana;
-            // Mana never drops below 0 but is not capped at ManaMax here, unlike
-            // AddManaWithoutModifiers.
-            mana = Mathf.Max(mana + delta, 0);
+            // Clamped to 0..ManaMax, as in AddManaWithoutModifiers.
+            mana = Mathf.Clamp(mana + delta, 0, ManaMax);
             // The event reports the change actually applied: 3 mana with a −5 change sends −3.
             delta = mana - old;
             
