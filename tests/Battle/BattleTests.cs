@@ -171,6 +171,27 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void DamageBonusForTheAffectedHeroGoesToThatHeroAlone()
+        {
+            var game = Start();
+            var knight = game.Player.Squad[0];
+            var berserk = game.Enemy.Squad[0];
+            // The rage effect (+50% hero damage), aimed at the hero a combination's mana went to.
+            var settings = (Game.Settings.Effect)typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Game.Settings.Ability.GetInstance(2).Effects[0], null);
+            typeof(Game.Settings.ChangeDamageMultiplierEffect).GetField("target", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, EffectTarget.Affected_Hero);
+            var effect = EffectFactory.GetEffect(settings, knight, game.Player, null);
+            int knightBonus = knight.ModifierDamagePersent.Positive, berserkBonus = berserk.ModifierDamagePersent.Positive;
+
+            effect.Apply(new ActiveContinuousOncePerMemberCombinationArgs(berserk, 15), false);
+            Assert.Equal(knightBonus, knight.ModifierDamagePersent.Positive);
+            Assert.Equal(berserkBonus + 50, berserk.ModifierDamagePersent.Positive);
+
+            effect.Cancel();
+            Assert.Equal(berserkBonus, berserk.ModifierDamagePersent.Positive);
+        }
+
+        [Fact]
         public void ThirdTimeoutInARowTakesTheWholeHealth()
         {
             var game = Start();

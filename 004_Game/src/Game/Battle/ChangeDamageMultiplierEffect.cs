@@ -10,6 +10,7 @@ namespace Game.Battle
 	{
 		private OnActivateAbilityArgs args;
 		private int additionalDamagePercents;
+		private Hero affectedHero;
 
 		public override EffectType GetEffectType()
 		{
@@ -41,6 +42,8 @@ namespace Game.Battle
 		protected override bool OnApply(AbilityMechanicsArgs args)
 		{
 			this.args = args as OnActivateAbilityArgs;
+			var member = args as ActiveContinuousOncePerMemberCombinationArgs;
+			affectedHero = member == null ? null : member.Hero;
 
 			var formulSettings = ((Settings.ChangeDamageMultiplierEffect)effect).Multiplier;
 
@@ -77,6 +80,7 @@ namespace Game.Battle
 			switch (((Settings.ChangeDamageMultiplierEffect)effect).Target)
 			{
 			case EffectTarget.Owner: Apply(value, heroOwner, inverse); break;
+			case EffectTarget.Affected_Hero: Apply(value, new[] { affectedHero }, inverse); break;
 			case EffectTarget.Enemy_Squad: Apply(value, SingletonBehaviour<Session>.Instance.GetEnemyOf(playerOwner).Squad, inverse); break;
 			case EffectTarget.Any_Squad: 
 				Apply(value, SingletonBehaviour<Session>.Instance.GetEnemyOf(playerOwner).Squad, inverse); 
