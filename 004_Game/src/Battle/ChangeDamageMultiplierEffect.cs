@@ -5,6 +5,7 @@ namespace Battle
 	{
 		private OnActivateAbilityArgs args;
 		private int additionalDamagePercents;
+		private Hero affectedHero;
 
 		public override EffectType GetEffectType()
 		{
@@ -40,6 +41,8 @@ namespace Battle
 		{
 			// The cast gives null for other args, and then no buff or debuff is recorded.
 			this.args = args as OnActivateAbilityArgs;
+			ActiveContinuousOncePerMemberCombinationArgs member = args as ActiveContinuousOncePerMemberCombinationArgs;
+			affectedHero = member == null ? null : member.Hero;
 
 			Base.FormulaSettings baseFormula = (effect as Base.ChangeDamageMultiplierEffect).Multiplier;
 
@@ -71,6 +74,11 @@ namespace Battle
 			{
 				case Base.EffectTarget.Owner:
 					Apply(value, heroOwner, inverse);
+					break;
+
+				case Base.EffectTarget.Affected_Hero:
+					// The hero the combination's mana went to; none for other args.
+					Apply(value, new[] { affectedHero }, inverse);
 					break;
 
 				case Base.EffectTarget.Enemy_Squad:
