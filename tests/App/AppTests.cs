@@ -177,6 +177,25 @@ namespace Tests.App
         }
 
         [Fact]
+        public void AnEventNotAvailableForTheLevelSumShowsTheRequiredAndThePlayersSum()
+        {
+            FreshStart();
+            new GameObject("LoaderCaller").AddComponent<Game.Settings.LoaderCaller>();
+            // An event whose settings name the texts of the level sum condition (unknown keys show as themselves).
+            var eventInfo = Game.Settings.EventSettings.GetInstance(1);
+            typeof(Game.Settings.EventSettings).GetField("requireLevelsSumLocKey", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(eventInfo, "levels sum needed");
+            typeof(Game.Settings.EventSettings).GetField("realLevelsSumLocKey", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(eventInfo, "levels sum now");
+            var assets = new GameObject("Assets").transform;
+            assets.gameObject.SetActive(false);
+            // The dialog stays under the inactive assets: unopened, it plays no sound, which would outlive this test's engine.
+            var dialog = Tests.Battle.BlankBattlePrefab.Part<UI.DialogWindows.EventNotAvailableDialog>(assets, assets);
+
+            dialog.SetUp(eventInfo, global::Protocol.Matchmaking.EventNotAvailable.ReasonType.MinLevelSum);
+            var label = (UnityEngine.UI.Text)typeof(UI.DialogWindows.EventNotAvailableDialog).GetField("descrLabel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+            Assert.Equal("levels sum needed\n\nlevels sum now\n", label.text);
+        }
+
+        [Fact]
         public void TheTutorialAdvancesThroughItsStatesAndKeepsItsTriggers()
         {
             FreshStart();

@@ -30,7 +30,7 @@ namespace UI.DialogWindows
 		    if (reason.HasFlag(EventNotAvailable.ReasonType.MinLevelSum))
 		    {
 		        req += Localizer.Instance.Localize(eventInfo.RequireLevelsSumLocKey) + "\n";
-                real += Localizer.Instance.Localize(eventInfo.RequireLevelsSumLocKey) + "\n";
+                real += Localizer.Instance.Localize(eventInfo.RealLevelsSumLocKey) + "\n";
 		    }
 		    if (reason.HasFlag(EventNotAvailable.ReasonType.MinRank))
 		    {
