@@ -196,6 +196,32 @@ namespace Tests.App
         }
 
         [Fact]
+        public void AnEventWinShowsASlotForEachCurrencyOfItsRewards()
+        {
+            FreshStart();
+            new GameObject("LoaderCaller").AddComponent<Game.Settings.LoaderCaller>();
+            new GameObject("ManagerCaller").AddComponent<Local.ManagerCaller>();
+            var assets = new GameObject("Assets").transform;
+            assets.gameObject.SetActive(false);
+            // Unopened under the inactive assets, as above: the screen's slots are built all the same.
+            var screen = Tests.Battle.BlankBattlePrefab.Part<GameEvent.EventNotificationScreen>(assets, assets);
+
+            // The boss event is won: gold with gems, and glory alone.
+            var rewards = new[]
+            {
+                new Local.Reward(100, 0, 3, 50, null, null, null),
+                new Local.Reward(0, 30, 3, 0, null, null, null),
+            };
+            screen.ShowWinWindow(Game.Settings.NotificationSettings.GetInstance(1), 1, 500, null, rewards);
+            var root = (RectTransform)typeof(GameEvent.EventNotificationScreen).GetField("rewardSlotRoot", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+            var slots = root.GetComponentsInChildren<RewardSlotShower>(true);
+            Assert.Equal(3, slots.Length);
+            Assert.NotNull(slots[0].GetComponentInChildren<SoftCurrencyRewardSlot>(true));
+            Assert.NotNull(slots[1].GetComponentInChildren<HardCurrencyRewardSlot>(true));
+            Assert.NotNull(slots[2].GetComponentInChildren<GameEvents.GloryRewardSlot>(true));
+        }
+
+        [Fact]
         public void TheTutorialAdvancesThroughItsStatesAndKeepsItsTriggers()
         {
             FreshStart();

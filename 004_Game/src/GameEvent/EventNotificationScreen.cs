@@ -570,7 +570,17 @@ namespace GameEvent
             var turns = reward.MaxTurns;
             if (reward.Gold > 0)
             {
-                parts.Add(new Reward(reward.Gold, 0, turns, reward.Diamond, null, null, null));
+                parts.Add(new Reward(reward.Gold, 0, turns, 0, null, null, null));
+            }
+
+            if (reward.Diamond > 0)
+            {
+                parts.Add(new Reward(0, 0, turns, reward.Diamond, null, null, null));
+            }
+
+            if (reward.Glory > 0)
+            {
+                parts.Add(new Reward(0, reward.Glory, turns, 0, null, null, null));
             }
 
             if (reward.Items.Length > 0)
