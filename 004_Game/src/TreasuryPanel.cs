@@ -379,10 +379,6 @@ public class TreasuryPanel : MonoBehaviour
                 : chestSettings.DeferredExtraOpenMessage;
 
               var currentCost = currentExtraPrice;
-              if ((long)slotVisual.timeRemain.TotalMinutes > 0)
-              {
-                currentCost = (int)Math.Ceiling((currentCost * (long)slotVisual.timeRemain.TotalMinutes) / (double)chestSettings.OpeningTimeMinutes);
-              }
               var dialog = UnityEngine.Object.Instantiate<global::UI.DialogWindows.BuyChestDialog>(UI.WindowPrefabs.Instance.buyChestWindow);
               
               dialog.Closed += () =>

@@ -406,5 +406,60 @@ namespace Tests.Progress
             RunUntil(() => answered);
             Assert.True(treasury.LastTreasuryStatus.DailyBonusTime > ProgressTests.ServerTime(TimeSpan.FromHours(23)));
         }
+
+        [Fact]
+        public void AnExtraChestIsOfferedAtItsOwnPriceWhateverTheSlotsTimers()
+        {
+            ProgressTests.NewPlayer();
+            var client = ClientProgress.Instance;
+            client.Disconnect(false, false);
+            HAPClient.ClientAuth.AuthData = server.Authorize(null);
+            typeof(HAPClient.ClientBase).GetProperty("Host").SetValue(client, "game-server.example");
+            typeof(HAPClient.ClientBase).GetProperty("Port").SetValue(client, HAPClient.ClientAuth.AuthData.Port);
+            client.Ping();
+            RunUntil(() => client.State == HAPClient.ClientBase.StateType.Connected && !client.WaitForActivity);
+            var treasury = new GameObject("TreasuryController").AddComponent<TreasuryController>();
+            ProgressTests.HandOverWindow<WaitingForConnectionWindow>("loaderWaitingForConnectionWindow");
+            ProgressTests.HandOverWindow<BuyChestDialog>("loaderBuyChestWindow");
+            Images(WindowPrefabs.Instance.buyChestWindow, "frames", "frameAngles");
+            treasury.RequestTreasuryStatus();
+            RunUntil(() => treasury.LastTreasuryStatus != null);
+
+            // Two common chests fill the slots, a rare one (180 minutes, 10 gold) waits as the extra chest;
+            // the common chest in the last slot starts its hour.
+            foreach (var id in new[] { 1, 1, 2 })
+            {
+                treasury.TakeChestInPvE(TreasureChestSettings.GetInstance(id));
+                RunUntil(() => treasury.IsPvEChestResultReceived);
+            }
+            treasury.OpenChest(1, false);
+            RunUntil(() => !treasury.IsLastOperationInProgress);
+
+            // The start's Preloader, no configs reloading; the hub's treasury panel with its two slots.
+            var preloader = new GameObject("Preloader");
+            preloader.SetActive(false);
+            typeof(SingletonMonoBehaviour<Preloader>).GetProperty("Instance").SetValue(null, preloader.AddComponent<Preloader>());
+            var assets = new GameObject("Assets").transform;
+            assets.gameObject.SetActive(false);
+            Tests.Battle.BlankBattlePrefab.Part<TreasuryPanel>(new GameObject("Hub").transform, assets, panel =>
+            {
+                typeof(TreasuryPanel).GetField("slotsRoots", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel,
+                    new[] { (RectTransform)new GameObject("slot", typeof(RectTransform)).transform, (RectTransform)new GameObject("slot", typeof(RectTransform)).transform });
+                Images(typeof(TreasuryPanel).GetField("panelChestSlotPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel), "frames", "frameAngles");
+            });
+            RunUntil(() => BuyChestDialog.FindObjectOfType<BuyChestDialog>() != null);
+
+            var dialog = BuyChestDialog.FindObjectOfType<BuyChestDialog>();
+            var cost = (UnityEngine.UI.Text)typeof(BuyChestDialog).GetField("costText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+            Assert.Equal(TreasureChestSettings.GetInstance(2).ExtraOpeningPrice.ToString(), cost.text);
+        }
+
+        // The four rarity frames a chest view shows one of.
+        private static void Images(object view, params string[] fields)
+        {
+            foreach (var name in fields)
+                view.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view,
+                    Enumerable.Range(0, 4).Select(i => new GameObject(name, typeof(RectTransform)).AddComponent<UnityEngine.UI.Image>()).ToArray());
+        }
     }
 }
