@@ -262,6 +262,31 @@ namespace Tests.Progress
             EngineLoop.Run(3);
             Assert.Equal(DailyBonusController.DailyBonusState.Ready, controller.CurrentState);
 
+            // In the hub, after the first PvP, the controller opens the dialog itself: not while a state switch
+            // runs, but when asked again once it has ended.
+            HandOverWindow<SimpleWindow>("loaderDailyBonus");
+            TutorialTriggers.Showed(TutorialTriggers.TutorialType.FirstPvP);
+            var state = typeof(StateManager).GetProperty("CurrentState");
+            var before = state.GetValue(null);
+            state.SetValue(null, StateManager.State.Hub);
+            BaseWindow.AllWindows.Clear(); // those of earlier tests, gone with their engine
+            try
+            {
+                typeof(StateManager).GetProperty("IsSwitching").SetValue(null, true);
+                controller.ShowDailyBonus();
+                EngineLoop.Run(5);
+                Assert.Empty(BaseWindow.AllWindows);
+                typeof(StateManager).GetProperty("IsSwitching").SetValue(null, false);
+                controller.ShowDailyBonus();
+                EngineLoop.Run(5);
+                Assert.Single(BaseWindow.AllWindows).Close();
+            }
+            finally
+            {
+                typeof(StateManager).GetProperty("IsSwitching").SetValue(null, false);
+                state.SetValue(null, before);
+            }
+
             // The dialog's button takes the reward and claims the day from the server.
             int gold = player.Gold, diamond = player.Diamond, items = player.Inventory.Slots.Count(slot => slot.Item != null);
             var received = new List<DailyBonusObjectInfo>();

@@ -124,11 +124,11 @@ namespace DailyBonus
             }
             if (!IsDailyBonusWindowShowing)
             {
-                isDailyBonusWindowShowing = true;
                 if (StateManager.IsSwitching || BaseWindow.IsDailyBonusWindowShowing())
                 {
                     return;
                 }
+                isDailyBonusWindowShowing = true;
                 Instantiate(WindowPrefabs.Instance.dailyBonus);
                 SoundClick.Play();
             }
