@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,6 +19,8 @@ namespace GameEvent
 		private Texture2D currentTexture;
 		private string currentTextureUrl;
 		private bool isStarted;
+		// Live views: the loaded texture of a url is given to each view showing that url.
+		private static readonly List<NotificationImageView> views = new List<NotificationImageView>();
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="GameEvent.NotificationImageView"/> class.
@@ -55,6 +58,8 @@ namespace GameEvent
 		/// </summary>
 		private	void Awake()
 		{
+			views.Add(this);
+
 			if (EventsController.Instance != null)
 			{
 				EventsController.Instance.TexturesController.ImageLoaded += OnTextureLoaded;
@@ -98,17 +103,21 @@ namespace GameEvent
 				EventsController.Instance.TexturesController.ImageLoaded -= OnTextureLoaded;
 			}
 
+			views.Remove(this);
 			this.DestroyCurrentTexture();
 		}
 
 		/// <summary>
-		/// Destroys the current texture.
+		/// Destroys the current texture, unless another view still shows it.
 		/// </summary>
 		private void DestroyCurrentTexture()
 		{
 			if (this.currentTexture != null)
 			{
-				Destroy(this.currentTexture);
+				if (!views.Exists(view => view != this && view.currentTexture == this.currentTexture))
+				{
+					Destroy(this.currentTexture);
+				}
 				this.currentTexture = null;
 			}
 		}
