@@ -384,10 +384,9 @@ namespace Tests.Progress
             Assert.True(done());
         }
 
-        [Fact]
-        public void SlotsFillChestsOpenByTimerOrForGoldAndTheDailyLoginIsTaken()
+        // The progress client connected to the stand-in server, and the treasury with the player's status.
+        private TreasuryController ConnectedTreasury()
         {
-            var player = ProgressTests.NewPlayer();
             var client = ClientProgress.Instance;
             client.Disconnect(false, false);
             HAPClient.ClientAuth.AuthData = server.Authorize(null);
@@ -400,6 +399,15 @@ namespace Tests.Progress
             ProgressTests.HandOverWindow<WaitingForConnectionWindow>("loaderWaitingForConnectionWindow");
             treasury.RequestTreasuryStatus();
             RunUntil(() => treasury.LastTreasuryStatus != null);
+            return treasury;
+        }
+
+        [Fact]
+        public void SlotsFillChestsOpenByTimerOrForGoldAndTheDailyLoginIsTaken()
+        {
+            var player = ProgressTests.NewPlayer();
+            var client = ClientProgress.Instance;
+            var treasury = ConnectedTreasury();
             Assert.True(treasury.HasEmptySlots());
 
             // Chests won in battles fill both slots, the next waits as the extra chest, one more is lost.
@@ -436,19 +444,9 @@ namespace Tests.Progress
         public void AnExtraChestIsOfferedAtItsOwnPriceWhateverTheSlotsTimers()
         {
             ProgressTests.NewPlayer();
-            var client = ClientProgress.Instance;
-            client.Disconnect(false, false);
-            HAPClient.ClientAuth.AuthData = server.Authorize(null);
-            typeof(HAPClient.ClientBase).GetProperty("Host").SetValue(client, "game-server.example");
-            typeof(HAPClient.ClientBase).GetProperty("Port").SetValue(client, HAPClient.ClientAuth.AuthData.Port);
-            client.Ping();
-            RunUntil(() => client.State == HAPClient.ClientBase.StateType.Connected && !client.WaitForActivity);
-            var treasury = new GameObject("TreasuryController").AddComponent<TreasuryController>();
-            ProgressTests.HandOverWindow<WaitingForConnectionWindow>("loaderWaitingForConnectionWindow");
+            var treasury = ConnectedTreasury();
             ProgressTests.HandOverWindow<BuyChestDialog>("loaderBuyChestWindow");
             Images(WindowPrefabs.Instance.buyChestWindow, "frames", "frameAngles");
-            treasury.RequestTreasuryStatus();
-            RunUntil(() => treasury.LastTreasuryStatus != null);
 
             // Two common chests fill the slots, a rare one (180 minutes, 10 gold) waits as the extra chest;
             // the common chest in the last slot starts its hour.
